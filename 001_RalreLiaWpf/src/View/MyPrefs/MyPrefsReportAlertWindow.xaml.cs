@@ -1,0 +1,47 @@
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
+using CommunityToolkit.Mvvm.DependencyInjection;
+using RalreLia.Shared.Project.Registry;
+using RalreLia.Shared.Settings;
+using RalreLia.Wpf.ViewModel;
+
+namespace RalreLia.Wpf.View.MyPrefs;
+
+/// <summary>
+/// Interaction logic for MyPrefsReportAlertWindow.xaml
+/// </summary>
+public partial class MyPrefsReportAlertWindow : INotifyPropertyChanged
+{
+    public MyPrefsReports PrefsReport { get; set; }
+
+    private readonly ProjectSettings _projectSettings = ((MainViewModel)Ioc.Default.GetService<MainViewModel>()).ProjectConfig;
+
+    public MyPrefsReportAlertWindow()
+    {
+        InitializeComponent();
+    }
+
+    /// <summary>
+    /// Starts a new report preference.
+    /// </summary>
+    public void Init()
+    {
+        PrefsReport = new();
+    }
+
+    /// <summary>
+    /// Keeps the passed alert as PrefsReport; this window does not copy it.
+    /// </summary>
+    public void Init(MyPrefsReports alert)
+    {
+        PrefsReport = alert;
+    }
+
+    #region Notify
+    public event PropertyChangedEventHandler? PropertyChanged;
+    protected virtual void OnPropertyChanged([CallerMemberName] string? propertyName = null)
+    {
+        PropertyChanged?.Invoke(this, new(propertyName));
+    }
+    #endregion
+}

@@ -1,0 +1,46 @@
+using System;
+
+namespace RalreLia.Api.Helpers
+{
+    /// <summary>
+    /// Estimates server time from the clock offset captured at login.
+    /// </summary>
+    public class TimeHelper
+    {
+        public DateTime ServerTimeAtLogin { get; set; }
+        public DateTime ClientTimeAtLogin { get; set; }
+
+        public DateTime GetServerTimeNow()
+        {
+            try
+            {
+                var serverTimeNow = DateTime.Now;
+                // Example: server 10:05 and client 10:00 at login give +5 minutes, so client 11:00
+                // maps to server 11:05.
+                var diff = ServerTimeAtLogin - ClientTimeAtLogin;
+                serverTimeNow = serverTimeNow.Add(diff);
+                return serverTimeNow;
+            }
+            catch
+            {
+                return DateTime.Now;
+            }
+        }
+
+        public void InitServerAndClientTime(string serverTime)
+        {
+            try
+            {
+                ClientTimeAtLogin = DateTime.Now;
+                // An unparseable server time leaves DateTime.MinValue, which gives a very large
+                // negative offset rather than zero.
+                DateTime.TryParse(serverTime, out var sd);
+                ServerTimeAtLogin = sd;
+            }
+            catch
+            {
+                ServerTimeAtLogin = DateTime.Now;
+            }
+        }
+    }
+}

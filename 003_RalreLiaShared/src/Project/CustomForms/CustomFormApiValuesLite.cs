@@ -1,0 +1,33 @@
+namespace RalreLia.Shared.Project.CustomForms
+{
+    public interface ICustomFormApiValuesLite
+    {
+
+        int InstanceId { get; set; }
+        int FieldId { get; set; }
+        string FieldValue { get; set; }
+    }
+
+
+    /// <summary>
+    /// PreviousValue is not in the interface and is not set by either constructor.
+    /// </summary>
+    public class CustomFormApiValuesLite : ICustomFormApiValuesLite
+    {
+        public int InstanceId { get; set; }
+        public int FieldId { get; set; }
+        public string FieldValue { get; set; }
+        public string PreviousValue { get; set; }
+
+        public CustomFormApiValuesLite()
+        {
+        }
+
+        public CustomFormApiValuesLite(int instanceId, int fieldId, string fieldValue)
+        {
+            InstanceId = instanceId;
+            FieldId = fieldId;
+            FieldValue = fieldValue;
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace RalreLia.Shared.Project.Portal
+{
+
+    public class PortalPageUILine : PortalPageUIElementBase
+    {
+
+        public override string ToHtml()
+        {
+
+            string html = "<hr>";
+            html = AddBaseWrapper(html);
+            return html;
+        }
+
+
+    }
+}
