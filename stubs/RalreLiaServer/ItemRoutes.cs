@@ -1,0 +1,182 @@
+// Stand-in for the product's REST server: an item's notes and the links between items, written
+// from the client's calls (Modules/Shared/Notes.cs and Modules/Shared/Links.cs).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Routing;
+
+namespace RalreLia.Stubs.Server
+{
+    public static class ItemRoutes
+    {
+        /// <summary>
+        /// Notes of one module's items. A NewNote is stored once per instance (InstanceIds, else
+        /// InstanceId) as a NoteDto: NoteText becomes Note, NoteDate LastModifiedDate (now if not
+        /// given), UserId AddedByUserId (the caller if not given), with a new NoteId and AddedBy
+        /// (the caller); null fields are left out.
+        /// </summary>
+        public static void MapNotes(RouteGroupBuilder g, Store store, string module, int type)
+        {
+            var name = "Notes/" + module;
+            g.MapGet("/Notes/{instanceId:int}", (int projectId, int instanceId) =>
+                store.With(projectId, name, t => Json.Send(Json.Array(t.Rows.Where(x => Json.Int(x, "InstanceId") == instanceId)))));
+
+            foreach (var route in new[] { "/Notes/Add", "/Notes/AddMany" })
+            {
+                g.MapPost(route, async (int projectId, HttpContext c) =>
+                {
+                    var body = await Json.BodyAsync(c.Request);
+                    var newNotes = route.EndsWith("Many") ? Json.Objects(body) : new List<JsonObject> { Json.Obj(body) };
+                    return store.With(projectId, name, t =>
+                    {
+                        var ids = new JsonArray();
+                        foreach (var newNote in newNotes)
+                        {
+                            foreach (var instanceId in Json.Ids(newNote["InstanceIds"]) is { Count: > 0 } many ? many : new List<int> { Json.Int(newNote, "InstanceId") })
+                            {
+                                var note = Json.Obj(newNote);
+                                foreach (var field in note.Where(p => p.Value == null).Select(p => p.Key).Concat(new[] { "InstanceIds", "NoteText", "NoteDate", "UserId" }).ToList())
+                                {
+                                    note.Remove(field);
+                                }
+                                note["NoteId"] = t.NextId();
+                                note["InstanceId"] = instanceId;
+                                note["ModuleId"] = type;
+                                note["Note"] = newNote["NoteText"]?.DeepClone();
+                                note["LastModifiedDate"] = newNote["NoteDate"]?.DeepClone() ?? DateTime.Now;
+                                note["AddedByUserId"] = newNote["UserId"]?.DeepClone() ?? Json.Str((JsonObject)c.Items["user"], "UserId");
+                                note["AddedBy"] = ModuleRoutes.UserName(c);
+                                t.Rows.Add(note);
+                                ids.Add(Json.Int(note, "NoteId"));
+                            }
+                        }
+                        return Json.Message($"{ids.Count} note(s) added", 1, ids);
+                    });
+                });
+            }
+
+            // Only the text changes: the client sends the other fields with default values.
+            g.MapPost("/Notes/Update", async (int projectId, HttpRequest r) =>
+            {
+                var note = Json.Obj(await Json.BodyAsync(r));
+                return store.With(projectId, name, t =>
+                {
+                    var stored = t.Rows.FirstOrDefault(x => Json.Int(x, "NoteId") == Json.Int(note, "NoteId"));
+                    if (stored == null)
+                    {
+                        return Json.Message("Note not found", 3, null, 400);
+                    }
+                    stored["Note"] = note["Note"]?.DeepClone();
+                    stored["LastModifiedDate"] = DateTime.Now;
+                    return Json.Message("Note updated", 1, Json.Int(stored, "NoteId"));
+                });
+            });
+            g.MapDelete("/Notes/Remove/{instanceId:int}/{noteId:int}", (int projectId, int instanceId, int noteId) => store.With(projectId, name, t =>
+                t.Rows.RemoveAll(x => Json.Int(x, "NoteId") == noteId && Json.Int(x, "InstanceId") == instanceId) > 0 ? Json.Message("Note removed") : Json.Message("Note not found", 3, null, 400)));
+        }
+
+        private static readonly (string Header, string Key)[] Includes =
+            { ("includeApps", "AppId"), ("includeUsers", "MigrationId"), ("includeDevices", "DeviceId"), ("includeMailboxes", "MailId"), ("includeBespoke", "BespokeId") };
+
+        private static string KeyOf(int moduleType) => ModuleRoutes.Modules.Values.FirstOrDefault(x => x.Type == moduleType).Key;
+
+        /// <summary>
+        /// Links of a project, one table for every module: a row holds the key of each item it
+        /// joins (AppId, MigrationId, DeviceId...), a LinkId and IsRejected.
+        /// </summary>
+        public static void MapLinks(RouteGroupBuilder g, Store store, string key)
+        {
+            // The links of one item, to the modules whose include header is not False.
+            g.MapGet("/Links/{instanceId:int}", (int projectId, int instanceId, HttpRequest r) => store.With(projectId, "Links", t =>
+            {
+                bool Off(string header) => r.Headers[header].ToString().Equals("False", StringComparison.OrdinalIgnoreCase);
+                return Json.Send(Json.Array(t.Rows.Where(x => Json.Int(x, key) == instanceId && !(Off("includeRejectedLinks") && Json.Flag(x, "IsRejected"))
+                    && Includes.Where(i => i.Key != key && x[i.Key] != null).ToList() is var others && (others.Count == 0 || others.Any(i => !Off(i.Header))))));
+            }));
+
+            // Body AddLinksDto: a link from each LinkFromIds item to each LinkToIds item (and to
+            // each LinkToIds2 item for AddMulti); a link already there is not added again.
+            foreach (var route in new[] { "/Links/Add", "/Links/AddMulti" })
+            {
+                g.MapPost(route, async (int projectId, HttpRequest r) =>
+                {
+                    var dto = Json.Obj(await Json.BodyAsync(r));
+                    var sides = new List<(string Key, List<int> Ids)> { (key, Json.Ids(dto["LinkFromIds"])), (KeyOf(Json.Int(dto, "LinkToModuleType")), Json.Ids(dto["LinkToIds"])) };
+                    if (dto["LinkToIds2"] is JsonArray)
+                    {
+                        sides.Add((KeyOf(Json.Int(dto, "LinkToModuleType2")), Json.Ids(dto["LinkToIds2"])));
+                    }
+                    if (sides.Any(x => x.Key == null))
+                    {
+                        return Json.Message("Unknown module type", 3, null, 400);
+                    }
+                    var links = sides.Aggregate(new[] { new JsonObject() }.AsEnumerable(), (rows, side) => rows.SelectMany(row => side.Ids.Select(id =>
+                    {
+                        var link = Json.Obj(row);
+                        link[side.Key] = id;
+                        return link;
+                    }))).ToList();
+                    return store.With(projectId, "Links", t =>
+                    {
+                        var added = links.Where(link => !t.Rows.Any(x => link.All(p => Json.Int(x, p.Key) == (int)p.Value!))).ToList();
+                        foreach (var link in added)
+                        {
+                            link["LinkId"] = t.NextId();
+                            link["IsRejected"] = false;
+                            t.Rows.Add(link);
+                        }
+                        return Json.Message($"{added.Count} link(s) added");
+                    });
+                });
+            }
+
+            // Reject, UnReject, Delete or LastUsedDate the links chosen by: Direct, body = link ids;
+            // Items, headers fromId and *ModuleType, body = that module's item ids; Module, body =
+            // this module's item ids, all their links to *ModuleType; Module/*Specific, body =
+            // { fromId: [item ids] }. A link is changed whole (whatever *WholeLink says).
+            g.MapPost("/Links/{scope}/{action}", async (int projectId, string scope, string action, HttpRequest r) =>
+            {
+                var body = await Json.BodyAsync(r);
+                var typeHeader = r.Headers.Keys.FirstOrDefault(h => h.EndsWith("ModuleType", StringComparison.OrdinalIgnoreCase));
+                var other = typeHeader != null && int.TryParse(r.Headers[typeHeader], out var type) ? KeyOf(type) : null;
+                var fromId = int.TryParse(r.Headers["fromId"], out var f) ? f : 0;
+                var change = action.ToLowerInvariant().Replace("specific", "");
+                Func<JsonObject, bool> pick = (scope.ToLowerInvariant(), action.EndsWith("Specific", StringComparison.OrdinalIgnoreCase), other != null) switch
+                {
+                    ("direct", false, _) => x => Json.Ids(body).Contains(Json.Int(x, "LinkId")),
+                    ("items", false, true) => x => Json.Int(x, key) == fromId && Json.Ids(body).Contains(Json.Int(x, other)),
+                    ("module", false, true) => x => Json.Ids(body).Contains(Json.Int(x, key)) && x[other] != null,
+                    ("module", true, true) => x => Json.Ids(body?[Json.Int(x, key).ToString()]).Contains(Json.Int(x, other)),
+                    _ => null,
+                };
+                if (pick == null || !new[] { "reject", "unreject", "delete", "lastuseddate" }.Contains(change))
+                {
+                    return Results.NotFound();
+                }
+                return store.With(projectId, "Links", t =>
+                {
+                    var rows = t.Rows.Where(pick).ToList();
+                    foreach (var row in rows)
+                    {
+                        if (change == "delete")
+                        {
+                            t.Rows.Remove(row);
+                        }
+                        else if (change == "lastuseddate")
+                        {
+                            row["LastUsedDate"] = Accounts.ParseDate(r.Headers["LastUsedDate"].ToString());
+                        }
+                        else
+                        {
+                            row["IsRejected"] = change == "reject";
+                        }
+                    }
+                    return Json.Message($"{rows.Count} link(s): {action}");
+                });
+            });
+        }
+    }
+}

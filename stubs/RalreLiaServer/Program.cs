@@ -1,0 +1,110 @@
+// Stand-in for the product's REST server, which is not part of this code. Written from the
+// client's calls in 002_RalreLiaApi, it lets the client run: it signs in the users given on the
+// command line, keeps what the client sends in memory per project and answers from that. The
+// licence routes answer as an unlicensed project that never accepts; routes it cannot serve
+// answer a plain 404.
+//
+//   dotnet run --project stubs/RalreLiaServer -- --urls http://127.0.0.1:5080 --users users.json
+//   dotnet run --project stubs/RalreLiaServer -- --urls http://127.0.0.1:5080 --user alice:secret
+using System;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Routing;
+
+namespace RalreLia.Stubs.Server
+{
+    public static class Program
+    {
+        /// <summary>The routes under {projectId}/api that need no bearer token.</summary>
+        private static readonly string[] SignInRoutes = { "Login", "SsoLogin", "AzureLogin", "CertificateLogin", "AzureLoginConfig", "token" };
+
+        public static void Main(string[] args)
+        {
+            var accounts = new Accounts(args);
+            var store = new Store();
+            var app = WebApplication.CreateBuilder(args).Build();
+
+            // Every other call under {projectId}/api needs a token this server issued, to a user
+            // of that project; the user goes into Items["user"].
+            app.Use(async (context, next) =>
+            {
+                var parts = context.Request.Path.Value!.Trim('/').Split('/');
+                if (parts.Length >= 3 && parts[1] == "api" && int.TryParse(parts[0], out var projectId) && !SignInRoutes.Contains(parts[2], StringComparer.OrdinalIgnoreCase))
+                {
+                    var user = accounts.FromBearer(context.Request.Headers.Authorization.ToString());
+                    if (user == null || Accounts.ResolveProject(user, projectId) != projectId)
+                    {
+                        context.Response.StatusCode = user == null ? 401 : 403;
+                        await context.Response.WriteAsync(user == null ? "\"Unauthorized\"" : "\"Not a member of this project\"");
+                        return;
+                    }
+                    context.Items["user"] = user;
+                }
+                await next();
+            });
+
+            app.MapGet("/0/version", () => Json.Send(Assembly.GetExecutingAssembly().GetName().Version!.ToString()));
+            var api = app.MapGroup("/{projectId:int}/api");
+            MapSignIn(api, accounts);
+            MapLicence(api);
+            ModuleRoutes.Map(api, store);
+            ProjectRoutes.Map(api, store, accounts);
+
+            Console.WriteLine($"RalreLia server stand-in: {accounts.Count} user(s)");
+            app.Run();
+        }
+
+        private static void MapSignIn(RouteGroupBuilder api, Accounts accounts)
+        {
+            // Credentials come URL-encoded in headers; a wrong one is a 400 with a JSON string.
+            api.MapGet("/Login", (int projectId, HttpRequest r) => SignIn(accounts,
+                accounts.Find(WebUtility.UrlDecode(r.Headers["username"].ToString()), WebUtility.UrlDecode(r.Headers["password"].ToString())), projectId));
+
+            // The middleware has checked the token; the account comes back with a new one.
+            api.MapGet("/VerifyToken", (int projectId, HttpContext c) => SignIn(accounts, (JsonObject)c.Items["user"], projectId));
+
+            // A login token for another session (plain headers), until expiryDate or for a day.
+            api.MapGet("/token", (HttpRequest r) => accounts.Find(r.Headers["username"].ToString(), r.Headers["password"].ToString()) is { } user
+                ? Json.Send("Bearer " + accounts.Issue(user, Accounts.ParseDate(r.Headers["expiryDate"].ToString()) ?? DateTime.Now.AddDays(1)))
+                : Results.BadRequest("Wrong user name or password."));
+
+            // No directory, cloud or certificate sign-in is set up here.
+            api.MapGet("/AzureLoginConfig", () => Json.Send(new JsonObject()));
+            api.MapGet("/SsoLogin", () => Results.BadRequest("Windows sign-in is not set up on this server."));
+            api.MapGet("/AzureLogin", () => Results.BadRequest("Azure sign-in is not set up on this server."));
+            api.MapGet("/CertificateLogin", () => Results.BadRequest("Certificate sign-in is not set up on this server."));
+        }
+
+        private static IResult SignIn(Accounts accounts, JsonObject user, int projectId)
+        {
+            if (user == null)
+            {
+                return Results.BadRequest("Login Failed. Wrong user name or password.");
+            }
+            return Accounts.ResolveProject(user, projectId) is { } resolved
+                ? Json.Send(accounts.Account(user, resolved))
+                : Results.BadRequest($"Login Failed. {Json.Str(user, "UserName")} is not a member of project {projectId}.");
+        }
+
+        /// <summary>
+        /// An unlicensed project: the check never passes (Tag false), acceptance and keys are
+        /// refused, there is no sync key, and the licence read back has no tickets.
+        /// </summary>
+        private static void MapLicence(RouteGroupBuilder api)
+        {
+            api.MapGet("/Config/Project/License/Check", () => Json.Message("This project has no licence.", 3, false));
+            api.MapPost("/Config/Project/License/Accept", () => Json.Message("There is no licence to accept.", 3, null, 403));
+            api.MapPost("/Config/Project/License/Update", () => Json.Message("Licence key refused.", 3, null, 400));
+            api.MapGet("/Config/Project/License/SyncKey", () => Results.NotFound());
+            api.MapGet("/Config/Project/License/Get", () => Json.Send(new JsonObject
+            {
+                ["LicenseTypeId"] = 0, ["UniversalTickets"] = 0, ["UniversalTicketsConsumed"] = 0, ["MaxProjects"] = 0,
+                ["MaintenanceExpiry"] = null, ["Connectors"] = new JsonArray(), ["ProjectCaps"] = new JsonArray(),
+            }));
+        }
+    }
+}
