@@ -41,10 +41,10 @@ namespace RalreLia.Api
         public DeploymentUnits DeploymentUnits { get; set; }
         public UserMigrations UserMigrations { get; set; }
         public Modules.Tasks Tasks { get; set; }
-        public Defects Defects { get; set; }
-        public Contacts Contacts { get; set; }
+        public Modules.Defects Defects { get; set; }
+        public Modules.Contacts Contacts { get; set; }
         public Common Common { get; set; }
-        public Links Links { get; set; }
+        public Projects.Links Links { get; set; }
         public Extensions Extensions { get; set; }
         public UserAccount User { get; set; }
         public Actions Actions { get; set; }
@@ -465,11 +465,11 @@ namespace RalreLia.Api
             Mailboxes = new Mailboxes(ApiClient);
             Bespoke = new Bespoke(ApiClient);
             DeploymentUnits = new DeploymentUnits(ApiClient);
-            Defects = new Defects(ApiClient);
+            Defects = new Modules.Defects(ApiClient);
             Tasks = new Modules.Tasks(ApiClient);
-            Contacts = new Contacts(ApiClient);
+            Contacts = new Modules.Contacts(ApiClient);
 
-            Links = new Links(ApiClient);
+            Links = new Projects.Links(ApiClient);
             Extensions = new Extensions(ApiClient);
 
             Common = new Common(ApiClient);

@@ -81,7 +81,7 @@ namespace RalreLia.Api.Helpers
         /// <typeparam name="T"></typeparam>
         /// <returns></returns>
         /// <exception cref="ArgumentException"></exception>
-        public static List<T> PsObjectToClassLists<T> (List<object> items, string checkField="") where T: new()
+        public static List<T> PsObjectToClassLists<T> (this List<object> items, string checkField="") where T: new()
         {
             var list = new List<T>();
 
@@ -116,7 +116,7 @@ namespace RalreLia.Api.Helpers
         /// Copies each hashtable with keys and values turned into strings; a null value becomes "".
         /// Throws InvalidCastException if an item is not a Hashtable.
         /// </summary>
-        public static List<Hashtable> PsHashTableToCSharpHashTable(List<object> items)
+        public static List<Hashtable> PsHashTableToCSharpHashTable(this List<object> items)
         {
             var list = new List<Hashtable>();
 

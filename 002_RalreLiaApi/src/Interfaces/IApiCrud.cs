@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using RalreLia.Shared.Dto;
 
 namespace RalreLia.Api.Interfaces
 {
@@ -25,10 +24,10 @@ namespace RalreLia.Api.Interfaces
         /// </summary>
         TItemDetails Update(
             TItemDetails item,
-            bool matchOnName);
+            bool matchOnName = false);
 
         Task<TItemDetails> UpdateAsync(
             TItemDetails item,
-            bool matchOnName);
+            bool matchOnName = false);
     }
 }

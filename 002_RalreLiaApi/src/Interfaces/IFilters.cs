@@ -16,9 +16,9 @@ namespace RalreLia.Api.Interfaces
     public interface IFilters<TView> 
     {
         List<TView> All(GridViewExtensions gridViewExtensions, string searchterm = "",  int take = 0, int skip = 0);
-        Task<List<TView>> AllAsync(GridViewExtensions gridViewExtensions, string searchterm = "", int take = 0, int skip = 0);
+        Task<List<TView>> AllAsync(GridViewExtensions gridViewExtensions = null, string searchterm = "", int take = 0, int skip = 0);
         List<TView> ByIds(List<int> ids,GridViewExtensions gridViewExtensions, string searchterm = "", int take = 0, int skip = 0);
-        Task<List<TView>> ByIdsAsync(List<int> ids, GridViewExtensions gridViewExtensions, string searchterm = "", int take = 0, int skip = 0);
+        Task<List<TView>> ByIdsAsync(List<int> ids, GridViewExtensions gridViewExtensions = null, string searchterm = "", int take = 0, int skip = 0);
         List<TView> FilterByObject(PrimaryGridFilter filter, GridViewExtensions gridViewExtensions, string searchterm = "", int take = 0, int skip = 0);
         Task<List<TView>> FilterByObjectAsync(PrimaryGridFilter filter,GridViewExtensions gridViewExtensions,string searchterm = "",int take = 0,int skip = 0);
         List<TView> ByNames(List<string> names, GridViewExtensions gridViewExtensions, string searchterm = "", int take = 0, int skip = 0);

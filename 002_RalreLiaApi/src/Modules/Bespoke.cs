@@ -33,7 +33,7 @@ public class Bespoke : ModuleBase, IApiLinks
     /// Create a new Bespoke instance for API binding
     /// </summary>
     /// <param name="apiClient">API Authentication parameters</param>
-    public Bespoke(ApiClient apiClient) : base(ModuleType.Bespoke, apiClient)
+    public Bespoke(ApiClient apiClient) : base(ModuleType.BespokeModule, apiClient)
     {
         // Uses the constructor argument directly; the base class is given the same client.
         Links = new Links(ModuleType, apiClient);

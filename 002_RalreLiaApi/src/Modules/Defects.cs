@@ -2,7 +2,6 @@ using RalreLia.Api.Modules.Shared;
 using RalreLia.Api.Modules.Specific;
 using RalreLia.Shared.Enum;
 using RalreLia.Shared.Modules.Defects;
-using RalreLia.Shared.Modules.Shared;
 using RestSharp;
 
 namespace RalreLia.Api.Modules
@@ -20,7 +19,7 @@ namespace RalreLia.Api.Modules
 		public Filters<DefectsList> Filters { get; set; }
 		public DefectCrud Crud { get; set; }
 
-		public Defects(ApiClient apiClient) : base(ModuleType.Defect, apiClient)
+		public Defects(ApiClient apiClient) : base(ModuleType.Defects, apiClient)
 		{
 			Filters = new Filters<DefectsList>(ModuleType, ApiClient);
 			Crud = new DefectCrud(ApiModuleName, ApiClient);

@@ -102,8 +102,8 @@ public class DeploymentUnits : ModuleBase
             (int)ModuleType.Applications => JsonConvert.DeserializeObject<List<ApplicationsList>>(result.Content)?.Cast<object>().ToList() ?? [],
             (int)ModuleType.UserMigrations => JsonConvert.DeserializeObject<List<UserMigrationsList>>(result.Content)?.Cast<object>().ToList() ?? [],
             (int)ModuleType.Devices => JsonConvert.DeserializeObject<List<DeviceMigrationsList>>(result.Content)?.Cast<object>().ToList() ?? [],
-            (int)ModuleType.Mailbox => JsonConvert.DeserializeObject<List<MailMigrationsList>>(result.Content)?.Cast<object>().ToList() ?? [],
-            (int)ModuleType.Bespoke => JsonConvert.DeserializeObject<List<BespokeMigrationsList>>(result.Content)?.Cast<object>().ToList() ?? [],
+            (int)ModuleType.Mailboxes => JsonConvert.DeserializeObject<List<MailMigrationsList>>(result.Content)?.Cast<object>().ToList() ?? [],
+            (int)ModuleType.BespokeModule => JsonConvert.DeserializeObject<List<BespokeMigrationsList>>(result.Content)?.Cast<object>().ToList() ?? [],
             _ => throw new ArgumentException(),
         };
     }
@@ -358,9 +358,9 @@ public class DeploymentUnits : ModuleBase
                 break;
             // This is hardcoded because the enum name is singular while the route is plural. Using
             // ToString() here would build the wrong path.
-            case ModuleType.Mailbox: routeName = "Mailboxes";
+            case ModuleType.Mailboxes: routeName = "Mailboxes";
                 break;
-            case ModuleType.Bespoke: routeName = ModuleType.Bespoke.ToString()!;
+            case ModuleType.BespokeModule: routeName = ModuleTypeHelper.BespokeRouteName;
                 break;
             default:
                 throw new ArgumentException($"Invalid Target Module Id '{moduleId}' for Deployment Units");

@@ -14,7 +14,7 @@ public class Mailboxes : ModuleBase, IApiLinks
     private const string ApiModuleName = "Mailboxes";
 
     public Mailboxes(ApiClient apiClient)
-        : base(ModuleType.Mailbox, apiClient)
+        : base(ModuleType.Mailboxes, apiClient)
     {
         // ModuleType and ApiClient are set by the base constructor, which runs before this body.
         Links = new Links(ModuleType, ApiClient);

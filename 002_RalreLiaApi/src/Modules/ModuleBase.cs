@@ -14,8 +14,8 @@ public class ModuleBase
     public History History { get; set; }
     public Surveys Surveys { get; set; }
     public Notes Notes { get; set; }
-    public Defects Defects { get; set; }
-    public Contacts Contacts { get; set; }
+    public Shared.Defects Defects { get; set; }
+    public Shared.Contacts Contacts { get; set; }
     public Shared.Tasks Tasks { get; set; }
     public CustomForms CustomForms { get; set; }
     public Attachments Attachments { get; set; }
@@ -41,8 +41,8 @@ public class ModuleBase
         Notes = new Notes(ModuleType, ApiClient);
         CustomForms = new CustomForms(ModuleType, ApiClient);
         Attachments = new Attachments(ModuleType, ApiClient);
-        Defects = new Defects(ModuleType, ApiClient);
-        Contacts = new Contacts(ModuleType, ApiClient);
+        Defects = new Shared.Defects(ModuleType, ApiClient);
+        Contacts = new Shared.Contacts(ModuleType, ApiClient);
         Tasks = new Shared.Tasks(ModuleType, ApiClient);
         Update = new Update(ModuleType, ApiClient);
         Actions = new Actions(ModuleType, ApiClient);

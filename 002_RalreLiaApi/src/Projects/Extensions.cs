@@ -18,7 +18,7 @@ namespace RalreLia.Api.Projects
     /// </summary>
     public class Extensions
     {
-        public CustomForms BasicExtensionForms { get; set; }
+        public Modules.Shared.CustomForms BasicExtensionForms { get; set; }
 
         public MsMessage CheckExtensionLicenseByExtInstanceId(int extInstanceId)
         {
@@ -350,7 +350,7 @@ namespace RalreLia.Api.Projects
             
             // Built after ApiClient is assigned, because the forms object receives that client at
             // construction.
-            this.BasicExtensionForms = new CustomForms(ModuleType.Extension_Basic, this.ApiClient);
+            this.BasicExtensionForms = new Modules.Shared.CustomForms(ModuleType.RalreLia, this.ApiClient);
         }
 
         #endregion

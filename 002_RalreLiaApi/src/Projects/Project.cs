@@ -77,9 +77,9 @@ namespace RalreLia.Api.Projects
             Surveys = new Surveys(ApiClient);
 
             // Attachments and the custom-form CRUD service are the shared module implementations
-            // scoped to ModuleType.Project. CustomForms above is a separate project-level client.
-            ResourceFiles = new RalreLia.Api.Modules.Shared.Attachments(Shared.Enum.ModuleType.Project, ApiClient);
-            CustomFormCrud = new RalreLia.Api.Modules.Shared.CustomForms(Shared.Enum.ModuleType.Project, ApiClient);
+            // scoped to the project (ModuleType.RalreLia). CustomForms above is a separate project-level client.
+            ResourceFiles = new RalreLia.Api.Modules.Shared.Attachments(Shared.Enum.ModuleType.RalreLia, ApiClient);
+            CustomFormCrud = new RalreLia.Api.Modules.Shared.CustomForms(Shared.Enum.ModuleType.RalreLia, ApiClient);
         }
     }
 }

@@ -8,7 +8,7 @@ using RalreLia.Api.Helpers;
 using RalreLia.Shared.Project;
 using RalreLia.Shared.Project.Configuration;
 using RalreLia.Shared.Project.CustomForms;
-using RalreLia.Shared.Settings.Modules;
+using RalreLia.Shared.Settings.Modules.CoreSettings;
 using RalreLia.Shared.Settings.ModuleParts;
 using Newtonsoft.Json;
 using RestSharp;

@@ -35,7 +35,7 @@ namespace RalreLia.Api.Projects
                     return _api.Devices;
                 case ModuleType.Mailboxes:
                     return _api.Mailboxes;
-                case ModuleType.Bespoke:
+                case ModuleType.BespokeModule:
                     return _api.Bespoke;
                 case ModuleType.DeploymentUnits:
                     return _api.DeploymentUnits;
@@ -66,7 +66,7 @@ namespace RalreLia.Api.Projects
                     return _api.Devices;
                 case (int) ModuleType.Mailboxes:
                     return _api.Mailboxes;
-                case (int) ModuleType.Bespoke:
+                case (int) ModuleType.BespokeModule:
                     return _api.Bespoke;
                 case (int) ModuleType.DeploymentUnits:
                     return _api.DeploymentUnits;
@@ -85,7 +85,7 @@ namespace RalreLia.Api.Projects
         /// Only the first five modules have a Links service; asking for DeploymentUnits, Defects,
         /// Tasks or Contacts throws ArgumentException.
         /// </summary>
-        public Links Links(ModuleType module)
+        public Modules.Shared.Links Links(ModuleType module)
         {
             switch (module)
             {
@@ -97,7 +97,7 @@ namespace RalreLia.Api.Projects
                     return _api.Devices.Links;
                 case ModuleType.Mailboxes:
                     return _api.Mailboxes.Links;
-                case ModuleType.Bespoke:
+                case ModuleType.BespokeModule:
                     return _api.Bespoke.Links;
                 default:
                     throw new ArgumentException($"No Links Service for: {module}");
@@ -121,7 +121,7 @@ namespace RalreLia.Api.Projects
                     return (IFilters<TView>)_api.Devices.Filters;
                 case ModuleType.Mailboxes:
                     return (IFilters<TView>)_api.Mailboxes.Filters;
-                case ModuleType.Bespoke:
+                case ModuleType.BespokeModule:
                     return (IFilters<TView>)_api.Bespoke.Filters;
                 case ModuleType.DeploymentUnits:
                     return (IFilters<TView>)_api.DeploymentUnits.Filters;

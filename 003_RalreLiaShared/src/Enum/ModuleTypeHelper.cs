@@ -236,7 +236,7 @@ namespace RalreLia.Shared.Enum
         /// Only kinds with a web route are listed; any other kind, Invalid included, returns an
         /// empty string, so callers need to check for it before building a URL.
         /// </summary>
-        public static string GetModuleRouteName(ModuleType module)
+        public static string GetModuleRouteName(this ModuleType module)
         {
             switch (module)
             {
@@ -473,7 +473,7 @@ namespace RalreLia.Shared.Enum
         /// The core-N checks work on raw numbers, so they depend on the ModuleType values staying
         /// fixed: 1 to 5 for the first five, then 6, 8, 14 and 12 in that order.
         /// </summary>
-        public static bool IsCoreFiveModule(ModuleType moduleId)
+        public static bool IsCoreFiveModule(this ModuleType moduleId)
         {
             return IsCoreFiveModule((int)moduleId);
         }
@@ -481,21 +481,21 @@ namespace RalreLia.Shared.Enum
         /// 0 (RalreLia) and negative numbers such as the -1 from GetModuleId are never
         /// core.
         /// </summary>
-        public static bool IsCoreFiveModule(int moduleId)
+        public static bool IsCoreFiveModule(this int moduleId)
         {
             return moduleId > 0 && moduleId <= 5;
         }
 
-        public static bool IsCoreSixModule(ModuleType moduleId)
+        public static bool IsCoreSixModule(this ModuleType moduleId)
         {
             return IsCoreSixModule((int)moduleId);
         }
-        public static bool IsCoreSixModule(int moduleId)
+        public static bool IsCoreSixModule(this int moduleId)
         {
             return moduleId > 0 && moduleId <= 6;
         }
 
-        public static bool IsCoreSevenModule(ModuleType moduleId)
+        public static bool IsCoreSevenModule(this ModuleType moduleId)
         {
             return IsCoreSevenModule((int)moduleId);
         }
@@ -503,7 +503,7 @@ namespace RalreLia.Shared.Enum
         /// Core seven skips 7, which GetModuleType maps to Dashboard, and adds 8, which it maps to
         /// Defects.
         /// </summary>
-        public static bool IsCoreSevenModule(int moduleId)
+        public static bool IsCoreSevenModule(this int moduleId)
         {
             if (IsCoreSixModule(moduleId))
             {
@@ -517,14 +517,14 @@ namespace RalreLia.Shared.Enum
             return false;
         }
 
-        public static bool IsCoreEightModule(ModuleType moduleId)
+        public static bool IsCoreEightModule(this ModuleType moduleId)
         {
             return IsCoreEightModule((int)moduleId);
         }
         /// <summary>
         /// Adds 14, which GetModuleType maps to Tasks.
         /// </summary>
-        public static bool IsCoreEightModule(int moduleId)
+        public static bool IsCoreEightModule(this int moduleId)
         {
             if (IsCoreSevenModule(moduleId))
             {

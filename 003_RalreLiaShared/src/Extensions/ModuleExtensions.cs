@@ -1,6 +1,6 @@
 using RalreLia.Shared.Enum;
 using RalreLia.Shared.Interfaces;
-using RalreLia.Shared.Settings.Modules;
+using RalreLia.Shared.Settings.Modules.CoreSettings;
 
 namespace RalreLia.Shared.Extensions;
 

@@ -1,4 +1,3 @@
-using RalreLia.Shared.Modules.Instance.Model;
 
 namespace RalreLia.Shared.Interfaces
 {

@@ -34,7 +34,7 @@ namespace RalreLia.Api.Modules.Shared
         /// </summary>
         public async Task<MsButton> GetButtonAsync(int buttonId, Guid buttonGuid)
         {
-            var request = new RestRequest($"{ModuleTypeHelper.GetModuleRouteName(ModuleType)}/Button/Get", Method.Post, DataFormat.Json);
+            var request = new RestRequest($"{ModuleTypeHelper.GetModuleRouteName(ModuleType)}/Button/Get", Method.POST, DataFormat.Json);
             request.AddHeader("buttonId", buttonId.ToString());
             request.AddHeader("buttonGuid", buttonGuid.ToString());
 
@@ -58,7 +58,7 @@ namespace RalreLia.Api.Modules.Shared
         }
         public async Task<List<MsMessage>> ExecuteButtonAsync(int buttonId, string userInput, bool wait, List<int> ids, string overrideArgs1 = "", string overrideArgs2 = "", string overrideArgs3 = "")
         {
-            var request = new RestRequest($"{ModuleTypeHelper.GetModuleRouteName(ModuleType)}/Button/Execute", Method.Post, DataFormat.Json);
+            var request = new RestRequest($"{ModuleTypeHelper.GetModuleRouteName(ModuleType)}/Button/Execute", Method.POST, DataFormat.Json);
             request.AddHeader("buttonId", buttonId.ToString());
             // Text arguments are sent as headers, so values need to be valid header content, such
             // as text without line breaks.
@@ -81,7 +81,7 @@ namespace RalreLia.Api.Modules.Shared
         }
         public async Task<MsScript> GetScriptAsync(int scriptId, string scriptName, string internalName)
         {
-            var request = new RestRequest($"{ModuleTypeHelper.GetModuleRouteName(ModuleType)}/Script/Get", Method.Post, DataFormat.Json);
+            var request = new RestRequest($"{ModuleTypeHelper.GetModuleRouteName(ModuleType)}/Script/Get", Method.POST, DataFormat.Json);
             request.AddHeader("scriptId", scriptId.ToString());
             request.AddHeader("scriptName", scriptName);
             request.AddHeader("internalName", internalName);
@@ -122,7 +122,7 @@ namespace RalreLia.Api.Modules.Shared
         }
         public async Task<List<MsMessage>> ExecuteScriptAsync(ExecuteScriptCmd scriptCmd)
         {
-            var request = new RestRequest($"{ModuleTypeHelper.GetModuleRouteName(ModuleType)}/Script/Execute", Method.Post, DataFormat.Json);
+            var request = new RestRequest($"{ModuleTypeHelper.GetModuleRouteName(ModuleType)}/Script/Execute", Method.POST, DataFormat.Json);
             request.AddJsonBody(scriptCmd);
 
             var response =  await ApiClient.ExecuteTaskAsync<List<MsMessage>>(request, MethodBase.GetCurrentMethod());

@@ -101,12 +101,12 @@ public class Crud<TDetails, TNew> : IApiCrud<TDetails, TNew>
 
     
     
-    public TDetails Update(TDetails item, bool matchOnName)
+    public TDetails Update(TDetails item, bool matchOnName = false)
     {
         return UpdateAsync(item, matchOnName).Result;
     }
 
-    public async Task<TDetails> UpdateAsync(TDetails item, bool matchOnName)
+    public async Task<TDetails> UpdateAsync(TDetails item, bool matchOnName = false)
     {
         var request = new RestRequest($"{_apiModuleName}/Update", Method.POST) { RequestFormat = DataFormat.Json };
         request.AddHeader("matchOnName", matchOnName.ToString());

@@ -38,7 +38,7 @@ namespace RalreLia.Api.Modules.Shared
             return FilterAsync("all", "all", gridViewExtensions, searchterm, take, skip).Result;
         }
 
-        public async Task<List<TView>> AllAsync(GridViewExtensions gridViewExtensions, string searchterm = "", int take = 0, int skip = 0)
+        public async Task<List<TView>> AllAsync(GridViewExtensions gridViewExtensions = null, string searchterm = "", int take = 0, int skip = 0)
         {
             return await FilterAsync("all", "all", gridViewExtensions, searchterm, take, skip);
         }
@@ -60,7 +60,7 @@ namespace RalreLia.Api.Modules.Shared
             return ByIdsAsync(ids, gridViewExtensions, searchterm, take, skip).Result;
         }
 
-        public async Task<List<TView>> ByIdsAsync(List<int> ids, GridViewExtensions gridViewExtensions, string searchterm = "", int take = 0, int skip = 0)
+        public async Task<List<TView>> ByIdsAsync(List<int> ids, GridViewExtensions gridViewExtensions = null, string searchterm = "", int take = 0, int skip = 0)
         {
             // Ids go in a POST body rather than the path, so a long list does not lengthen the
             // URL. The searchterm, take and skip arguments are accepted but never sent by this

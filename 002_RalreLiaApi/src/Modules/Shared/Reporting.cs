@@ -29,7 +29,7 @@ public class Reporting
 
     public async Task<BlueprintReadinessReportResult> RunBlueprintReadinessReportAsync(BlueprintReadinessReportRequest report)
     {
-        var request = new RestRequest("Reporting/BlueprintReadiness/Run", Method.Post);
+        var request = new RestRequest("Reporting/BlueprintReadiness/Run", Method.POST);
         // The report is serialized to a JSON string first and that string is passed as the body,
         // so Newtonsoft settings decide the wire format, not RestSharp's own serializer.
         request.AddJsonBody(JsonConvert.SerializeObject(report));
@@ -52,7 +52,7 @@ public class Reporting
         // Overwrites any instance name already on the report with this client's instance name on
         // every run.
         report.ReportDescription.ApiInstanceName = ApiClient.InstanceName;
-        var request = new RestRequest("Reporting/Datamining/Run", Method.Post);
+        var request = new RestRequest("Reporting/Datamining/Run", Method.POST);
         request.AddJsonBody(JsonConvert.SerializeObject(report));
         var response = await ApiClient.ExecuteTaskAsync(request, MethodBase.GetCurrentMethod(), false);
         // The headers are converted to the caller's headerFormat after deserializing, so the
@@ -68,7 +68,7 @@ public class Reporting
     {
         report.ReportDescription ??= new DataminingReportDescription();
         report.ReportDescription.ApiInstanceName = ApiClient.InstanceName;
-        var request = new RestRequest("Reporting/Datamining/Run", Method.Post);
+        var request = new RestRequest("Reporting/Datamining/Run", Method.POST);
         request.AddJsonBody(JsonConvert.SerializeObject(report));
         var response = await ApiClient.ExecuteTaskAsync(request, MethodBase.GetCurrentMethod(), cancellationToken, false);
         return DataminingHelper.ConvertDataminingHeadersTo(JsonConvert.DeserializeObject<DataminingReportResult>(response.Content), headerFormat, true);
@@ -81,7 +81,7 @@ public class Reporting
 
     public async Task<ProjectionReportResult> RunProjectionReportAsync(ProjectionReport report, ProjectionReportResult previousResult)
     {
-        var request = new RestRequest("Reporting/Projection/Run", Method.Post);
+        var request = new RestRequest("Reporting/Projection/Run", Method.POST);
         // Mutates the caller's report by attaching the previous result before it is serialized, so
         // the previous result travels inside the request body; passing null clears any previous
         // result the report held.
@@ -98,7 +98,7 @@ public class Reporting
 
     public async Task<HistoryReportResult> RunHistoryReportAsync(HistoryReportRequest reportRequest)
     {
-        var request = new RestRequest("Reporting/History/Run", Method.Post);
+        var request = new RestRequest("Reporting/History/Run", Method.POST);
         request.AddJsonBody(JsonConvert.SerializeObject(reportRequest));
         var response = await ApiClient.ExecuteTaskAsync(request, MethodBase.GetCurrentMethod(), false);
         return JsonConvert.DeserializeObject<HistoryReportResult>(response.Content);
@@ -111,7 +111,7 @@ public class Reporting
 
     public async Task<ExcelFromPowerShellResult> CreateExcelReportAsync(ExcelFromPowerShellRequest reportRequest)
     {
-        var request = new RestRequest("Reporting/Excel/Create", Method.Post);
+        var request = new RestRequest("Reporting/Excel/Create", Method.POST);
         request.AddJsonBody(JsonConvert.SerializeObject(reportRequest));
         var response = await ApiClient.ExecuteTaskAsync(request, MethodBase.GetCurrentMethod(), false);
         return JsonConvert.DeserializeObject<ExcelFromPowerShellResult>(response.Content);
@@ -124,7 +124,7 @@ public class Reporting
 
     public async Task<List<DataminingReportDescription>> AdminDataminingReportsListAsync()
     {
-        var request = new RestRequest("Reporting/Datamining/AdminList", Method.Get);
+        var request = new RestRequest("Reporting/Datamining/AdminList", Method.GET);
         var response = await ApiClient.ExecuteTaskAsync(request, MethodBase.GetCurrentMethod(), false);
         return JsonConvert.DeserializeObject<List<DataminingReportDescription>>(response.Content);
     }
@@ -136,7 +136,7 @@ public class Reporting
 
     public async Task<DataMiningReport> ChangeDataminingReportOwnerAsync(int reportId, Guid ownerId)
     {
-        var request = new RestRequest("Reporting/Datamining/NewOwner", Method.Post);
+        var request = new RestRequest("Reporting/Datamining/NewOwner", Method.POST);
         // The report id and owner id travel as request headers, not in the path or body.
         request.AddHeader("reportId", reportId.ToString());
         request.AddHeader("ownerId", ownerId.ToString());
@@ -151,7 +151,7 @@ public class Reporting
 
     public async Task<List<DataMiningReport>> ListDataminingReportsAsync(int moduleId)
     {
-        var request = new RestRequest($"Reporting/Datamining/List/{moduleId}", Method.Get);
+        var request = new RestRequest($"Reporting/Datamining/List/{moduleId}", Method.GET);
         var response = await ApiClient.ExecuteTaskAsync(request, MethodBase.GetCurrentMethod(), false);
         return JsonConvert.DeserializeObject<List<DataMiningReport>>(response.Content);
     }
@@ -163,7 +163,7 @@ public class Reporting
 
     public async Task<List<DataminingHistoryReportsView>> ListPreviousDataminingReportVersionsAsync(int reportId)
     {
-        var request = new RestRequest($"Reporting/Datamining/List/History/{reportId}", Method.Get);
+        var request = new RestRequest($"Reporting/Datamining/List/History/{reportId}", Method.GET);
         var response = await ApiClient.ExecuteTaskAsync(request, MethodBase.GetCurrentMethod(), false);
         return JsonConvert.DeserializeObject<List<DataminingHistoryReportsView>>(response.Content);
     }
@@ -175,7 +175,7 @@ public class Reporting
 
     public async Task<List<DataminingReportDescription>> ListFavoriteDataminingReportsAsync()
     {
-        var request = new RestRequest("Reporting/Datamining/List/Favorite", Method.Get);
+        var request = new RestRequest("Reporting/Datamining/List/Favorite", Method.GET);
         var response = await ApiClient.ExecuteTaskAsync(request, MethodBase.GetCurrentMethod(), false);
         return JsonConvert.DeserializeObject<List<DataminingReportDescription>>(response.Content);
     }
@@ -187,7 +187,7 @@ public class Reporting
 
     public async Task<DataMiningReport> GetDataminingReportAsync(int reportId)
     {
-        var request = new RestRequest($"Reporting/Datamining/Get/{reportId}", Method.Get);
+        var request = new RestRequest($"Reporting/Datamining/Get/{reportId}", Method.GET);
         var response = await ApiClient.ExecuteTaskAsync(request, MethodBase.GetCurrentMethod(), false);
         return JsonConvert.DeserializeObject<DataMiningReport>(response.Content);
     }
@@ -199,7 +199,7 @@ public class Reporting
 
     public async Task<DataMiningReport> GetDataminingReportByInternalNameAsync(string reportName)
     {
-        var request = new RestRequest("Reporting/Datamining/Search/InternalName", Method.Get);
+        var request = new RestRequest("Reporting/Datamining/Search/InternalName", Method.GET);
         // The name is sent as a header, so it must be a value that is legal in an HTTP header.
         request.AddHeader("reportName", reportName);
         var response = await ApiClient.ExecuteTaskAsync(request, MethodBase.GetCurrentMethod(), false);
@@ -213,7 +213,7 @@ public class Reporting
 
     public async Task<MsMessage> SaveDataminingReportSchemaAsync(DataMiningReport report, bool isPublic)
     {
-        var request = new RestRequest("Reporting/Datamining/Save", Method.Post);
+        var request = new RestRequest("Reporting/Datamining/Save", Method.POST);
         // bool.ToString() sends "True" or "False", capitalized.
         request.AddHeader("isPublic", isPublic.ToString());
         request.AddJsonBody(JsonConvert.SerializeObject(report));
@@ -230,7 +230,7 @@ public class Reporting
 
     public async Task<bool> DeleteDataminingReportSchemaAsync(int moduleId, int reportId)
     {
-        var request = new RestRequest($"Reporting/Datamining/Delete/{moduleId}/{reportId}", Method.Delete);
+        var request = new RestRequest($"Reporting/Datamining/Delete/{moduleId}/{reportId}", Method.DELETE);
         var response = await ApiClient.ExecuteTaskAsync<bool>(request, MethodBase.GetCurrentMethod(), false);
         // A failed or empty response yields the default value, false, in Data.
         return response.Data;
@@ -244,7 +244,7 @@ public class Reporting
     public async Task<int> FavoriteDataminingReportSchemaAsync(int moduleId, int reportId, bool favorite)
     {
         // One route segment switches on the flag: true posts to Favorite, false to Unfavorite.
-        var request = new RestRequest($"Reporting/Datamining/{(favorite ? "Favorite" : "Unfavorite")}/{moduleId}/{reportId}", Method.Post);        
+        var request = new RestRequest($"Reporting/Datamining/{(favorite ? "Favorite" : "Unfavorite")}/{moduleId}/{reportId}", Method.POST);        
         var response = await ApiClient.ExecuteTaskAsync<int>(request, MethodBase.GetCurrentMethod(), false);
         // If the response cannot be read as an int, Data stays at its default, 0.
         return response.Data;

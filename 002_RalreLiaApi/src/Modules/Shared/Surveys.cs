@@ -32,7 +32,7 @@ public class Surveys
 
     public async Task<List<SurveyResult>> GetSurveyResultsBySurveyAsync(int surveyId, List<int> instanceIds)
     {
-        var request = new RestRequest($"{ModuleType.GetModuleRouteName()}/Surveys/BySurveyId/{surveyId}", Method.Post);
+        var request = new RestRequest($"{ModuleType.GetModuleRouteName()}/Surveys/BySurveyId/{surveyId}", Method.POST);
         // The list is passed to RestSharp unserialized, so RestSharp's serializer shapes the body,
         // unlike Reporting, which pre-serializes with Newtonsoft.
         request.AddJsonBody(instanceIds);
@@ -46,7 +46,7 @@ public class Surveys
 
     public async Task<List<SurveyResult>> GetSurveyResultsBySurveyNameAsync(string surveyName, List<int> instanceIds)
     {
-        var request = new RestRequest($"{ModuleType.GetModuleRouteName()}/Surveys/BySurveyName", Method.Post);
+        var request = new RestRequest($"{ModuleType.GetModuleRouteName()}/Surveys/BySurveyName", Method.POST);
         // The survey name goes in a header while the instance ids go in the body.
         request.AddHeader("surveyName", surveyName);
         request.AddJsonBody(instanceIds);
@@ -60,7 +60,7 @@ public class Surveys
 
     public async Task<List<SurveyResult>> UpdateSurveyResultsAsync(List<SurveyResult> results, bool triggerEvents)
     {
-        var request = new RestRequest($"{ModuleType.GetModuleRouteName()}/Surveys/Update", Method.Post);
+        var request = new RestRequest($"{ModuleType.GetModuleRouteName()}/Surveys/Update", Method.POST);
         request.AddJsonBody(results);
         // Header value is "True" or "False"; the server decides from it whether update events
         // fire.
@@ -75,7 +75,7 @@ public class Surveys
 
     public async Task<bool> UnlockSurveyInstancesAsync(int surveyId, List<int> instanceIds)
     {
-        var request = new RestRequest($"{ModuleType.GetModuleRouteName()}/Surveys/Unlock/{surveyId}", Method.Post);
+        var request = new RestRequest($"{ModuleType.GetModuleRouteName()}/Surveys/Unlock/{surveyId}", Method.POST);
         request.AddJsonBody(instanceIds);
         var result = await ApiClient.ExecuteTaskAsync(request, MethodBase.GetCurrentMethod(), false);
         // Only success status is reported; the response body is ignored. A transport failure or
@@ -90,7 +90,7 @@ public class Surveys
 
     public async Task<bool> LockSurveyInstancesAsync(int surveyId, List<int> instanceIds)
     {
-        var request = new RestRequest($"{ModuleType.GetModuleRouteName()}/Surveys/Lock/{surveyId}", Method.Post);
+        var request = new RestRequest($"{ModuleType.GetModuleRouteName()}/Surveys/Lock/{surveyId}", Method.POST);
         request.AddJsonBody(instanceIds);
         var result = await ApiClient.ExecuteTaskAsync(request, MethodBase.GetCurrentMethod(), false);
         // Same rule as unlock: true only when RestSharp marks the response successful.
@@ -104,7 +104,7 @@ public class Surveys
 
     public async Task<bool> ResetSurveyEmailStatsInstancesAsync(int surveyId, List<int> instanceIds)
     {
-        var request = new RestRequest($"{ModuleType.GetModuleRouteName()}/Surveys/ResetEmailStats/{surveyId}", Method.Post);
+        var request = new RestRequest($"{ModuleType.GetModuleRouteName()}/Surveys/ResetEmailStats/{surveyId}", Method.POST);
         request.AddJsonBody(instanceIds);
         var result = await ApiClient.ExecuteTaskAsync(request, MethodBase.GetCurrentMethod(), false);
         return result.IsSuccessful;

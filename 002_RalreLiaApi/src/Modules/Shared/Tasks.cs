@@ -41,7 +41,7 @@ public class Tasks
 
     public async Task<bool> AddExistingTaskAsync(AddExistingTasks existingTasks)
     {
-        var request = new RestRequest($"{ModuleType.GetModuleRouteName()}/Tasks/AddExisting", Method.Post);
+        var request = new RestRequest($"{ModuleType.GetModuleRouteName()}/Tasks/AddExisting", Method.POST);
         request.AddJsonBody(existingTasks);
         // Set after AddJsonBody, so the request format stays JSON.
         request.RequestFormat = DataFormat.Json;
@@ -57,7 +57,7 @@ public class Tasks
 
     public async Task<bool> RemoveAsync(int instanceId, int taskId)
     {
-        var request = new RestRequest($"{ModuleType.GetModuleRouteName()}/Tasks/Remove/{instanceId}/{taskId}", Method.Delete);
+        var request = new RestRequest($"{ModuleType.GetModuleRouteName()}/Tasks/Remove/{instanceId}/{taskId}", Method.DELETE);
         var result = await ApiClient.ExecuteTaskAsync<string>(request, MethodBase.GetCurrentMethod(), false);
         // Same rule as adding: only exactly 200 OK gives true.
         return result.StatusCode == HttpStatusCode.OK;

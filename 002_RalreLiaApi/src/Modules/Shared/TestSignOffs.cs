@@ -1,4 +1,3 @@
-using RalreLia.Api.Helpers.Logging;
 using RalreLia.Shared.Enum;
 using RalreLia.Shared.Project;
 using RalreLia.Shared.Project.Surveys;

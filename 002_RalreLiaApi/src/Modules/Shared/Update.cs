@@ -1,7 +1,5 @@
-using RalreLia.Api.Helpers.Logging;
 using RalreLia.Shared.Project;
 using APIException = RalreLia.Api.Helpers.Exceptions.APIException;
-using RalreLia.Api.Resources;
 using RalreLia.Shared.Enum;
 using RalreLia.Shared.Output.Api;
 using RalreLia.Shared.Project.Common;

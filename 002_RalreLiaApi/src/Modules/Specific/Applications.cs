@@ -313,7 +313,7 @@ namespace RalreLia.Api.Modules.Specific
             return await FilterAsync("deployunitid", deployUnitId, gridViewExtensions, searchterm, take, skip);
         }
 
-        public ApplicationFilters(ApiClient apiClient) : base(ModuleType.Application, apiClient)
+        public ApplicationFilters(ApiClient apiClient) : base(ModuleType.Applications, apiClient)
         {
         }
     }

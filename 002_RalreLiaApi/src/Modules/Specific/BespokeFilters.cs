@@ -36,7 +36,7 @@ namespace RalreLia.Api.Modules.Specific
         /// <summary>
         /// Fixes the module type to Bespoke for every filter this class sends.
         /// </summary>
-        public BespokeFilters(ApiClient apiClient) : base(ModuleType.Bespoke, apiClient)
+        public BespokeFilters(ApiClient apiClient) : base(ModuleType.BespokeModule, apiClient)
         {
 
         }

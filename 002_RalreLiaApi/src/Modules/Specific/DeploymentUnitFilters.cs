@@ -18,7 +18,7 @@ namespace RalreLia.Api.Modules.Specific
             return ByTargetModuleAsync(targetModuleId, gridViewExtensions, searchTerm, take, skip).Result;
         }
 
-        public async Task<List<DeploymentUnitsList>> ByTargetModuleAsync(int targetModuleId, GridViewExtensions gridViewExtensions, string searchTerm = "", int take = 0, int skip = 0)
+        public async Task<List<DeploymentUnitsList>> ByTargetModuleAsync(int targetModuleId, GridViewExtensions gridViewExtensions = null, string searchTerm = "", int take = 0, int skip = 0)
         {
             return await FilterAsync("TargetModule", targetModuleId, gridViewExtensions, searchTerm, take, skip);
         }

@@ -43,6 +43,6 @@ namespace RalreLia.Api.Modules.Specific
         /// The module type is fixed to Device here, while DeploymentUnitFilters takes it from its
         /// caller.
         /// </summary>
-        public DeviceFilters(ApiClient apiClient) : base(ModuleType.Device, apiClient) { }
+        public DeviceFilters(ApiClient apiClient) : base(ModuleType.Devices, apiClient) { }
     }
 }

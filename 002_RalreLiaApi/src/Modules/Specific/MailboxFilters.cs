@@ -43,6 +43,6 @@ namespace RalreLia.Api.Modules.Specific
         /// The module type is fixed to Mailbox here, while DeploymentUnitFilters takes it from its
         /// caller.
         /// </summary>
-        public MailboxFilters(ApiClient apiClient) : base(ModuleType.Mailbox, apiClient) { }
+        public MailboxFilters(ApiClient apiClient) : base(ModuleType.Mailboxes, apiClient) { }
     }
 }

@@ -36,7 +36,7 @@ namespace RalreLia.Api.Modules.Specific
         }
         public async Task<List<NewTask>> CreateManyAsync(NewTask[] items, bool matchOnTaskId, bool matchOnTaskSubject, bool matchOnLegacyId, bool lookupOnly)
         {
-            var request = new RestRequest($"{_apiModuleName}/CreateMany", Method.Post)
+            var request = new RestRequest($"{_apiModuleName}/CreateMany", Method.POST)
             {
                 RequestFormat = DataFormat.Json
             };
@@ -63,7 +63,7 @@ namespace RalreLia.Api.Modules.Specific
         }
         public async Task<bool> UpdateViaApiObjectsWithLookupAsync(List<object> updates, bool createIfNotFound, bool parseProcessAndDropdownsByName, bool matchOnTaskSubject, bool matchOnLegacyId)
         {
-            var request = new RestRequest($"{_apiModuleName}/UpdateManyLookup", Method.Post)
+            var request = new RestRequest($"{_apiModuleName}/UpdateManyLookup", Method.POST)
             {
                 RequestFormat = DataFormat.Json
             };
@@ -123,7 +123,7 @@ namespace RalreLia.Api.Modules.Specific
         {
             // The doubled braces survive interpolation as {0}, which string.Format then fills with
             // the task id.
-            var request = new RestRequest(string.Format($"{_apiModuleName}/LinkedItems/{{0}}", taskId), Method.Get);
+            var request = new RestRequest(string.Format($"{_apiModuleName}/LinkedItems/{{0}}", taskId), Method.GET);
 
             var response =  await ApiClient.ExecuteTaskAsync<List<TaskLinkedItems>>(request, MethodBase.GetCurrentMethod());
             return response.Data;
@@ -137,7 +137,7 @@ namespace RalreLia.Api.Modules.Specific
         }
         public async Task<MsMessage> AddTagAsync(List<int> taskIds, int tagId, bool useName, string tagName)
         {
-            var request = new RestRequest($"{_apiModuleName}/Tags/Add", Method.Post);
+            var request = new RestRequest($"{_apiModuleName}/Tags/Add", Method.POST);
             request.AddJsonBody(taskIds);
             request.AddHeader("tagId", tagId.ToString());
             request.AddHeader("useName", useName.ToString());
@@ -158,7 +158,7 @@ namespace RalreLia.Api.Modules.Specific
         /// </summary>
         public async Task<MsMessage> RemoveTagAsync(List<int> taskIds, int tagId, bool useName, string tagName)
         {
-            var request = new RestRequest($"{_apiModuleName}/Tags/Remove", Method.Post);
+            var request = new RestRequest($"{_apiModuleName}/Tags/Remove", Method.POST);
             request.AddJsonBody(taskIds);
             request.AddHeader("tagId", tagId.ToString());
             request.AddHeader("useName", useName.ToString());

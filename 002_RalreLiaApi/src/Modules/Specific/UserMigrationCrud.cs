@@ -38,7 +38,7 @@ namespace RalreLia.Api.Modules.Specific
             bool matchOnAdSid, bool matchOnEmployeeId, bool matchOnUserPrincipalName, bool matchOnEmail,
             bool matchOnFullName, bool matchOnAzObjectId, bool matchOnLegacyId, bool lookupOnly)
         {
-            var request = new RestRequest($"{_apiModuleName}/CreateMany", Method.Post)
+            var request = new RestRequest($"{_apiModuleName}/CreateMany", Method.POST)
             {
                 RequestFormat = DataFormat.Json
             };
@@ -81,7 +81,7 @@ namespace RalreLia.Api.Modules.Specific
             bool matchOnAdSid, bool matchOnEmployeeId, bool matchOnUserPrincipalName, bool matchOnEmail,
             bool matchOnFullName, bool matchOnAzObjectId, bool matchOnLegacyId)
         {
-            var request = new RestRequest($"{_apiModuleName}/UpdateManyLookup", Method.Post)
+            var request = new RestRequest($"{_apiModuleName}/UpdateManyLookup", Method.POST)
             {
                 RequestFormat = DataFormat.Json
             };

@@ -1,6 +1,5 @@
 using RalreLia.Shared.Assets;
 using RalreLia.Shared.Enum;
-using RalreLia.Shared.Utility;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

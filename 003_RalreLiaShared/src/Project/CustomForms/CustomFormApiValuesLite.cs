@@ -1,16 +1,7 @@
 namespace RalreLia.Shared.Project.CustomForms
 {
-    public interface ICustomFormApiValuesLite
-    {
-
-        int InstanceId { get; set; }
-        int FieldId { get; set; }
-        string FieldValue { get; set; }
-    }
-
-
     /// <summary>
-    /// PreviousValue is not in the interface and is not set by either constructor.
+    /// PreviousValue is not set by either constructor.
     /// </summary>
     public class CustomFormApiValuesLite : ICustomFormApiValuesLite
     {

@@ -12,7 +12,7 @@ namespace RalreLia.Shared.Project.CustomForms
         /// The first entry is always "Default", built from defaultVal, so callers can read the
         /// default through the same getters.
         /// </summary>
-        public static List<CustomFieldOptionProperty> ParseOptions(string options, string defaultVal, string style)
+        public static List<CustomFieldOptionProperty> ParseOptions(string options, string defaultVal = null, string style = null)
         {
             var result = new List<CustomFieldOptionProperty>();
 

@@ -5,11 +5,6 @@ using System.Runtime.CompilerServices;
 
 namespace RalreLia.Shared.Project.Portal
 {
-    public interface IPortalPageDesignToHtml
-    {
-        string ToHtml();
-    }
-
     /// <summary>
     /// Body layout held as an ordered list of rows; rendering keeps that order.
     /// </summary>
