@@ -12,10 +12,9 @@ namespace RalreLia.Shared.Project.Portal
     public static class PortalPageDesignTools
     {
         /// <summary>
-        /// Applied in enumeration order by plain substring replacement, so "-not" also matches
-        /// inside "-notlike" and turns it into "!like" before "-notlike" is reached; "-ne" is
-        /// checked before "-notlike" but does not match it. "-like" and "-notlike" become plain
-        /// equality, with no wildcard matching.
+        /// Applied in enumeration order by plain substring replacement, so "-like" and "-notlike"
+        /// come before "-not", which would otherwise match inside "-notlike"; "-ne" does not match
+        /// it. "-like" and "-notlike" become plain equality, with no wildcard matching.
         /// </summary>
         public static Dictionary<string, string> PowerShellOperatorMap = new Dictionary<string, string>()
         {
@@ -27,9 +26,9 @@ namespace RalreLia.Shared.Project.Portal
             { "-le", "<=" },
             { "-and", "&&" },
             { "-or", "||" },
-            { "-not","!" },
             { "-like","==" },
             { "-notlike","!=" },
+            { "-not","!" },
         };
 
 

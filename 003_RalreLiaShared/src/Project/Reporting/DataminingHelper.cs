@@ -339,6 +339,7 @@ namespace RalreLia.Shared.Project.Reporting
         public static DataMiningReport ReplaceCustomFieldNameWithId(DataMiningReport dmr, List<CustomFormPathToFieldToId> fieldMapping)
         {
             List<CustomFormPathToFieldToId> theseChangedCustomFields = new List<CustomFormPathToFieldToId>();
+            List<CustomFormPathToFieldToId> allChangedCustomFields = theseChangedCustomFields;
             List<string> fieldNamesToRemove = new List<string>();
 
             // The top tier is rewritten only when it lists at least one path. Otherwise its
@@ -387,6 +388,7 @@ namespace RalreLia.Shared.Project.Reporting
                     {
                         dmt.CustomFieldIdsList.Add(field.FieldId);
                         theseChangedCustomFields.Add(field);
+                        allChangedCustomFields.Add(field);
                         fieldNamesToRemove.Add(cfPath);
                     }
                 }
@@ -400,10 +402,9 @@ namespace RalreLia.Shared.Project.Reporting
                 dmr.ExpressionColumns = ReplaceCustomFieldNameWithIdInExpressionColumns(dmr.ExpressionColumns, theseChangedCustomFields);
             }
 
-            // This uses whichever changed list was built last. That is the final additional tier's
-            // list, or the top tier's list when there are no additional tiers.
-            dmr.DataSource.FilterExpression = ReplaceCustomFieldNameWithIdInFilterExpressions(dmr.DataSource.FilterExpression, theseChangedCustomFields);
-            dmr.DataSource.SortExpression = ReplaceCustomFieldNameWithIdInFilterExpressions(dmr.DataSource.SortExpression, theseChangedCustomFields);
+            // Filter and sort span every tier, so they take the fields changed in all of them.
+            dmr.DataSource.FilterExpression = ReplaceCustomFieldNameWithIdInFilterExpressions(dmr.DataSource.FilterExpression, allChangedCustomFields);
+            dmr.DataSource.SortExpression = ReplaceCustomFieldNameWithIdInFilterExpressions(dmr.DataSource.SortExpression, allChangedCustomFields);
 
             return dmr;
         }
@@ -498,17 +499,16 @@ namespace RalreLia.Shared.Project.Reporting
             {
                 for (int i = 0; i < csr.TargetColumns.Count; i++)
                 {
-                    // The prefix swap happens inside the field loop. On the first pass it turns
-                    // CustomFieldName_ into CustomField_, and later passes find nothing left to
-                    // swap.
+                    // The prefix swap follows the field loop, so names are matched with their
+                    // CustomFieldName_ prefix first.
                     if (csr.TargetColumns[i].IndexOf("CustomFieldName_", StringComparison.OrdinalIgnoreCase) >= 0)
                     {
                         foreach (CustomFormPathToFieldToId c in cfFields)
                         {
-                            csr.TargetColumns[i] = csr.TargetColumns[i].ReplaceIgnoreCase("CustomFieldName_", "CustomField_");
                             csr.TargetColumns[i] = csr.TargetColumns[i].ReplaceIgnoreCase(c.CustomFieldIntName, c.CustomFieldIdName);
                             csr.TargetColumns[i] = csr.TargetColumns[i].ReplaceIgnoreCase(c.InternalPath, c.FieldId.ToString());
                         }
+                        csr.TargetColumns[i] = csr.TargetColumns[i].ReplaceIgnoreCase("CustomFieldName_", "CustomField_");
                     }
                     // Runs after the block above, so text just converted from CustomFieldName_ is
                     // matched again here and the replacements are applied a second time.
@@ -529,10 +529,10 @@ namespace RalreLia.Shared.Project.Reporting
                     {
                         foreach (CustomFormPathToFieldToId c in cfFields)
                         {
-                            crule.RuleExpression = crule.RuleExpression.ReplaceIgnoreCase("CustomFieldName_", "CustomField_");
                             crule.RuleExpression = crule.RuleExpression.ReplaceIgnoreCase(c.CustomFieldIntName, c.CustomFieldIdName);
                             crule.RuleExpression = crule.RuleExpression.ReplaceIgnoreCase(c.InternalPath, c.FieldId.ToString());
                         }
+                        crule.RuleExpression = crule.RuleExpression.ReplaceIgnoreCase("CustomFieldName_", "CustomField_");
                     }
                     if (crule.RuleExpression.IndexOf("CustomField_", StringComparison.OrdinalIgnoreCase) >= 0)
                     {

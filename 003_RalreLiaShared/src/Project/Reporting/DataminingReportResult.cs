@@ -6,7 +6,7 @@ namespace RalreLia.Shared.Project.Reporting
 {
     /// <summary>
     /// The rows a data-mining report returned, with a description of each column keyed by the
-    /// column's name in Data as delivered, and the saved column layouts. A failed or cancelled run
+    /// column's ordinal in Data, and the saved column layouts. A failed or cancelled run
     /// carries no Data and an ErrorMsg.
     /// </summary>
     public class DataminingReportResult
@@ -25,7 +25,7 @@ namespace RalreLia.Shared.Project.Reporting
         }
 
         public DataTable Data { get; set; }
-        public Dictionary<string, ColumnInfo> Columns { get; set; } = new Dictionary<string, ColumnInfo>();
+        public Dictionary<int, ColumnInfo> Columns { get; set; } = new Dictionary<int, ColumnInfo>();
         public List<LayoutColumn> ColumnLayouts { get; set; } = new List<LayoutColumn>();
         public bool IsSuccess { get; set; } = true;
         public string ErrorMsg { get; set; }
