@@ -98,14 +98,14 @@ namespace RalreLia.Stubs.Server
             }));
 
             // Body AddLinksDto: a link from each LinkFromIds item to each LinkToIds item (and to
-            // each LinkToIds2 item for AddMulti); a link already there is not added again.
+            // each LinkToIds2 item, when there are any); a link already there is not added again.
             foreach (var route in new[] { "/Links/Add", "/Links/AddMulti" })
             {
                 g.MapPost(route, async (int projectId, HttpRequest r) =>
                 {
                     var dto = Json.Obj(await Json.BodyAsync(r));
                     var sides = new List<(string Key, List<int> Ids)> { (key, Json.Ids(dto["LinkFromIds"])), (KeyOf(Json.Int(dto, "LinkToModuleType")), Json.Ids(dto["LinkToIds"])) };
-                    if (dto["LinkToIds2"] is JsonArray)
+                    if (dto["LinkToIds2"] is JsonArray { Count: > 0 })
                     {
                         sides.Add((KeyOf(Json.Int(dto, "LinkToModuleType2")), Json.Ids(dto["LinkToIds2"])));
                     }

@@ -1,15 +1,29 @@
 // Stand-in for the product's REST server: the module item routes, written from the client's
 // calls (Modules/Shared/Crud.cs, Filters.cs, Update.cs and the Modules/Specific *Crud classes).
-// Every module answers the same patterns on its own table of items.
+// Every module answers the same patterns on its own table of items; grid rows go out in the wire
+// names of the client's grid row classes (RalreLia.Shared).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
+using RalreLia.Shared.Modules.Applications;
+using RalreLia.Shared.Modules.Bespoke;
+using RalreLia.Shared.Modules.Contacts;
+using RalreLia.Shared.Modules.Defects;
+using RalreLia.Shared.Modules.DeploymentUnits;
+using RalreLia.Shared.Modules.Devices;
+using RalreLia.Shared.Modules.Mailboxes;
+using RalreLia.Shared.Modules.Tasks;
+using RalreLia.Shared.Modules.UserMigrations;
 
 namespace RalreLia.Stubs.Server
 {
@@ -22,6 +36,24 @@ namespace RalreLia.Stubs.Server
             ["Mailboxes"] = ("MailId", 4), ["Bespoke"] = ("BespokeId", 5), ["DeploymentUnits"] = ("DeployUnitId", 6),
             ["Defects"] = ("DefectId", 8), ["Contacts"] = ("ContactId", 12), ["Tasks"] = ("TaskId", 14),
         };
+
+        /// <summary>
+        /// Each module's grid row class (the client's Filters view type) as the [DataMember] name
+        /// of each property: grid rows go out under those short names, the names the client reads.
+        /// </summary>
+        private static readonly Dictionary<string, Dictionary<string, string>> GridNames = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase)
+        {
+            ["Applications"] = typeof(ApplicationsList), ["UserMigrations"] = typeof(UserMigrationsList), ["Devices"] = typeof(DeviceMigrationsList),
+            ["Mailboxes"] = typeof(MailMigrationsList), ["Bespoke"] = typeof(BespokeMigrationsList), ["DeploymentUnits"] = typeof(DeploymentUnitsList),
+            ["Defects"] = typeof(DefectsList), ["Contacts"] = typeof(ContactsList), ["Tasks"] = typeof(TasksList),
+        }.ToDictionary(x => x.Key, x => x.Value.GetProperties().Where(p => p.GetCustomAttribute<DataMemberAttribute>()?.Name != null)
+            .ToDictionary(p => p.Name, p => p.GetCustomAttribute<DataMemberAttribute>().Name, StringComparer.OrdinalIgnoreCase), StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>A stored item as a grid row of its module.</summary>
+        public static JsonObject GridRow(string module, JsonObject item)
+        {
+            return new JsonObject(item.Select(p => KeyValuePair.Create(GridNames[module].GetValueOrDefault(p.Key, p.Key), p.Value?.DeepClone())));
+        }
 
         public static string UserName(HttpContext c) => Json.Str((JsonObject)c.Items["user"], "UserName");
 
@@ -85,18 +117,18 @@ namespace RalreLia.Stubs.Server
                     return Json.Message($"{items.Count} of {ids.Count} item(s) {(remove ? "removed" : $"{flag} = {value}")}", items.Count == ids.Count ? 1 : 2);
                 });
 
-                IResult ByIds(int projectId, List<int> ids) => With(projectId, t => Json.Send(Json.Array(ids.Select(id => Find(t, id)).Where(x => x != null))));
+                IResult ByIds(int projectId, List<int> ids, bool grid) => With(projectId, t => Json.Send(Json.Array(ids.Select(id => Find(t, id)).Where(x => x != null).Select(x => grid ? GridRow(module, x) : x))));
 
                 g.MapGet("/{id:int}", (int projectId, int id) => With(projectId, t => Find(t, id) is { } item ? Json.Send(item) : Results.NotFound()));
-                g.MapPost("/ByIds", async (int projectId, HttpRequest r) => ByIds(projectId, await Json.IdsAsync(r)));
-                g.MapPost("/Filter/ByIds", async (int projectId, HttpRequest r) => ByIds(projectId, await Json.IdsAsync(r)));
+                g.MapPost("/ByIds", async (int projectId, HttpRequest r) => ByIds(projectId, await Json.IdsAsync(r), false));
+                g.MapPost("/Filter/ByIds", async (int projectId, HttpRequest r) => ByIds(projectId, await Json.IdsAsync(r), true));
 
                 // Items whose ItemName, Title or other *Name property is one of the names sent.
                 g.MapPost("/Filter/ByNames", async (int projectId, HttpRequest r) =>
                 {
                     var names = Json.Array(await Json.BodyAsync(r) as JsonArray ?? new JsonArray()).Select(x => x?.ToString()).ToHashSet(StringComparer.OrdinalIgnoreCase);
                     return With(projectId, t => Json.Send(Json.Array(t.Rows.Where(x => x.Any(p =>
-                        (p.Key.EndsWith("Name", StringComparison.OrdinalIgnoreCase) || p.Key.Equals("Title", StringComparison.OrdinalIgnoreCase)) && p.Value is JsonValue v && names.Contains(v.ToString()))))));
+                        (p.Key.EndsWith("Name", StringComparison.OrdinalIgnoreCase) || p.Key.Equals("Title", StringComparison.OrdinalIgnoreCase)) && p.Value is JsonValue v && names.Contains(v.ToString()))).Select(x => GridRow(module, x)))));
                 });
 
                 // The grid filters all, my (made by the caller), process and subprocess (by id or
@@ -129,7 +161,7 @@ namespace RalreLia.Stubs.Server
                         return Json.Send(rows.Count());
                     }
                     rows = rows.Skip(int.TryParse(query["skip"], out var skip) ? skip : 0).Take(int.TryParse(query["take"], out var take) && take > 0 ? take : int.MaxValue);
-                    return bool.TryParse(query["idsOnly"], out var idsOnly) && idsOnly ? Json.Send(new JsonArray(rows.Select(x => (JsonNode)IdOf(x)).ToArray())) : Json.Send(Json.Array(rows));
+                    return bool.TryParse(query["idsOnly"], out var idsOnly) && idsOnly ? Json.Send(new JsonArray(rows.Select(x => (JsonNode)IdOf(x)).ToArray())) : Json.Send(Json.Array(rows.Select(x => GridRow(module, x))));
                 }));
 
                 g.MapPost("/Create", async (int projectId, HttpContext c) =>
@@ -226,6 +258,77 @@ namespace RalreLia.Stubs.Server
                 g.MapPost("/lock/{value:bool}", async (int projectId, bool value, HttpRequest r) => Flag(projectId, await Json.IdsAsync(r), "IsLocked", value, false));
                 g.MapPost("/archive/{value:bool}", async (int projectId, bool value, HttpRequest r) => Flag(projectId, await Json.IdsAsync(r), "IsArchived", value, false));
                 g.MapDelete("/delete/{value:bool}", async (int projectId, bool value, HttpRequest r) => Flag(projectId, await Json.IdsAsync(r), "IsDeleted", value, value && Json.Header(r, "allowRealDelete")));
+
+                // Multipart: the file and the ImportContract (ImportDataContract). Each row of a CSV
+                // file from StartDataRowIndex on becomes an item of its ImportDetailFields columns
+                // (blank cells left out unless ImportBlankFields), matched on the MatchOnKey fields,
+                // then created (CreateIfNotFound) or merged (UpdateIfFound, locked ones only with
+                // AllowUpdateLocked). The answer is the ImportDataReport. Excel files are not read.
+                g.MapPost("/ImportData/File", async (int projectId, HttpContext c) =>
+                {
+                    var form = await c.Request.ReadFormAsync();
+                    var contract = Json.Obj(JsonNode.Parse(form["ImportContract"].ToString(), Json.Options));
+                    var file = form.Files.FirstOrDefault();
+                    var report = new JsonObject { ["FileName"] = file?.FileName, ["StartTime"] = DateTime.Now, ["DeletedOrLocked"] = new JsonArray(), ["InvalidDataLog"] = new JsonArray() };
+                    if (file == null || Json.Int(contract, "FileType") != 2)
+                    {
+                        report["ErrorMessage"] = "Only CSV files are read by this server.";
+                        report["IsSuccess"] = false;
+                        return Json.Send(report);
+                    }
+                    var lines = new StreamReader(file.OpenReadStream()).ReadToEnd().Split('\n').Select(x => x.TrimEnd('\r')).ToList();
+                    var keys = Json.Array(contract["MatchOnKey"] as JsonArray ?? new JsonArray()).Select(x => x.ToString()).ToList();
+                    void Add(string name, int n = 1) => report[name] = Json.Int(report, name) + n;
+                    return With(projectId, t =>
+                    {
+                        for (var row = Json.Int(contract, "StartDataRowIndex"); row < lines.Count; row++)
+                        {
+                            if (lines[row].Length == 0)
+                            {
+                                continue;
+                            }
+                            var cells = Regex.Matches(lines[row], "(?<=^|,)(\"(?:[^\"]|\"\")*\"|[^,]*)").Select(m => m.Value.StartsWith('"') ? m.Value[1..^1].Replace("\"\"", "\"") : m.Value).ToList();
+                            var item = new JsonObject(Json.Options);
+                            foreach (var field in Json.Objects(contract["ImportDetailFields"]))
+                            {
+                                var value = cells.ElementAtOrDefault(Json.Int(field, "ColumnIndex")) ?? "";
+                                if (value.Length > 0 || Json.Flag(contract, "ImportBlankFields"))
+                                {
+                                    item[Json.Str(field, "TargetField")] = value;
+                                }
+                            }
+                            Add("RowsCount");
+                            Add("DetailsTotalDataCount", item.Count);
+                            var stored = keys.Count == 0 ? null : t.Rows.FirstOrDefault(x => keys.All(k => Json.Str(item, k) is { Length: > 0 } v && string.Equals(Json.Str(x, k), v, StringComparison.OrdinalIgnoreCase)));
+                            if (stored == null)
+                            {
+                                Add("ToCreateCount");
+                                if (Json.Flag(contract, "CreateIfNotFound"))
+                                {
+                                    Create(t, item, c);
+                                    Add("CreatedCount");
+                                }
+                                continue;
+                            }
+                            Add("UpdatableItemsFoundCount");
+                            if ((Json.Flag(stored, "IsLocked") || Json.Flag(stored, "IsDeleted")) && !Json.Flag(contract, "AllowUpdateLocked"))
+                            {
+                                report["DeletedOrLocked"]!.AsArray().Add(row);
+                            }
+                            else if (Json.Flag(contract, "UpdateIfFound"))
+                            {
+                                var changed = item.Count(p => Json.Str(stored, p.Key) != p.Value?.ToString());
+                                Add("DetailsUpdatesMadeCount", changed);
+                                Add("DetailsNotRequiredCount", item.Count - changed);
+                                Add("UpdatableItemsMadeCount", changed > 0 ? 1 : 0);
+                                Merge(stored, item);
+                            }
+                        }
+                        report["IsSuccess"] = true;
+                        report["EndTime"] = DateTime.Now;
+                        return Json.Send(report);
+                    });
+                });
 
                 ItemRoutes.MapNotes(g, store, module, type);
                 ItemRoutes.MapLinks(g, store, key);

@@ -14,6 +14,7 @@ using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
+using Microsoft.Extensions.Hosting;
 
 namespace RalreLia.Stubs.Server
 {
@@ -23,6 +24,16 @@ namespace RalreLia.Stubs.Server
         private static readonly string[] SignInRoutes = { "Login", "SsoLogin", "AzureLogin", "CertificateLogin", "AzureLoginConfig", "token" };
 
         public static void Main(string[] args)
+        {
+            Start(args).WaitForShutdown();
+        }
+
+        /// <summary>
+        /// Builds the server from the same arguments as Main (--urls, --users, --user), starts it
+        /// and returns it running; app.Urls then holds the address it listens on (a port of 0 is
+        /// picked by the system). Tests start it in their own process this way.
+        /// </summary>
+        public static WebApplication Start(string[] args)
         {
             var accounts = new Accounts(args);
             var store = new Store();
@@ -53,9 +64,11 @@ namespace RalreLia.Stubs.Server
             MapLicence(api);
             ModuleRoutes.Map(api, store);
             ProjectRoutes.Map(api, store, accounts);
+            CommonRoutes.Map(api, store, accounts);
 
-            Console.WriteLine($"RalreLia server stand-in: {accounts.Count} user(s)");
-            app.Run();
+            app.Start();
+            Console.WriteLine($"RalreLia server stand-in: {accounts.Count} user(s) on {string.Join(", ", app.Urls)}");
+            return app;
         }
 
         private static void MapSignIn(RouteGroupBuilder api, Accounts accounts)
@@ -67,10 +80,11 @@ namespace RalreLia.Stubs.Server
             // The middleware has checked the token; the account comes back with a new one.
             api.MapGet("/VerifyToken", (int projectId, HttpContext c) => SignIn(accounts, (JsonObject)c.Items["user"], projectId));
 
-            // A login token for another session (plain headers), until expiryDate or for a day.
+            // A login token for another session (plain headers), until expiryDate or for a day. The
+            // client reads this 400 as an MsMessage, not as a string like the login's.
             api.MapGet("/token", (HttpRequest r) => accounts.Find(r.Headers["username"].ToString(), r.Headers["password"].ToString()) is { } user
                 ? Json.Send("Bearer " + accounts.Issue(user, Accounts.ParseDate(r.Headers["expiryDate"].ToString()) ?? DateTime.Now.AddDays(1)))
-                : Results.BadRequest("Wrong user name or password."));
+                : Json.Message("Wrong user name or password.", 3, null, 400));
 
             // No directory, cloud or certificate sign-in is set up here.
             api.MapGet("/AzureLoginConfig", () => Json.Send(new JsonObject()));

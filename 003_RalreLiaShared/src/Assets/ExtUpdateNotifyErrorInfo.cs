@@ -54,9 +54,10 @@ namespace RalreLia.Shared.Assets
         }
 
         /// <summary>
-        /// The first validation message for the named property, or null when it is valid.
+        /// The first validation message for the named property, or null when it is valid. Kept to
+        /// the interface, so that body serialisers that walk public properties skip it.
         /// </summary>
-        public string this[string columnName]
+        string IDataErrorInfo.this[string columnName]
         {
             get
             {

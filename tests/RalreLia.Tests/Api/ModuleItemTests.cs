@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using RalreLia.Shared.Enum;
+using RalreLia.Shared.Modules.Applications;
+using RalreLia.Shared.Modules.Devices;
+using RalreLia.Shared.Project;
+using RalreLia.Shared.Project.Import;
+using RalreLia.Shared.Project.Notes;
+using Xunit;
+
+namespace RalreLia.Tests.Api
+{
+    /// <summary>
+    /// The module item jobs, on applications: grids, details, bulk actions, notes, links, import
+    /// and sharing by email, called as the grid and details view models call them.
+    /// </summary>
+    [Collection("Server")]
+    public class ModuleItemTests
+    {
+        private readonly ServerFixture _server;
+
+        public ModuleItemTests(ServerFixture server)
+        {
+            _server = server;
+        }
+
+        private static string Unique(string name) => name + " " + Guid.NewGuid().ToString("N")[..8];
+
+        [Fact]
+        public async Task Grid_AllShowsEveryUsersItems_MyOnlyTheCallers()
+        {
+            var alice = await _server.LoginAsync(projectId: 2);
+            var bob = await _server.LoginAsync("bob", "pw", 2);
+            var tag = Unique("Grid");
+            var mine = await alice.Applications.Crud.CreateAsync(new NewApplication(tag + " mine"));
+            await bob.Applications.Crud.CreateAsync(new NewApplication(tag + " bob's"));
+
+            var all = await alice.Applications.Filters.AllAsync(null, tag);
+            var my = await alice.Applications.Filters.MyAsync(null, tag);
+
+            Assert.Equal(2, all.Count);
+            Assert.Equal(mine.AppId, Assert.Single(my).AppId);
+            Assert.Equal(tag + " mine", my[0].AppName);
+        }
+
+        [Fact]
+        public async Task CreateOpenAndSave_AnApplication()
+        {
+            var api = await _server.LoginAsync();
+
+            var created = await api.Applications.Crud.CreateAsync(new NewApplication { AppName = "Editor", AppVendor = "Acme", AppVersion = "2.0" });
+            var details = await api.Applications.Crud.GetByIdAsync(created.AppId);
+            details.AppVersion = "2.1";
+            var saved = await api.Applications.Crud.UpdateAsync(details);
+
+            Assert.True(created.AppId > 0);
+            Assert.Equal(("Acme", "Editor"), (details.AppVendor, details.AppName));
+            Assert.Equal("2.1", saved.AppVersion);
+            Assert.Equal("2.1", (await api.Applications.Crud.GetByIdAsync(created.AppId)).AppVersion);
+        }
+
+        [Fact]
+        public async Task LockArchiveAndDelete_SetTheItemsFlags()
+        {
+            var api = await _server.LoginAsync();
+            var name = Unique("Bulk");
+            var ids = new List<int> { (await api.Applications.Crud.CreateAsync(new NewApplication(name))).AppId };
+            var update = api.ServiceLocator.Base(ModuleType.Applications).Update;
+
+            Assert.Equal(MsMessageStatus.Success, (await update.LockAsync(ids, true)).Status);
+            Assert.Equal(MsMessageStatus.Success, (await update.ArchiveAsync(ids, true)).Status);
+            var item = await api.Applications.Crud.GetByIdAsync(ids[0]);
+            Assert.True(item.IsLocked && item.IsArchived && !item.IsDeleted);
+
+            await update.DeleteAsync(ids, true, true);
+            Assert.Empty(await api.Applications.Filters.AllAsync(null, name));
+        }
+
+        [Fact]
+        public async Task Notes_AddedToAnItem_AreListedWithTheirAuthor()
+        {
+            var api = await _server.LoginAsync();
+            var id = (await api.Applications.Crud.CreateAsync(new NewApplication(Unique("Noted")))).AppId;
+
+            var added = await api.Applications.Notes.AddAsync(new NewNote(id, "Needs a licence key", 0, null, null, null));
+            var notes = await api.Applications.Notes.GetNotesAsync(id);
+
+            Assert.Equal(MsMessageStatus.Success, added.Status);
+            var note = Assert.Single(notes);
+            Assert.Equal(("Needs a licence key", "alice", api.User.UserId), (note.Note, note.AddedBy, note.AddedByUserId));
+        }
+
+        [Fact]
+        public async Task Links_AddedFromAnApplication_ShowOnBothItems()
+        {
+            var api = await _server.LoginAsync();
+            var app = (await api.Applications.Crud.CreateAsync(new NewApplication(Unique("Linked")))).AppId;
+            var device = (await api.Devices.Crud.CreateAsync(new NewDevice { HostName = Unique("PC") })).DeviceId;
+
+            var added = await api.Applications.Links.AddLinksAsync(new List<int> { app }, (int)ModuleType.Devices, new List<int> { device });
+            var fromApp = await api.Applications.Links.GetLinksAsync(app, true, true, true, true, true, true, true, true, false, false, false, false);
+            var fromDevice = await api.Devices.Links.GetLinksAsync(device, true, true, true, true, true, true, true, true, false, false, false, false);
+
+            Assert.Equal(MsMessageStatus.Success, added.Status);
+            var link = Assert.Single(fromApp.Item1);
+            Assert.Equal((app, device, false), (link.AppId, link.DeviceId, link.IsRejected));
+            Assert.Equal(link.LinkId, Assert.Single(fromDevice.Item1).LinkId);
+        }
+
+        [Fact]
+        public async Task ImportFromCsv_CreatesThenUpdatesMatchedItems()
+        {
+            var api = await _server.LoginAsync();
+            var name = Unique("Imported");
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".csv");
+            var contract = new ImportDataContract
+            {
+                TargetModule = (int)ModuleType.Applications, FileType = ImportDataContract.FileTypes.Csv, StartDataRowIndex = 1,
+                CreateIfNotFound = true, UpdateIfFound = true, MatchOnKey = new List<string> { "AppName" },
+                ImportDetailFields = new List<ImportContractField> { new(0, "AppName"), new(1, "AppVendor") },
+            };
+            var update = api.ServiceLocator.Base(ModuleType.Applications).Update;
+            try
+            {
+                File.WriteAllText(file, $"Name,Vendor\n\"{name}\",Acme\n");
+                var first = await update.ImportDataFromFileAsync(file, contract);
+                File.WriteAllText(file, $"Name,Vendor\n\"{name}\",\"Acme, Inc.\"\n");
+                var second = await update.ImportDataFromFileAsync(file, contract);
+
+                Assert.True(first.IsSuccess, first.ErrorMessage);
+                Assert.Equal((1, 1), (first.RowsCount, first.CreatedCount));
+                Assert.Equal((1, 0, 1), (second.UpdatableItemsMadeCount, second.CreatedCount, second.DetailsUpdatesMadeCount));
+                Assert.Contains("Created: 1", first.GetReport(true, "Applications"));
+                Assert.Equal("Acme, Inc.", Assert.Single(await api.Applications.Filters.AllAsync(null, name)).AppVendor);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public async Task ShareByEmail_QueuesAnEmail_WhichCanBeRemoved()
+        {
+            var api = await _server.LoginAsync();
+            var id = (await api.Applications.Crud.CreateAsync(new NewApplication(Unique("Shared")))).AppId;
+
+            await api.Emails.ShareItemsViaEmailAsync(ModuleType.Applications, new List<string> { "alice" }, "Please check", new List<int> { id });
+            var queue = await api.Common.GetEmailQueueAsync(DateTime.Now.AddHours(-8), DateTime.Now.AddDays(14));
+
+            var email = Assert.Single(queue, x => x.InstanceId == id);
+            Assert.Equal(("alice@example.test", "Please check", false), (email.EmailTo, email.Body, email.IsSent));
+            await api.Common.RemoveEmailsFromQueueAsync(new List<int> { email.EmailCentreId });
+            Assert.DoesNotContain(await api.Common.GetEmailQueueAsync(DateTime.Now.AddHours(-8), DateTime.Now.AddDays(14)), x => x.InstanceId == id);
+        }
+    }
+}
