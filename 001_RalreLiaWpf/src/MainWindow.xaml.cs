@@ -173,11 +173,11 @@ namespace RalreLia.Wpf
 
             switch (msg.Status)
             {
-                case MsMessageStatus.Information:
+                case MsMessageStatus.Info:
                     FontColour = new SolidColorBrush(Ioc.Default.GetService<UIStyleSettingsViewModel>().InfoForegroundColor.Color);
                     AlertColour = new SolidColorBrush(Ioc.Default.GetService<UIStyleSettingsViewModel>().InfoBackgroundColor.Color);
                     break;
-                case MsMessageStatus.Ok:
+                case MsMessageStatus.Success:
                     FontColour = new SolidColorBrush(Ioc.Default.GetService<UIStyleSettingsViewModel>().SuccessForegroundColor.Color);
                     AlertColour = new SolidColorBrush(Ioc.Default.GetService<UIStyleSettingsViewModel>().SuccessBackgroundColor.Color);
                     break;
@@ -189,7 +189,7 @@ namespace RalreLia.Wpf
                     FontColour = new SolidColorBrush(Ioc.Default.GetService<UIStyleSettingsViewModel>().ErrorForegroundColor.Color);
                     AlertColour = new SolidColorBrush(Ioc.Default.GetService<UIStyleSettingsViewModel>().ErrorBackgroundColor.Color);
                     break;
-                case MsMessageStatus.Critical:
+                case MsMessageStatus.Exception:
                     FontColour = new SolidColorBrush(Ioc.Default.GetService<UIStyleSettingsViewModel>().ErrorForegroundColor.Color);
                     AlertColour = new SolidColorBrush(Ioc.Default.GetService<UIStyleSettingsViewModel>().ErrorBackgroundColor.Color);
                     break;
@@ -243,15 +243,15 @@ namespace RalreLia.Wpf
             {
                 switch (module.ModuleId)
                 {
-                    case (int)ModuleType.Dashboards:
+                    case (int)ModuleType.Dashboard:
                         NavigationView.Items.Add(CreateDashboardMenuItem(module, project));
                         break;
                     // Contact and BackgroundTask are skipped here and added later at fixed
                     // positions: background tasks after the other modules and contacts after the
                     // blank spacer item.
-                    case (int)ModuleType.Contact:
+                    case (int)ModuleType.Contacts:
                         break;
-                    case (int)ModuleType.BackgroundTask:
+                    case (int)ModuleType.Tasks:
                         break;
                     default:
                         // this only allows users belonging to a role that grants access to this module
@@ -264,7 +264,7 @@ namespace RalreLia.Wpf
                 }
             }
 
-            var backGroundTask = mainModules.FirstOrDefault(x => x.ModuleId == (int)ModuleType.BackgroundTask);
+            var backGroundTask = mainModules.FirstOrDefault(x => x.ModuleId == (int)ModuleType.Tasks);
             if (backGroundTask != null)
             {
                 // this only allows users belonging to a role that grants access to this module
@@ -287,7 +287,7 @@ namespace RalreLia.Wpf
             });
 
 
-            var contact = mainModules.FirstOrDefault(x => x.ModuleId == (int)ModuleType.Contact);
+            var contact = mainModules.FirstOrDefault(x => x.ModuleId == (int)ModuleType.Contacts);
             if (contact != null)
             {
                 // this only allows users belonging to a role that grants access to this module
@@ -312,7 +312,7 @@ namespace RalreLia.Wpf
             if (user.IsInAnyRole(SecurityRoles.GetAllModuleItemImporterRoles()))
             {
                 NavigationView.Items.Add(CreateNavigationMenuItem(user,
-                    (int)MainPages.Import, "Import Data", FontIcons.GetIcon("file-import"), ""));
+                    (int)ModuleType.ImportData, "Import Data", FontIcons.GetIcon("file-import"), ""));
             }
 
             // this only allows users belonging to a role that grants access to adminui
@@ -320,7 +320,7 @@ namespace RalreLia.Wpf
             if (user.IsInRole("Manage-AdminUI-Access"))
             {
                 var newItem = CreateNavigationMenuItem(user,
-                (int)MainPages.Adminui, "Administration",
+                (int)ModuleType.RalreLia, "Administration",
                     FontIcons.GetIcon("cogs"), "#3d85c6");
                 newItem.SetValue(AutomationProperties.AutomationIdProperty, "LeftNavAdministrationItem");
                 // Administration goes in the pane footer rather than the item list, so it stays
@@ -332,7 +332,7 @@ namespace RalreLia.Wpf
             NavigationView.IsPaneOpen = prefs.NavBarIsExpanded;
             // A module id passed in at login, e.g. from a jump list task, overrides restoring the
             // last page.
-            if (loginEvent.PreNavToModuleId != (int)ModuleType.Undefined)
+            if (loginEvent.PreNavToModuleId != (int)ModuleType.RalreLia)
             {
                 NavToPage((ModuleType)loginEvent.PreNavToModuleId, false);
             }
@@ -472,7 +472,7 @@ namespace RalreLia.Wpf
 
             // Core-module parents are not selectable and have no click handler; only their
             // subitems navigate.
-            if (moduleId.IsCoreSevenModule() || moduleId == (int)ModuleType.BackgroundTask)
+            if (moduleId.IsCoreSevenModule() || moduleId == (int)ModuleType.Tasks)
             {
                 RadNavigationViewItem navItem = new RadNavigationViewItem
                 {
@@ -569,7 +569,7 @@ namespace RalreLia.Wpf
                 navItem.Icon = new TextBlock { Text = fontIcon, ToolTip = label, Style = _navIconStyle, Foreground = brush };
                 return navItem;
             }
-            else if (moduleId == (int)ModuleType.Import)
+            else if (moduleId == (int)ModuleType.ImportData)
             {
                 var project = Ioc.Default.GetService<MainViewModel>().ProjectConfig;
 
@@ -589,7 +589,7 @@ namespace RalreLia.Wpf
                              .OrderBy(x => x.Order).ToList())
                 {
                     // Dashboards have no import page, so they are left out of the import submenu.
-                    if (moduleInfo.ModuleId == (int)ModuleType.Dashboards)
+                    if (moduleInfo.ModuleId == (int)ModuleType.Dashboard)
                     {
                         continue;
                     }
@@ -941,17 +941,17 @@ namespace RalreLia.Wpf
             // what keeps the restored page to known module pages.
             if (!Enum.TryParse(lastPage, out ModuleType module))
             {
-                module = ModuleType.Dashboards;
+                module = ModuleType.Dashboard;
             }
 
             if (!module.IsCoreEightModule())
             {
-                module = ModuleType.Dashboards;
+                module = ModuleType.Dashboard;
             }
 
             // Dashboards passes the core-eight check but is not routed through NavToPage; it
             // always opens the default dashboard.
-            if (module != ModuleType.Dashboards)
+            if (module != ModuleType.Dashboard)
             {
                 NavToPage(module, isMyItems);
                 return;
@@ -1097,7 +1097,7 @@ namespace RalreLia.Wpf
                   mods,
                  "PluralName",
                   false,
-                 selectButtonText: "Import Surveys");
+                 confirmButtonText: "Import Surveys", largeWindow: false);
 
             var dialogResult = _moduleTypeSelector.ShowDialog();
             // Cancel or close gives false or null and aborts; so does an empty selection.
@@ -1137,7 +1137,7 @@ namespace RalreLia.Wpf
                 mods,
                 "PluralName",
                 false,
-                selectButtonText: "Import Sign-Offs");
+                confirmButtonText: "Import Sign-Offs", largeWindow: false);
 
             var dialogResult = _moduleTypeSelector.ShowDialog();
             if (dialogResult != true) return;
@@ -1348,11 +1348,24 @@ namespace RalreLia.Wpf
         }
 
 
+        private void GlobalSearch_OnTextChanged(object sender, Telerik.Windows.Controls.AutoSuggestBox.TextChangedEventArgs e)
+        {
+            ((MainViewModel)DataContext).GlobalSearchTextChangedCommand.Execute(e);
+        }
+
+        private void GlobalSearch_OnQuerySubmitted(object sender, Telerik.Windows.Controls.AutoSuggestBox.QuerySubmittedEventArgs e)
+        {
+            ((MainViewModel)DataContext).GlobalSearchQuerySubmittedCommand.Execute(e);
+        }
+
+
         private void MainWindow_OnLoaded(object sender, RoutedEventArgs e)
         {
             // The login window is created on Loaded, so Logout and project switching depend on
             // Loaded having run.
             _loginWindow = new LoginWindow();
+            // The login view fills the main area until ConfigLoaded navigates to a page.
+            MainFrame.Child = _loginWindow;
 
             // Window bounds restored in OnInitialized may lie off-screen if the monitor setup
             // changed; this moves the window back into view.
@@ -1386,7 +1399,7 @@ namespace RalreLia.Wpf
             }
         }
 
-        private void MainWindow_OnClosed(object? sender, WindowClosedEventArgs e)
+        private void MainWindow_OnClosed(object? sender, Telerik.Windows.Controls.WindowClosedEventArgs e)
         {
             SaveClientState();
         }

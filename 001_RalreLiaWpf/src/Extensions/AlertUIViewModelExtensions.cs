@@ -19,7 +19,7 @@ public static class AlertUIViewModelExtensions
 {
     public static void AlertUI(this IAlertUI details, string message)
     {
-        AlertUI(details, new MsMessage(message, MsMessageStatus.Information, 0));
+        AlertUI(details, new MsMessage(message, MsMessageStatus.Info, 0));
     }
 
     public static void AlertUI(this IAlertUI details, string message, MsMessageStatus status)
@@ -44,13 +44,13 @@ public static class AlertUIViewModelExtensions
     public static void AlertUI(this IDetailsObservableObject details, string message, bool addToSideBar = false)
     {
         // Information messages go to the side bar only when the caller asks for it.
-        AlertUI(details, new MsMessage(message, MsMessageStatus.Information, details.ClientWindowId) { AddToSideBar = addToSideBar });
+        AlertUI(details, new MsMessage(message, MsMessageStatus.Info, details.ClientWindowId) { AddToSideBar = addToSideBar });
     }
 
     public static void AlertUI(this IDetailsObservableObject details, string message, MsMessageStatus status)
     {
-        // Only statuses other than None and Information are added to the side bar.
-        AlertUI(details, new MsMessage(message, status, details.ClientWindowId) { AddToSideBar = (status != MsMessageStatus.None && status != MsMessageStatus.Information) });
+        // Only statuses other than Info are added to the side bar.
+        AlertUI(details, new MsMessage(message, status, details.ClientWindowId) { AddToSideBar = (status != MsMessageStatus.Info) });
     }
 
     public static void AlertUI(this IDetailsObservableObject details, MsMessage message)

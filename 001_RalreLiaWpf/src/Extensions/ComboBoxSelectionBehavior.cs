@@ -133,7 +133,8 @@ public class ComboBoxSelectionBehavior<T> : Behavior<RadComboBox>
             if (SelectedValues is not null)
             {
                 SelectedValues.Clear();
-                SelectedValues.AddRange(values);
+                foreach (var value in values)
+                    SelectedValues.Add(value);
             }
         }
     }
@@ -168,7 +169,7 @@ public class ComboBoxSelectionBehavior<T> : Behavior<RadComboBox>
         base.OnAttached();
 
         AssociatedObject.SelectionChanged += OnRadComboBoxSelectionChanged;
-        AssociatedObject.Items.CollectionChanged += OnRadComboBoxItemsChanged;
+        ((INotifyCollectionChanged)AssociatedObject.Items).CollectionChanged += OnRadComboBoxItemsChanged;
 
         _modelHandled = true;
 
@@ -185,7 +186,7 @@ public class ComboBoxSelectionBehavior<T> : Behavior<RadComboBox>
         if (AssociatedObject is not null)
         {
             AssociatedObject.SelectionChanged -= OnRadComboBoxSelectionChanged;
-            AssociatedObject.Items.CollectionChanged -= OnRadComboBoxItemsChanged;
+            ((INotifyCollectionChanged)AssociatedObject.Items).CollectionChanged -= OnRadComboBoxItemsChanged;
         }
 
     }

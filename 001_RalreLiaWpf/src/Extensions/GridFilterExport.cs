@@ -24,9 +24,9 @@ namespace RalreLia.Wpf.Extensions
         public List<object> DistinctValues { get; set; }
     }
 
-    public class GridFilterExport
+    public static class GridFilterExport
     {
-        public static List<ColumnFilterDescriptor> ExportGridFilters(RadGridView grid)
+        public static List<ColumnFilterDescriptor> ExportGridFilters(this RadGridView grid)
         {
             var filters = new List<ColumnFilterDescriptor>();
 

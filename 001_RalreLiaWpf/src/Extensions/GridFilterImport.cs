@@ -6,9 +6,9 @@ using Telerik.Windows.Data;
 
 namespace RalreLia.Wpf.Extensions;
 
-public class GridFilterImport
+public static class GridFilterImport
 {
-    public static void ImportGridFilters(RadGridView grid, List<ColumnFilterDescriptor> filters)
+    public static void ImportGridFilters(this RadGridView grid, List<ColumnFilterDescriptor> filters)
     {
         // Notifications stay suspended while the filters are set, so the grid is updated once on
         // resume rather than after each change.

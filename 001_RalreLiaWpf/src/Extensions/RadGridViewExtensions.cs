@@ -217,7 +217,7 @@ public static class RadGridViewExtensions
         return newcol;
     }
 
-    public static void LoadDataMiningResult(RadGridView gridView, DataminingReportResult result, bool displayInternalName, ProjectHelpers helper, List<ColorStyleRuleColumn>? styleRules)
+    public static void LoadDataMiningResult(this RadGridView gridView, DataminingReportResult result, bool displayInternalName, ProjectHelpers helper, List<ColorStyleRuleColumn>? styleRules)
     {
         //clean up before re-loading new data
         gridView.Columns.Clear();

@@ -161,7 +161,7 @@ public class GridViewBase
         // A copy is made so the shared set keeps MigrationId for every other module. Only the
         // Contact grid may show a MigrationId column.
         var modifedIllegalNames = new HashSet<string>(_illegalColumnNames);
-        if (_module == ModuleType.Contact)
+        if (_module == ModuleType.Contacts)
         {
             modifedIllegalNames.Remove("MigrationId");
         }
@@ -528,42 +528,42 @@ public class GridViewBase
         bool isPopup = false;
         switch (_module)
         {
-            case ModuleType.Application:
+            case ModuleType.Applications:
                 newTab.DataContext = new ApplicationDetailsViewModel(id);
 
                 newTab.Content = new ApplicationDetailsView(isPopup);
                 break;
-            case ModuleType.UserMigration:
+            case ModuleType.UserMigrations:
                 newTab.DataContext = new UserMigrationDetailsViewModel(id);
 
                 newTab.Content = new UserMigrationDetailsView(isPopup);
                 break;
-            case ModuleType.Device:
+            case ModuleType.Devices:
                 newTab.DataContext = new DeviceDetailsViewModel(id);
 
                 newTab.Content = new DeviceDetailsView(isPopup);
                 break;
-            case ModuleType.Mailbox:
+            case ModuleType.Mailboxes:
                 newTab.DataContext = new MailboxDetailsViewModel(id);
 
                 newTab.Content = new MailboxDetailsView(isPopup);
                 break;
-            case ModuleType.Bespoke:
+            case ModuleType.BespokeModule:
                 newTab.DataContext = new BespokeDetailsViewModel(id);
 
                 newTab.Content = new BespokeDetailsView(isPopup);
                 break;
-            case ModuleType.DeploymentUnit:
+            case ModuleType.DeploymentUnits:
                 newTab.DataContext = new DeploymentUnitDetailsViewModel(id);
 
                 newTab.Content = new DeploymentUnitDetailsView(isPopup);
                 break;
-            case ModuleType.Defect:
+            case ModuleType.Defects:
                 newTab.DataContext = new DefectDetailsViewModel(id);
 
                 newTab.Content = new DefectDetailsView(isPopup);
                 break;
-            case ModuleType.Contact:
+            case ModuleType.Contacts:
                 newTab.DataContext = new ContactDetailsViewModel(id);
 
                 newTab.Content = new ContactDetailsView(isPopup);

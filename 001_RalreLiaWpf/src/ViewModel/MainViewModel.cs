@@ -33,7 +33,7 @@ using RalreLia.Wpf.Assets.Controls;
 using RalreLia.Wpf.Assets.Helper;
 using RalreLia.Wpf.Extensions;
 using RalreLia.Wpf.Project.Messages;
-using RalreLia.Wpf.Project.Messages.Pages;
+using static RalreLia.Wpf.Project.Messages.Pages;
 using RalreLia.Wpf.Project.Messages.SharedMessages;
 using RalreLia.Wpf.View.Administration.Controls;
 using RalreLia.Wpf.View.Applications;
@@ -395,7 +395,7 @@ namespace RalreLia.Wpf.ViewModel
                     detailsWindow.Content = new MailboxDetailsView();
                     detailsWindow.DataContext = new MailboxDetailsViewModel(instanceId) { ClientWindowId = detailsWindow.WindowId };
                     break;
-                case ModuleType.Bespoke:
+                case ModuleType.BespokeModule:
                     detailsWindow.Content = new BespokeDetailsView();
                     detailsWindow.DataContext = new BespokeDetailsViewModel(instanceId) { ClientWindowId = detailsWindow.WindowId };
                     break;
@@ -482,11 +482,11 @@ namespace RalreLia.Wpf.ViewModel
                 newAppFromView.LinkedModuleId = taskView.ModuleId;
                 newAppFromView.LinkedInstanceIds = taskView.InstanceIds;
                 await Api.Tasks.Crud.CreateAsync(newAppFromView);
-                WeakReferenceMessenger.Default.Send(new MsMessage("New Task Created", MsMessageStatus.Ok));
+                WeakReferenceMessenger.Default.Send(new MsMessage("New Task Created", MsMessageStatus.Success));
             }
             else
             {
-                WeakReferenceMessenger.Default.Send(new MsMessage("New Task Failed: #52498", MsMessageStatus.Ok));
+                WeakReferenceMessenger.Default.Send(new MsMessage("New Task Failed: #52498", MsMessageStatus.Error));
             }
         }
 
@@ -741,7 +741,7 @@ namespace RalreLia.Wpf.ViewModel
 
 
         private readonly RadDesktopAlertManager _desktopAlertManager = new RadDesktopAlertManager();
-        private readonly HashSet<Guid> _previousMessages = new HashSet<Guid>();
+        private readonly HashSet<int> _previousMessages = new HashSet<int>();
 
         public DispatcherTimer CheckMessagesTimer;
         /// <summary>
@@ -860,7 +860,7 @@ namespace RalreLia.Wpf.ViewModel
             {
                 // A single summary toast stands in for many. AddToSideBar false keeps it out of
                 // the list.
-                WeakReferenceMessenger.Default.Send(new MsMessage($"{newCount} New Notifications Received", MsMessageStatus.Ok) { Highlight = true, AddToSideBar = false });
+                WeakReferenceMessenger.Default.Send(new MsMessage($"{newCount} New Notifications Received", MsMessageStatus.Success) { Highlight = true, AddToSideBar = false });
             }
         }
 
@@ -1007,7 +1007,7 @@ namespace RalreLia.Wpf.ViewModel
 
                 // This notice is sent before the download, so the user sees it even if the
                 // download then fails.
-                WeakReferenceMessenger.Default.Send(new MsMessage("An update to RalreLia is available and will install automatically", MsMessageStatus.Ok));
+                WeakReferenceMessenger.Default.Send(new MsMessage("An update to RalreLia is available and will install automatically", MsMessageStatus.Success));
 
                 await mgr.DownloadUpdatesAsync(newVersion, cancelToken: default);
                 // Velopack applies the update and restarts the app. Returning true only matters if

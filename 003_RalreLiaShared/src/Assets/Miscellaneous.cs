@@ -1,9 +1,7 @@
 using System;
 
-namespace RalreLia.Shared.Assets
-{
-	public class Miscellaneous
-	{
+namespace RalreLia.Shared.Assets.Miscellaneous;
+
 		public class NewsletterSignUp
 		{
 			public string FirstName { get; set; }
@@ -43,5 +41,3 @@ namespace RalreLia.Shared.Assets
 				Date = DateTime.Now;
 			}
 		}
-	}
-}

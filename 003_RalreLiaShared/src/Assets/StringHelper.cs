@@ -11,7 +11,7 @@ namespace RalreLia.Shared.Assets
 		/// Adds a space before each capital after the first character, e.g. "AppStatus" with
 		/// toLower true gives "App status". Null or empty input throws.
 		/// </summary>
-		public static string DisplayCamelCaseString(string camelCase, bool toLower)
+		public static string DisplayCamelCaseString(string camelCase, bool toLower = false)
 		{
             List<char> result = new() { camelCase[0] };
 			foreach (var c in camelCase.Skip(1))

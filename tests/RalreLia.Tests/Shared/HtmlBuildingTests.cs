@@ -2,6 +2,8 @@ using System.Drawing;
 using RalreLia.Shared.Project.EmailBuilder;
 using RalreLia.Shared.Project.EmailBuilder.EmailElements;
 using RalreLia.Shared.Project.EmailBuilder.Enums;
+using EmailElementStyles = RalreLia.Shared.Project.EmailBuilder.EmailElementStyles;
+using EmailWidgets = RalreLia.Shared.Project.EmailBuilder.EmailWidgets;
 using RalreLia.Shared.Project.Portal;
 using Xunit;
 

@@ -207,8 +207,9 @@ public partial class AssetIdPicker : INotifyPropertyChanged
             case "portalform":
                 // Forms are ordered by the numeric ModuleId, not by the module name that appears
                 // in the key.
-                var surveys = (await api.Project.Surveys.GetListSurveyConfigAsync())
-                    .OrderBy(x => x.ModuleId).ThenBy(x => x.SurveyName).ToList();
+                // Surveys are listed per module, so the lists of all the project's modules are joined.
+                var surveys = (await Task.WhenAll(vm.ProjectConfig.Core.Keys.Select(api.Project.Surveys.GetListSurveyConfigAsync)))
+                    .SelectMany(x => x ?? []).OrderBy(x => x.ModuleId).ThenBy(x => x.SurveyName).ToList();
                 foreach (var rpt in surveys)
                 {
                     // CalledFrom "dmr" hides new-item forms. "pagebuilder" keeps every new-item
@@ -332,7 +333,7 @@ public partial class AssetIdPicker : INotifyPropertyChanged
                 {
                     // The folder comes from the bracketed text in the attachment comment. When it
                     // is blank, the key is the bare DisplayName.
-                    var folder = rpt.Comment.GetTextBetweenBrackets();
+                    var folder = StringExtensionMethods.GetTextBetweenBrackets(rpt.Comment);
                     folder = !string.IsNullOrWhiteSpace(folder) ? folder + "\\" + rpt.DisplayName : rpt.DisplayName;
                     // The extension is lowercased before the check, so ".PNG" matches. It has to
                     // include the leading dot.

@@ -62,7 +62,7 @@ namespace RalreLia.Wpf.Assets.Controls
             // The New button is shown only when the target module's config allows creating units
             // from the selector and the user has create rights for deployment units.
             CreateDeployUnitButton.Visibility =
-                vm.ProjectConfig.DeploymentUnit.ModuleConfig[(int)_targetModule].CreateNewDeployUnitsOnSelector && _api.User.CanCreate(ModuleType.DeploymentUnit)
+                vm.ProjectConfig.DeploymentUnit.ModuleConfig[(int)_targetModule].CreateNewDeployUnitsOnSelector && _api.User.CanCreate(ModuleType.DeploymentUnits)
                     ? Visibility.Visible
                     : Visibility.Collapsed;
             BuildGridColumns(vm.ProjectConfig);
@@ -150,7 +150,7 @@ namespace RalreLia.Wpf.Assets.Controls
         {
             if (_newItemWindow == null || _newItemWindow.IsEnabled == false)
             {
-                _newItemWindow = new NewItemWindow(_projectConfig, ModuleType.DeploymentUnit);
+                _newItemWindow = new NewItemWindow(_projectConfig, ModuleType.DeploymentUnits);
             }
             if (_newItemWindow.IsEnabled)
             {
@@ -175,7 +175,7 @@ namespace RalreLia.Wpf.Assets.Controls
             var newDu = await _api.DeploymentUnits.Crud.CreateAsync(newDuDto);
             if (_newItemWindow.OpenDetailsInNewWindow)
             {
-                WeakReferenceMessenger.Default.Send(new OpenDetailsWindowMsg(ModuleType.DeploymentUnit, newDu.Id));
+                WeakReferenceMessenger.Default.Send(new OpenDetailsWindowMsg(ModuleType.DeploymentUnits, newDu.Id));
             }
 
             // Reloads the list first, then adds the ids to the new unit, which closes this window.
@@ -253,14 +253,14 @@ namespace RalreLia.Wpf.Assets.Controls
                 };
                 // These id columns are never added. The check is case-sensitive, unlike the
                 // control-type checks.
-                if (col.MsInternalName == nameof(MigrationsList.AppId) ||
-                    col.MsInternalName == nameof(MigrationsList.MigrationId) ||
-                    col.MsInternalName == nameof(MigrationsList.DeviceId) ||
-                    col.MsInternalName == nameof(MigrationsList.DeployUnitId) ||
-                    col.MsInternalName == nameof(DeploymentUnitsList.MailId) ||
-                    col.MsInternalName == nameof(DeploymentUnitsList.BespokeId) ||
-                    col.MsInternalName == nameof(DeploymentUnitsList.DefectId) ||
-                    col.MsInternalName == nameof(DeploymentUnitsList.ContactId)
+                if (col.MsInternalName == "AppId" ||
+                    col.MsInternalName == "MigrationId" ||
+                    col.MsInternalName == "DeviceId" ||
+                    col.MsInternalName == "DeployUnitId" ||
+                    col.MsInternalName == "MailId" ||
+                    col.MsInternalName == "BespokeId" ||
+                    col.MsInternalName == "DefectId" ||
+                    col.MsInternalName == "ContactId"
                    )
                 {
                     continue;

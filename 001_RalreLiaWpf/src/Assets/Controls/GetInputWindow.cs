@@ -61,7 +61,7 @@ public static class GetInputWindow
     {
         userInput = "";
         // With no UserInputTypeId on the button, the prompt falls back to plain text.
-        UserInputTypes inputType = (UserInputTypes)UserInputTypes.Text;
+        UserInputTypes inputType = (UserInputTypes)UserInputTypes.TextSingleLine;
         if (button.UserInputTypeId.HasValue)
         {
             inputType = (UserInputTypes)button.UserInputTypeId.Value;
@@ -75,12 +75,12 @@ public static class GetInputWindow
 
         switch (inputType)
         {
-            case (UserInputTypes)UserInputTypes.Text:
-            case (UserInputTypes)UserInputTypes.TextMulti:
+            case (UserInputTypes)UserInputTypes.TextSingleLine:
+            case (UserInputTypes)UserInputTypes.TextMultiLine:
                 userInput = GetInputWindowView.TextBox.Text.Trim();
                 break;
-            case (UserInputTypes)UserInputTypes.Int:
-            case (UserInputTypes)UserInputTypes.Double:
+            case (UserInputTypes)UserInputTypes.Integer:
+            case (UserInputTypes)UserInputTypes.Decimal:
                 if (GetInputWindowView.NumberPicker.Value == null)
                 {
                     return false;
@@ -113,11 +113,11 @@ public static class GetInputWindow
                 }
                 userInput = GetInputWindowView.TimePicker.SelectedValue.Value.ToString("HH:mm:ss");
                 break;
-            case (UserInputTypes)UserInputTypes.BoolPicker:
+            case (UserInputTypes)UserInputTypes.Bool:
                 // An unset checkbox counts as false. The result is always "TRUE" or "FALSE".
                 userInput = GetInputWindowView.BoolPicker.IsChecked.GetValueOrDefault().ToString().ToUpper();
                 break;
-            case (UserInputTypes)UserInputTypes.DropDown:
+            case (UserInputTypes)UserInputTypes.Dropdown:
                 if (GetInputWindowView.DropdownPicker.SelectedItem == null)
                 {
                     return false;
@@ -149,7 +149,7 @@ public static class GetInputWindow
     /// </summary>
     public static bool TryGetInput(Options options, out string input, out bool isAltConfirm)
     {
-        UserInputTypes inputType = options.IsMultiline ? (UserInputTypes)UserInputTypes.TextMulti : (UserInputTypes)UserInputTypes.Text;
+        UserInputTypes inputType = options.IsMultiline ? (UserInputTypes)UserInputTypes.TextMultiLine : (UserInputTypes)UserInputTypes.TextSingleLine;
         if (options.IsLargeWindow == true)
         {
             // Application.Current.MainWindow must exist and be laid out. Otherwise the size is
@@ -174,7 +174,7 @@ public static class GetInputWindow
     /// </summary>
     public static bool TryGetInputInt(string header, string question, int min, int max, int initialValue, out int input)
     {
-        GetInputWindowView.InitialiseWindowAndInputControl(UserInputTypes.Int, header, question, "");
+        GetInputWindowView.InitialiseWindowAndInputControl(UserInputTypes.Integer, header, question, "");
         GetInputWindowView.SetupDialogNUmber(initialValue, min, max);
         return TryGetInputInt(out input);
     }
@@ -198,7 +198,7 @@ public static class GetInputWindow
     public static bool TryGetInput(string header, string question, string initialText, bool isMultiline, string warning, List<string> options ,out string input)
     {
         options ??= [];
-        UserInputTypes inputType = isMultiline ? (UserInputTypes)UserInputTypes.TextMulti : (UserInputTypes)UserInputTypes.Text;
+        UserInputTypes inputType = isMultiline ? (UserInputTypes)UserInputTypes.TextMultiLine : (UserInputTypes)UserInputTypes.TextSingleLine;
         var largeWindow = options.Contains("LargeWindow", StringComparer.OrdinalIgnoreCase);
             
         if (largeWindow)
@@ -253,7 +253,7 @@ public static class GetInputWindow
     /// </summary>
     public static bool TryGetInput(string header, string question, bool isMultiline, string warning, string watermark, bool largeWindow, out string input)
     {
-        UserInputTypes inputType = isMultiline ? (UserInputTypes)UserInputTypes.TextMulti : (UserInputTypes)UserInputTypes.Text;
+        UserInputTypes inputType = isMultiline ? (UserInputTypes)UserInputTypes.TextMultiLine : (UserInputTypes)UserInputTypes.TextSingleLine;
         if (largeWindow)
         {
             GetInputTextBlockWindowView.Height = Application.Current.MainWindow!.ActualHeight * 0.5;

@@ -74,7 +74,7 @@ namespace RalreLia.Wpf.Assets.Controls
            
             switch (userInputType)
             {
-                case UserInputTypes.String:
+                case UserInputTypes.TextSingleLine:
                     this.TextBox.Visibility = Visibility.Visible;
                     this.TextBox.MinLines = 1;
                     this.TextBox.MaxLines = 1;
@@ -83,7 +83,7 @@ namespace RalreLia.Wpf.Assets.Controls
                     this.TextBox.TextWrapping = TextWrapping.Wrap;
                     this.TextBox.Height = Double.NaN;
                     break;
-                case UserInputTypes.Notes:
+                case UserInputTypes.TextMultiLine:
                     this.TextBox.Visibility = Visibility.Visible;
                     this.TextBox.MinLines = CustomFormTools.GetIntOption("MinLines", options) ?? 5;
                     this.TextBox.MaxLines = CustomFormTools.GetIntOption("MaxLines", options) ?? 7;
@@ -92,7 +92,7 @@ namespace RalreLia.Wpf.Assets.Controls
                     this.TextBox.VerticalScrollBarVisibility = ScrollBarVisibility.Auto;
                     this.TextBox.HorizontalScrollBarVisibility = ScrollBarVisibility.Auto;
                     break;
-                case UserInputTypes.Int:
+                case UserInputTypes.Integer:
                     this.NumberPicker.Visibility = Visibility.Visible;
                     // Decimal input reads its bounds through the integer getter too, so both
                     // number kinds take whole-number limits, defaulting to the full Int32 range.
@@ -100,7 +100,7 @@ namespace RalreLia.Wpf.Assets.Controls
                     this.NumberPicker.Minimum = CustomFormTools.GetIntOption("MinValue", options) ?? Int32.MinValue;
                     this.NumberPicker.IsInteger = true;
                     break;
-                case UserInputTypes.Double:
+                case UserInputTypes.Decimal:
                     this.NumberPicker.Visibility = Visibility.Visible;
                     this.NumberPicker.Maximum = CustomFormTools.GetIntOption("MaxValue", options) ?? Int32.MaxValue;
                     this.NumberPicker.Minimum = CustomFormTools.GetIntOption("MinValue", options) ?? Int32.MinValue;

@@ -304,13 +304,13 @@ public partial class GridTools
                 break;
         }
 
-        WeakReferenceMessenger.Default.Send(new MsMessage("Export Started ...", MsMessageStatus.Ready, 0));
+        WeakReferenceMessenger.Default.Send(new MsMessage("Export Started ...", MsMessageStatus.Info, 0));
     }
 
     private void AsyncExportCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
     {
         _streamExport.AsyncExportCompleted -= AsyncExportCompleted;
-        WeakReferenceMessenger.Default.Send(new MsMessage("... Export Completed", MsMessageStatus.Ready, 0));
+        WeakReferenceMessenger.Default.Send(new MsMessage("... Export Completed", MsMessageStatus.Info, 0));
     }
     
     private void PivotAsTable(object sender, EventArgs e)

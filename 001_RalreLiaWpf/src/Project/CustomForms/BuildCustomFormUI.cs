@@ -731,7 +731,7 @@ namespace RalreLia.Wpf.Project.CustomForms
             var tooltip = new Image
             {
                 VerticalAlignment = VerticalAlignment.Center,
-                Source = FontIcons.CreateImageSourceFromName("info", FontIcons.BrushColor.Info, imageSize: 100),
+                Source = FontIcons.CreateImageSourceFromName("info", FontIcons.BrushColor.Info, emSize: 100),
                 Width = 12,
                 Height = 12
             };

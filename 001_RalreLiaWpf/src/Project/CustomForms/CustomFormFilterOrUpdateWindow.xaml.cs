@@ -198,7 +198,7 @@ namespace RalreLia.Wpf.Project.CustomForms
 
         #region Events
 
-        private void CustomFormTreeView_Selected(object sender, RadRoutedEventArgs e)
+        private void CustomFormTreeView_Selected(object sender, Telerik.Windows.RadRoutedEventArgs e)
         {
             // Section items carry a CustomClientSection in Tag, so selecting a section yields null
             // here and is ignored.

@@ -34,7 +34,7 @@ namespace RalreLia.Wpf.Project.Links
         {
             switch (ModuleType)
             {
-                case ModuleType.Application:
+                case ModuleType.Applications:
                     switch(TabNumber)
                     {
                         case 1: IncludeUserLinks = true; break;
@@ -43,7 +43,7 @@ namespace RalreLia.Wpf.Project.Links
                         case 4: IncludeBespokeLinks = true; break;
                     }
                     break;
-                case ModuleType.User:
+                case ModuleType.UserMigrations:
                     switch(TabNumber)
                     {
                         case 1: IncludeAppLinks = true; break;
@@ -55,7 +55,7 @@ namespace RalreLia.Wpf.Project.Links
                     }
                     break;
 
-                case ModuleType.Device:
+                case ModuleType.Devices:
                     switch(TabNumber)
                     {
                         case 1: IncludeUserLinks = true; IncludeAffinity = true; break;
@@ -65,7 +65,7 @@ namespace RalreLia.Wpf.Project.Links
                     }
                     break;
 
-                case ModuleType.Mailbox:
+                case ModuleType.Mailboxes:
                     switch(TabNumber)
                     {
                         case 1: IncludeUserLinks = true; break;
@@ -75,7 +75,7 @@ namespace RalreLia.Wpf.Project.Links
                     }
                     break;
 
-                case ModuleType.Bespoke:
+                case ModuleType.BespokeModule:
                     switch(TabNumber)
                     {
                         case 1: IncludeUserLinks = true; break;

@@ -40,30 +40,30 @@ namespace RalreLia.Wpf.Project.Messages
             {
                 case ModuleType.Dashboard:
                     return Dashboard;
-                case ModuleType.Application:
+                case ModuleType.Applications:
                     return Applications;
-                case ModuleType.User:
+                case ModuleType.UserMigrations:
                     return UserMigrations;
-                case ModuleType.Device:
+                case ModuleType.Devices:
                     return Devices;
-                case ModuleType.Mailbox:
+                case ModuleType.Mailboxes:
                     return Mailboxes;
-                case ModuleType.Bespoke:
+                case ModuleType.BespokeModule:
                     return Bespoke;
-                case ModuleType.DeploymentUnit:
+                case ModuleType.DeploymentUnits:
                     return DeploymentUnits;
-                case ModuleType.Defect:
+                case ModuleType.Defects:
                     return Defects;
                 // Admin maps to a View key rather than a Page key.
-                case ModuleType.Admin:
+                case ModuleType.RalreLia:
                     return Administration;
-                case ModuleType.Contact:
+                case ModuleType.Contacts:
                     return Contacts;
                 case ModuleType.ImportData:
                     return ImportData;
                 case ModuleType.EmailQueue:
                     return EmailQueue;
-                case ModuleType.TaskManager:
+                case ModuleType.Tasks:
                     return TaskManager;
                 default:
                     return "";

@@ -2,10 +2,8 @@ using RalreLia.Shared.Project;
 using RalreLia.Shared.Project.Common;
 using RalreLia.Shared.Project.Reporting;
 
-namespace RalreLia.Wpf.Project.Messages
-{
-    public class SharedMessages
-    {
+namespace RalreLia.Wpf.Project.Messages.SharedMessages;
+
         public class LoginEvent
         {
             public bool ProjectId { get; set; }
@@ -66,5 +64,3 @@ namespace RalreLia.Wpf.Project.Messages
 
             public DataMiningReport DeletedDmr { get; }
         }
-    }
-}

@@ -70,7 +70,7 @@ namespace RalreLia.Wpf.View.Contacts
             // Each build gets a fresh name scope on DetailsGrid for the controls created by
             // FormBuilderHelper.
             NameScope.SetNameScope(DetailsGrid, new NameScope());
-            FormBuilderHelper formBuilderHelper = new FormBuilderHelper(this, DetailsGrid, defaultControlWidth: 12);
+            FormBuilderHelper formBuilderHelper = new FormBuilderHelper(this, DetailsGrid, (int)RalreLia.Shared.Enum.ModuleType.Contacts, false);
             // Each row is 12 units wide. With widths 6, 4 and 4, the first two share row 0 and
             // leave 2 units, so the third starts a new row at column 0.
             const int maxRowWidth = 12;

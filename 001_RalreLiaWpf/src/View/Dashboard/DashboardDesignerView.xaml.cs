@@ -24,6 +24,7 @@ namespace RalreLia.Wpf.View.Dashboard
         public DashboardDesignerView()
         {
             InitializeComponent();
+            DataContext = Ioc.Default.GetService<DashboardDesignerViewModel>();
             // The messenger holds this view weakly, so it is never unregistered here.
             WeakReferenceMessenger.Default.Register<DashboardDesignerView, DashboardMessages.SelectWidget>(this, (r,m) => r.OnSelectWidgetIdChanged(m));
         }

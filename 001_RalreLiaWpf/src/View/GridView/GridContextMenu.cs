@@ -167,51 +167,51 @@ public partial class GridContextMenu : RadContextMenu
         }
 
         // In the task manager module this menu never shows, whatever the module settings say.
-        if (ModuleTypeId == (int)ModuleType.TaskManager)
+        if (ModuleTypeId == (int)ModuleType.Tasks)
         {
             DefectsAndTaskMenuItem.Visibility = Visibility.Collapsed;
         }
 
-        AddDefectToParentMenuItem.Visibility = ModuleTypeId == (int)ModuleType.Defect ? Visibility.Visible : Visibility.Collapsed;
+        AddDefectToParentMenuItem.Visibility = ModuleTypeId == (int)ModuleType.Defects ? Visibility.Visible : Visibility.Collapsed;
 
         // Links are offered only in the core five modules and only with the "Link-Create" role.
         // Each target shows when its module is visible.
         if (ModuleTypeHelper.IsCoreFiveModule(ModuleTypeId) && user.IsInRole("Link-Create"))
         {
             LinksMenuItem.Visibility = Visibility.Visible;
-            AddLinksToAppsBtn.Visibility = projectConfig.Core[(int)ModuleType.Application].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-            AddLinksToUsersBtn.Visibility = projectConfig.Core[(int)ModuleType.User].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-            AddLinksToDevicesBtn.Visibility = projectConfig.Core[(int)ModuleType.Device].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-            AddLinksToMailBtn.Visibility = projectConfig.Core[(int)ModuleType.Mail].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-            AddLinksToBespokeBtn.Visibility = projectConfig.Core[(int)ModuleType.Bespoke].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+            AddLinksToAppsBtn.Visibility = projectConfig.Core[(int)ModuleType.Applications].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+            AddLinksToUsersBtn.Visibility = projectConfig.Core[(int)ModuleType.UserMigrations].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+            AddLinksToDevicesBtn.Visibility = projectConfig.Core[(int)ModuleType.Devices].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+            AddLinksToMailBtn.Visibility = projectConfig.Core[(int)ModuleType.Mailboxes].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+            AddLinksToBespokeBtn.Visibility = projectConfig.Core[(int)ModuleType.BespokeModule].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
 
-            RemoveLinksToAppsBtn.Visibility = projectConfig.Core[(int)ModuleType.Application].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-            RemoveLinksToUsersBtn.Visibility = projectConfig.Core[(int)ModuleType.User].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-            RemoveLinksToDevicesBtn.Visibility = projectConfig.Core[(int)ModuleType.Device].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-            RemoveLinksToMailBtn.Visibility = projectConfig.Core[(int)ModuleType.Mail].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-            RemoveLinksToBespokeBtn.Visibility = projectConfig.Core[(int)ModuleType.Bespoke].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+            RemoveLinksToAppsBtn.Visibility = projectConfig.Core[(int)ModuleType.Applications].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+            RemoveLinksToUsersBtn.Visibility = projectConfig.Core[(int)ModuleType.UserMigrations].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+            RemoveLinksToDevicesBtn.Visibility = projectConfig.Core[(int)ModuleType.Devices].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+            RemoveLinksToMailBtn.Visibility = projectConfig.Core[(int)ModuleType.Mailboxes].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+            RemoveLinksToBespokeBtn.Visibility = projectConfig.Core[(int)ModuleType.BespokeModule].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
 
             // A module cannot link to itself, so its own target is hidden in both the add and the
             // remove list.
             switch (ModuleType)
             {
-                case ModuleType.Application:
+                case ModuleType.Applications:
                     AddLinksToAppsBtn.Visibility = Visibility.Collapsed;
                     RemoveLinksToAppsBtn.Visibility = Visibility.Collapsed;
                     break;
-                case ModuleType.User:
+                case ModuleType.UserMigrations:
                     AddLinksToUsersBtn.Visibility = Visibility.Collapsed;
                     RemoveLinksToUsersBtn.Visibility = Visibility.Collapsed;
                     break;
-                case ModuleType.Device:
+                case ModuleType.Devices:
                     AddLinksToDevicesBtn.Visibility = Visibility.Collapsed;
                     RemoveLinksToDevicesBtn.Visibility = Visibility.Collapsed;
                     break;
-                case ModuleType.Mail:
+                case ModuleType.Mailboxes:
                     AddLinksToMailBtn.Visibility = Visibility.Collapsed;
                     RemoveLinksToMailBtn.Visibility = Visibility.Collapsed;
                     break;
-                case ModuleType.Bespoke:
+                case ModuleType.BespokeModule:
                     AddLinksToBespokeBtn.Visibility = Visibility.Collapsed;
                     RemoveLinksToBespokeBtn.Visibility = Visibility.Collapsed;
                     break;
@@ -229,14 +229,14 @@ public partial class GridContextMenu : RadContextMenu
 
         switch ((ModuleType)ModuleTypeId)
         {
-            case ModuleType.Application:
+            case ModuleType.Applications:
                 AppRationalisationMenuItem.Visibility = Visibility.Visible;
                 ModuleActionSeparator.Visibility = Visibility.Visible;
                 break;
 
             // Collapsing deployment units and blueprints here also stops InitialiseMenu from
             // building them for defects.
-            case ModuleType.Defect:
+            case ModuleType.Defects:
                 BlueprintsMenuItem.Visibility = Visibility.Collapsed;
                 DeploymentUnitsMenuItem.Visibility = Visibility.Collapsed;
                 DefectsAndTaskSeparator.Visibility = Visibility.Collapsed;
@@ -245,7 +245,7 @@ public partial class GridContextMenu : RadContextMenu
                 RemoveMultipleDefectsMenuItem.Visibility = Visibility.Visible;
                 break;
 
-            case ModuleType.TaskManager:
+            case ModuleType.Tasks:
                 TaskManagerTagsMenuItem.Visibility = Visibility.Visible;
                 DefectsAndTaskSeparator.Visibility = Visibility.Collapsed;
                 AddNewTaskMenuItem.Visibility = Visibility.Collapsed;

@@ -95,9 +95,9 @@ public partial class GridViewRibbonReports : RadRibbonGroup
             view.LaunchBlueprintReportCommand.Visibility = Visibility.Collapsed;
         }
 
-        // ACE is the one action that is both shown and hidden here, and only for the broadband
-        // rationalisation module.
-        view.AceButton.Visibility = moduleId == (int) RAModuleType.BroadbandRationalisation ? Visibility.Visible : Visibility.Collapsed;
+        // ACE is the one action that is both shown and hidden here, and only for the applications
+        // module.
+        view.AceButton.Visibility = moduleId == (int) ModuleType.Applications ? Visibility.Visible : Visibility.Collapsed;
     }
 
     public GridViewRibbonReports()

@@ -91,10 +91,10 @@ public partial class GridViewRibbonReportsSimple : RadRibbonGroup
             view.BlueprintReportButton.Visibility = Visibility.Collapsed;
         }
 
-        // Both ACE items follow the same rule and appear only for the broadband rationalisation
+        // Both ACE items follow the same rule and appear only for the applications
         // module.
-        view.AceRationalisationButton.Visibility = moduleId == (int) RAModuleType.BroadbandRationalisation ? Visibility.Visible : Visibility.Collapsed;
-        view.AceNormalisationButton.Visibility = moduleId == (int) RAModuleType.BroadbandRationalisation ? Visibility.Visible : Visibility.Collapsed;
+        view.AceRationalisationButton.Visibility = moduleId == (int) ModuleType.Applications ? Visibility.Visible : Visibility.Collapsed;
+        view.AceNormalisationButton.Visibility = moduleId == (int) ModuleType.Applications ? Visibility.Visible : Visibility.Collapsed;
     }
 
     public GridViewRibbonReportsSimple()

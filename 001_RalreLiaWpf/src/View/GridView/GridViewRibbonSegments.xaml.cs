@@ -42,11 +42,11 @@ namespace RalreLia.Wpf.View.GridView
             // Id and Name search items.
             switch ((ModuleType)moduleTypeId)
             {
-                case ModuleType.Mobile:
+                case ModuleType.Applications:
                     gridViewRibbonSegments.SearchDatabaseById.Header = "By App Id";
                     gridViewRibbonSegments.SearchDatabaseByName.Header = "By Custom Id";
                     break;
-                case ModuleType.Person:
+                case ModuleType.UserMigrations:
                     gridViewRibbonSegments.SearchDatabaseById.Header = "By Migration Id";
                     gridViewRibbonSegments.SearchDatabaseByName.Header = "By Sam Account";
                     gridViewRibbonSegments.SearchDatabaseByName2.Header = "By UPN / Email";
@@ -54,27 +54,27 @@ namespace RalreLia.Wpf.View.GridView
                     gridViewRibbonSegments.SearchDatabaseByName3.Header = "Employee ID";
                     gridViewRibbonSegments.SearchDatabaseByName3.Visibility = Visibility.Visible;
                     break;
-                case ModuleType.Device:
+                case ModuleType.Devices:
                     gridViewRibbonSegments.SearchDatabaseById.Header = "By Device Id";
                     gridViewRibbonSegments.SearchDatabaseByName.Header = "By Hostname";
                     gridViewRibbonSegments.SearchDatabaseByName2.Header = "By Email";
                     gridViewRibbonSegments.SearchDatabaseByName2.Visibility = Visibility.Visible;
                     break;
-                case ModuleType.Email:
+                case ModuleType.Mailboxes:
                     gridViewRibbonSegments.SearchDatabaseById.Header = "By Mail Id";
                     gridViewRibbonSegments.SearchDatabaseByName.Header = "By Mailbox Name";
                     break;
-                case ModuleType.Application:
+                case ModuleType.BespokeModule:
                     gridViewRibbonSegments.SearchDatabaseById.Header = "By Bespoke Id";
                     gridViewRibbonSegments.SearchDatabaseByName.Header = "By Bespoke Name";
                     break;
-                case ModuleType.Delivery:
+                case ModuleType.DeploymentUnits:
                     gridViewRibbonSegments.SearchDatabaseById.Header = "By DeployUnit Id";
                     gridViewRibbonSegments.SearchDatabaseByName.Header = "By Deployment Unit Name";
                     break;
                 // In the Defect module the defect action and the name search are hidden; only the
                 // id search remains.
-                case ModuleType.Defect:
+                case ModuleType.Defects:
                     gridViewRibbonSegments.SearchDatabaseById.Header = "By Defect Id";
                     gridViewRibbonSegments.SearchDatabaseByName.Visibility = Visibility.Collapsed;
                     gridViewRibbonSegments.DefectsAndTasks.Visibility = Visibility.Collapsed;
@@ -88,7 +88,7 @@ namespace RalreLia.Wpf.View.GridView
             // Runs for every id, including ones the switch sends to default.
             gridViewRibbonSegments.LinkTags.Visibility = ModuleTypeHelper.IsCoreFiveModule(moduleTypeId) ? Visibility.Visible : Visibility.Collapsed;
 
-            if (moduleTypeId == (int)ModuleType.Defect)
+            if (moduleTypeId == (int)ModuleType.Defects)
             {
                 gridViewRibbonSegments.BlueprintMenuItem.Visibility = Visibility.Collapsed;
             }

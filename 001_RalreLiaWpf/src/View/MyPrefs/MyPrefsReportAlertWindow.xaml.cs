@@ -1,7 +1,11 @@
+using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using CommunityToolkit.Mvvm.DependencyInjection;
+using RalreLia.Shared.Enum;
 using RalreLia.Shared.Project.Registry;
+using RalreLia.Shared.Project.Reporting;
 using RalreLia.Shared.Settings;
 using RalreLia.Wpf.ViewModel;
 
@@ -16,6 +20,10 @@ public partial class MyPrefsReportAlertWindow : INotifyPropertyChanged
 
     private readonly ProjectSettings _projectSettings = ((MainViewModel)Ioc.Default.GetService<MainViewModel>()).ProjectConfig;
 
+    public List<DataMiningReport> Reports => _projectSettings.DataminingReports;
+
+    public Array Intervals => Enum.GetValues(typeof(ScheduleInterval));
+
     public MyPrefsReportAlertWindow()
     {
         InitializeComponent();
@@ -27,6 +35,7 @@ public partial class MyPrefsReportAlertWindow : INotifyPropertyChanged
     public void Init()
     {
         PrefsReport = new();
+        OnPropertyChanged(nameof(PrefsReport));
     }
 
     /// <summary>
@@ -35,6 +44,19 @@ public partial class MyPrefsReportAlertWindow : INotifyPropertyChanged
     public void Init(MyPrefsReports alert)
     {
         PrefsReport = alert;
+        OnPropertyChanged(nameof(PrefsReport));
+    }
+
+    private void Save_OnButtonClick(object sender, EventArgs e)
+    {
+        DialogResult = true;
+        Close();
+    }
+
+    private void Close_OnButtonClick(object sender, EventArgs e)
+    {
+        DialogResult = false;
+        Close();
     }
 
     #region Notify

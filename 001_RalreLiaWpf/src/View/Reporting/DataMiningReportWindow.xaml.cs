@@ -86,7 +86,7 @@ public partial class DataMiningReportWindow
     /// <param name="ids"></param>
     /// <param name="openInViewMode">when true hides the ribbon buttons used for creating reports </param>
     /// <param name="showChildCategory"></param>
-    public DataMiningReportWindow(RalreLia.Shared.Enum.ModuleType module, List<int> ids, bool openInViewMode, bool showChildCategory = false) : this(openInViewMode, showChildCategory)
+    public DataMiningReportWindow(RalreLia.Shared.Enum.ModuleType module, List<int> ids = null, bool openInViewMode = false, bool showChildCategory = false) : this(openInViewMode, showChildCategory)
     {
         _dataContext.Init(module, ids);
     }
@@ -260,7 +260,7 @@ public partial class DataMiningReportWindow
                         CtxMailboxes.Visibility = Visibility.Visible;
                         CtxMailboxes.InitialiseMenu(PrimaryGrid);
                         break;
-                    case ModuleType.BespokeModules:
+                    case ModuleType.BespokeModule:
                         CtxBespokeModule.Visibility = Visibility.Visible;
                         CtxBespokeModule.InitialiseMenu(PrimaryGrid);
                         break;
@@ -306,7 +306,7 @@ public partial class DataMiningReportWindow
             case ModuleType.Mailboxes :
                 FilterDbByMailboxes.Visibility = Visibility.Visible;
                 break;
-            case ModuleType.BespokeModules :
+            case ModuleType.BespokeModule :
                 FilterDbByBespokeModule.Visibility = Visibility.Visible;
                 break;
             case ModuleType.DeploymentUnits :
@@ -795,7 +795,7 @@ public partial class DataMiningReportWindow
                 foregroundColor = new SolidColorBrush(Ioc.Default.GetService<UIStyleSettingsViewModel>().ErrorForegroundColor.Color);
                 backgroundColor = new SolidColorBrush(Ioc.Default.GetService<UIStyleSettingsViewModel>().ErrorBackgroundColor.Color);
                 break;
-            case MsMessageStatus.Fatal:
+            case MsMessageStatus.Exception:
                 foregroundColor = new SolidColorBrush(Ioc.Default.GetService<UIStyleSettingsViewModel>().ErrorForegroundColor.Color);
                 backgroundColor = new SolidColorBrush(Ioc.Default.GetService<UIStyleSettingsViewModel>().ErrorBackgroundColor.Color);
                 break;

@@ -186,10 +186,9 @@ public partial class DetailsTabView : UserControl
 					.OrderBy(cfg => cfg.DisplayOrder)
 					.ToList();
 
-		// Evaluation modules never show the deployment unit buttons, and nothing in this view
-		// makes them visible again.
-		if (moduleConfig.ModuleType is ModuleType.CustomerEvals
-		    or ModuleType.ContractorEvals or ModuleType.ConnectionEvals) {
+		// Deployment units and defects never show the deployment unit buttons, and nothing in
+		// this view makes them visible again.
+		if (moduleConfig.ModuleType is ModuleType.DeploymentUnits or ModuleType.Defects) {
 			AddDeploymentUnitButton.Visibility = Visibility.Collapsed;
 			RemoveDeploymentUnitButton.Visibility = Visibility.Collapsed;
 		}
@@ -297,8 +296,8 @@ public partial class DetailsTabView : UserControl
 			addBlueprintMenuTemplate.VisualTree = UIHelper.GetBlueprintMenuTemplate(_moduleId);
 		
 		// The rationalisation button starts Collapsed in the XAML and is only ever shown for the
-		// Decisions module.
-		if (_moduleId == (int)ModuleType.Decisions)
+		// Applications module.
+		if (_moduleId == (int)ModuleType.Applications)
 			AppRationalisationButton.Visibility = Visibility.Visible;
 
 		_viewInitalised = true;
@@ -317,7 +316,7 @@ public partial class DetailsTabView : UserControl
 	{
 		try {
 			UserPrefsStore userPrefsStore = UserPrefsFactory.GetUserPrefs();
-			UserModulePreferences userModulePreferences =
+			UserGeneralPrefs userModulePreferences =
 				userPrefsStore.GetPreferences(Session.ProjectId, _moduleId);
 
 			NotesSideBar.IsExpanded = userModulePreferences.ExpandNotesPanel;
@@ -335,7 +334,7 @@ public partial class DetailsTabView : UserControl
 	{
 		UserPrefsStore userPrefsStore = UserPrefsFactory.GetUserPrefs();
 
-		UserModulePreferences userModulePreferences =
+		UserGeneralPrefs userModulePreferences =
 			userPrefsStore.GetPreferences(Session.ProjectId, _moduleId);
 
 		userModulePreferences.ExpandNotesPanel = NotesSideBar.IsExpanded;

@@ -326,23 +326,23 @@ public partial class LinksTabView : UserControl
         // when its settings make it visible.
         switch (m.Module)
         {
-            case ModuleType.Application:
+            case ModuleType.Applications:
                 ApplicationLinkBtn.Visibility = Visibility.Collapsed;
                 ApplicationLinkBtnSml.Visibility = Visibility.Collapsed;
                 break;
-            case ModuleType.UserMigration:
+            case ModuleType.UserMigrations:
                 UserMigrationLinkBtn.Visibility = Visibility.Collapsed;
                 UserMigrationLinkBtnSml.Visibility = Visibility.Collapsed;
                 break;
-            case ModuleType.Device:
+            case ModuleType.Devices:
                 DeviceLinkBtn.Visibility = Visibility.Collapsed;
                 DeviceLinkBtnSml.Visibility = Visibility.Collapsed;
                 break;
-            case ModuleType.Mailbox:
+            case ModuleType.Mailboxes:
                 MailboxLinkBtn.Visibility = Visibility.Collapsed;
                 MailboxLinkBtnSml.Visibility = Visibility.Collapsed;
                 break;
-            case ModuleType.Bespoke:
+            case ModuleType.BespokeModule:
                 BespokeLinkBtn.Visibility = Visibility.Collapsed;
                 BespokeLinkBtnSml.Visibility = Visibility.Collapsed;
                 break;

@@ -71,7 +71,7 @@ namespace RalreLia.Wpf.View.Windows
                 this.CloneItemOptions.Add(new CloneItemOption("Links (User-App-Device etc)", "Details_Links", true));
             }
 
-            if (moduleType == ModuleType.Defect)
+            if (moduleType == ModuleType.Defects)
             {
                 this.CloneItemOptions.Add(new CloneItemOption("Parent Items (Users, Apps, Devices etc)", "Defect_Parent", true));
             }

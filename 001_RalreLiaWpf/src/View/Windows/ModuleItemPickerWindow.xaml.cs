@@ -42,7 +42,7 @@ namespace RalreLia.Wpf.View.Windows
         public GridViewExtensions GridViewExtensions { get; set; }
         public IModuleBase? SelectedItem { get; set; }
         public List<IModuleBase>? SelectedItems { get; set; }
-        public ModuleType FollowUpLinkModule = ModuleType.None;
+        public ModuleType FollowUpLinkModule = ModuleType.Invalid;
         public ModuleType Module;
         public ModuleItemPickerWindow(ModuleType moduleType, string header, string infoText, string selectLabel, string newItemLabel, bool showNewItemBtn, bool selectMany, GridViewExtensions? gridViewExtensions = null)
         {
@@ -168,7 +168,7 @@ namespace RalreLia.Wpf.View.Windows
 
             // check for APP status
             GridViewExtensions ??= new GridViewExtensions();
-            if (GridViewExtensions.AppPendingQueue.IsIncludePendingStatus)
+            if (GridViewExtensions.AppPendingQueue.ShowPending)
             {
                 var col7 = new GridViewDataColumn();
                 col7.Header = "Status";
@@ -291,7 +291,7 @@ namespace RalreLia.Wpf.View.Windows
                     newId = await Ioc.Default.GetService<MailboxGridViewModel>().CreateInstance(_newItemWindow);
                     SelectedItem = await Ioc.Default.GetService<MailboxGridViewModel>().GetInstanceBase<MailboxDetails>(newId);
                     break;
-                case ModuleType.Bespoke:
+                case ModuleType.BespokeModule:
                     newId = await Ioc.Default.GetService<BespokeGridViewModel>().CreateInstance(_newItemWindow);
                     SelectedItem = await Ioc.Default.GetService<BespokeGridViewModel>().GetInstanceBase<BespokeMigrationDetails>(newId);
                     break;
@@ -328,7 +328,7 @@ namespace RalreLia.Wpf.View.Windows
             AddLinksToUsersBtn.Visibility = projectConfig.Core[(int)ModuleType.UserMigrations].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
             AddLinksToDevicesBtn.Visibility = projectConfig.Core[(int)ModuleType.Devices].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
             AddLinksToMailBtn.Visibility = projectConfig.Core[(int)ModuleType.Mailboxes].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-            AddLinksToBespokeBtn.Visibility = projectConfig.Core[(int)ModuleType.Bespoke].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+            AddLinksToBespokeBtn.Visibility = projectConfig.Core[(int)ModuleType.BespokeModule].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
             // not doing all modules at this time...
             switch (hideModule1)
             {
@@ -344,7 +344,7 @@ namespace RalreLia.Wpf.View.Windows
                 case ModuleType.Mailboxes:
                     AddLinksToMailBtn.Visibility = Visibility.Collapsed;
                     break;
-                case ModuleType.Bespoke:
+                case ModuleType.BespokeModule:
                     AddLinksToBespokeBtn.Visibility = Visibility.Collapsed;
                     break;
             }
@@ -362,7 +362,7 @@ namespace RalreLia.Wpf.View.Windows
                 case ModuleType.Mailboxes:
                     AddLinksToMailBtn.Visibility = Visibility.Collapsed;
                     break;
-                case ModuleType.Bespoke:
+                case ModuleType.BespokeModule:
                     AddLinksToBespokeBtn.Visibility = Visibility.Collapsed;
                     break;
             }
@@ -372,7 +372,7 @@ namespace RalreLia.Wpf.View.Windows
         {
             // The main Link click always means no follow-up module, overriding any value set
             // earlier.
-            FollowUpLinkModule = ModuleType.None;
+            FollowUpLinkModule = ModuleType.Invalid;
             CloseOk();
         }
         private void LinkButton_OnClick(object sender, RadRoutedEventArgs e)
@@ -525,7 +525,7 @@ namespace RalreLia.Wpf.View.Windows
                     };
                     PrimaryGrid.ItemsSource = mailList;
                     break;
-                case ModuleType.Bespoke:
+                case ModuleType.BespokeModule:
                     var bespokeList = filter switch
                     {
                         FilterType.All => await api.Bespoke.Filters.AllAsync(GridViewExtensions),

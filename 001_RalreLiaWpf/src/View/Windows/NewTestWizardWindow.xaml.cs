@@ -113,7 +113,7 @@ public partial class NewTestWizardWindow : ProjectWindowBase
 
     private async Task GetListOfTestTypesTask()
     {
-        Dictionary<int, string> testtypes = await _api.ServiceLocator.Base(_moduleType).TestSignOffs.GetListOfTestTypesAsync();
+        Dictionary<int, string> testtypes = await _api.ServiceLocator.Base(_moduleType).TestSignOffs.GetListOfTestTypesAsync(true);
         // With no test types there is nothing to create, so the window closes before any scaffold
         // is requested.
         if (!testtypes.Any())
@@ -156,7 +156,7 @@ public partial class NewTestWizardWindow : ProjectWindowBase
 
     private async Task GetExistingTestScaffoldTask(int testResultId)
     {
-        _newTestScaffold = await _api.ServiceLocator.Base(_moduleType).TestSignOffs.GetExistingTestScaffoldAsync(testResultId, removeRelayCode: true);
+        _newTestScaffold = await _api.ServiceLocator.Base(_moduleType).TestSignOffs.GetExistingTestScaffoldAsync(testResultId, true);
         base.DataContext = _newTestScaffold;
         ControlVisibility();
         // Selections are restored after the DataContext is set, so the bound lists already hold
@@ -221,7 +221,7 @@ public partial class NewTestWizardWindow : ProjectWindowBase
 
     private async Task SearchContactsTask(string searchText)
     {
-        List<ContactSearchViewDto> contacts = await _api.Contacts.Crud.SearchAsync(searchText);
+        List<ContactSearchViewDto> contacts = await _api.Contacts.Crud.SearchAsync(searchText, true);
         // The dropdown is cleared and closed first, so an empty result leaves no stale matches
         // showing.
         ContactSearchDropdown.ItemsSource = null;

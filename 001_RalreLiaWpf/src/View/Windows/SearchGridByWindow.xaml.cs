@@ -75,11 +75,11 @@ public partial class SearchGridByWindow : ProjectWindowBase
       SearchByMode = SearchByMode.Basic;
       if (CommonToOption.IsChecked.GetValueOrDefault())
       {
-         SearchByMode = SearchByMode.CommonTo;
+         SearchByMode = SearchByMode.Common;
       }
       if(ExcludeFromOption.IsChecked.GetValueOrDefault())
       {
-         SearchByMode = SearchByMode.ExcludeFrom;
+         SearchByMode = SearchByMode.Exclude;
       }
       if (AddToOption.IsChecked.GetValueOrDefault())
       {

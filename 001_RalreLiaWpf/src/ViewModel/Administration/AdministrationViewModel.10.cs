@@ -396,7 +396,7 @@ public partial class AdministrationViewModel : ObservableObject, IAlertUI
 
         // Custom form fields are appended in tab order: Discovery, CustomTab1, CustomTab2, then
         // Connectors.
-        SurveyFieldSelector.CustomFormFields.AddRange(ParseCustomForm(modSettings, PrimaryModuleTabs.Discovery, CustomFromBaseTypes.Base));
+        SurveyFieldSelector.CustomFormFields.AddRange(ParseCustomForm(modSettings, PrimaryModuleTabs.Discovery, CustomFromBaseTypes.Discovery));
         SurveyFieldSelector.CustomFormFields.AddRange(ParseCustomForm(modSettings, PrimaryModuleTabs.CustomTab1, CustomFromBaseTypes.CustomTab1));
         SurveyFieldSelector.CustomFormFields.AddRange(ParseCustomForm(modSettings, PrimaryModuleTabs.CustomTab2, CustomFromBaseTypes.CustomTab2));
         SurveyFieldSelector.CustomFormFields.AddRange(ParseCustomForm(modSettings, AdditionalTabs.Connectors, CustomFromBaseTypes.Connectors));

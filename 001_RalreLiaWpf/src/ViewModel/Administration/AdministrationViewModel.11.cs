@@ -498,8 +498,8 @@ namespace RalreLia.Wpf.ViewModel.Administration
             // Order here sets the order in the selector: Discovery, Custom 1, Custom 2, then
             // Connectors, each under its own header.
             TestTypeFieldSelector.CustomFormFields.AddRange(ParseCustomForm(moduleSetting, PrimaryModuleTabs.Discovery, CustomFromBaseTypes.Discovery));
-            TestTypeFieldSelector.CustomFormFields.AddRange(ParseCustomForm(moduleSetting, PrimaryModuleTabs.CustomTab1, CustomFromBaseTypes.Custom1));
-            TestTypeFieldSelector.CustomFormFields.AddRange(ParseCustomForm(moduleSetting, PrimaryModuleTabs.CustomTab2, CustomFromBaseTypes.Custom2));
+            TestTypeFieldSelector.CustomFormFields.AddRange(ParseCustomForm(moduleSetting, PrimaryModuleTabs.CustomTab1, CustomFromBaseTypes.CustomTab1));
+            TestTypeFieldSelector.CustomFormFields.AddRange(ParseCustomForm(moduleSetting, PrimaryModuleTabs.CustomTab2, CustomFromBaseTypes.CustomTab2));
             TestTypeFieldSelector.CustomFormFields.AddRange(ParseCustomForm(moduleSetting, AdditionalTabs.Connectors, CustomFromBaseTypes.Connectors));
 
             #endregion

@@ -53,10 +53,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Markup;
 using static RalreLia.Wpf.Assets.Controls.RegistryTreeView;
-using static RalreLia.Wpf.Assets.Controls.ScheduleTreeView;
-using static RalreLia.Wpf.State.Actions;
-using RalreLia.Wpf.View.Window.Audit;
-using RalreLia.Wpf.View.Window.Debug;
 
 namespace RalreLia.Wpf.ViewModel.Administration
 {
@@ -73,7 +69,7 @@ namespace RalreLia.Wpf.ViewModel.Administration
             List<AdmUserAccount>? accounts = await _api.Project.Accounts.GetAccountsFromOtherProjectsAsync();
 
             var selectWindow = new Assets.Controls.ItemSelectorWindow();
-            selectWindow.SetupDialog("Select Project Members", "Select Users from other Projects to add to this one", accounts, nameof(AdmUserAccount.DisplayName), true);
+            selectWindow.SetupDialog("Select Project Members", "Select Users from other Projects to add to this one", accounts, nameof(AdmUserAccount.DisplayName), true, "Add Users", true);
             if (selectWindow.ShowDialog() == true)
             {
                 // Distinct removes repeated user names so that each account is sent only once.

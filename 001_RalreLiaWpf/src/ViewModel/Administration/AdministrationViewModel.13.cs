@@ -12,6 +12,7 @@ using RalreLia.Shared.Project;
 using RalreLia.Shared.Project.Account;
 using RalreLia.Shared.Project.Registry;
 using RalreLia.Wpf.Assets.Controls;
+using static RalreLia.Wpf.Assets.Controls.RegistryTreeView;
 using RalreLia.Wpf.Assets.Helper;
 using RalreLia.Wpf.Extensions;
 using RalreLia.Wpf.Interfaces;
@@ -292,11 +293,11 @@ public partial class AdministrationViewModel
         // to that module's own service.
         if (script.ModuleId == 0)
         {
-            results = await _api.Actions.ExecuteScriptAsync(script.ScriptId, additional1: "", additional2: "", log: true);
+            results = await _api.Actions.ExecuteScriptAsync(script.ScriptId, userInput: "", callerInput: "", wait: true, ids: new List<int>());
         }
         else
         {
-            results = await _api.ServiceLocator.Base(script.ModuleId).Actions.ExecuteScriptAsync(script.ScriptId, additional1: "", additional2: "", log: true);
+            results = await _api.ServiceLocator.Base(script.ModuleId).Actions.ExecuteScriptAsync(script.ScriptId, userInput: "", callerInput: "", wait: true, ids: new List<int>());
         }
 
         foreach (var message in results)
@@ -401,7 +402,7 @@ public partial class AdministrationViewModel
             // Test sign-off emails resolve their keyword under the TestSignOff route, e.g.
             // "[<TestSignOff route>-Url-Email-42]" for email 42, while the module service is still
             // taken from the email's own module.
-            moduleItems = ModuleType.TestSignOff.GetModuleRouteName();
+            moduleItems = ModuleType.TestSignOffs.GetModuleRouteName();
             urlKeyword = $"[{moduleItems}-Url-Email-{email.EmailId}]";
         }
 

@@ -321,34 +321,34 @@ public partial class AdministrationViewModel : ObservableObject, IAlertUI {
                 // them.
                 switch (flag)
                 {
-                    case BlueprintFolderFlags.None:
-                        updateFlag = BlueprintFolderFlags.None;
+                    case BlueprintFolderFlags.NotSet:
+                        updateFlag = BlueprintFolderFlags.NotSet;
                         break;
-                    case BlueprintFolderFlags.Top50InProject:
-                    case BlueprintFolderFlags.FirstTreeFolderForCard:
-                        updateFlag = SetOneFlagInGroup(updateFlag, flag, BlueprintFolderFlags.Top50InProject, BlueprintFolderFlags.FirstTreeFolderForCard);
+                    case BlueprintFolderFlags.UniqueAppsFolderBlock:
+                    case BlueprintFolderFlags.UniqueAppsFolderMove:
+                        updateFlag = SetOneFlagInGroup(updateFlag, flag, BlueprintFolderFlags.UniqueAppsFolderBlock, BlueprintFolderFlags.UniqueAppsFolderMove);
                         break;
-                    case BlueprintFolderFlags.Top50InFacility:
-                    case BlueprintFolderFlags.LastTreeFolderForCard:
-                        updateFlag = SetOneFlagInGroup(updateFlag, flag, BlueprintFolderFlags.Top50InFacility, BlueprintFolderFlags.LastTreeFolderForCard);
+                    case BlueprintFolderFlags.UniqueUsersFolderBlock:
+                    case BlueprintFolderFlags.UniqueUsersFolderMove:
+                        updateFlag = SetOneFlagInGroup(updateFlag, flag, BlueprintFolderFlags.UniqueUsersFolderBlock, BlueprintFolderFlags.UniqueUsersFolderMove);
                         break;
-                    case BlueprintFolderFlags.SecondLevelInProject:
-                    case BlueprintFolderFlags.SecondLastTreeFolderForCard:
-                        updateFlag = SetOneFlagInGroup(updateFlag, flag, BlueprintFolderFlags.SecondLevelInProject, BlueprintFolderFlags.SecondLastTreeFolderForCard);
+                    case BlueprintFolderFlags.UniqueDevicesFolderBlock:
+                    case BlueprintFolderFlags.UniqueDevicesFolderMove:
+                        updateFlag = SetOneFlagInGroup(updateFlag, flag, BlueprintFolderFlags.UniqueDevicesFolderBlock, BlueprintFolderFlags.UniqueDevicesFolderMove);
                         break;
-                    case BlueprintFolderFlags.ThirdLevelInProject:
-                    case BlueprintFolderFlags.ThirdLastTreeFolderForCard:
-                        updateFlag = SetOneFlagInGroup(updateFlag, flag, BlueprintFolderFlags.ThirdLevelInProject, BlueprintFolderFlags.ThirdLastTreeFolderForCard);
+                    case BlueprintFolderFlags.UniqueMailFolderBlock:
+                    case BlueprintFolderFlags.UniqueMailFolderMove:
+                        updateFlag = SetOneFlagInGroup(updateFlag, flag, BlueprintFolderFlags.UniqueMailFolderBlock, BlueprintFolderFlags.UniqueMailFolderMove);
                         break;
-                    case BlueprintFolderFlags.UnassignInDeviced:
-                    case BlueprintFolderFlags.AssignUnassignInProjectFolders:
-                        updateFlag = SetOneFlagInGroup(updateFlag, flag, BlueprintFolderFlags.UnassignInDeviced, BlueprintFolderFlags.AssignUnassignInProjectFolders);
+                    case BlueprintFolderFlags.UniqueBespokeFolderBlock:
+                    case BlueprintFolderFlags.UniqueBespokeFolderMove:
+                        updateFlag = SetOneFlagInGroup(updateFlag, flag, BlueprintFolderFlags.UniqueBespokeFolderBlock, BlueprintFolderFlags.UniqueBespokeFolderMove);
                         break;
                     default:
                         // XOR only switches the flag on because this branch runs when the flag is
                         // off; if the check were removed, setting a flag that is already on would
                         // switch it off instead.
-                        if ((updateFlag & flag) == BlueprintFolderFlags.None)
+                        if ((updateFlag & flag) == BlueprintFolderFlags.NotSet)
                         {
                             //Turn on Flag
                             updateFlag = updateFlag ^ flag;

@@ -605,7 +605,7 @@ namespace RalreLia.Wpf.ViewModel.Administration
         private async Task SetCommentProjectResourceTask(int id, string comment)
         {
             // Only the id and the new comment value are used, with the property name left empty.
-            await _api.Project.ResourceFiles.UpdateAttachmentCommentAsync(new UpdateSingleProperty(id, "", comment));
+            await _api.Project.ResourceFiles.UpdateAttachmentCommentAsync(new UpdateSingleProperty(new List<int> { id }, "", comment));
             await GetProjectResourcesTask();
         }
 

@@ -12,7 +12,6 @@ using RalreLia.Wpf.Extensions;
 using RalreLia.Wpf.Interfaces;
 using RalreLia.Wpf.View;
 using RalreLia.Shared.Extensions;
-using RalreLia.Wpf.View.Project.CommonDialogs;
 using RalreLia.Wpf.ViewModel.Common;
 using Microsoft.Win32;
 using System.Collections;
@@ -38,7 +37,7 @@ public partial class AdministrationViewModel : ObservableObject, IAlertUI
 {
     private async Task SetProjectResourceInternalNameTask(int id, string internalName)
     {
-        await _api.Project.ResourceFiles.UpdateAttachmentInternalNameAsync(new UpdateSingleProperty(id, "", internalName));
+        await _api.Project.ResourceFiles.UpdateAttachmentInternalNameAsync(new UpdateSingleProperty(new List<int> { id }, "", internalName));
         // The resource list is reloaded after the rename so the screen reflects the server's
         // state.
         await GetProjectResourcesTask();
@@ -455,7 +454,8 @@ public partial class AdministrationViewModel : ObservableObject, IAlertUI
             // Folders whose flag already matches the request are not sent.
             if (update)
             {
-                t = _api.Project.Blueprints.SetFolderFlagsAsync(fldr);
+                t = _api.Project.Blueprints.SetFolderFlagsAsync(fldr.ItemId, (int)fldr.Flags);
+                await t;
             }
         }
 

@@ -33,28 +33,28 @@ public partial class AdministrationViewModel : ObservableObject, IAlertUI
         switch (cmd.Flag)
         {
             // None clears every flag instead of toggling.
-            case BlueprintFlags.None:
-                flags = BlueprintFlags.None;
+            case BlueprintFlags.NotSet:
+                flags = BlueprintFlags.NotSet;
                 break;
-            case BlueprintFlags.Depricated:
-            case BlueprintFlags.Secret:
-            case BlueprintFlags.Locked:
-                flags = SetBlueprintLinkFlags(flags, cmd.Flag, BlueprintFlags.Depricated, BlueprintFlags.Secret, BlueprintFlags.Locked);
+            case BlueprintFlags.UserAppLinksLoose:
+            case BlueprintFlags.UserAppLinksBiasApps:
+            case BlueprintFlags.UserAppLinksBiasUsers:
+                flags = SetBlueprintLinkFlags(flags, cmd.Flag, BlueprintFlags.UserAppLinksLoose, BlueprintFlags.UserAppLinksBiasApps, BlueprintFlags.UserAppLinksBiasUsers);
                 break;
-            case BlueprintFlags.New:
-            case BlueprintFlags.Update:
-            case BlueprintFlags.ToBeDeleted:
-                flags = SetBlueprintLinkFlags(flags, cmd.Flag, BlueprintFlags.New, BlueprintFlags.Update, BlueprintFlags.ToBeDeleted);
+            case BlueprintFlags.AppDeviceLinksLoose:
+            case BlueprintFlags.AppDeviceLinksBiasDevices:
+            case BlueprintFlags.AppDeviceLinksBiasApps:
+                flags = SetBlueprintLinkFlags(flags, cmd.Flag, BlueprintFlags.AppDeviceLinksLoose, BlueprintFlags.AppDeviceLinksBiasDevices, BlueprintFlags.AppDeviceLinksBiasApps);
                 break;
-            case BlueprintFlags.Published:
-            case BlueprintFlags.Draft:
-            case BlueprintFlags.UnPublished:
-                flags = SetBlueprintLinkFlags(flags, cmd.Flag, BlueprintFlags.Published, BlueprintFlags.Draft, BlueprintFlags.UnPublished);
+            case BlueprintFlags.DeviceUserLinksLoose:
+            case BlueprintFlags.DeviceUserLinksBiasUsers:
+            case BlueprintFlags.DeviceUserLinksBiasDevices:
+                flags = SetBlueprintLinkFlags(flags, cmd.Flag, BlueprintFlags.DeviceUserLinksLoose, BlueprintFlags.DeviceUserLinksBiasUsers, BlueprintFlags.DeviceUserLinksBiasDevices);
                 break;
-            case BlueprintFlags.OneCol2Col:
-            case BlueprintFlags.TwoCol3Col:
-            case BlueprintFlags.ThreeCol4Col:
-                flags = SetBlueprintLinkFlags(flags, cmd.Flag, BlueprintFlags.OneCol2Col, BlueprintFlags.TwoCol3Col, BlueprintFlags.ThreeCol4Col);
+            case BlueprintFlags.MailUserLinksLoose:
+            case BlueprintFlags.MailUserLinksBiasUsers:
+            case BlueprintFlags.MailUserLinksBiasMail:
+                flags = SetBlueprintLinkFlags(flags, cmd.Flag, BlueprintFlags.MailUserLinksLoose, BlueprintFlags.MailUserLinksBiasUsers, BlueprintFlags.MailUserLinksBiasMail);
                 break;
             // Flags outside any group are toggled on their own, with no effect on other bits.
             default:
@@ -78,32 +78,32 @@ public partial class AdministrationViewModel : ObservableObject, IAlertUI
         var flags = (BlueprintFolderFlags) (int) cmd.Blueprint.Flags;
         switch (cmd.Flag)
         {
-            case BlueprintFolderFlags.None:
-                flags = BlueprintFolderFlags.None;
+            case BlueprintFolderFlags.NotSet:
+                flags = BlueprintFolderFlags.NotSet;
                 break;
-            case BlueprintFolderFlags.OneCol2Col:
-            case BlueprintFolderFlags.TwoCol3Col:
-                flags = SetOneFlagInGroup(flags, cmd.Flag, BlueprintFolderFlags.OneCol2Col, BlueprintFolderFlags.TwoCol3Col);
+            case BlueprintFolderFlags.UniqueAppsFolderBlock:
+            case BlueprintFolderFlags.UniqueAppsFolderMove:
+                flags = SetOneFlagInGroup(flags, cmd.Flag, BlueprintFolderFlags.UniqueAppsFolderBlock, BlueprintFolderFlags.UniqueAppsFolderMove);
                 break;
-            case BlueprintFolderFlags.ThreeCol4Col:
-            case BlueprintFolderFlags.LGFMChange:
-                flags = SetOneFlagInGroup(flags, cmd.Flag, BlueprintFolderFlags.ThreeCol4Col, BlueprintFolderFlags.LGFMChange);
+            case BlueprintFolderFlags.UniqueUsersFolderBlock:
+            case BlueprintFolderFlags.UniqueUsersFolderMove:
+                flags = SetOneFlagInGroup(flags, cmd.Flag, BlueprintFolderFlags.UniqueUsersFolderBlock, BlueprintFolderFlags.UniqueUsersFolderMove);
                 break;
-            case BlueprintFolderFlags.Depricated:
-            case BlueprintFolderFlags.Secret:
-                flags = SetOneFlagInGroup(flags, cmd.Flag, BlueprintFolderFlags.Depricated, BlueprintFolderFlags.Secret);
+            case BlueprintFolderFlags.UniqueDevicesFolderBlock:
+            case BlueprintFolderFlags.UniqueDevicesFolderMove:
+                flags = SetOneFlagInGroup(flags, cmd.Flag, BlueprintFolderFlags.UniqueDevicesFolderBlock, BlueprintFolderFlags.UniqueDevicesFolderMove);
                 break;
-            case BlueprintFolderFlags.Locked:
-            case BlueprintFolderFlags.Unlocked:
-                flags = SetOneFlagInGroup(flags, cmd.Flag, BlueprintFolderFlags.Locked, BlueprintFolderFlags.Unlocked);
+            case BlueprintFolderFlags.UniqueMailFolderBlock:
+            case BlueprintFolderFlags.UniqueMailFolderMove:
+                flags = SetOneFlagInGroup(flags, cmd.Flag, BlueprintFolderFlags.UniqueMailFolderBlock, BlueprintFolderFlags.UniqueMailFolderMove);
                 break;
-            case BlueprintFolderFlags.Public:
-            case BlueprintFolderFlags.Private:
-                flags = SetOneFlagInGroup(flags, cmd.Flag, BlueprintFolderFlags.Public, BlueprintFolderFlags.Private);
+            case BlueprintFolderFlags.UniqueBespokeFolderBlock:
+            case BlueprintFolderFlags.UniqueBespokeFolderMove:
+                flags = SetOneFlagInGroup(flags, cmd.Flag, BlueprintFolderFlags.UniqueBespokeFolderBlock, BlueprintFolderFlags.UniqueBespokeFolderMove);
                 break;
-            case BlueprintFolderFlags.Published:
-            case BlueprintFolderFlags.Draft:
-                flags = SetOneFlagInGroup(flags, cmd.Flag, BlueprintFolderFlags.Published, BlueprintFolderFlags.Draft);
+            case BlueprintFolderFlags.UniqueDeployUnitFolderBlock:
+            case BlueprintFolderFlags.UniqueDeployUnitFolderMove:
+                flags = SetOneFlagInGroup(flags, cmd.Flag, BlueprintFolderFlags.UniqueDeployUnitFolderBlock, BlueprintFolderFlags.UniqueDeployUnitFolderMove);
                 break;
             // Ungrouped folder flags toggle independently.
             default:
@@ -122,7 +122,7 @@ public partial class AdministrationViewModel : ObservableObject, IAlertUI
     private BlueprintFlags SetBlueprintLinkFlags(BlueprintFlags flags, BlueprintFlags setFlag, BlueprintFlags flgLoose, BlueprintFlags flgBias1, BlueprintFlags flgBias2)
     {
         var fLooseLinks = BlueprintFlagsHelper.GetLooseLinkFlags();
-        if ((setFlag & fLooseLinks) != BlueprintFlags.None)
+        if ((setFlag & fLooseLinks) != BlueprintFlags.NotSet)
         {
             // XOR is only applied when the bit is present, so this clears the bit and never sets
             // it.
@@ -145,8 +145,8 @@ public partial class AdministrationViewModel : ObservableObject, IAlertUI
     {
         // A group member of None is skipped, because None & flags is always zero and XOR with it
         // would do nothing.
-        if (setFlag != flg1 && flg1 != BlueprintFolderFlags.None && (flags & flg1) != 0) flags ^= flg1;
-        if (setFlag != flg2 && flg2 != BlueprintFolderFlags.None && (flags & flg2) != 0) flags ^= flg2;
+        if (setFlag != flg1 && flg1 != BlueprintFolderFlags.NotSet && (flags & flg1) != 0) flags ^= flg1;
+        if (setFlag != flg2 && flg2 != BlueprintFolderFlags.NotSet && (flags & flg2) != 0) flags ^= flg2;
         flags ^= setFlag;
         return flags;
     }
@@ -416,7 +416,7 @@ public partial class AdministrationViewModel : ObservableObject, IAlertUI
         try
         {
             // Get the clipboard deserialize it
-            var sourceItem = Clipboard.GetText().Deserialize<BlueprintTreeItem>();
+            var sourceItem = JsonConvert.DeserializeObject<BlueprintTreeItem>(Clipboard.GetText());
             // A folder cannot be moved into itself. Nothing here checks whether it is being moved
             // into one of its own descendants.
             if (!sourceItem.IsBlueprint && sourceItem.ItemId == item.ItemId)

@@ -124,11 +124,11 @@ public partial class AdministrationViewModel : ObservableObject, IAlertUI
         // value and its name.
         DeployUnitRelatedModules =
         [
-            new(((int)RalreLia.Shared.Enum.ModuleType.DeploymentUnit), nameof(RalreLia.Shared.Enum.ModuleType.DeploymentUnit)),
-            new(((int)RalreLia.Shared.Enum.ModuleType.SelfService), nameof(RalreLia.Shared.Enum.ModuleType.SelfService)),
-            new(((int)RalreLia.Shared.Enum.ModuleType.ClassSubEnrollment), nameof(RalreLia.Shared.Enum.ModuleType.ClassSubEnrollment)),
-            new(((int)RalreLia.Shared.Enum.ModuleType.Games), nameof(RalreLia.Shared.Enum.ModuleType.Games)),
-            new(((int)RalreLia.Shared.Enum.ModuleType.Competitions), nameof(RalreLia.Shared.Enum.ModuleType.Competitions))
+            new(((int)RalreLia.Shared.Enum.ModuleType.Applications), nameof(RalreLia.Shared.Enum.ModuleType.Applications)),
+            new(((int)RalreLia.Shared.Enum.ModuleType.UserMigrations), nameof(RalreLia.Shared.Enum.ModuleType.UserMigrations)),
+            new(((int)RalreLia.Shared.Enum.ModuleType.Devices), nameof(RalreLia.Shared.Enum.ModuleType.Devices)),
+            new(((int)RalreLia.Shared.Enum.ModuleType.Mailboxes), nameof(RalreLia.Shared.Enum.ModuleType.Mailboxes)),
+            new(((int)RalreLia.Shared.Enum.ModuleType.BespokeModule), nameof(RalreLia.Shared.Enum.ModuleType.BespokeModule))
         ];
 
         GenericSelfScheduleUrl = $"{ProjectConfig.Project.PublicUrl}/{ProjectConfig.Project.ProjectId}/p/schedule";
@@ -230,30 +230,30 @@ public partial class AdministrationViewModel : ObservableObject, IAlertUI
         ServicePlans = new Dictionary<string, ObservableServiceAdminPlans>
         {
             { $"{CustomFormTypes.ExtensionServicingSettings.Name}", new ObservableServiceAdminPlans() },
-            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.Unknown}", new ObservableServiceAdminPlans() },
-            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.DeploymentUnit}", new ObservableServiceAdminPlans() },
-            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.SelfService}", new ObservableServiceAdminPlans() },
-            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.ClassSubEnrollment}", new ObservableServiceAdminPlans() },
-            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.Games}", new ObservableServiceAdminPlans() },
-            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.Competitions}", new ObservableServiceAdminPlans() },
-            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.Documents}", new ObservableServiceAdminPlans() },
-            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.StartupActivity}", new ObservableServiceAdminPlans() },
-            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.Reporting}", new ObservableServiceAdminPlans() }
+            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.Invalid}", new ObservableServiceAdminPlans() },
+            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.Applications}", new ObservableServiceAdminPlans() },
+            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.UserMigrations}", new ObservableServiceAdminPlans() },
+            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.Devices}", new ObservableServiceAdminPlans() },
+            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.Mailboxes}", new ObservableServiceAdminPlans() },
+            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.BespokeModule}", new ObservableServiceAdminPlans() },
+            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.DeploymentUnits}", new ObservableServiceAdminPlans() },
+            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.Defects}", new ObservableServiceAdminPlans() },
+            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.Tasks}", new ObservableServiceAdminPlans() }
         };
 
         // Kept as a separate set of buckets with the same keys as ServicePlans.
         ServicePlansFiltered = new Dictionary<string, ObservableServiceAdminPlans>
         {
             { $"{CustomFormTypes.ExtensionServicingSettings.Name}", new ObservableServiceAdminPlans() },
-            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.Unknown}", new ObservableServiceAdminPlans() },
-            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.DeploymentUnit}", new ObservableServiceAdminPlans() },
-            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.SelfService}", new ObservableServiceAdminPlans() },
-            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.ClassSubEnrollment}", new ObservableServiceAdminPlans() },
-            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.Games}", new ObservableServiceAdminPlans() },
-            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.Competitions}", new ObservableServiceAdminPlans() },
-            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.Documents}", new ObservableServiceAdminPlans() },
-            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.StartupActivity}", new ObservableServiceAdminPlans() },
-            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.Reporting}", new ObservableServiceAdminPlans() }
+            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.Invalid}", new ObservableServiceAdminPlans() },
+            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.Applications}", new ObservableServiceAdminPlans() },
+            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.UserMigrations}", new ObservableServiceAdminPlans() },
+            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.Devices}", new ObservableServiceAdminPlans() },
+            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.Mailboxes}", new ObservableServiceAdminPlans() },
+            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.BespokeModule}", new ObservableServiceAdminPlans() },
+            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.DeploymentUnits}", new ObservableServiceAdminPlans() },
+            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.Defects}", new ObservableServiceAdminPlans() },
+            { $"{CustomFormTypes.ExtensionServicingSettings.Name}_{Shared.Enum.ModuleType.Tasks}", new ObservableServiceAdminPlans() }
         };
 
         NewServicePlanCommand = new RelayCommand<string>(NewServicePlan);

@@ -53,7 +53,7 @@ namespace RalreLia.Wpf.ViewModel.Administration
                     // The busy text is changed around the button run so the overlay shows which
                     // step is in progress.
                     IsBusy.BusyContent = "Running Button";
-                    var responses =  await CustomFormHelper.ExecuteCustomFormButton(ModuleType.Base, planCfUpdates.ExecuteButtonField, IsBusy);
+                    var responses =  await CustomFormHelper.ExecuteCustomFormButton(ModuleType.RalreLia, planCfUpdates.ExecuteButtonField, IsBusy);
                     IsBusy.BusyContent = "Loading";
                     foreach (var response in  responses)
                     {
@@ -83,14 +83,14 @@ namespace RalreLia.Wpf.ViewModel.Administration
             LoadServicePlanGroupTask(customFormName, true).FireAndForgetAsync(IsBusy, "Getting Service Plans");
         }
 
-        private async Task LoadServicePlanGroupTask(string customFormName, bool isReload, int selectPlanId = 0)
+        private async Task LoadServicePlanGroupTask(string customFormName, bool isReload = false, int selectPlanId = 0)
         {
             // The full composite name is stored before it is reduced to the bare form name below.
             // Later lookups in ServicePlans, ServicePlansFiltered and the pop-out all key on this
             // composite value.
             CurrentServicePlanGroup = customFormName;
-            var currentServicePlanModule = ModuleType.Base;
-            // A name without '_' is treated as the Base module.
+            var currentServicePlanModule = ModuleType.RalreLia;
+            // A name without '_' is treated as the project-level (RalreLia) module.
             if (customFormName.Contains('_'))
             {
                 var split = customFormName.Split('_');
@@ -254,7 +254,7 @@ namespace RalreLia.Wpf.ViewModel.Administration
             return;
 
             string customFormName = "";
-            var currentServicePlanModule = ModuleType.Base;
+            var currentServicePlanModule = ModuleType.RalreLia;
             if (CurrentServicePlanGroup.Contains('_'))
             {
                 var split = CurrentServicePlanGroup.Split('_');
@@ -299,7 +299,7 @@ namespace RalreLia.Wpf.ViewModel.Administration
             MinWidth = 500
         };
 
-        var currentServicePlanModule = ModuleType.Base;
+        var currentServicePlanModule = ModuleType.RalreLia;
         if (CurrentServicePlanGroup.Contains('_'))
         {
             var split = CurrentServicePlanGroup.Split('_');
@@ -441,7 +441,7 @@ namespace RalreLia.Wpf.ViewModel.Administration
         else
         {
             IsBusy.BusyContent = "Running Button";
-            var responses =  await CustomFormHelper.ExecuteCustomFormButton(ModuleType.Base, clientUpdater.ExecuteButtonField, IsBusy);
+            var responses =  await CustomFormHelper.ExecuteCustomFormButton(ModuleType.RalreLia, clientUpdater.ExecuteButtonField, IsBusy);
             IsBusy.BusyContent = "Loading";
 
             foreach (var response in responses)
@@ -506,7 +506,7 @@ namespace RalreLia.Wpf.ViewModel.Administration
         else
         {
             IsBusy.BusyContent = "Running Button";
-            var responses = await CustomFormHelper.ExecuteCustomFormButton(ModuleType.Base, clientUpdater.ExecuteButtonField, IsBusy);
+            var responses = await CustomFormHelper.ExecuteCustomFormButton(ModuleType.RalreLia, clientUpdater.ExecuteButtonField, IsBusy);
             IsBusy.BusyContent = "Loading";
 
             foreach (var response in responses)

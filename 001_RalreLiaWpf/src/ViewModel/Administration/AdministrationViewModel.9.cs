@@ -6,14 +6,12 @@ using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.DataConversion.Common;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Controls.TreeView;
-using RalreLia.Wpf.Api;
 using RalreLia.Shared;
+using RalreLia.Shared.Enum;
 using RalreLia.Shared.Project.Account;
 using RalreLia.Shared.Project.Blueprints;
 using RalreLia.Shared.Project.Configuration;
 using RalreLia.Shared.Project.Common;
-using RalreLia.Wpf.Api.Client;
-using RalreLia.Wpf.Api.Http;
 using RalreLia.Wpf.Assets.Controls;
 using RalreLia.Wpf.Assets.General;
 using RalreLia.Wpf.Helper;
@@ -68,14 +66,14 @@ namespace RalreLia.Wpf.ViewModel.Administration
                 // A main module needs both the configuration role and IsVisible in its module
                 // settings. A hidden module gets no admin section even for users who hold the
                 // role.
-                if(_api.User.IsInRole("Application-Configuration") && ProjectConfig.Core[(int)EnumCoreModule.Application].ModuleSettings.IsVisible)
+                if(_api.User.IsInRole("Application-Configuration") && ProjectConfig.Core[(int)ModuleType.Applications].ModuleSettings.IsVisible)
                 {
                         // The module's plural name is both the node title and the name passed on
                         // to BuildSdtAdminMenu. Renaming a module in ProjectConfig changes both.
-                        modulesAdmin = new AdminNavItem(ProjectConfig.Core[(int)EnumCoreModule.Application].ModuleSettings.PluralName, CategoryMainModule, 1, "Applications", 1, Assets.Helper.FontIcons.GetIcon(ProjectConfig.Core[(int)EnumCoreModule.Application].ModuleSettings.FontIcon), "");
+                        modulesAdmin = new AdminNavItem(ProjectConfig.Core[(int)ModuleType.Applications].ModuleSettings.PluralName, CategoryMainModule, 1, "Applications", 1, Assets.Helper.FontIcons.GetIcon(ProjectConfig.Core[(int)ModuleType.Applications].ModuleSettings.FontIcon), "");
                         // The returned node replaces the one just built, so later code must use
                         // this reference and not the first one.
-                        modulesAdmin = BuildSdtAdminMenu(modulesAdmin, (int) EnumCoreModule.Application, ProjectConfig.Core[(int)EnumCoreModule.Application].ModuleSettings.PluralName);
+                        modulesAdmin = BuildSdtAdminMenu(modulesAdmin, (int) ModuleType.Applications, ProjectConfig.Core[(int)ModuleType.Applications].ModuleSettings.PluralName);
                         // A section whose builder returned no children is left out, so users never
                         // see an empty module heading.
                         if (modulesAdmin.Children.Any()) 
@@ -87,34 +85,34 @@ namespace RalreLia.Wpf.ViewModel.Administration
 
                 // Each main-module block repeats the same pattern: role check, IsVisible check,
                 // build, then add only if it has children. modulesAdmin is reused between blocks.
-                if (_api.User.IsInRole("UserMigration-Configuration") && ProjectConfig.Core[(int)EnumCoreModule.UserMigration].ModuleSettings.IsVisible)
+                if (_api.User.IsInRole("UserMigration-Configuration") && ProjectConfig.Core[(int)ModuleType.UserMigrations].ModuleSettings.IsVisible)
                 {
                     // The third argument is the sort order within CategoryMainModule: 1 to 6
                     // across these blocks. Keep new entries unique within the category.
-                    modulesAdmin = new AdminNavItem(ProjectConfig.Core[(int)EnumCoreModule.UserMigration].ModuleSettings.PluralName, CategoryMainModule, 2, "UserMigrations", 2, Assets.Helper.FontIcons.GetIcon(ProjectConfig.Core[(int)EnumCoreModule.UserMigration].ModuleSettings.FontIcon), "");
-                    modulesAdmin = BuildSdtAdminMenu(modulesAdmin, (int) EnumCoreModule.UserMigration, ProjectConfig.Core[(int)EnumCoreModule.UserMigration].ModuleSettings.PluralName);
+                    modulesAdmin = new AdminNavItem(ProjectConfig.Core[(int)ModuleType.UserMigrations].ModuleSettings.PluralName, CategoryMainModule, 2, "UserMigrations", 2, Assets.Helper.FontIcons.GetIcon(ProjectConfig.Core[(int)ModuleType.UserMigrations].ModuleSettings.FontIcon), "");
+                    modulesAdmin = BuildSdtAdminMenu(modulesAdmin, (int) ModuleType.UserMigrations, ProjectConfig.Core[(int)ModuleType.UserMigrations].ModuleSettings.PluralName);
                     if (modulesAdmin.Children.Any()) 
                     {
                             AdminRoot.Children.Add(modulesAdmin);
                     }
                 }
 
-                if (_api.User.IsInRole("Device-Configuration") && ProjectConfig.Core[(int)EnumCoreModule.Device].ModuleSettings.IsVisible)
+                if (_api.User.IsInRole("Device-Configuration") && ProjectConfig.Core[(int)ModuleType.Devices].ModuleSettings.IsVisible)
                 {
                     // The fifth argument here is 1, the same as Applications, while the other
                     // modules use values that match their order.
-                    modulesAdmin = new AdminNavItem(ProjectConfig.Core[(int)EnumCoreModule.Device].ModuleSettings.PluralName, CategoryMainModule, 3, "Devices", 1, Assets.Helper.FontIcons.GetIcon(ProjectConfig.Core[(int)EnumCoreModule.Device].ModuleSettings.FontIcon), "");
-                    modulesAdmin = BuildSdtAdminMenu(modulesAdmin, (int) EnumCoreModule.Device, ProjectConfig.Core[(int)EnumCoreModule.Device].ModuleSettings.PluralName);
+                    modulesAdmin = new AdminNavItem(ProjectConfig.Core[(int)ModuleType.Devices].ModuleSettings.PluralName, CategoryMainModule, 3, "Devices", 1, Assets.Helper.FontIcons.GetIcon(ProjectConfig.Core[(int)ModuleType.Devices].ModuleSettings.FontIcon), "");
+                    modulesAdmin = BuildSdtAdminMenu(modulesAdmin, (int) ModuleType.Devices, ProjectConfig.Core[(int)ModuleType.Devices].ModuleSettings.PluralName);
                     if (modulesAdmin.Children.Any()) 
                     {
                             AdminRoot.Children.Add(modulesAdmin);
                     }
                 }
 
-                if (_api.User.IsInRole("Mailbox-Configuration") && ProjectConfig.Core[(int)EnumCoreModule.Mailbox].ModuleSettings.IsVisible)
+                if (_api.User.IsInRole("Mailbox-Configuration") && ProjectConfig.Core[(int)ModuleType.Mailboxes].ModuleSettings.IsVisible)
                 {
-                    modulesAdmin = new AdminNavItem(ProjectConfig.Core[(int)EnumCoreModule.Mailbox].ModuleSettings.PluralName, CategoryMainModule, 4, "Mailboxes", 4, Assets.Helper.FontIcons.GetIcon(ProjectConfig.Core[(int)EnumCoreModule.Mailbox].ModuleSettings.FontIcon), "");
-                    modulesAdmin = BuildSdtAdminMenu(modulesAdmin, (int) EnumCoreModule.Mailbox, ProjectConfig.Core[(int)EnumCoreModule.Mailbox].ModuleSettings.PluralName);
+                    modulesAdmin = new AdminNavItem(ProjectConfig.Core[(int)ModuleType.Mailboxes].ModuleSettings.PluralName, CategoryMainModule, 4, "Mailboxes", 4, Assets.Helper.FontIcons.GetIcon(ProjectConfig.Core[(int)ModuleType.Mailboxes].ModuleSettings.FontIcon), "");
+                    modulesAdmin = BuildSdtAdminMenu(modulesAdmin, (int) ModuleType.Mailboxes, ProjectConfig.Core[(int)ModuleType.Mailboxes].ModuleSettings.PluralName);
                     if (modulesAdmin.Children.Any()) 
                     {
                             AdminRoot.Children.Add(modulesAdmin);
@@ -123,20 +121,20 @@ namespace RalreLia.Wpf.ViewModel.Administration
 
                 // The Bespoke module follows the same visibility and role rules as the other main
                 // modules.
-                if (_api.User.IsInRole("BespokeModule-Configuration") && ProjectConfig.Core[(int)EnumCoreModule.Bespoke].ModuleSettings.IsVisible)
+                if (_api.User.IsInRole("BespokeModule-Configuration") && ProjectConfig.Core[(int)ModuleType.BespokeModule].ModuleSettings.IsVisible)
                 {
-                    modulesAdmin = new AdminNavItem(ProjectConfig.Core[(int)EnumCoreModule.Bespoke].ModuleSettings.PluralName, CategoryMainModule, 5, "BespokeModule", 5, Assets.Helper.FontIcons.GetIcon(ProjectConfig.Core[(int)EnumCoreModule.Bespoke].ModuleSettings.FontIcon), "");
-                    modulesAdmin = BuildSdtAdminMenu(modulesAdmin, (int) EnumCoreModule.Bespoke, ProjectConfig.Core[(int)EnumCoreModule.Bespoke].ModuleSettings.PluralName);
+                    modulesAdmin = new AdminNavItem(ProjectConfig.Core[(int)ModuleType.BespokeModule].ModuleSettings.PluralName, CategoryMainModule, 5, "BespokeModule", 5, Assets.Helper.FontIcons.GetIcon(ProjectConfig.Core[(int)ModuleType.BespokeModule].ModuleSettings.FontIcon), "");
+                    modulesAdmin = BuildSdtAdminMenu(modulesAdmin, (int) ModuleType.BespokeModule, ProjectConfig.Core[(int)ModuleType.BespokeModule].ModuleSettings.PluralName);
                     if (modulesAdmin.Children.Any()) 
                     {
                             AdminRoot.Children.Add(modulesAdmin);
                     }
                 }
 
-                if (_api.User.IsInRole("DeploymentUnit-Configuration") && ProjectConfig.Core[(int)EnumCoreModule.DeploymentUnit].ModuleSettings.IsVisible)
+                if (_api.User.IsInRole("DeploymentUnit-Configuration") && ProjectConfig.Core[(int)ModuleType.DeploymentUnits].ModuleSettings.IsVisible)
                 {
-                    modulesAdmin = new AdminNavItem(ProjectConfig.Core[(int)EnumCoreModule.DeploymentUnit].ModuleSettings.PluralName, CategoryMainModule, 6, "DeploymentUnits", 6, Assets.Helper.FontIcons.GetIcon(ProjectConfig.Core[(int)EnumCoreModule.DeploymentUnit].ModuleSettings.FontIcon), "");
-                    modulesAdmin = BuildSdtAdminMenu(modulesAdmin, (int) EnumCoreModule.DeploymentUnit, ProjectConfig.Core[(int)EnumCoreModule.DeploymentUnit].ModuleSettings.PluralName);
+                    modulesAdmin = new AdminNavItem(ProjectConfig.Core[(int)ModuleType.DeploymentUnits].ModuleSettings.PluralName, CategoryMainModule, 6, "DeploymentUnits", 6, Assets.Helper.FontIcons.GetIcon(ProjectConfig.Core[(int)ModuleType.DeploymentUnits].ModuleSettings.FontIcon), "");
+                    modulesAdmin = BuildSdtAdminMenu(modulesAdmin, (int) ModuleType.DeploymentUnits, ProjectConfig.Core[(int)ModuleType.DeploymentUnits].ModuleSettings.PluralName);
                     if (modulesAdmin.Children.Any()) 
                     {
                             AdminRoot.Children.Add(modulesAdmin);
@@ -148,8 +146,8 @@ namespace RalreLia.Wpf.ViewModel.Administration
                 {
                     // Secondary modules check only the role, not IsVisible, so they appear even
                     // when the module is set as not visible. Their order values start at 10.
-                    modulesAdmin = new AdminNavItem(ProjectConfig.Core[(int)EnumCoreModule.Defect].ModuleSettings.PluralName, CategorySecondaryModule, 10, "Defects", 8, Assets.Helper.FontIcons.GetIcon(ProjectConfig.Core[(int)EnumCoreModule.Defect].ModuleSettings.FontIcon));
-                    modulesAdmin = BuildSdtAdminMenu(modulesAdmin, (int) EnumCoreModule.Defect, ProjectConfig.Core[(int)EnumCoreModule.Defect].ModuleSettings.PluralName);
+                    modulesAdmin = new AdminNavItem(ProjectConfig.Core[(int)ModuleType.Defects].ModuleSettings.PluralName, CategorySecondaryModule, 10, "Defects", 8, Assets.Helper.FontIcons.GetIcon(ProjectConfig.Core[(int)ModuleType.Defects].ModuleSettings.FontIcon));
+                    modulesAdmin = BuildSdtAdminMenu(modulesAdmin, (int) ModuleType.Defects, ProjectConfig.Core[(int)ModuleType.Defects].ModuleSettings.PluralName);
                     if (modulesAdmin.Children.Any()) 
                     {
                             AdminRoot.Children.Add(modulesAdmin);
@@ -159,12 +157,12 @@ namespace RalreLia.Wpf.ViewModel.Administration
                 // Task is the only section that passes an extra set to BuildSdtAdminMenu.
                 if (_api.User.IsInRole("Task-Configuration"))
                 {
-                    modulesAdmin = new AdminNavItem(ProjectConfig.Core[(int)EnumCoreModule.Task].ModuleSettings.PluralName, CategorySecondaryModule, 11, "TaskManager", 14, Assets.Helper.FontIcons.GetIcon(ProjectConfig.Core[(int)EnumCoreModule.Task].ModuleSettings.FontIcon));
+                    modulesAdmin = new AdminNavItem(ProjectConfig.Core[(int)ModuleType.Tasks].ModuleSettings.PluralName, CategorySecondaryModule, 11, "TaskManager", 14, Assets.Helper.FontIcons.GetIcon(ProjectConfig.Core[(int)ModuleType.Tasks].ModuleSettings.FontIcon));
                     // These names are given to the Task menu builder. Surveys, test types, email
                     // templates and UI buttons are left for other sections to show; email
                     // templates and buttons also appear under "PS Scripts, Emails, Buttons" below.
                     HashSet<string> hideUnderTaskDefs = new HashSet<string>{"Surveys", "TestTypes", "EmailTemplates", "UIButtons"};
-                    modulesAdmin = BuildSdtAdminMenu(modulesAdmin, (int) EnumCoreModule.Task, ProjectConfig.Core[(int)EnumCoreModule.Task].ModuleSettings.PluralName, hideUnderTaskDefs);
+                    modulesAdmin = BuildSdtAdminMenu(modulesAdmin, (int) ModuleType.Tasks, ProjectConfig.Core[(int)ModuleType.Tasks].ModuleSettings.PluralName, hideUnderTaskDefs);
                     if (modulesAdmin.Children.Any()) 
                     {
                             AdminRoot.Children.Add(modulesAdmin);
@@ -232,42 +230,42 @@ namespace RalreLia.Wpf.ViewModel.Administration
                         {
                             // The title is the module's singular name plus " Plans". For example,
                             // a singular name of "Application" gives "Application Plans".
-                            servicing.Children.Add(new AdminNavItem(ProjectConfig.Core[(int)EnumCoreModule.Application].ModuleSettings.SingularName + " Plans", CategorySubAutomation2Module, 2, "ExtensionServicingSettings", 1, Assets.Helper.FontIcons.GetIcon("file-invoice"), "")
+                            servicing.Children.Add(new AdminNavItem(ProjectConfig.Core[(int)ModuleType.Applications].ModuleSettings.SingularName + " Plans", CategorySubAutomation2Module, 2, "ExtensionServicingSettings", 1, Assets.Helper.FontIcons.GetIcon("file-invoice"), "")
                             {
                                 HelpTopicId = "14000127642"
                             });
                         }
                         if(_api.User.IsInRole("UserMigration-Configuration"))
                         {
-                            servicing.Children.Add(new AdminNavItem(ProjectConfig.Core[(int)EnumCoreModule.UserMigration].ModuleSettings.SingularName + " Plans", CategorySubAutomation2Module, 3, "ExtensionServicingSettings", 2, Assets.Helper.FontIcons.GetIcon("file-invoice"), "")
+                            servicing.Children.Add(new AdminNavItem(ProjectConfig.Core[(int)ModuleType.UserMigrations].ModuleSettings.SingularName + " Plans", CategorySubAutomation2Module, 3, "ExtensionServicingSettings", 2, Assets.Helper.FontIcons.GetIcon("file-invoice"), "")
                             {
                                 HelpTopicId = "14000127642"
                             });
                         }
                         if(_api.User.IsInRole("Device-Configuration"))
                         {
-                            servicing.Children.Add(new AdminNavItem(ProjectConfig.Core[(int)EnumCoreModule.Device].ModuleSettings.SingularName + " Plans", CategorySubAutomation2Module, 4, "ExtensionServicingSettings", 3, Assets.Helper.FontIcons.GetIcon("file-invoice"), "")
+                            servicing.Children.Add(new AdminNavItem(ProjectConfig.Core[(int)ModuleType.Devices].ModuleSettings.SingularName + " Plans", CategorySubAutomation2Module, 4, "ExtensionServicingSettings", 3, Assets.Helper.FontIcons.GetIcon("file-invoice"), "")
                             {
                                 HelpTopicId = "14000127642"
                             });
                         }
                         if(_api.User.IsInRole("Mailbox-Configuration"))
                         {
-                            servicing.Children.Add(new AdminNavItem(ProjectConfig.Core[(int)EnumCoreModule.Mailbox].ModuleSettings.SingularName + " Plans", CategorySubAutomation2Module, 5, "ExtensionServicingSettings", 4, Assets.Helper.FontIcons.GetIcon("file-invoice"), "")
+                            servicing.Children.Add(new AdminNavItem(ProjectConfig.Core[(int)ModuleType.Mailboxes].ModuleSettings.SingularName + " Plans", CategorySubAutomation2Module, 5, "ExtensionServicingSettings", 4, Assets.Helper.FontIcons.GetIcon("file-invoice"), "")
                             {
                                 HelpTopicId = "14000127642"
                             });
                         }
                         if(_api.User.IsInRole("BespokeModule-Configuration"))
                         {
-                            servicing.Children.Add(new AdminNavItem(ProjectConfig.Core[(int)EnumCoreModule.Bespoke].ModuleSettings.SingularName + " Plans", CategorySubAutomation2Module, 6, "ExtensionServicingSettings", 5, Assets.Helper.FontIcons.GetIcon("file-invoice"), "")
+                            servicing.Children.Add(new AdminNavItem(ProjectConfig.Core[(int)ModuleType.BespokeModule].ModuleSettings.SingularName + " Plans", CategorySubAutomation2Module, 6, "ExtensionServicingSettings", 5, Assets.Helper.FontIcons.GetIcon("file-invoice"), "")
                             {
                                 HelpTopicId = "14000127642"
                             });
                         }
                         if(_api.User.IsInRole("DeploymentUnit-Configuration"))
                         {
-                            servicing.Children.Add(new AdminNavItem(ProjectConfig.Core[(int)EnumCoreModule.DeploymentUnit].ModuleSettings.SingularName + " Plans", CategorySubAutomation2Module, 7, "ExtensionServicingSettings", 6, Assets.Helper.FontIcons.GetIcon("file-invoice"), "")
+                            servicing.Children.Add(new AdminNavItem(ProjectConfig.Core[(int)ModuleType.DeploymentUnits].ModuleSettings.SingularName + " Plans", CategorySubAutomation2Module, 7, "ExtensionServicingSettings", 6, Assets.Helper.FontIcons.GetIcon("file-invoice"), "")
                             {
                                 HelpTopicId = "14000127642"
                             });
@@ -307,42 +305,42 @@ namespace RalreLia.Wpf.ViewModel.Administration
                         // the roles checked below.
                         customForms.Children.Add(new AdminNavItem("Connector Admin UI", CategorySubAutomation2Module, 1, "CustomForms", 0, Assets.Helper.FontIcons.GetIcon("file-invoice"), ""){HelpTopicId = "14000108616", AltId = type.Id});
                         type = CustomFormTypes.ApplicationConnectors;
-                        customForms.Children.Add(new AdminNavItem(ProjectConfig.Core[(int)EnumCoreModule.Application].ModuleSettings.SingularName + " Connector UI", CategorySubAutomation2Module, 2, "CustomForms", 0, Assets.Helper.FontIcons.GetIcon("file-invoice"), "")
+                        customForms.Children.Add(new AdminNavItem(ProjectConfig.Core[(int)ModuleType.Applications].ModuleSettings.SingularName + " Connector UI", CategorySubAutomation2Module, 2, "CustomForms", 0, Assets.Helper.FontIcons.GetIcon("file-invoice"), "")
                         {
                             HelpTopicId = "14000108616", AltId = type.Id
                         });
                         type = CustomFormTypes.UserMigrationConnectors;
-                        customForms.Children.Add(new AdminNavItem(ProjectConfig.Core[(int)EnumCoreModule.UserMigration].ModuleSettings.SingularName + " Connector UI", CategorySubAutomation2Module, 3, "CustomForms", 0, Assets.Helper.FontIcons.GetIcon("file-invoice"), "")
+                        customForms.Children.Add(new AdminNavItem(ProjectConfig.Core[(int)ModuleType.UserMigrations].ModuleSettings.SingularName + " Connector UI", CategorySubAutomation2Module, 3, "CustomForms", 0, Assets.Helper.FontIcons.GetIcon("file-invoice"), "")
                         {
                             HelpTopicId = "14000108616", AltId = type.Id
                         });
                         type = CustomFormTypes.DeviceMigrationConnectors;
-                        customForms.Children.Add(new AdminNavItem(ProjectConfig.Core[(int)EnumCoreModule.Device].ModuleSettings.SingularName + " Connector UI", CategorySubAutomation2Module, 4, "CustomForms", 0, Assets.Helper.FontIcons.GetIcon("file-invoice"), "")
+                        customForms.Children.Add(new AdminNavItem(ProjectConfig.Core[(int)ModuleType.Devices].ModuleSettings.SingularName + " Connector UI", CategorySubAutomation2Module, 4, "CustomForms", 0, Assets.Helper.FontIcons.GetIcon("file-invoice"), "")
                         {
                             HelpTopicId = "14000108616", AltId = type.Id
                         });
                         type = CustomFormTypes.MailboxConnectors;
-                        customForms.Children.Add(new AdminNavItem(ProjectConfig.Core[(int)EnumCoreModule.Mailbox].ModuleSettings.SingularName + " Connector UI", CategorySubAutomation2Module, 5, "CustomForms", 0, Assets.Helper.FontIcons.GetIcon("file-invoice"), "")
+                        customForms.Children.Add(new AdminNavItem(ProjectConfig.Core[(int)ModuleType.Mailboxes].ModuleSettings.SingularName + " Connector UI", CategorySubAutomation2Module, 5, "CustomForms", 0, Assets.Helper.FontIcons.GetIcon("file-invoice"), "")
                         {
                             HelpTopicId = "14000108616", AltId = type.Id
                         });
                         type = CustomFormTypes.BespokeConnectors;
-                        customForms.Children.Add(new AdminNavItem(ProjectConfig.Core[(int)EnumCoreModule.Bespoke].ModuleSettings.SingularName + " Connector UI", CategorySubAutomation2Module, 6, "CustomForms", 0, Assets.Helper.FontIcons.GetIcon("file-invoice"), "")
+                        customForms.Children.Add(new AdminNavItem(ProjectConfig.Core[(int)ModuleType.BespokeModule].ModuleSettings.SingularName + " Connector UI", CategorySubAutomation2Module, 6, "CustomForms", 0, Assets.Helper.FontIcons.GetIcon("file-invoice"), "")
                         {
                             HelpTopicId = "14000108616", AltId = type.Id
                         });
                         type = CustomFormTypes.DeploymentUnitConnectors;
-                        customForms.Children.Add(new AdminNavItem(ProjectConfig.Core[(int)EnumCoreModule.DeploymentUnit].ModuleSettings.SingularName + " Connector UI", CategorySubAutomation2Module, 7, "CustomForms", 0, Assets.Helper.FontIcons.GetIcon("file-invoice"), "")
+                        customForms.Children.Add(new AdminNavItem(ProjectConfig.Core[(int)ModuleType.DeploymentUnits].ModuleSettings.SingularName + " Connector UI", CategorySubAutomation2Module, 7, "CustomForms", 0, Assets.Helper.FontIcons.GetIcon("file-invoice"), "")
                         {
                             HelpTopicId = "14000108616", AltId = type.Id
                         });
                         type = CustomFormTypes.DefectConnectors;
-                        customForms.Children.Add(new AdminNavItem(ProjectConfig.Core[(int)EnumCoreModule.Defect].ModuleSettings.SingularName + " Connector UI", CategorySubAutomation2Module, 8, "CustomForms", 0, Assets.Helper.FontIcons.GetIcon("file-invoice"), "")
+                        customForms.Children.Add(new AdminNavItem(ProjectConfig.Core[(int)ModuleType.Defects].ModuleSettings.SingularName + " Connector UI", CategorySubAutomation2Module, 8, "CustomForms", 0, Assets.Helper.FontIcons.GetIcon("file-invoice"), "")
                         {
                             HelpTopicId = "14000108616", AltId = type.Id
                         });
                         type = CustomFormTypes.TaskConnectors;
-                        customForms.Children.Add(new AdminNavItem(ProjectConfig.Core[(int)EnumCoreModule.Task].ModuleSettings.SingularName + " Connector UI", CategorySubAutomation2Module, 9, "CustomForms", 0, Assets.Helper.FontIcons.GetIcon("file-invoice"), "")
+                        customForms.Children.Add(new AdminNavItem(ProjectConfig.Core[(int)ModuleType.Tasks].ModuleSettings.SingularName + " Connector UI", CategorySubAutomation2Module, 9, "CustomForms", 0, Assets.Helper.FontIcons.GetIcon("file-invoice"), "")
                         {
                             HelpTopicId = "14000108616", AltId = type.Id
                         });

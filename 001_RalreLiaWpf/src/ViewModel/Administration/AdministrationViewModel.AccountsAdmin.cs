@@ -36,7 +36,7 @@ namespace RalreLia.Wpf.ViewModel.Administration
             await _api.Project.Surveys.DeleteTestTypeConfigAsync(InFocusTab.ModuleId, TestTypeConfig.SurveyId);
             // The module id is cast to ModuleType to reload the list for the tab in focus, so that
             // the deleted entry disappears.
-            await GetListTestTypeConfigTask((ModuleType)InFocusTab.ModuleId);
+            await GetListTestTypeConfigTask((ModuleType)InFocusTab.ModuleId, null);
             this.AlertUI($"Test Type '{testTypeName}' has been deleted");
         }
         #endregion
@@ -402,7 +402,7 @@ namespace RalreLia.Wpf.ViewModel.Administration
             await GetRoleGroupsAsync();
             await GetBlueprintRulesAsync();
 
-            var getAccounts = await _api.Project.Accounts.GetAccountsAsync();
+            var getAccounts = await _api.Project.Accounts.GetAccountsAsync(null, null);
             // Accounts whose email contains "api+" (any case) are dropped before display, so they
             // never appear in the grid, in selections or in bulk actions. Because the filter runs
             // after the fetch, every reload through this method applies it again.
@@ -429,7 +429,7 @@ namespace RalreLia.Wpf.ViewModel.Administration
             {
                 GetExpandedFolders(Blueprints);
             }
-            var blueprintTree = await _api.Project.Blueprints.GetBlueprintTreeAsync();
+            var blueprintTree = await _api.Project.Blueprints.GetBlueprintTreeAsync(null);
             // The tree is rebuilt from fresh objects each time, so expansion state cannot carry
             // over on the items themselves. It is restored only through _lastExpandedFolders.
             Blueprints = [blueprintTree];

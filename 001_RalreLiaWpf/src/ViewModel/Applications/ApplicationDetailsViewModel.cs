@@ -1,5 +1,6 @@
 using CommunityToolkit.Mvvm.Input;
 using RalreLia.Shared.Enum;
+using RalreLia.Shared.Project;
 using RalreLia.Shared.Extensions;
 using RalreLia.Shared.Modules;
 using RalreLia.Shared.Modules.Applications;
@@ -17,7 +18,7 @@ namespace RalreLia.Wpf.ViewModel.Applications;
 
 public class ApplicationDetailsViewModel : DetailsViewModelBase<ApplicationDetails>, IInFocusTabChanged
 {
-    public ApplicationDetailsViewModel(int instanceId) : base(ModuleType.Apps)
+    public ApplicationDetailsViewModel(int instanceId) : base(ModuleType.Applications)
     {
         WireCommands();
         GetInstance(instanceId);
@@ -35,7 +36,7 @@ public class ApplicationDetailsViewModel : DetailsViewModelBase<ApplicationDetai
     /// The parameterless constructor loads no instance and attaches no InstanceLoaded handler, so
     /// command states are not refreshed by this class after a load.
     /// </summary>
-    public ApplicationDetailsViewModel() : base(ModuleType.Apps)
+    public ApplicationDetailsViewModel() : base(ModuleType.Applications)
     {
 		WireCommands();
     }
@@ -84,7 +85,7 @@ public class ApplicationDetailsViewModel : DetailsViewModelBase<ApplicationDetai
 
         // The picker is built once, so its title, text and create permission are taken from the
         // first call and reused after that.
-        _supersedeTargetPicker ??= new ModuleItemPickerWindow(ModuleType.Apps,
+        _supersedeTargetPicker ??= new ModuleItemPickerWindow(ModuleType.Applications,
                 "Supersede " + ModuleConfig.ModuleSettings.PluralName,
                 $"Select an existing {ModuleConfig.ModuleSettings.SingularName} or create a new one to supersede this {ModuleConfig.ModuleSettings.SingularName} to. " +
                 $"The selected {ModuleConfig.ModuleSettings.SingularName} will automatically be accepted into the main queue if it is not already present.",
@@ -117,7 +118,7 @@ public class ApplicationDetailsViewModel : DetailsViewModelBase<ApplicationDetai
     private async Task DoSupersedeApplicationTask(int toAppId)
     {
 		// Only this instance is superseded, although the API takes a list of ids.
-		var msg = await Api.Applications.Crud.SupersedeAsync(new List<int> { InstanceId }, toAppId);
+		var msg = await Api.Applications.Crud.SupersedeAsync(new List<int> { InstanceId }, toAppId, true);
         this.AlertUI(msg);
         ReloadInstance();
     }

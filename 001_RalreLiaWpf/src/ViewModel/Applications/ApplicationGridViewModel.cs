@@ -21,7 +21,6 @@ using RalreLia.Wpf.View;
 using RalreLia.Api.Modules.Shared;
 using System;
 using System.Text.RegularExpressions;
-using RalreLia.Wpf.ViewModel.Shared;
 
 namespace RalreLia.Wpf.ViewModel.Applications;
 
@@ -247,7 +246,7 @@ public class ApplicationGridViewModel : GridObservableObject<ApplicationsList, A
         // mutates the caller's list, and the list may end up empty when only the target was
         // selected.
         fromAppIds.Remove(toAppId);
-        var msg = await Api.Applications.Crud.SupersedeAsync(fromAppIds, toAppId, asAccepted: true);
+        var msg = await Api.Applications.Crud.SupersedeAsync(fromAppIds, toAppId, moveFromIdsToRationalised: true);
         this.AlertUI(msg);
 
         if (reloadGrid) await ReloadMainGridInternalTask(LastGridFilter);
@@ -365,7 +364,7 @@ public class ApplicationGridViewModel : GridObservableObject<ApplicationsList, A
         var ids = apps.Where(x => x.SupersededBy != null).Select(x => x.AppId).ToList();
         // A null target with asAccepted false clears the supersede link, rather than pointing it
         // at another app.
-        var msg2 = await Api.Applications.Crud.SupersedeAsync(ids,null, asAccepted: false);
+        var msg2 = await Api.Applications.Crud.SupersedeAsync(ids,null, moveFromIdsToRationalised: false);
         this.AlertUI(msg2);
         await ReloadMainGridInternalTask(LastGridFilter);
     }
@@ -440,7 +439,7 @@ public class ApplicationGridViewModel : GridObservableObject<ApplicationsList, A
         if (toFix.Count > 0)
         {
             this.AlertUI(toFix.Count + " Version fixes found");
-            await this.Api.Applications.Crud.UpdateViaApiObjectsAsync(toFix);
+            await this.Api.Applications.Crud.UpdateViaApiObjectsAsync(toFix, false);
             await ReloadMainGridInternalTask(this.LastGridFilter);
         }
         else

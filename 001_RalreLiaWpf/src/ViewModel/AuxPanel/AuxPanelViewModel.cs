@@ -47,7 +47,7 @@ public class AuxPanelViewModel : ObservableObject, IAlertUI
     protected void GridNavSetup(PrimaryGridNavSetup navSetup)
     {
 		// Data loads only when the matching module is shown, not when the panel is built.
-		if(navSetup.ModuleType == ModuleType.RegistryProjectComms)
+		if(navSetup.ModuleType == ModuleType.EmailQueue)
 			GetEmailQueue();
 
 		if (navSetup.ModuleType == ModuleType.Contacts)
@@ -59,7 +59,7 @@ public class AuxPanelViewModel : ObservableObject, IAlertUI
 
 	private void SetupContactsViewModel()
 	{
-		ContactDetailsViewModel = new(isFullModuleUI: false);
+		ContactDetailsViewModel = new();
 		GetAllContactsCommand = new RelayCommand(GetAllContacts, () => _api.User.IsInRole("Manage-Project-Contacts"));
     }
 
@@ -68,7 +68,7 @@ public class AuxPanelViewModel : ObservableObject, IAlertUI
 
 	private async Task GetAllContactsTask()
 	{
-		AllGridContacts = await _api.Contacts.Crud.GetAllAsync();
+		AllGridContacts = await _api.Contacts.Crud.GetAllAsync(false);
 	}
 
 	public ContactsList SelectedGridContact 

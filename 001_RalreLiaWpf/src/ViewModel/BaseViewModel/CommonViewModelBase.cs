@@ -102,9 +102,9 @@ namespace RalreLia.Wpf.ViewModel.BaseViewModel
             ModuleConfig = mainView.ProjectConfig.Core[(int)module];
             // Defect, contact and task settings are loaded for every module, so Core must contain
             // all three even when the screen manages another module.
-            DefectConfig = mainView.ProjectConfig.Core[(int)ModuleType.Defect];
-            ContactConfig = mainView.ProjectConfig.Core[(int)ModuleType.Contact];
-            TaskConfig = mainView.ProjectConfig.Core[(int)ModuleType.Task];
+            DefectConfig = mainView.ProjectConfig.Core[(int)ModuleType.Defects];
+            ContactConfig = mainView.ProjectConfig.Core[(int)ModuleType.Contacts];
+            TaskConfig = mainView.ProjectConfig.Core[(int)ModuleType.Tasks];
             // One busy flag is created per key in IsBusyTypes.IsBusyList; a duplicate key there
             // makes Add throw ArgumentException.
             IsBusy = new Dictionary<string, ObservableIsBusy>();
@@ -128,7 +128,7 @@ namespace RalreLia.Wpf.ViewModel.BaseViewModel
             // NotImplementedException.
             switch (Module)
             {
-                case ModuleType.Application:
+                case ModuleType.Applications:
                     // The window fills a fresh DTO of the module's type, so the window's fields
                     // must match that type.
                     NewApplication newApplication = window.GetItemItemDto(new NewApplication());
@@ -136,36 +136,36 @@ namespace RalreLia.Wpf.ViewModel.BaseViewModel
 
                     // The new record's Id is returned so the caller can open or fetch it next.
                     return appNew.Id;
-                case ModuleType.UserMigration:
+                case ModuleType.UserMigrations:
                     NewUserMigration newUserMigration = window.GetItemItemDto(new NewUserMigration());
                     UserMigrationDetails userMigration = await Api.UserMigrations.Crud.CreateAsync(newUserMigration);
 
                     return userMigration.Id;
-                case ModuleType.Device:
+                case ModuleType.Devices:
                     NewDevice newDevice = window.GetItemItemDto(new NewDevice());
                     DeviceDetails device = await Api.Devices.Crud.CreateAsync(newDevice);
 
                     return device.Id;
-                case ModuleType.Mailbox:
+                case ModuleType.Mailboxes:
                     NewMailbox newMailbox = window.GetItemItemDto(new NewMailbox());
                     MailboxDetails mailbox = await Api.Mailboxes.Crud.CreateAsync(newMailbox);
 
                     return mailbox.Id;
-                case ModuleType.Bespoke:
+                case ModuleType.BespokeModule:
                     NewBespokeMigration newBespoke = window.GetItemItemDto(new NewBespokeMigration());
                     BespokeMigrationDetails bespoke = await Api.Bespoke.Crud.CreateAsync(newBespoke);
 
                     return bespoke.Id;
-                case ModuleType.DeploymentUnit:
+                case ModuleType.DeploymentUnits:
                     NewDeploymentUnit newDeploymentUnit = window.GetItemItemDto(new NewDeploymentUnit());
                     DeploymentUnitDetails deploymentunit = await Api.DeploymentUnits.Crud.CreateAsync(newDeploymentUnit);
                     return deploymentunit.Id;
-                case ModuleType.Defect:
+                case ModuleType.Defects:
                     NewDefect newDefect = window.GetItemItemDto(new NewDefect());
                     DefectDetails defect = await Api.Defects.Crud.CreateAsync(newDefect);
 
                     return defect.Id;
-                case ModuleType.Contact:
+                case ModuleType.Contacts:
                     NewContact newContact = window.GetItemItemDto(new NewContact());
                     ContactDetails contact = await Api.Contacts.Crud.CreateAsync(newContact);
                     // The cast to ContactsList reaches the shared Id on contacts; the other
@@ -187,7 +187,7 @@ namespace RalreLia.Wpf.ViewModel.BaseViewModel
             // Same module routing as CreateInstance; the caller picks T and must match Module.
             switch (Module)
             {
-                case ModuleType.Application:
+                case ModuleType.Applications:
                     ApplicationDetails appDetails = await Api.Applications.Crud.GetByIdAsync(id);
                     // Records come back with the module-specific key (here AppId); copying it into
                     // the shared Id keeps code that reads Id working the same for every module.
@@ -198,36 +198,36 @@ namespace RalreLia.Wpf.ViewModel.BaseViewModel
                     // any other T that cannot be converted throws InvalidCastException, so callers
                     // must ask for the details type of the active module.
                     return (T)Convert.ChangeType(appDetails, typeof(T));
-                case ModuleType.UserMigration:
+                case ModuleType.UserMigrations:
                     UserMigrationDetails userDetails = await Api.UserMigrations.Crud.GetByIdAsync(id);
                     userDetails.Id = userDetails.MigrationId;
 
                     return (T)Convert.ChangeType(userDetails, typeof(T));
-                case ModuleType.Device:
+                case ModuleType.Devices:
                     DeviceDetails deviceDetails = await Api.Devices.Crud.GetByIdAsync(id);
                     deviceDetails.Id= deviceDetails.DeviceId;
 
                     return (T)Convert.ChangeType(deviceDetails, typeof(T));
-                case ModuleType.Mailbox:
+                case ModuleType.Mailboxes:
                     MailboxDetails mailboxDetails = await Api.Mailboxes.Crud.GetByIdAsync(id);
                     mailboxDetails.Id= mailboxDetails.MailId;
 
                     return (T)Convert.ChangeType(mailboxDetails, typeof(T));
-                case ModuleType.Bespoke:
+                case ModuleType.BespokeModule:
                     BespokeMigrationDetails bespokeDetails = await Api.Bespoke.Crud.GetByIdAsync(id);
                     bespokeDetails.Id = bespokeDetails.BespokeId;
 
                     return (T)Convert.ChangeType(bespokeDetails, typeof(T));
-                case ModuleType.DeploymentUnit:
+                case ModuleType.DeploymentUnits:
                     DeploymentUnitDetails deploymentunitDetails = await Api.DeploymentUnits.Crud.GetByIdAsync(id);
                     deploymentunitDetails.Id = deploymentunitDetails.DeployUnitId;
                     return (T)Convert.ChangeType(deploymentunitDetails, typeof(T));
-                case ModuleType.Defect:
+                case ModuleType.Defects:
                     DefectDetails defectDetails = await Api.Defects.Crud.GetByIdAsync(id);
                     defectDetails.Id = defectDetails.DefectId;
 
                     return (T)Convert.ChangeType(defectDetails, typeof(T));
-                case ModuleType.Contact:
+                case ModuleType.Contacts:
                     ContactDetails contactDetails = await Api.Contacts.Crud.GetByIdAsync(id);
                     ((ContactsList)contactDetails).Id = ((ContactsList)contactDetails).ContactId;
 
@@ -254,7 +254,7 @@ namespace RalreLia.Wpf.ViewModel.BaseViewModel
             }
 
             switch (Module) {
-                case ModuleType.Application:
+                case ModuleType.Applications:
                     // details must already be the module's details type; Convert.ChangeType does
                     // not map between unrelated classes and throws InvalidCastException.
                     ApplicationDetails applicationDetails = (ApplicationDetails)Convert.ChangeType(details, typeof(ApplicationDetails)); //Internval conversion for a typed combine db request 
@@ -263,36 +263,36 @@ namespace RalreLia.Wpf.ViewModel.BaseViewModel
                     // The result is what the service returned, not the object passed in, so
                     // callers should replace their copy with it.
                     return (T)Convert.ChangeType(applicationDetails, typeof(T));
-                case ModuleType.UserMigration:
+                case ModuleType.UserMigrations:
                     UserMigrationDetails userDetails = (UserMigrationDetails)Convert.ChangeType(details, typeof(UserMigrationDetails));
                     userDetails = await Api.UserMigrations.Crud.UpdateAsync(userDetails);
 
                     return (T)Convert.ChangeType(userDetails, typeof(T));
-                case ModuleType.Device:
+                case ModuleType.Devices:
                     DeviceDetails deviceDetails = (DeviceDetails)Convert.ChangeType(details, typeof(DeviceDetails));
                     deviceDetails = await Api.Devices.Crud.UpdateAsync(deviceDetails);
 
                     return (T)Convert.ChangeType(deviceDetails, typeof(T));
-                case ModuleType.Mailbox:
+                case ModuleType.Mailboxes:
                     MailboxDetails mailboxDetails = (MailboxDetails)Convert.ChangeType(details, typeof(MailboxDetails));
                     mailboxDetails = await Api.Mailboxes.Crud.UpdateAsync(mailboxDetails);
 
                     return (T)Convert.ChangeType(mailboxDetails, typeof(T));
-                case ModuleType.Bespoke:
+                case ModuleType.BespokeModule:
                     BespokeMigrationDetails bespokeDetails = (BespokeMigrationDetails)Convert.ChangeType(details, typeof(BespokeMigrationDetails));
                     bespokeDetails = await Api.Bespoke.Crud.UpdateAsync(bespokeDetails);
 
                     return (T)Convert.ChangeType(bespokeDetails, typeof(T));
-                case ModuleType.DeploymentUnit:
+                case ModuleType.DeploymentUnits:
                     DeploymentUnitDetails deploymentUnitDetails = (DeploymentUnitDetails)Convert.ChangeType(details, typeof(DeploymentUnitDetails));
                     deploymentUnitDetails = await Api.DeploymentUnits.Crud.UpdateAsync(deploymentUnitDetails);
                     return (T)Convert.ChangeType(deploymentUnitDetails, typeof(T));
-                case ModuleType.Defect:
+                case ModuleType.Defects:
                     DefectDetails defectDetails = (DefectDetails)Convert.ChangeType(details, typeof(DefectDetails));
                     defectDetails = await Api.Defects.Crud.UpdateAsync(defectDetails);
 
                     return (T)Convert.ChangeType(defectDetails, typeof(T));
-                case ModuleType.Contact:
+                case ModuleType.Contacts:
                     ContactDetails contactDetails = (ContactDetails)Convert.ChangeType(details, typeof(ContactDetails));
                     contactDetails = await Api.Contacts.Crud.UpdateAsync(contactDetails);
 

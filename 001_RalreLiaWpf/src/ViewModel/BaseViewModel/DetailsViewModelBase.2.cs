@@ -1,20 +1,3 @@
-using RalreLia.Api.Api.Apps.Applications;
-using RalreLia.Api.Api.Bespoke.Bespoke;
-using RalreLia.Api.Api.Devices.Devices;
-using RalreLia.Api.Api.Mailboxes.Mailboxes;
-using RalreLia.Api.Api.Migrations.UserMigrations;
-using RalreLia.Api.Api.Shared.AI;
-using RalreLia.Api.Api.Shared.Approval;
-using RalreLia.Api.Api.Shared.Links;
-using RalreLia.Api.Api.Shared.Notes;
-using RalreLia.Api.Api.Shared.Notices;
-using RalreLia.Api.Api.Shared.QuickAccess;
-using RalreLia.Api.Api.Shared.Shared;
-using RalreLia.Api.Api.Shared.Tasks;
-using RalreLia.Api.Api.Test.Checklist;
-using RalreLia.Api.Api.Test.ProjectPlanning;
-using RalreLia.Api.Api.Test.SignOff;
-using RalreLia.Api.Api.Testing.StoriesOutliers;
 using RalreLia.Api.Interfaces;
 using RalreLia.Shared.Enum;
 using RalreLia.Shared.Gamification.Aggregates;
@@ -146,7 +129,7 @@ namespace RalreLia.Wpf.ViewModel.BaseViewModel
 			// Set before the await so the links area shows busy while the request runs.
 			IsBusy["Links"].IsBusy = true;
 
-			var tmpResult = await Api.ServiceLocator.Base(Module).Links.GetLinksAsync(InstanceId,
+			var tmpResult = await Api.ServiceLocator.Links(Module).GetLinksAsync(InstanceId,
 					LinkTabs[_inFocusLinksTab].IncludeAppLinks,
 					LinkTabs[_inFocusLinksTab].IncludeUserLinks,
 					LinkTabs[_inFocusLinksTab].IncludeDeviceLinks,
@@ -207,7 +190,7 @@ namespace RalreLia.Wpf.ViewModel.BaseViewModel
 					await Ioc.Default.GetService<ApplicationGridViewModel>().AddLinksTask(destModuleId, [appId]);
 					break;
 
-				case ModuleType.Users:
+				case ModuleType.UserMigrations:
 					int userId = InstanceId;
 					await Ioc.Default.GetService<ViewModel.UserMigrations.UserMigrationGridViewModel>().AddLinksTask(destModuleId, [userId]);
 					break;
@@ -222,7 +205,7 @@ namespace RalreLia.Wpf.ViewModel.BaseViewModel
 					await Ioc.Default.GetService<ViewModel.Mailboxes.MailboxGridViewModel>().AddLinksTask(destModuleId, [mailboxId]);
 					break;
 
-				case ModuleType.Bespoke:
+				case ModuleType.BespokeModule:
 					int bespokeId = InstanceId;
 					await Ioc.Default.GetService<BespokeGridViewModel>().AddLinksTask(destModuleId, [bespokeId]);
 					break;
@@ -262,12 +245,12 @@ namespace RalreLia.Wpf.ViewModel.BaseViewModel
 				return;
 			}
 
-			if (!GetInputWindow.TryGetInputDate(UserInputTypes.DateTime, "Last Used Date", "Please select new Last Used Date", true, "Save", out DateTime? lastUsedDate))
+			if (!GetInputWindow.TryGetInputDate(UserInputTypes.DateTime, "Last Used Date", "Please select new Last Used Date", true, "Save", null, null, null, out DateTime? lastUsedDate))
 				return;
 
 			// The result message from the server is shown as it comes back, whether it reports
 			// success or failure.
-			var tmpResult = await Api.ServiceLocator.Base(Module).Links.SetLastUsedDateByLinkIdsAsync(selectedLinkIds, lastUsedDate);
+			var tmpResult = await Api.ServiceLocator.Links(Module).SetLastUsedDateByLinkIdsAsync(selectedLinkIds, lastUsedDate);
 			this.AlertUI(tmpResult);
 
 			this.ReloadLinks(true);
@@ -317,7 +300,7 @@ namespace RalreLia.Wpf.ViewModel.BaseViewModel
 				isAddAction ? "Select Link Tag(s) to Add" : "Select Link Tag(s) to Remove",
 				ProjectConfig.Project.LinkTagsVisible,
 				"ItemValue",
-				true, isAddAction ? "Add Tag(s)" : "Remove Tag(s)");
+				true, isAddAction ? "Add Tag(s)" : "Remove Tag(s)", false);
 
 			// ShowDialog returns a bool?; anything other than true counts as a cancel.
 			if (_linkTagSelectorWindow.ShowDialog() != true)
@@ -340,13 +323,6 @@ namespace RalreLia.Wpf.ViewModel.BaseViewModel
 		#endregion
 
 		#region RejectLinks
-
-		private enum LinkUpdateAction
-		{
-			Reject,
-			Unreject,
-			Delete
-		}
 
 		public RelayCommand RejectByLinkIdsCommand { get; private set; }
 
@@ -423,19 +399,19 @@ namespace RalreLia.Wpf.ViewModel.BaseViewModel
 
 			// The service is resolved for this record's module, so the API call matches the kind
 			// of record being viewed.
-			var shared = Api.ServiceLocator.Base(Module);
+			var links = Api.ServiceLocator.Links(Module);
 			MsMessage msMessage;
 
 			switch (action)
 			{
 				case LinkUpdateAction.Reject:
-					msMessage = await shared.Links.RejectByLinkIdsAsync(selectedLinkIds);
+					msMessage = await links.RejectByLinkIdsAsync(selectedLinkIds);
 					break;
 				case LinkUpdateAction.Unreject:
-					msMessage = await shared.Links.UnRejectByLinkIdsAsync(selectedLinkIds);
+					msMessage = await links.UnRejectByLinkIdsAsync(selectedLinkIds);
 					break;
 				case LinkUpdateAction.Delete:
-					msMessage = await shared.Links.DeleteByLinkIdsAsync(selectedLinkIds);
+					msMessage = await links.DeleteByLinkIdsAsync(selectedLinkIds);
 					break;
 				default:
 					// Reached only if a new LinkUpdateAction value is added without a case here.

@@ -9,7 +9,6 @@ using RalreLia.Shared.Enum;
 using RalreLia.Shared.Enum.Modules.Links;
 using RalreLia.Shared.Modules.Asports;
 using RalreLia.Shared.Project.Common;
-using RalreLia.Wpf.Api;
 using RalreLia.Wpf.Project;
 using RalreLia.Wpf.View.Windows;
 using System;
@@ -38,7 +37,6 @@ using RalreLia.Wpf.Extensions;
 using RalreLia.Wpf.View.Modules;
 using RalreLia.Wpf.View.Windows.AssetSync;
 using Telerik.Windows.Controls;
-using ItemType = RalreLia.Shared.Enum.Modules.Links.ItemType;
 
 namespace RalreLia.Wpf.ViewModel.BaseViewModel;
 
@@ -320,10 +318,10 @@ public partial class DetailsViewModelBase<TDetails> : CommonViewModelBase, IDeta
         _reloadTaskCallbackId = Guid.NewGuid();
 
         // From Tasks Tab List
-        if (task is TasksList tasksList) WeakReferenceMessenger.Default.Send(new OpenDetailsWindowMsg(ModuleType.Tasks, tasksList.Id, _reloadTaskCallbackId!));
+        if (task is TasksList tasksList) WeakReferenceMessenger.Default.Send(new OpenDetailsWindowMsg((int)ModuleType.Tasks, tasksList.Id, _reloadTaskCallbackId!));
 
         // From Criteria Tab
-        if (task is DetailExtraInfo detailExtraInfo) WeakReferenceMessenger.Default.Send(new OpenDetailsWindowMsg(ModuleType.Tasks, detailExtraInfo.Id, _reloadTaskCallbackId!));
+        if (task is DetailExtraInfo detailExtraInfo) WeakReferenceMessenger.Default.Send(new OpenDetailsWindowMsg((int)ModuleType.Tasks, detailExtraInfo.Id, _reloadTaskCallbackId!));
     }
 
     #endregion

@@ -138,7 +138,7 @@ public partial class DetailsViewModelBase<TDetails> : CommonViewModelBase, IDeta
             }
         }
         // Make the API call based on what the user is requesting
-        Tuple<List<FullModuleLink>, int> result = await Api.ServiceLocator.Base(Module).Links.GetLinksAsync(
+        Tuple<List<FullModuleLink>, int> result = await Api.ServiceLocator.Links(Module).GetLinksAsync(
             InstanceId,
             LinkTabs[_inFocusLinksTab].IncludeAppLinks, LinkTabs[_inFocusLinksTab].IncludeUserLinks, LinkTabs[_inFocusLinksTab].IncludeDeviceLinks, LinkTabs[_inFocusLinksTab].IncludeMailboxLinks, LinkTabs[_inFocusLinksTab].IncludeBespokeLinks,
             LinkTabs[_inFocusLinksTab].IncludeLinkInfo, LinkTabs[_inFocusLinksTab].IncludeLinkTags, LinkTabs[_inFocusLinksTab].IncludeRejectedLinks, LinkTabs[_inFocusLinksTab].IncludeArchiveDeleted, 
@@ -158,14 +158,14 @@ public partial class DetailsViewModelBase<TDetails> : CommonViewModelBase, IDeta
     /// <summary>
     ///     Perform a link update action on the currently open instance
     /// </summary>
-    public async Task LinkUpdateAction(LinkUpdateAction action, int moduleId)
+    private async Task RejectByModuleItemIdsTask(int moduleId, LinkUpdateAction action)
     {
 
         // Unreject filters on rejected links, reject on non-rejected links and delete uses no filter
-        bool? rejectionFilter = action == RalreLia.Shared.Enum.LinkUpdateAction.Unreject;
+        bool? rejectionFilter = action == LinkUpdateAction.Unreject;
         // Reject gives false (only non-rejected links), Unreject gives true (only rejected links),
         // and Delete gives null (all links).
-        if (action == RalreLia.Shared.Enum.LinkUpdateAction.Delete)
+        if (action == LinkUpdateAction.Delete)
         {
             rejectionFilter = null;
         }
@@ -174,17 +174,17 @@ public partial class DetailsViewModelBase<TDetails> : CommonViewModelBase, IDeta
         List<int> selectedItemIds = moduleId switch
         {
             (int)ModuleType.Applications => GetSelectedAppIdLinkIds(rejectionFilter),
-            (int)ModuleType.Migrations => GetSelectedMigrationIdLinkIds(rejectionFilter),
+            (int)ModuleType.UserMigrations => GetSelectedMigrationIdLinkIds(rejectionFilter),
             (int)ModuleType.Devices => GetSelectedDeviceIdLinkIds(rejectionFilter),
             (int)ModuleType.Mailboxes => GetSelectedMailIdLinkIds(rejectionFilter),
-            (int)ModuleType.Bespoke => GetSelectedBespokeIdLinkIds(rejectionFilter),
+            (int)ModuleType.BespokeModule => GetSelectedBespokeIdLinkIds(rejectionFilter),
             _ => throw new ArgumentException($"Invalid Module Id: {moduleId}. #29070")
         };
         // Each early exit clears the Links busy flag itself, because nothing later in this method
         // will.
         if (selectedItemIds.Count == 0)
         {
-            this.AlertUI("No valid items selected on the grid", MsMessageStatus.Alert);
+            this.AlertUI("No valid items selected on the grid", MsMessageStatus.Warning);
             IsBusy["Links"].IsBusy = false;
             return;
         }
@@ -193,15 +193,15 @@ public partial class DetailsViewModelBase<TDetails> : CommonViewModelBase, IDeta
         string selectedType = ProjectConfig.Core[moduleId].ModuleSettings.PluralName;
         switch (action)
         {
-            case Shared.Enum.LinkUpdateAction.Reject:
+            case LinkUpdateAction.Reject:
                 // Reject uses the warning dialog. The count and plural module name show how many
                 // items are affected.
                 isWarned = ConfirmWindow.ShowWarning("Reject Links", $"Reject all links from {selectedItemIds.Count} selected {selectedType} to '{InstanceDetails.GetTitle(ProjectConfig.Project)}' ?", "Reject Links");
                 break;
-            case Shared.Enum.LinkUpdateAction.Unreject:
+            case LinkUpdateAction.Unreject:
                 isWarned = ConfirmWindow.ShowConfirm("Unreject Links", $"Unreject all links from {selectedItemIds.Count} selected {selectedType} to '{InstanceDetails.GetTitle(ProjectConfig.Project)}' ?", "Unreject Links");
                 break;
-            case Shared.Enum.LinkUpdateAction.Delete:
+            case LinkUpdateAction.Delete:
                 isWarned = ConfirmWindow.ShowDelete("Remove Links", $"Remove all links from {selectedItemIds.Count} selected {selectedType} to '{InstanceDetails.GetTitle(ProjectConfig.Project)}' ?", "Remove Links");
                 break;
         }
@@ -216,9 +216,9 @@ public partial class DetailsViewModelBase<TDetails> : CommonViewModelBase, IDeta
         RalreLia.Api.Modules.Shared.Links links = Api.ServiceLocator.Links(Module);
         MsMessage linkMsg = action switch
         {
-            Shared.Enum.LinkUpdateAction.Reject => await links.RejectByModuleItemIdsAsync(InstanceId, moduleId, selectedItemIds),
-            Shared.Enum.LinkUpdateAction.Unreject => await links.UnRejectByModuleItemIdsAsync(InstanceId, moduleId, selectedItemIds),
-            Shared.Enum.LinkUpdateAction.Delete => await links.DeleteByModuleItemIdsAsync(InstanceId, moduleId, selectedItemIds),
+            LinkUpdateAction.Reject => await links.RejectByModuleItemIdsAsync(InstanceId, moduleId, selectedItemIds),
+            LinkUpdateAction.Unreject => await links.UnRejectByModuleItemIdsAsync(InstanceId, moduleId, selectedItemIds),
+            LinkUpdateAction.Delete => await links.DeleteByModuleItemIdsAsync(InstanceId, moduleId, selectedItemIds),
             _ => throw new ArgumentException("Invalid Link Action. #075e2")
         };
         // The server's message is shown whether the update succeeded or failed.

@@ -56,7 +56,7 @@ public partial class DetailsViewModelBase<TDetails>
                     IsBusy["Contacts"], "Adding Contacts");
                 break;
             }
-            case (int)ModuleType.UserMigration:
+            case (int)ModuleType.UserMigrations:
             {
                 TaskUtilities.FireAndForgetAsync(
                     LinkContactToInstanceFromUserMigration(instanceBase.Id, SelectedContactSearchItem.MigrationId,

@@ -75,7 +75,7 @@ public partial class DetailsViewModelBase<TDetails>
 
         var response = await Api.Reporting.ListDataminingReportsAsync((int)Module);
 
-        DmrReportsList.AddRange(response);
+        foreach (var report in response) DmrReportsList.Add(report);
 
         // Cleared first so an empty list leaves nothing selected. In that case the run below
         // returns at once.

@@ -76,7 +76,7 @@ public partial class DetailsViewModelBase<TDetails>
     /// </summary>
     private void NewDefect()
     {
-        _newDefectWindow ??= new NewItemWindow(ProjectConfig, ModuleType.Defect);
+        _newDefectWindow ??= new NewItemWindow(ProjectConfig, ModuleType.Defects);
 
         _newDefectWindow.Reset(null);
 
@@ -113,7 +113,7 @@ public partial class DetailsViewModelBase<TDetails>
             await Api.ServiceLocator.Base(Module).Defects.AddAsync(newDefect);
         if (openDetailsInNewWindow)
         {
-            WeakReferenceMessenger.Default.Send(new OpenDetailsWindowMsg(Shared.Enum.ModuleType.Defect, createdDefect.Id));
+            WeakReferenceMessenger.Default.Send(new OpenDetailsWindowMsg(Shared.Enum.ModuleType.Defects, createdDefect.Id));
         }
         this.AlertUI("Defect Created");
 

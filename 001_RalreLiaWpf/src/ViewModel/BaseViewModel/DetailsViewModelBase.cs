@@ -139,12 +139,12 @@ public partial class DetailsViewModelBase<TDetails> : CommonViewModelBase, IDeta
         PopOutDetailsCommand = new RelayCommand<object>(PopOutDetails);
         // Each pop-out command checks read rights on the target module, not on this screen's
         // module, so a user may see a link yet be unable to open it.
-        PopOutApplicationDetailsCommand = new RelayCommand<int>(PopOutApplicationDetails, x => Api.User.CanRead(ModuleType.Application));
-        PopOutUserMigrationDetailsCommand = new RelayCommand<int>(PopOutUserMigrationDetails, x => Api.User.CanRead(ModuleType.Mig));
-        PopOutDeviceDetailsCommand = new RelayCommand<int>(PopOutDeviceDetails, x => Api.User.CanRead(ModuleType.DevGrp));
-        PopOutMailboxDetailsCommand = new RelayCommand<int>(PopOutMailboxDetails, x => Api.User.CanRead(ModuleType.MailGrp));
-        PopOutBespokeDetailsCommand = new RelayCommand<int>(PopOutBespokeDetails, x => Api.User.CanRead(ModuleType.BespGrp));
-        PopOutDeployUnitDetailsCommand = new RelayCommand<int>(PopOutDeployUnitDetails, x => Api.User.CanRead(ModuleType.Du));
+        PopOutApplicationDetailsCommand = new RelayCommand<int>(PopOutApplicationDetails, x => Api.User.CanRead(ModuleType.Applications));
+        PopOutUserMigrationDetailsCommand = new RelayCommand<int>(PopOutUserMigrationDetails, x => Api.User.CanRead(ModuleType.UserMigrations));
+        PopOutDeviceDetailsCommand = new RelayCommand<int>(PopOutDeviceDetails, x => Api.User.CanRead(ModuleType.Devices));
+        PopOutMailboxDetailsCommand = new RelayCommand<int>(PopOutMailboxDetails, x => Api.User.CanRead(ModuleType.Mailboxes));
+        PopOutBespokeDetailsCommand = new RelayCommand<int>(PopOutBespokeDetails, x => Api.User.CanRead(ModuleType.BespokeModule));
+        PopOutDeployUnitDetailsCommand = new RelayCommand<int>(PopOutDeployUnitDetails, x => Api.User.CanRead(ModuleType.DeploymentUnits));
         PopOutInstanceDetailsCommand = new RelayCommand<IInstanceModuleProjectId>(PopOutInstanceDetails);
 
         WireDetailsTabCommands();
@@ -212,53 +212,53 @@ public partial class DetailsViewModelBase<TDetails> : CommonViewModelBase, IDeta
     /// </summary>
     private void PopOutDetails(object item)
     {
-        if (item is ApplicationsList app) PopOutDetails(ModuleType.Application, app.Id);
-        if (item is UserMigrationsList userMigration) PopOutDetails(ModuleType.Mig, userMigration.Id);
-        if (item is DeviceMigrationsList deviceMigration) PopOutDetails(ModuleType.DevGrp, deviceMigration.Id);
-        if (item is MailMigrationsList mailMigration) PopOutDetails(ModuleType.MailGrp, mailMigration.Id);
-        if (item is BespokeMigrationsList bespokeMigration) PopOutDetails(ModuleType.BespGrp, bespokeMigration.Id);
+        if (item is ApplicationsList app) PopOutDetails(ModuleType.Applications, app.Id);
+        if (item is UserMigrationsList userMigration) PopOutDetails(ModuleType.UserMigrations, userMigration.Id);
+        if (item is DeviceMigrationsList deviceMigration) PopOutDetails(ModuleType.Devices, deviceMigration.Id);
+        if (item is MailMigrationsList mailMigration) PopOutDetails(ModuleType.Mailboxes, mailMigration.Id);
+        if (item is BespokeMigrationsList bespokeMigration) PopOutDetails(ModuleType.BespokeModule, bespokeMigration.Id);
     }
 
     public RelayCommand<int> PopOutApplicationDetailsCommand { get; set; }
 
     private void PopOutApplicationDetails(int id)
     {
-        PopOutDetails(ModuleType.Application, id);
+        PopOutDetails(ModuleType.Applications, id);
     }
 
     public RelayCommand<int> PopOutUserMigrationDetailsCommand { get; set; }
 
     private void PopOutUserMigrationDetails(int id)
     {
-        PopOutDetails(ModuleType.Mig, id);
+        PopOutDetails(ModuleType.UserMigrations, id);
     }
 
     public RelayCommand<int> PopOutDeviceDetailsCommand { get; set; }
 
     private void PopOutDeviceDetails(int id)
     {
-        PopOutDetails(ModuleType.DevGrp, id);
+        PopOutDetails(ModuleType.Devices, id);
     }
 
     public RelayCommand<int> PopOutMailboxDetailsCommand { get; set; }
 
     private void PopOutMailboxDetails(int id)
     {
-        PopOutDetails(ModuleType.MailGrp, id);
+        PopOutDetails(ModuleType.Mailboxes, id);
     }
 
     public RelayCommand<int> PopOutBespokeDetailsCommand { get; set; }
 
     private void PopOutBespokeDetails(int id)
     {
-        PopOutDetails(ModuleType.BespGrp, id);
+        PopOutDetails(ModuleType.BespokeModule, id);
     }
 
     public RelayCommand<int> PopOutDeployUnitDetailsCommand { get; set; }
 
     private void PopOutDeployUnitDetails(int id)
     {
-        PopOutDetails(ModuleType.Du, id);
+        PopOutDetails(ModuleType.DeploymentUnits, id);
     }
 
     private void PopOutDetails(ModuleType module, int id)

@@ -502,7 +502,7 @@ public class GridObservableObject<TGridView, TDetailsViewModel> : CommonViewMode
             WireCommands();
             // Only the Defect grid offers "add to parent". The parent choices are the visible
             // modules among the core six.
-            if (module == ModuleType.Defect)
+            if (module == ModuleType.Defects)
             {
                 PossibleDefectParents = ProjectConfig.Core
                     .Where(s => s.Value.ModuleSettings.IsVisible && ModuleTypeHelper.CoreSixModuleIds.Contains((int)s.Value.ModuleType))
@@ -565,7 +565,7 @@ public class GridObservableObject<TGridView, TDetailsViewModel> : CommonViewMode
 
     private void LaunchDataminingReport()
     {
-        new DataMiningReportWindow(Module, GetSelectedIds()).Show();
+        new DataMiningReportWindow(Module, GetSelectedIds(), false).Show();
     }
 
     public RelayCommand<DataMiningReport> LaunchSpecificDataminingReportCommand { get; set; }
@@ -1036,7 +1036,7 @@ public class GridObservableObject<TGridView, TDetailsViewModel> : CommonViewMode
         ModuleType followupModule = _addLinkTargetPicker.FollowUpLinkModule;
         bool hasFollowUp = false;
 
-        if (followupModule != ModuleType.Unknown)
+        if (followupModule != ModuleType.Invalid)
         {
             followUpQuestion = "link msg here...";
 
@@ -1114,7 +1114,7 @@ public class GridObservableObject<TGridView, TDetailsViewModel> : CommonViewMode
         string followUpQuestion = "";
 
         ModuleItemPickerWindow parentPicker = new ModuleItemPickerWindow(parentModule,
-            $"Add {ids.Count} {ModuleConfig.ModuleSettings.PluralName} to Parent {ProjectConfig.Core[(int)parentModule].ModuleSettings.SingularName}", followUpQuestion, "Add to Parent", "", false);
+            $"Add {ids.Count} {ModuleConfig.ModuleSettings.PluralName} to Parent {ProjectConfig.Core[(int)parentModule].ModuleSettings.SingularName}", followUpQuestion, "Add to Parent", "", false, false);
 
 
         TaskUtilities.FireAndForgetAsync(parentPicker.GetGridDataTask(""), IsBusy["Grid"], "Reloading Grid");
@@ -1253,7 +1253,7 @@ public class GridObservableObject<TGridView, TDetailsViewModel> : CommonViewMode
     private void GridCxtAddNewDefect()
     {
         if (!SelectedIdsCheck(true, out List<int> ids)) return;
-        _newDefectWindow ??= new NewItemWindow(ProjectConfig, ModuleType.Defect);
+        _newDefectWindow ??= new NewItemWindow(ProjectConfig, ModuleType.Defects);
         _newDefectWindow.Reset();
         if (!_newDefectWindow.IsEnabled) return;
         if (_newDefectWindow.ShowDialog() != true) return;
@@ -1268,7 +1268,7 @@ public class GridObservableObject<TGridView, TDetailsViewModel> : CommonViewMode
         DefectDetails defect = await this.Api.ServiceLocator.Base(Module).Defects.AddAsync(newDefect);
         if (openDetailsInNewWindow)
         {
-            WeakReferenceMessenger.Default.Send(new OpenDetailsWindowMsg(ModuleType.Defect, defect.Id));
+            WeakReferenceMessenger.Default.Send(new OpenDetailsWindowMsg(ModuleType.Defects, defect.Id));
         }
 
         this.AlertUI("Defect(s) Created");
@@ -1289,7 +1289,7 @@ public class GridObservableObject<TGridView, TDetailsViewModel> : CommonViewMode
         _defectSelectorWindow ??= new ItemSelectorWindow();
 
         List<DefectsList> defects = await this.Api.Defects.Filters.AllAsync();
-        _defectSelectorWindow.SetupDialog("Select Defect(s)", "Add existing Defect(s)", defects, "Title", true, "Add Defect(s)");
+        _defectSelectorWindow.SetupDialog("Select Defect(s)", "Add existing Defect(s)", defects, "Title", true, "Add Defect(s)", true);
 
         if (_defectSelectorWindow.ShowDialog() != true) return;
 
@@ -1400,7 +1400,7 @@ public class GridObservableObject<TGridView, TDetailsViewModel> : CommonViewMode
         _taskSelectorWindow ??= new ItemSelectorWindow();
 
         List<TasksList> tasks = await this.Api.Tasks.Filters.AllAsync();
-        _taskSelectorWindow.SetupDialog("Select Task", "Add existing Task", tasks, "Title", true, "Add Task");
+        _taskSelectorWindow.SetupDialog("Select Task", "Add existing Task", tasks, "Title", true, "Add Task", true);
 
         if (_taskSelectorWindow.ShowDialog() != true) return;
 
@@ -1512,7 +1512,7 @@ public class GridObservableObject<TGridView, TDetailsViewModel> : CommonViewMode
                 slotUpdates.Add(item.DeployUnitId.Value, []);
             }
 
-            DeploymentUnitSlotUpdate update = _duUpdateSlotWindow.GetUpdate(item.Id);
+            DeploymentUnitSlotUpdate update = _duUpdateSlotWindow.GetUpdate(((IId)item).Id);
             slotUpdates[item.DeployUnitId.Value].Add(update);
         }
 
@@ -1631,7 +1631,7 @@ public class GridObservableObject<TGridView, TDetailsViewModel> : CommonViewMode
 
             if (!wasInputed)
             {
-                this.AlertUI(new MsMessage($"No '{msButton.UserInputLabel}' selected, '{msButton.ButtonLabel}' was not run.", MsMessageStatus.Information));
+                this.AlertUI(new MsMessage($"No '{msButton.UserInputLabel}' selected, '{msButton.ButtonLabel}' was not run.", MsMessageStatus.Info));
                 return;
             }
         }
@@ -1695,18 +1695,18 @@ public class GridObservableObject<TGridView, TDetailsViewModel> : CommonViewMode
     public void WireSegmentsCommands()
     {
         // These handlers are weak registrations on this instance. DisposeSegments removes them.
-        WeakReferenceMessenger.Default.Register<PrimaryGridFilter>(this, (r, m) =>
+        WeakReferenceMessenger.Default.Register<GridObservableObject<TGridView, TDetailsViewModel>, PrimaryGridFilter>(this, (r, m) =>
         {
             r.ReloadMainGrid(m);
         });
 
-        WeakReferenceMessenger.Default.Register<PrimaryGridNavSetup>(this, (r, m) =>
+        WeakReferenceMessenger.Default.Register<GridObservableObject<TGridView, TDetailsViewModel>, PrimaryGridNavSetup>(this, (r, m) =>
         {
             r.GridNavSetup(m);
         });
 
         // advanced blueprint filter submitted to this module
-        WeakReferenceMessenger.Default.Register<BlueprintAdvFilter>(this, (r, m) =>
+        WeakReferenceMessenger.Default.Register<GridObservableObject<TGridView, TDetailsViewModel>, BlueprintAdvFilter>(this, (r, m) =>
         {
             r.RunBlueprintAdvFilter(m);
         });
@@ -1745,6 +1745,9 @@ public class GridObservableObject<TGridView, TDetailsViewModel> : CommonViewMode
     /// </summary>
     protected void GridNavSetup(PrimaryGridNavSetup navSetup)
     {
+        // Every grid gets the message, and only the navigated module's grid takes it.
+        if (navSetup.ModuleType != Module) return;
+
         // only run if changed values
         if (_myItemsOnly != navSetup.MyItemsOnly)
         {
@@ -1962,7 +1965,7 @@ public class GridObservableObject<TGridView, TDetailsViewModel> : CommonViewMode
 
                     // Exclude modes must see archived and deleted rows. This sets those flags on
                     // the shared GridViewExtensions, so they stay on for later reloads.
-                    if (filter.SubFilterMode != SearchByMode.Include)
+                    if (filter.SubFilterMode != SearchByMode.Basic)
                     {
                         filter.SubFilterIds.AddRange(GetAllGridItemIds());
                         GridViewExtensions.IncludeArchived = true;
@@ -2007,7 +2010,7 @@ public class GridObservableObject<TGridView, TDetailsViewModel> : CommonViewMode
                     filter.FilterNames.AddRange(SearchGridByPopup.SearchNames);
                     filter.SubFilterMode = SearchGridByPopup.SearchByMode;
 
-                    if (filter.SubFilterMode != SearchByMode.Include)
+                    if (filter.SubFilterMode != SearchByMode.Basic)
                     {
                         filter.SubFilterIds.AddRange(GetAllGridItemIds());
                         GridViewExtensions.IncludeArchived = true;

@@ -19,14 +19,14 @@ namespace RalreLia.Wpf.ViewModel.Bespoke
 		/// grid calls GetInstance.
 		/// </summary>
 		public BespokeDetailsViewModel(int instanceId)
-			: base(Shared.Enum.ModuleType.Bespoke)
+			: base(Shared.Enum.ModuleType.BespokeModule)
 		{
 			WireCommands();
 			GetInstance(instanceId);
 		}
 
 		public BespokeDetailsViewModel()
-			: base(Shared.Enum.ModuleType.Bespoke)
+			: base(Shared.Enum.ModuleType.BespokeModule)
 		{
 			WireCommands();
 		}

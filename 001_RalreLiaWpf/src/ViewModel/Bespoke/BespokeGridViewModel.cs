@@ -12,7 +12,7 @@ namespace RalreLia.Wpf.ViewModel.Bespoke
 	public class BespokeGridViewModel : GridObservableObject<BespokeMigrationsList, BespokeDetailsViewModel>
 	{
 		public BespokeGridViewModel()
-			:base(Shared.Enum.ModuleType.Bespoke)
+			:base(Shared.Enum.ModuleType.BespokeModule)
 		{
 			// In the designer the constructor stops before creating DetailsViewModel, so it stays
 			// null.

@@ -259,7 +259,7 @@ public class ContactDetailsViewModel : ObservableObject, ILoadInstance, IAlertUI
 
     private async Task DeleteInstanceTask(ContactDetails instanceDetails)
     {
-        var msg = await _api.Contacts.Update.DeleteAsync(new List<int> { instanceDetails.Id });
+        var msg = await _api.Contacts.Update.DeleteAsync(new List<int> { instanceDetails.Id }, true, true);
 
         // Clearing the details also resets InstanceId to 0, which makes later loads return early.
         InstanceDetails = null;
@@ -303,7 +303,7 @@ public class ContactDetailsViewModel : ObservableObject, ILoadInstance, IAlertUI
         // branch and are still sent to open a window.
         switch ((ModuleType)related.ModuleId)
         {
-            case ModuleType.ProjectType:
+            case ModuleType.RalreLia:
                 this.AlertUI("Can't view Details for Project Types");
                 break;
             case ModuleType.Surveys:

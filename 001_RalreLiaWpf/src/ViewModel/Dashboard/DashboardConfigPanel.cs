@@ -32,11 +32,11 @@ public class DashboardConfigPanel : DashboardPanel
     public DashboardConfigPanel()
     {
         PanelWidgets = [];
-        AppsDataSource = JsonToDataSource(string.Empty, ModuleType.Apps);
-        UsersDataSource = JsonToDataSource(string.Empty, ModuleType.Users);
+        AppsDataSource = JsonToDataSource(string.Empty, ModuleType.Applications);
+        UsersDataSource = JsonToDataSource(string.Empty, ModuleType.UserMigrations);
         DevicesDataSource = JsonToDataSource(string.Empty, ModuleType.Devices);
-        MailDataSource = JsonToDataSource(string.Empty, ModuleType.Mail);
-        BespokeDataSource = JsonToDataSource(string.Empty, ModuleType.Bespoke);
+        MailDataSource = JsonToDataSource(string.Empty, ModuleType.Mailboxes);
+        BespokeDataSource = JsonToDataSource(string.Empty, ModuleType.BespokeModule);
         DeployUnitDataSource = JsonToDataSource(string.Empty, ModuleType.DeploymentUnits);
         DefectsDataSource = JsonToDataSource(string.Empty, ModuleType.Defects);
         TasksDataSource = JsonToDataSource(string.Empty, ModuleType.Tasks);
@@ -77,11 +77,11 @@ public class DashboardConfigPanel : DashboardPanel
         UseTasksDataSource = panel.UseTasksDataSource;
         // Every filter manager is created even when its Use flag is off, so later toggling a
         // module on never finds a null source.
-        AppsDataSource = JsonToDataSource(panel.AppsDataSourceJson, ModuleType.Apps);
-        UsersDataSource = JsonToDataSource(panel.UsersDataSourceJson, ModuleType.Users);
+        AppsDataSource = JsonToDataSource(panel.AppsDataSourceJson, ModuleType.Applications);
+        UsersDataSource = JsonToDataSource(panel.UsersDataSourceJson, ModuleType.UserMigrations);
         DevicesDataSource = JsonToDataSource(panel.DevicesDataSourceJson, ModuleType.Devices);
-        MailDataSource = JsonToDataSource(panel.MailDataSourceJson, ModuleType.Mail);
-        BespokeDataSource = JsonToDataSource(panel.BespokeDataSourceJson, ModuleType.Bespoke);
+        MailDataSource = JsonToDataSource(panel.MailDataSourceJson, ModuleType.Mailboxes);
+        BespokeDataSource = JsonToDataSource(panel.BespokeDataSourceJson, ModuleType.BespokeModule);
         DeployUnitDataSource = JsonToDataSource(panel.DeployUnitDataSourceJson, ModuleType.DeploymentUnits);
         DefectsDataSource = JsonToDataSource(panel.DefectsDataSourceJson, ModuleType.Defects);
         TasksDataSource = JsonToDataSource(panel.TasksDataSourceJson, ModuleType.Tasks);

@@ -593,7 +593,6 @@ public class DashboardDesignerViewModel : ObservableObject
             else if (ActiveWidget.Title.Contains("Detail Field") && ActiveWidget.WidgetArgs1Enabled && !string.IsNullOrEmpty(ActiveWidget.WidgetArgs1))
             {
                 var field = ActiveWidget.WidgetArgs1;
-                MenuItemGroup.GetModuleMenuGroups((ModuleType)ActiveWidget.ModuleId);
                 var coreModule = ProjectConfig.Core[ActiveWidget.ModuleId];
 
                 if (coreModule.DropdownMenus.TryGetValue(field, out var dropdown))
@@ -813,21 +812,21 @@ public class DashboardDesignerViewModel : ObservableObject
 
         var charts = new Dictionary<ChartTypeFlags, string>
         {
-            { ChartTypeFlags.BarHorizontalClustered, "Bar - Clustered Horizontal" },
-            { ChartTypeFlags.BarVerticalClustered, "Bar - Clustered Vertical" },
-            { ChartTypeFlags.BarHorizontalStacked, "Bar - Stacked Horizontal" },
-            { ChartTypeFlags.BarVerticalStacked, "Bar - Stacked Vertical" },
-            { ChartTypeFlags.BarHorizontal100Stacked, "Bar - Stacked 100 Horizontal" },
-            { ChartTypeFlags.BarVertical100Stacked, "Bar - Stacked 100 Vertical" },
-            { ChartTypeFlags.Gauge, "Gauge" },
-            { ChartTypeFlags.SemiGauge, "Half Gauge" },
-            { ChartTypeFlags.Thermometer, "Thermometer" },
+            { ChartTypeFlags.BarChartClusterHorizontal, "Bar - Clustered Horizontal" },
+            { ChartTypeFlags.BarChartClusterVertical, "Bar - Clustered Vertical" },
+            { ChartTypeFlags.BarChartStackHorizontal, "Bar - Stacked Horizontal" },
+            { ChartTypeFlags.BarChartStackVertical, "Bar - Stacked Vertical" },
+            { ChartTypeFlags.BarChartStack100Horizontal, "Bar - Stacked 100 Horizontal" },
+            { ChartTypeFlags.BarChartStack100Vertical, "Bar - Stacked 100 Vertical" },
+            { ChartTypeFlags.GaugeGauge, "Gauge" },
+            { ChartTypeFlags.GaugeHalfGauge, "Half Gauge" },
+            { ChartTypeFlags.GaugeThermometer, "Thermometer" },
             { ChartTypeFlags.HeatMapArea, "Heat Map - Area" },
             { ChartTypeFlags.HeatMapSlice, "Heat Map - Slice" },
-            { ChartTypeFlags.LineStraight, "Line Chart - Line" },
-            { ChartTypeFlags.LineSpline, "Line Chart - Spline" },
-            { ChartTypeFlags.Pie, "Pie Chart" },
-            { ChartTypeFlags.Doughnut, "Doughnut Chart" },
+            { ChartTypeFlags.LineChartLine, "Line Chart - Line" },
+            { ChartTypeFlags.LineChartSpline, "Line Chart - Spline" },
+            { ChartTypeFlags.PieChartPie, "Pie Chart" },
+            { ChartTypeFlags.PieChartDoughnut, "Doughnut Chart" },
             { ChartTypeFlags.NonChartText, "NonChartText" },
             { ChartTypeFlags.NonChartGridView, "NonChartGridView" }
         };

@@ -22,7 +22,6 @@ using RalreLia.Wpf.ViewModel.DeploymentUnits;
 using RalreLia.Wpf.ViewModel.Reporting.Support;
 using Telerik.Windows.Controls.Input;
 using RalreLia.Api.Auth;
-using RalreLia.Wpf.Api;
 using RalreLia.Wpf.View.Performance;
 using RalreLia.Shared.Microsoft.Exceptions;
 

@@ -503,7 +503,7 @@ public class DeploymentUnitDetailsViewModel : DetailsViewModelBase<DeploymentUni
                 ScheduleItemList = new ObservableCollection<object>(scheduleItems);
                 break;
             }
-            case ModuleType.Bespoke:
+            case ModuleType.BespokeModule:
             {
                 var scheduleItems = await Api.Bespoke.Filters.ByDeployUnitIdAsync(deployUnitId, context);
                 if (InstanceDetails.DeployUnitId != deployUnitId)
@@ -553,7 +553,7 @@ public class DeploymentUnitDetailsViewModel : DetailsViewModelBase<DeploymentUni
     private async Task PickScheduleSlotTask(DeploymentUnitSlotUtilisation slot, List<int> instanceIds)
     {
         var result =
-            await Api.DeploymentUnits.UpdateSpecificMigrationSlotsAsync(InstanceId, instanceIds, slot.SlotsStartTime);
+            await Api.DeploymentUnits.UpdateSpecificMigrationSlotsAsync(InstanceId, instanceIds, slot.SlotsStartTime, true, false);
         this.AlertUI(result);
 
         // The schedule grid is refreshed before the config so slot assignments and utilisation are
@@ -636,7 +636,7 @@ public class DeploymentUnitDetailsViewModel : DetailsViewModelBase<DeploymentUni
                 (ModuleType)InstanceDetails.TargetModuleId,
                 "Add to Deployment Unit",
                 "Select a group of Items to add to this Deployment Unit",
-                "Add to DeployUnit");
+                "Add to DeployUnit", "", false, true);
         }
 
         //Ensure Module then reload
@@ -646,7 +646,7 @@ public class DeploymentUnitDetailsViewModel : DetailsViewModelBase<DeploymentUni
                 (ModuleType)InstanceDetails.TargetModuleId,
                 "Add to Deployment Unit",
                 "Select a group of Items to add to this Deployment Unit",
-                "Add to DeployUnit");
+                "Add to DeployUnit", "", false, true);
         }
 
         // The grid data is reloaded each time the picker opens so items added elsewhere since last
@@ -751,7 +751,7 @@ public class DeploymentUnitDetailsViewModel : DetailsViewModelBase<DeploymentUni
         int slotFillPercent, List<int> instanceIds)
     {
         var apiResult = await Api.DeploymentUnits.AutoScheduleMigrationSlotsByInstanceIdsAsync(
-            InstanceDetails.TargetModuleId, instanceIds, scheduleFrom, scheduleTo, slotFillPercent);
+            InstanceDetails.TargetModuleId, instanceIds, scheduleFrom, scheduleTo, slotFillPercent, false);
 
         this.AlertUI(apiResult.GetApiClientResult());
 

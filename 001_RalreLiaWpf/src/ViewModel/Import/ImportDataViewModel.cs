@@ -79,7 +79,7 @@ namespace RalreLia.Wpf.ViewModel.Import
 
         private readonly RalreLia.Api.Api _api;
         private readonly ProjectSettings _projectConfig;
-        private ModuleType _targetModule = ModuleType.Undefined;
+        private ModuleType _targetModule = ModuleType.Invalid;
 
         public ObservableIsBusy IsBusy { get; set; }
 
@@ -444,7 +444,7 @@ namespace RalreLia.Wpf.ViewModel.Import
                 {
                     DetailFields.Add(new ImportFieldMapping(f.MsInternalName, f.DisplayName));
                 }
-                else if (module == ModuleType.Prerequisites && (f.MsInternalName == "DeployUnitId" || f.MsInternalName == "TargetModule"))
+                else if (module == ModuleType.DeploymentUnits && (f.MsInternalName == "DeployUnitId" || f.MsInternalName == "TargetModule"))
                 {
                     DetailFields.Add(new ImportFieldMapping(f.MsInternalName, f.DisplayName));
                 }
@@ -464,7 +464,7 @@ namespace RalreLia.Wpf.ViewModel.Import
 
             SpecialFields = new ObservableCollection<ImportFieldMapping>();
 
-            if (_targetModule == ModuleType.Apps)
+            if (_targetModule == ModuleType.Applications)
             {
                 SpecialFields.Add(new ImportFieldMapping(ImportContractSpecialFields.AppStatus, "App Status"));
                 SpecialFields.Add(new ImportFieldMapping(ImportContractSpecialFields.SupersededByAppId, "Superseded By App Id"));
@@ -544,138 +544,60 @@ namespace RalreLia.Wpf.ViewModel.Import
 
             // Each custom form is routed to the tab list it feeds. If two forms map to the same
             // tab, the one that comes later in the dictionary replaces the earlier list. Forms
-            // listed with a bare break add no import fields.
+            // without a case here add no import fields.
             foreach (var clientSection in config.CustomFormDictionary)
             {
                 var formType = (CustomFormEnum)clientSection.Key;
                 switch (formType)
                 {
-                    case CustomFormEnum.DashTab1:
-                    case CustomFormEnum.Dash2Tab1:
-                    case CustomFormEnum.Dash3Tab1:
-                    case CustomFormEnum.Dash4Tab1:
-                    case CustomFormEnum.Dash5Tab1:
-                    case CustomFormEnum.Dash6Tab1:
-                    case CustomFormEnum.RequirementTab1:
-                    case CustomFormEnum.AppsDiscoveryTab1:
+                    case CustomFormEnum.ApplicationDiscovery:
+                    case CustomFormEnum.UserMigrationDiscovery:
+                    case CustomFormEnum.DeviceMigrationDiscovery:
+                    case CustomFormEnum.MailboxDiscovery:
+                    case CustomFormEnum.BespokeDiscovery:
+                    case CustomFormEnum.DeploymentUnitDiscovery:
                         DiscoveryFields = ParseCustomForm(clientSection.Value);
                         break;
-                    case CustomFormEnum.DashTab2:
-                    case CustomFormEnum.Dash2Tab2:
-                    case CustomFormEnum.Dash3Tab2:
-                    case CustomFormEnum.Dash4Tab2:
-                    case CustomFormEnum.Dash5Tab2:
-                    case CustomFormEnum.Dash6Tab2:
-                    case CustomFormEnum.RequirementTab2:
+                    case CustomFormEnum.ApplicationCustomTab1:
+                    case CustomFormEnum.UserMigrationCustomTab1:
+                    case CustomFormEnum.DeviceMigrationCustomTab1:
+                    case CustomFormEnum.MailboxCustomTab1:
+                    case CustomFormEnum.BespokeCustomTab1:
+                    case CustomFormEnum.DeploymentUnitCustomTab1:
                         CustomTab1Fields = ParseCustomForm(clientSection.Value);
                         break;
-                    case CustomFormEnum.DashTab3:
-                    case CustomFormEnum.Dash2Tab3:
-                    case CustomFormEnum.Dash3Tab3:
-                    case CustomFormEnum.Dash4Tab3:
-                    case CustomFormEnum.Dash5Tab3:
-                    case CustomFormEnum.Dash6Tab3:
-                    case CustomFormEnum.RequirementTab3:
+                    case CustomFormEnum.ApplicationCustomTab2:
+                    case CustomFormEnum.UserMigrationCustomTab2:
+                    case CustomFormEnum.DeviceMigrationCustomTab2:
+                    case CustomFormEnum.MailboxCustomTab2:
+                    case CustomFormEnum.BespokeCustomTab2:
+                    case CustomFormEnum.DeploymentUnitCustomTab2:
                         CustomTab2Fields = ParseCustomForm(clientSection.Value);
                         break;
-                    case CustomFormEnum.DashTab4:
-                    case CustomFormEnum.Dash2Tab4:
-                    case CustomFormEnum.Dash3Tab4:
-                    case CustomFormEnum.Dash4Tab4:
-                    case CustomFormEnum.Dash5Tab4:
-                    case CustomFormEnum.Dash6Tab4:
-                    case CustomFormEnum.RequirementTab4:
+                    case CustomFormEnum.ApplicationHiddenTab:
+                    case CustomFormEnum.UserMigrationHiddenTab:
+                    case CustomFormEnum.DeviceMigrationHiddenTab:
+                    case CustomFormEnum.MailboxHiddenTab:
+                    case CustomFormEnum.BespokeHiddenTab:
+                    case CustomFormEnum.DeploymentUnitHiddenTab:
                         HiddenTabFields = ParseCustomForm(clientSection.Value);
                         break;
-                    case CustomFormEnum.DashTab5:
-                    case CustomFormEnum.Dash2Tab5:
-                    case CustomFormEnum.Dash3Tab5:
-                    case CustomFormEnum.Dash4Tab5:
-                    case CustomFormEnum.Dash5Tab5:
-                    case CustomFormEnum.Dash6Tab5:
-                    case CustomFormEnum.RequirementTab5:
+                    case CustomFormEnum.ApplicationConnectors:
+                    case CustomFormEnum.UserMigrationConnectors:
+                    case CustomFormEnum.DeviceMigrationConnectors:
+                    case CustomFormEnum.MailboxConnectors:
+                    case CustomFormEnum.BespokeConnectors:
+                    case CustomFormEnum.DeploymentUnitConnectors:
                         ConnectorFields = ParseCustomForm(clientSection.Value);
                         break;
-                    case CustomFormEnum.DashTab6:
-                    case CustomFormEnum.Dash2Tab6:
-                    case CustomFormEnum.Dash3Tab6:
-                    case CustomFormEnum.Dash4Tab6:
-                    case CustomFormEnum.Dash5Tab6:
-                    case CustomFormEnum.Dash6Tab6:
+                    case CustomFormEnum.ApplicationServicePlans:
+                    case CustomFormEnum.UserMigrationServicePlans:
+                    case CustomFormEnum.DeviceMigrationServicePlans:
+                    case CustomFormEnum.MailboxServicePlans:
+                    case CustomFormEnum.BespokeServicePlans:
+                    case CustomFormEnum.DeploymentUnitServicePlans:
                         ServicePlanFields = ParseCustomForm(clientSection.Value);
                         break;
-                    case CustomFormEnum.RequirementTab6: break;
-                    case CustomFormEnum.UsersDashboard:
-                    case CustomFormEnum.UsersTab1:
-                    case CustomFormEnum.UsersTab2:
-                    case CustomFormEnum.UsersTab3:
-                    case CustomFormEnum.UsersTab4:
-                    case CustomFormEnum.UsersTab5:
-                    case CustomFormEnum.UsersTab6:
-                        break;
-                    case CustomFormEnum.ServicesPlanCostFormula: break;
-                    case CustomFormEnum.ResourcesPlanCostFormula: break;
-                    case CustomFormEnum.UpgradeSkuFormula: break;
-                    case CustomFormEnum.Tool1CustomQueries: break;
-                    case CustomFormEnum.MigrationLicenceGroup: break;
-                    case CustomFormEnum.MigrationLicenceProject: break;
-                    case CustomFormEnum.DeploymentUnitDashboard: break;
-                    case CustomFormEnum.DeploymentUnitTab1: break;
-                    case CustomFormEnum.DeploymentUnitTab2: break;
-                    case CustomFormEnum.DeploymentUnitTab3: break;
-                    case CustomFormEnum.DeploymentUnitTab4: break;
-                    case CustomFormEnum.DeploymentUnitTab5: break;
-                    case CustomFormEnum.DeploymentUnitTab6: break;
-                    case CustomFormEnum.PrerequisitesDashboard: break;
-                    case CustomFormEnum.PrerequisitesTab1: break;
-                    case CustomFormEnum.PrerequisitesTab2: break;
-                    case CustomFormEnum.PrerequisitesTab3: break;
-                    case CustomFormEnum.PrerequisitesTab4: break;
-                    case CustomFormEnum.PrerequisitesTab5: break;
-                    case CustomFormEnum.PrerequisitesTab6: break;
-                    case CustomFormEnum.ContactDashboard: break;
-                    case CustomFormEnum.ContactTab1: break;
-                    case CustomFormEnum.ContactTab2: break;
-                    case CustomFormEnum.ContactTab3: break;
-                    case CustomFormEnum.ContactTab4: break;
-                    case CustomFormEnum.ContactTab5: break;
-                    case CustomFormEnum.ContactTab6: break;
-                    case CustomFormEnum.BlueprintDashboard: break;
-                    case CustomFormEnum.BlueprintTab1: break;
-                    case CustomFormEnum.BlueprintTab2: break;
-                    case CustomFormEnum.BlueprintTab3: break;
-                    case CustomFormEnum.BlueprintTab4: break;
-                    case CustomFormEnum.BlueprintTab5: break;
-                    case CustomFormEnum.BlueprintTab6: break;
-                    case CustomFormEnum.MigrationSummaryDashboard: break;
-                    case CustomFormEnum.MigrationSummaryTab1: break;
-                    case CustomFormEnum.MigrationSummaryTab2: break;
-                    case CustomFormEnum.MigrationSummaryTab3: break;
-                    case CustomFormEnum.MigrationSummaryTab4: break;
-                    case CustomFormEnum.MigrationSummaryTab5: break;
-                    case CustomFormEnum.MigrationSummaryTab6: break;
-                    case CustomFormEnum.TaskDashboard: break;
-                    case CustomFormEnum.TaskTab1: break;
-                    case CustomFormEnum.TaskTab2: break;
-                    case CustomFormEnum.TaskTab3: break;
-                    case CustomFormEnum.TaskTab4: break;
-                    case CustomFormEnum.TaskTab5: break;
-                    case CustomFormEnum.TaskTab6: break;
-                    case CustomFormEnum.BulkBlueprintUnassignedDashboard: break;
-                    case CustomFormEnum.BulkBlueprintUnassignedTab1: break;
-                    case CustomFormEnum.BulkBlueprintUnassignedTab2: break;
-                    case CustomFormEnum.BulkBlueprintUnassignedTab3: break;
-                    case CustomFormEnum.BulkBlueprintUnassignedTab4: break;
-                    case CustomFormEnum.BulkBlueprintUnassignedTab5: break;
-                    case CustomFormEnum.BulkBlueprintUnassignedTab6: break;
-                    case CustomFormEnum.AppsDashboard: break;
-                    case CustomFormEnum.AppsTab1: break;
-                    case CustomFormEnum.AppsTab2: break;
-                    case CustomFormEnum.AppsTab3: break;
-                    case CustomFormEnum.AppsTab4: break;
-                    case CustomFormEnum.AppsTab5: break;
-                    case CustomFormEnum.AppsTab6: break;
-                    case CustomFormEnum.AppsDiscoveryTab4: break;
                 }
             }
 
@@ -687,14 +609,14 @@ namespace RalreLia.Wpf.ViewModel.Import
             MatchOnFields = new ObservableCollection<MatchOn>();
             switch (_targetModule)
             {
-                case ModuleType.Apps: // 1
+                case ModuleType.Applications: // 1
                     MatchOnFields.Add(new MatchOn() { Name = "On App Id", InternalName = "matchOnAppId", IsChecked = true });
                     MatchOnFields.Add(new MatchOn() { Name = "On Customer Id", InternalName = "matchOnCustomerId", IsChecked = true });
                     MatchOnFields.Add(new MatchOn() { Name = "On Full Current Name", InternalName = "matchOnCurrentName", IsChecked = true, ToolTip = "Matches App Vendor-Name-Version as currently seen in the UI" });
                     MatchOnFields.Add(new MatchOn() { Name = "On Full Original Name", InternalName = "matchOnOriginalName", IsChecked = false, ToolTip = "Matches App Vendor-Name-Version as it was originally when imported into MS" });
                     MatchOnFields.Add(new MatchOn() { Name = "On Legacy Id", InternalName = "matchOnLegacyId", IsChecked = false });
                     break;
-                case ModuleType.Users:  // 2
+                case ModuleType.UserMigrations:  // 2
                     MatchOnFields.Add(new MatchOn() { Name = "On Migration Id", InternalName = "matchOnMigrationId", IsChecked = true });
                     MatchOnFields.Add(new MatchOn() { Name = "On Sam Account", InternalName = "matchOnSamAccount", IsChecked = true });
                     MatchOnFields.Add(new MatchOn() { Name = "On AD SID", InternalName = "matchOnAdSid", IsChecked = false });
@@ -723,14 +645,14 @@ namespace RalreLia.Wpf.ViewModel.Import
                     MatchOnFields.Add(new MatchOn() { Name = "On Mailbox Name", InternalName = "matchOnMailboxName", IsChecked = false });
                     MatchOnFields.Add(new MatchOn() { Name = "On Legacy Id", InternalName = "matchOnLegacyId", IsChecked = false });
                     break;
-                case ModuleType.Bespoke:  // 5
+                case ModuleType.BespokeModule:  // 5
                     MatchOnFields.Add(new MatchOn() { Name = "On Bespoke Id", InternalName = "matchOnBespokeId", IsChecked = true });
                     MatchOnFields.Add(new MatchOn() { Name = "On AD Sid", InternalName = "matchOnAdSid", IsChecked = true });
                     MatchOnFields.Add(new MatchOn() { Name = "On Bespoke Full Name", InternalName = "matchOnBespokeFullName", IsChecked = false });
                     MatchOnFields.Add(new MatchOn() { Name = "On Bespoke Name", InternalName = "matchOnBespokeName", IsChecked = false });
                     MatchOnFields.Add(new MatchOn() { Name = "On Legacy Id", InternalName = "matchOnLegacyId", IsChecked = false });
                     break;
-                case ModuleType.Prerequisites:  // 6
+                case ModuleType.DeploymentUnits:  // 6
                     MatchOnFields.Add(new MatchOn() { Name = "On DeployUnit Id", InternalName = "matchOnDeployUnitId", IsChecked = true });
                     MatchOnFields.Add(new MatchOn() { Name = "On DeployUnit Name", InternalName = "matchOnDeployUnitName", IsChecked = true });
                     MatchOnFields.Add(new MatchOn() { Name = "On Legacy Id", InternalName = "matchOnLegacyId", IsChecked = false });

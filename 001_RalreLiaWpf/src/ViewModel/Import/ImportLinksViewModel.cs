@@ -274,7 +274,7 @@ public class ImportLinksViewModel : ObservableObject, IDisposable
             return;
         }
 
-        WeakReferenceMessenger.Default.Send(new MsMessage("Import Contract exported successfully", MsMessageStatus.Ok));
+        WeakReferenceMessenger.Default.Send(new MsMessage("Import Contract exported successfully", MsMessageStatus.Success));
     }
 
     public RelayCommand ImportDataContractCommand { get; private set; }
@@ -309,7 +309,7 @@ public class ImportLinksViewModel : ObservableObject, IDisposable
             return;
         }
 
-        WeakReferenceMessenger.Default.Send(new MsMessage("Import Contract loaded successfully",MsMessageStatus.Ok));
+        WeakReferenceMessenger.Default.Send(new MsMessage("Import Contract loaded successfully",MsMessageStatus.Success));
     }
 
     private void LoadImportDataContract(ImportLinksContract contract)
@@ -431,7 +431,7 @@ public class ImportLinksViewModel : ObservableObject, IDisposable
                 if (ImportDescriptors[i].ColumnIndex == rimportDescriptor.ColumnIndex)
                     ImportDescriptors[i] = rimportDescriptor;
 
-            WeakReferenceMessenger.Default.Send(new MsMessage("Import File Reloaded", MsMessageStatus.Ok));
+            WeakReferenceMessenger.Default.Send(new MsMessage("Import File Reloaded", MsMessageStatus.Success));
         }
         catch (IOException)
         {
@@ -497,10 +497,10 @@ public class ImportLinksViewModel : ObservableObject, IDisposable
         else if (DeletePartialLinks) ilc.ImportLinkAction = ImportLinkActions.DeletePartial;
         else if (DeleteWholeLinks) ilc.ImportLinkAction = ImportLinkActions.DeleteWhole;
 
-        // Any path not ending in "csv" is sent as Xlsx, and this includes .xls files.
+        // Any path not ending in "csv" is sent as Excel, and this includes .xls files.
         ilc.FileType = FilePath.EndsWith("csv", StringComparison.OrdinalIgnoreCase)
             ? ImportLinksContract.FileTypes.Csv
-            : ImportLinksContract.FileTypes.Xlsx;
+            : ImportLinksContract.FileTypes.Excel;
 
         ilc.CreateIfNotFoundApps = CreateIfNotFoundApps;
         ilc.CreateAppsInPending = CreateAppsInPending;

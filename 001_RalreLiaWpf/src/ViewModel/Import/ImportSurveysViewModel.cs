@@ -50,7 +50,7 @@ namespace RalreLia.Wpf.ViewModel.Import
 
         private ImportMode _importMode;
 
-        private ModuleType _targetModule = ModuleType.Base;
+        private ModuleType _targetModule = ModuleType.Invalid;
 
         private readonly Api.Api _api;
 
@@ -437,7 +437,7 @@ namespace RalreLia.Wpf.ViewModel.Import
             // The file type is decided by extension alone: a name ending in "csv" in any case is
             // CSV, and anything else is treated as Excel.
             contract.FileType = FilePath.EndsWith("csv", StringComparison.OrdinalIgnoreCase)
-                ? ImportSurveysContract.FileTypes.CSV
+                ? ImportSurveysContract.FileTypes.Csv
                 : ImportSurveysContract.FileTypes.Excel;
 
             var response = await _api.ServiceLocator.Base(_targetModule).Update.ImportSurveysFromFileAsync(FilePath, contract, isPreview);
@@ -465,9 +465,9 @@ namespace RalreLia.Wpf.ViewModel.Import
 
             foreach (var item in ImportDescriptors)
             {
-                // Only columns whose status is Accepted go into the contract. A column can supply
+                // Only columns whose status is 1 (Accepted) go into the contract. A column can supply
                 // both a survey field and a custom form field.
-                if (item.RowIndicatorStatus != RowIndicatorStatusEnum.Accepted)
+                if (item.RowIndicatorStatus != 1)
                 {
                     continue;
                 }

@@ -197,9 +197,7 @@ public class MyPreferencesViewModel : ObservableObject
     private void EditReportAlert(MyPrefsReports? alert)
     {
         _reportAlertWindow ??= new MyPrefsReportAlertWindow();
-        // Init is called here without the alert, unlike the event dialog, so the selected alert is
-        // not passed in.
-        _reportAlertWindow.Init();
+        _reportAlertWindow.Init(alert);
         
         if (!_reportAlertWindow.ShowDialog().GetValueOrDefault())  
         {
@@ -240,7 +238,7 @@ public class MyPreferencesViewModel : ObservableObject
     private void EditDashboardAlert(MyPrefsDashboards? alert)
     {
         _dashboardAlertWindow ??= new MyPrefsDashboardAlertWindow();
-        _dashboardAlertWindow.Init();
+        _dashboardAlertWindow.Init(alert);
         if (!_dashboardAlertWindow.ShowDialog().GetValueOrDefault())  
         {
             ReloadAll();

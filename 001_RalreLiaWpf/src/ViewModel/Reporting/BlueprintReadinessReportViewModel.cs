@@ -208,7 +208,7 @@ namespace RalreLia.Wpf.ViewModel.Reporting
                 ReadinessTier = DataminingWpfHelper.GetReadinessTier(ChildModuleId, ProjectConfig);
                 // The pending applications option only applies when Application is the child
                 // module.
-                ShowIncludePendingApplicationsOption = ChildModuleId == (int)ModuleType.Application;
+                ShowIncludePendingApplicationsOption = ChildModuleId == (int)ModuleType.Applications;
                 SetColumnHeaders();
             }
         }

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows;
@@ -194,7 +195,7 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
     /// </summary>
     public void Init(int reportId, List<int> ids)
     {
-        ModuleType = ModuleType.UserMigration;
+        ModuleType = ModuleType.UserMigrations;
 
         if (ids != null)
         {
@@ -487,12 +488,12 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
         if (cmd.EndsWith("_Id"))
         {
             _subFilterByPopup.Load("List of Ids",
-                "Tab, comma, space, newline delimited list. e.g. 1000, 1002, 1003... etc");
+                "Tab, comma, space, newline delimited list. e.g. 1000, 1002, 1003... etc", null);
         }
         else if (cmd.EndsWith("_Name"))
         {
             _subFilterByPopup.Load("List of Names",
-                "Tab, comma, space, newline delimited list. e.g. SamAccount, Hostname... etc");
+                "Tab, comma, space, newline delimited list. e.g. SamAccount, Hostname... etc", null);
         }
         else
         {
@@ -1061,7 +1062,7 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
             // loaded into the UI.
             if ((int)ModuleType != dmr.TopTier.ModuleId)
             {
-                WeakReferenceMessenger.Default.Send(new MsMessage($"Report is not for {ModuleType}", $"Datamining Report is from {ModuleType} section, please reopen in a {ModuleType} Datamining Report ", MsMessageStatus.Information));
+                WeakReferenceMessenger.Default.Send(new MsMessage($"Report is not for {ModuleType}", $"Datamining Report is from {ModuleType} section, please reopen in a {ModuleType} Datamining Report ", MsMessageStatus.Info));
                 return;
             }
 
@@ -1705,11 +1706,11 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
 
         List<KeyValuePair<int, string>> moduleIds = new List<KeyValuePair<int, string>>
         {
-            new KeyValuePair<int, string>((int)ModuleType.Dependency, ModuleType.Dependency.ToString()),
-            new KeyValuePair<int, string>((int)ModuleType.Contact, ModuleType.Contact.ToString()),
-            new KeyValuePair<int, string>((int)ModuleType.Survey, ModuleType.Survey.ToString()),
-            new KeyValuePair<int, string>((int)ModuleType.Testing, ModuleType.Testing.ToString()),
-            new KeyValuePair<int, string>((int)ModuleType.Attachment, ModuleType.Attachment.ToString()),
+            new KeyValuePair<int, string>((int)ModuleType.Dependencies, ModuleType.Dependencies.ToString()),
+            new KeyValuePair<int, string>((int)ModuleType.Contacts, ModuleType.Contacts.ToString()),
+            new KeyValuePair<int, string>((int)ModuleType.Surveys, ModuleType.Surveys.ToString()),
+            new KeyValuePair<int, string>((int)ModuleType.TestSignOffs, ModuleType.TestSignOffs.ToString()),
+            new KeyValuePair<int, string>((int)ModuleType.Attachments, ModuleType.Attachments.ToString()),
         };
 
         // These child tabs become tier choices only when the report module has the tab and it is
@@ -1724,27 +1725,27 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
                 {
                     switch (tab.Key)
                     {
-                        case (int)ModuleType.Dependency:
+                        case (int)ModuleType.Dependencies:
                             UIConfig.ReportingTierRibbonMenuItems.Add(new ReportTierMenuItem(tab.Key,
                                 tabSetting.DisplayName, FontIcons.DependencyOf));
                             break;
-                        case (int)ModuleType.Contact:
+                        case (int)ModuleType.Contacts:
                             UIConfig.ReportingTierRibbonMenuItems.Add(new ReportTierMenuItem(tab.Key,
                                 tabSetting.DisplayName, FontIcons.Contact));
                             break;
-                        case (int)ModuleType.Survey:
+                        case (int)ModuleType.Surveys:
                             UIConfig.ReportingTierRibbonMenuItems.Add(new ReportTierMenuItem(tab.Key,
                                 tabSetting.DisplayName, FontIcons.Surveys));
                             break;
-                        case (int)ModuleType.Testing:
+                        case (int)ModuleType.TestSignOffs:
                             UIConfig.ReportingTierRibbonMenuItems.Add(new ReportTierMenuItem(tab.Key,
                                 tabSetting.DisplayName, FontIcons.TestSignOffs));
                             break;
-                        case (int)ModuleType.Attachment:
+                        case (int)ModuleType.Attachments:
                             UIConfig.ReportingTierRibbonMenuItems.Add(new ReportTierMenuItem(tab.Key,
                                 tabSetting.DisplayName, FontIcons.Attachment));
                             break;
-                        case (int)ModuleType.Task:
+                        case (int)ModuleType.Tasks:
                         default:
                             UIConfig.ReportingTierRibbonMenuItems.Add(new ReportTierMenuItem(tab.Key,
                                 tabSetting.DisplayName, FontIcons.DataminingReportTier));
@@ -1756,7 +1757,7 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
 
         if (ModuleTypeHelper.IsCoreEightModule(UIConfig.ModuleId))
         {
-            UIConfig.ReportingTierRibbonMenuItems.Add(new ReportTierMenuItem((int)ModuleType.Email, "Email Report",
+            UIConfig.ReportingTierRibbonMenuItems.Add(new ReportTierMenuItem((int)ModuleType.EmailReport, "Email Report",
                 FontIcons.Email));
         }
 
@@ -1766,7 +1767,7 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
                 FontIcons.DataminingSelfScheduleTier));
         }
 
-        if (UIConfig.ModuleId == (int)ModuleType.Slot)
+        if (UIConfig.ModuleId == (int)ModuleType.DeploymentUnits)
         {
             UIConfig.ReportingTierRibbonMenuItems.Add(new ReportTierMenuItem((int)ModuleType.SlotSchedule, "Slot Schedule",
                 FontIcons.PickMigrationSlot));
@@ -1784,8 +1785,8 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
 
         var readinessTierTabs = new List<KeyValuePair<int, string>>
         {
-            new KeyValuePair<int, string>((int)ModuleType.Dependency, "Dependencies"),
-            new KeyValuePair<int, string>((int)ModuleType.Task, "Tasks"),
+            new KeyValuePair<int, string>((int)ModuleType.Dependencies, "Dependencies"),
+            new KeyValuePair<int, string>((int)ModuleType.Tasks, "Tasks"),
         };
 
         // Only the Dependency and Task tabs are offered as readiness tiers, again when the report
@@ -1862,10 +1863,10 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
 
         if (!ProjectConfig.Core.ContainsKey(moduleId))
         {
-            if (moduleId == (int)ModuleType.Dependency)
+            if (moduleId == (int)ModuleType.Dependencies)
             {
                 tier.Header = "Dependencies Reporting Tier";
-                tier.ModuleName = nameof(ModuleType.Dependency);
+                tier.ModuleName = nameof(ModuleType.Dependencies);
 
                 var exclude1 = new HashSet<string>
                 {
@@ -1889,10 +1890,10 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
                 tier.StringInputValue = "";
             }
 
-            if (moduleId == (int)ModuleType.Survey)
+            if (moduleId == (int)ModuleType.Surveys)
             {
                 tier.Header = "Surveys Reporting Tier";
-                tier.ModuleName = nameof(ModuleType.Survey);
+                tier.ModuleName = nameof(ModuleType.Surveys);
 
                 var exclude1 = new HashSet<string>
                 {
@@ -1936,10 +1937,10 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
                 }
             }
 
-            if (moduleId == (int)ModuleType.Email)
+            if (moduleId == (int)ModuleType.EmailReport)
             {
                 tier.Header = "Email Reporting Tier";
-                tier.ModuleName = nameof(ModuleType.Email);
+                tier.ModuleName = nameof(ModuleType.EmailReport);
 
                 var exclude1 = new HashSet<string>
                 {
@@ -2006,10 +2007,10 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
                 tier.StringListPickerSelectedItem = "All";
             }
 
-            if (moduleId == (int)ModuleType.Testing)
+            if (moduleId == (int)ModuleType.TestSignOffs)
             {
                 tier.Header = "Test Sign-Offs Reporting Tier";
-                tier.ModuleName = ModuleType.Testing.ToString();
+                tier.ModuleName = ModuleType.TestSignOffs.ToString();
 
                 var exclude1 = new HashSet<string>
                 {
@@ -2135,10 +2136,10 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
                 }
             }
 
-            if (moduleId == (int)ModuleType.Attachment)
+            if (moduleId == (int)ModuleType.Attachments)
             {
                 tier.Header = "Attachments Reporting Tier";
-                tier.ModuleName = nameof(ModuleType.Attachment);
+                tier.ModuleName = nameof(ModuleType.Attachments);
 
                 var exclude1 = new HashSet<string>
                 {
@@ -2229,7 +2230,7 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
             }
 
             
-            if (moduleId == (int)ModuleType.Contact)
+            if (moduleId == (int)ModuleType.Contacts)
             {
                 // Added only if no grid column already supplies MigrationId, so the contact tier
                 // always offers it exactly once.
@@ -2303,10 +2304,10 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
 
         if (!ProjectConfig.Core.ContainsKey(moduleId))
         {
-            if (moduleId == (int)ModuleType.Dependency)
+            if (moduleId == (int)ModuleType.Dependencies)
             {
                 panel.Header = "Dependencies Readiness Tier";
-                panel.ModuleName = nameof(ModuleType.Dependency);
+                panel.ModuleName = nameof(ModuleType.Dependencies);
             }
         }
         else
@@ -2398,7 +2399,7 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
 
         switch ((ModuleType)moduleId)
         {
-            case ModuleType.Application:
+            case ModuleType.Applications:
                 if (isTopTier)
                 {
                     options.Add(new ReportTierOptions("Original App Name", "Original_AppInfo",
@@ -2409,17 +2410,17 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
                 }
 
                 break;
-            case ModuleType.Device:
+            case ModuleType.Devices:
                 options.Add(new ReportTierOptions("Add OS End of Life Days", "Device_OS_EoL_Days",
                     "Add the Number of Active / Security support days remaining"));
                 break;
-            case ModuleType.Contact:
+            case ModuleType.Contacts:
 
                 options.Add(new ReportTierOptions("Contact Type", "Contacts_ContactType",
                     "Add Contact Type"));
                 break;
 
-            case ModuleType.UserMigration:
+            case ModuleType.UserMigrations:
                 if (!isTopTier)
                 {
                     options.Add(new ReportTierOptions("Expand from Contacts", "UserMigration_Expand_Contact",
@@ -2526,13 +2527,13 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
             var moduleType = (ModuleType)panel.ModuleId;
             switch (moduleType)
             {
-                case ModuleType.Application:
-                case ModuleType.UserMigration:
-                case ModuleType.Device:
-                case ModuleType.OS:
-                case ModuleType.Waves:
-                case ModuleType.Slot:
-                case ModuleType.BPT:
+                case ModuleType.Applications:
+                case ModuleType.UserMigrations:
+                case ModuleType.Devices:
+                case ModuleType.Mailboxes:
+                case ModuleType.BespokeModule:
+                case ModuleType.DeploymentUnits:
+                case ModuleType.Defects:
                     if (!defaultFields[(ModuleType)panel.ModuleId].Contains(field.InternalName))
                     {
                         continue;
@@ -2557,15 +2558,15 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
                     }
 
                     break;
-                case ModuleType.Contact:
-                case ModuleType.Testing:
-                case ModuleType.Task:
-                case ModuleType.Survey:
-                case ModuleType.Dependency:
-                case ModuleType.Attachment:
+                case ModuleType.Contacts:
+                case ModuleType.TestSignOffs:
+                case ModuleType.Tasks:
+                case ModuleType.Surveys:
+                case ModuleType.Dependencies:
+                case ModuleType.Attachments:
                 case ModuleType.SelfSchedule:
                 case ModuleType.SlotSchedule:
-                case ModuleType.Email:
+                case ModuleType.EmailReport:
                     if (defaultFields[(ModuleType)panel.ModuleId].Contains(field.InternalName))
                     {
                         field.IsChecked = true;
@@ -2627,12 +2628,12 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
         }
 
         // An id of 0 or below means no filter, so no option is written.
-        if (uiTier.ModuleId == (int)ModuleType.Survey && uiTier.SurveyIdFilter > 0)
+        if (uiTier.ModuleId == (int)ModuleType.Surveys && uiTier.SurveyIdFilter > 0)
         {
             tier.OptionsList.Add($"SurveyId-{uiTier.SurveyIdFilter}");
         }
 
-        if (uiTier.ModuleId == (int)ModuleType.Email && uiTier.SurveyIdFilter > 0)
+        if (uiTier.ModuleId == (int)ModuleType.EmailReport && uiTier.SurveyIdFilter > 0)
         {
             tier.OptionsList.Add($"EmailTemplateId-{uiTier.SurveyIdFilter}");
         }
@@ -2647,7 +2648,7 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
         // Always written for dependency tiers, even when empty, which gives
         // "Dependencies_ExpandFields:". Example with input:
         // "Dependencies_ExpandFields:App_AppName, UM_FirstName".
-        if (uiTier.ModuleId == (int)ModuleType.Dependency)
+        if (uiTier.ModuleId == (int)ModuleType.Dependencies)
         {
             tier.OptionsList.Add($"Dependencies_ExpandFields:{uiTier.StringInputValue}");
         }
@@ -2840,7 +2841,7 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
         UIConfig.IsBackstageOpen = false;
 
         OnShowAlertBarMessage?.Invoke(this,
-            new MsMessage($"Loaded: {ReportDescription.ReportName}", MsMessageStatus.OK));
+            new MsMessage($"Loaded: {ReportDescription.ReportName}", MsMessageStatus.Success));
     }
 
     /// <summary>
@@ -2855,8 +2856,8 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
 
         if (menuItem != null)
         {
-            if (menuItem.ModuleId != (int)ModuleType.Survey &&
-                menuItem.ModuleId != (int)ModuleType.Email)
+            if (menuItem.ModuleId != (int)ModuleType.Surveys &&
+                menuItem.ModuleId != (int)ModuleType.EmailReport)
             {
                 // do not disable Surveys or Email report option to add more than once
                 menuItem.Visibility = Visibility.Collapsed;
@@ -2925,7 +2926,7 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
         // Survey and Email both store their selected id in SurveyIdFilter. The stored option
         // prefix tells them apart: "SurveyId-7" or "EmailTemplateId-7" both give 7. A suffix that
         // is not a number leaves the filter unchanged.
-        if (tier.ModuleId == (int)ModuleType.Survey)
+        if (tier.ModuleId == (int)ModuleType.Surveys)
         {
             var survey = tier.OptionsList.FirstOrDefault(x =>
                 x.StartsWith("SurveyId-", StringComparison.OrdinalIgnoreCase));
@@ -2939,7 +2940,7 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
             }
         }
 
-        if (tier.ModuleId == (int)ModuleType.Email)
+        if (tier.ModuleId == (int)ModuleType.EmailReport)
         {
             var email = tier.OptionsList.FirstOrDefault(x =>
                 x.StartsWith("EmailTemplateId-", StringComparison.OrdinalIgnoreCase));
@@ -2966,7 +2967,7 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
             }
         }
 
-        if (tier.ModuleId == (int)ModuleType.Dependency)
+        if (tier.ModuleId == (int)ModuleType.Dependencies)
         {
             var expand = tier.OptionsList.FirstOrDefault(x =>
                 x.StartsWith("Dependencies_ExpandFields:", StringComparison.OrdinalIgnoreCase));

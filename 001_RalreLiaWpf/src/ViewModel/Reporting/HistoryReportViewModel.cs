@@ -71,12 +71,12 @@ namespace RalreLia.Wpf.ViewModel.Reporting
                     DetailsHistoryVisibility = Visibility.Visible;
                 }
 
-                if (_reportType == HistoryReportType.CustomForms)
+                if (_reportType == HistoryReportType.CustomForm)
                 {
                     CustomFormsHistoryVisibility = Visibility.Visible;
                 }
 
-                if (_reportType == HistoryReportType.TestSignOffs)
+                if (_reportType == HistoryReportType.TestSignOff)
                 {
                     TestSignOffHistoryVisibility = Visibility.Visible;
                 }
@@ -86,19 +86,19 @@ namespace RalreLia.Wpf.ViewModel.Reporting
                     LinksHistoryVisibility = Visibility.Visible;
                 }
 
-                if (_reportType == HistoryReportType.Surveys)
+                if (_reportType == HistoryReportType.Survey)
                 {
                     SurveyHistoryVisibility = Visibility.Visible;
                 }
 
                 // The verbose option applies only to Details, Surveys and Test Sign-Offs.
-                if (_reportType == HistoryReportType.Details || _reportType == HistoryReportType.Surveys || _reportType == HistoryReportType.TestSignOffs)
+                if (_reportType == HistoryReportType.Details || _reportType == HistoryReportType.Survey || _reportType == HistoryReportType.TestSignOff)
                 {
                     VerboseOptionVisibility = Visibility.Visible;
                 }
 
                 // Group properties apply only to Details and Custom Forms.
-                if (_reportType == HistoryReportType.Details || _reportType == HistoryReportType.CustomForms)
+                if (_reportType == HistoryReportType.Details || _reportType == HistoryReportType.CustomForm)
                 {
                     GroupPropertyVisibility = Visibility.Visible;
                 }
@@ -195,9 +195,9 @@ namespace RalreLia.Wpf.ViewModel.Reporting
             HistoryTargets = new Dictionary<HistoryReportType, string>
                                 {
                                     { HistoryReportType.Details, "Details" },
-                                    { HistoryReportType.CustomForms, "Custom Forms" },
-                                    { HistoryReportType.Surveys, "Surveys" },
-                                    { HistoryReportType.TestSignOffs, "Test Sign-Offs" }
+                                    { HistoryReportType.CustomForm, "Custom Forms" },
+                                    { HistoryReportType.Survey, "Surveys" },
+                                    { HistoryReportType.TestSignOff, "Test Sign-Offs" }
                                 };
             // Links history is offered only for core-five modules.
             if(ModuleTypeHelper.IsCoreFiveModule(module))

@@ -329,15 +329,15 @@ namespace RalreLia.Wpf.ViewModel.Reporting
             // Each parent module adds its own count column to the child top tier. The list is
             // added to on every run and is never cleared here, so repeated runs against the same
             // report object append the option again.
-            if (ParentModuleId == (int)ModuleType.Application)
+            if (ParentModuleId == (int)ModuleType.Applications)
                 ChildDetailReport.TopTier.OptionsList.Add("Count_Of_Applications");
-            if (ParentModuleId == (int)ModuleType.User)
+            if (ParentModuleId == (int)ModuleType.UserMigrations)
                 ChildDetailReport.TopTier.OptionsList.Add("Count_Of_UserMigrations");
-            if (ParentModuleId == (int)ModuleType.Device)
+            if (ParentModuleId == (int)ModuleType.Devices)
                 ChildDetailReport.TopTier.OptionsList.Add("Count_Of_Devices");
-            if (ParentModuleId == (int)ModuleType.Mailbox)
+            if (ParentModuleId == (int)ModuleType.Mailboxes)
                 ChildDetailReport.TopTier.OptionsList.Add("Count_Of_Mailboxes");
-            if (ParentModuleId == (int)ModuleType.Bespoke)
+            if (ParentModuleId == (int)ModuleType.BespokeModule)
                 ChildDetailReport.TopTier.OptionsList.Add("Count_Of_BespokeModule");
 
             ChildDetailReportResult = await Api.Reporting.RunDataminingReportAsync(ChildDetailReport, "PrefixedName");

@@ -40,7 +40,7 @@ namespace RalreLia.Wpf.ViewModel.Tasks
         public SurveyService SurveyService { get; set; }
 
         Api.Api _api;
-        public ModuleType Module = ModuleType.Task;
+        public ModuleType Module = ModuleType.Tasks;
         public ProjectSettings ProjectConfig;
 
         #region Details
@@ -104,7 +104,7 @@ namespace RalreLia.Wpf.ViewModel.Tasks
                     DetailsHistoryVisibility = Visibility.Visible;
                 }
 
-                if (_activeHistory == HistoryReportType.CustomForms)
+                if (_activeHistory == HistoryReportType.CustomForm)
                 {
                     CustomFormsHistoryVisibility = Visibility.Visible;
                 }
@@ -218,7 +218,7 @@ namespace RalreLia.Wpf.ViewModel.Tasks
             HistoryTypes = new Dictionary<HistoryReportType, string>
             {
                 {HistoryReportType.Details, "Details"},
-                {HistoryReportType.CustomForms, "Custom Forms"},
+                {HistoryReportType.CustomForm, "Custom Forms"},
             };
             // Set before the commands exist. This is safe because InFocusTab is still null here,
             // so the setter does not call GetHistory.
@@ -409,7 +409,7 @@ namespace RalreLia.Wpf.ViewModel.Tasks
             await _api.Tasks.Crud.UpdateAsync(InstanceDetails);
             // The save broadcast goes out before the window closes or the record reloads, so other
             // views can refresh.
-            WeakReferenceMessenger.Default.Send(new BroadcastItemSaveMsg(ModuleType.Task, InstanceDetails.Id));
+            WeakReferenceMessenger.Default.Send(new BroadcastItemSaveMsg(ModuleType.Tasks, InstanceDetails.Id));
 
             if(alertUI)
                 WeakReferenceMessenger.Default.Send(new MsMessage("Task Saved",MsMessageStatus.Success));
@@ -508,23 +508,23 @@ namespace RalreLia.Wpf.ViewModel.Tasks
         {
             switch (cmd)
             {
-                case LockArchiveDelete.SetAsLocked:
+                case LockArchiveDelete.Lock:
                     await _api.ServiceLocator.Base(Module).Update.LockAsync(ids, true);
                     break;
-                case LockArchiveDelete.SetAsNotLocked:
+                case LockArchiveDelete.Unlock:
                     await _api.ServiceLocator.Base(Module).Update.LockAsync(ids, false);
                     break;
-                case LockArchiveDelete.SetAsArchive:
+                case LockArchiveDelete.Archive:
                     await _api.ServiceLocator.Base(Module).Update.ArchiveAsync(ids, true);
                     break;
-                case LockArchiveDelete.SetAsNotArchive:
+                case LockArchiveDelete.Unarchive:
                     await _api.ServiceLocator.Base(Module).Update.ArchiveAsync(ids, false);
                     break;
                 case LockArchiveDelete.Delete:
                     // The two flags are true for deleting and false for restoring.
                     await _api.ServiceLocator.Base(Module).Update.DeleteAsync(ids, true,true);
                     break;
-                case LockArchiveDelete.SetAsNotDelete:
+                case LockArchiveDelete.Undelete:
                     await _api.ServiceLocator.Base(Module).Update.DeleteAsync(ids, false,false);
                     break;
             }
@@ -554,7 +554,7 @@ namespace RalreLia.Wpf.ViewModel.Tasks
                         InstanceId,
                         HistoryStartTime, HistoryEndTime, VerboseHistory);
                     break;
-                case HistoryReportType.CustomForms:
+                case HistoryReportType.CustomForm:
                     CustomFormsHistory = await _api.Tasks.History.GetCustomFormHistoryAsync(
                         InstanceId,
                         HistoryStartTime, HistoryEndTime);

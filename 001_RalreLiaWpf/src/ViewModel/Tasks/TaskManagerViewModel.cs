@@ -89,7 +89,7 @@ public class TaskManagerViewModel : ObservableObject, IModuleProjectConfig
         WeakReferenceMessenger.Default.Register<TaskManagerViewModel, BroadcastItemSaveMsg>(this, (r, m) => r.TaskHasBeenSavedMsg(m));
 
         Api = mainViewModel.Api;
-        Module = ModuleType.TaskManager;
+        Module = ModuleType.Tasks;
         ProjectConfig = mainViewModel.ProjectConfig;
         // Module settings are indexed by the numeric value of the module enum.
         ModuleConfig = ProjectConfig.Core[(int)Module];
@@ -102,14 +102,14 @@ public class TaskManagerViewModel : ObservableObject, IModuleProjectConfig
     {
         // Navigation setups for other modules share this message type, so only the task manager's
         // own setup triggers a reload.
-        if (navSetup.ModuleType != ModuleType.TaskManager) return;
+        if (navSetup.ModuleType != ModuleType.Tasks) return;
         IsMyTasksOnly = navSetup.MyItemsOnly;
         ReloadTasks();
     }
 
     protected void TaskHasBeenSavedMsg(BroadcastItemSaveMsg msg)
     {
-        if (msg.ModuleId != ModuleType.TaskManager) return;
+        if (msg.ModuleId != ModuleType.Tasks) return;
 
         ReloadTasks();
         // The details pane is refreshed as well, so it matches the saved data. This does not wait
@@ -122,13 +122,13 @@ public class TaskManagerViewModel : ObservableObject, IModuleProjectConfig
 
     public void WireCommands()
     {
-        NewTaskCommand = new RelayCommand(NewTaskTask, () => Api.User.CanCreate(ModuleType.TaskManager));
-        ViewTaskDetailsCommand = new RelayCommand<object>(ViewTaskDetails, x => Api.User.CanRead(ModuleType.TaskManager));
+        NewTaskCommand = new RelayCommand(NewTaskTask, () => Api.User.CanCreate(ModuleType.Tasks));
+        ViewTaskDetailsCommand = new RelayCommand<object>(ViewTaskDetails, x => Api.User.CanRead(ModuleType.Tasks));
 
-        ReloadTasksCommand = new RelayCommand(ReloadTasks, () => Api.User.CanRead(ModuleType.TaskManager));
+        ReloadTasksCommand = new RelayCommand(ReloadTasks, () => Api.User.CanRead(ModuleType.Tasks));
         RunGridFilterByNameCommand = new RelayCommand<string>(RunGridFilterByName);
 
-        LaunchDataminingReportCommand = new RelayCommand(LaunchDataminingReport, () => Api.User.CanRead(ModuleType.TaskManager));
+        LaunchDataminingReportCommand = new RelayCommand(LaunchDataminingReport, () => Api.User.CanRead(ModuleType.Tasks));
         GridCxtMoveProcessCommand = new RelayCommand<object>(GridCxtMoveProcess, x => Api.User.CanWrite(Module));
         GridCxtAssignTeamCommand = new RelayCommand<object>(GridCxtAssignTeam, x => Api.User.CanWrite(Module));
         GridCxtUpdateFieldCommand = new RelayCommand<object>(GridCxtUpdateField, x => Api.User.CanWrite(Module));
@@ -207,7 +207,7 @@ public class TaskManagerViewModel : ObservableObject, IModuleProjectConfig
     {
         // The new-item dialog is created once and reused. Reset clears the previous entry before
         // each showing.
-        _newTaskWindow ??= new NewItemWindow(ProjectConfig, ModuleType.TaskManager);
+        _newTaskWindow ??= new NewItemWindow(ProjectConfig, ModuleType.Tasks);
 
         _newTaskWindow.HideOpenDetailsInNewWindowOption(); 
 
@@ -244,7 +244,7 @@ public class TaskManagerViewModel : ObservableObject, IModuleProjectConfig
     {
         // A move made by dragging on the board is sent to the server without a reload, because the
         // card is already in its new column.
-        await Api.Tasks.Update.MoveToProcessAsync(new MoveToProcess(moveTask.TaskId, moveTask.ProcessId));
+        await Api.Tasks.Update.MoveToProcessAsync(new MoveToProcess([moveTask.TaskId], moveTask.ProcessId));
     }
 
     #endregion
@@ -255,7 +255,7 @@ public class TaskManagerViewModel : ObservableObject, IModuleProjectConfig
     public void ViewTaskDetails(object item)
     {
         if (item is not TaskBoardCardModel card) return;
-        WeakReferenceMessenger.Default.Send(new OpenDetailsWindowMsg(ModuleType.TaskManager,int.Parse(card.Id)));
+        WeakReferenceMessenger.Default.Send(new OpenDetailsWindowMsg(ModuleType.Tasks,int.Parse(card.Id)));
     }
     #endregion
 
@@ -607,15 +607,15 @@ public class TaskManagerViewModel : ObservableObject, IModuleProjectConfig
         switch (cmd)
         {
             case LockArchiveDelete.Lock:
-                await Api.ServiceLocator.Base(Module).Update.LockAsync(ids);
+                await Api.ServiceLocator.Base(Module).Update.LockAsync(ids, true);
                 break;
             case LockArchiveDelete.Unlock:
                 await Api.ServiceLocator.Base(Module).Update.LockAsync(ids, false);
                 break;
             case LockArchiveDelete.Archive:
-                await Api.ServiceLocator.Base(Module).Update.ArchiveAsync(ids);
+                await Api.ServiceLocator.Base(Module).Update.ArchiveAsync(ids, true);
                 break;
-            case LockArchiveDelete.Activate:
+            case LockArchiveDelete.Unarchive:
                 await Api.ServiceLocator.Base(Module).Update.ArchiveAsync(ids, false);
                 break;
             case LockArchiveDelete.Delete:
@@ -645,7 +645,7 @@ public class TaskManagerViewModel : ObservableObject, IModuleProjectConfig
         // Tag changes have no selection check or confirmation. With nothing selected, an empty id
         // list is sent.
         var ids = GetSelectedIds();
-        await Api.Tasks.Crud.AddTagAsync(ids, item.MenuItemId);
+        await Api.Tasks.Crud.AddTagAsync(ids, item.MenuItemId, false, item.ItemValue);
         await ReloadTasksTask();
     }
 
@@ -659,7 +659,7 @@ public class TaskManagerViewModel : ObservableObject, IModuleProjectConfig
     private async Task GridCxtRemoveTagTask(MenuItemViewDto item)
     {
         var ids = GetSelectedIds();
-        await Api.Tasks.Crud.RemoveTagAsync(ids, item.MenuItemId);
+        await Api.Tasks.Crud.RemoveTagAsync(ids, item.MenuItemId, false, item.ItemValue);
         await ReloadTasksTask();
     }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace RalreLia.Shared.Modules.Dashboard
 {
@@ -24,5 +25,6 @@ namespace RalreLia.Shared.Modules.Dashboard
         public bool IsDefault { get; set; }
         public bool IsPublic { get; set; }
         public int? PortalWrapperId { get; set; }
+        public List<DashboardPanel> Panels { get; set; } = new List<DashboardPanel>();
     }
 }

@@ -49,6 +49,14 @@ namespace RalreLia.Shared.Project.Blueprints
         }
 
         /// <summary>
+        /// The item alone, without its children.
+        /// </summary>
+        public BlueprintSimpleItem GetBlueprintSimpleItem()
+        {
+            return new BlueprintSimpleItem { ItemId = ItemId, ItemName = ItemName, IsBlueprint = IsBlueprint };
+        }
+
+        /// <summary>
         /// The item and its children as JSON.
         /// </summary>
         public string Serialize()

@@ -4,6 +4,8 @@ namespace RalreLia.Shared.Project.Common;
 
 public class AttachmentListItem
 {
+    public int Id { get; set; }
+    public int ProjectId { get; set; }
     public int InstanceId { get; set; }
     public int ModuleId { get; set; }
     public int AttachmentId { get; set; }

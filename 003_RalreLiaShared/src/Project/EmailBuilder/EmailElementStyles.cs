@@ -5,10 +5,8 @@ using System.Text.Json.Serialization;
 using RalreLia.Shared.Project.EmailBuilder.Enums;
 using RalreLia.Shared.Project.EmailBuilder.Support;
 
-namespace RalreLia.Shared.Project.EmailBuilder;
+namespace RalreLia.Shared.Project.EmailBuilder.EmailElementStyles;
 
-public class EmailElementStyles
-{
     /// <summary>
     /// The discriminator strings are written into saved JSON. Renaming one stops existing documents
     /// from loading as that type.
@@ -476,4 +474,3 @@ public class EmailElementStyles
             return $"vertical-align: {Alignment};";
         }
     }
-}

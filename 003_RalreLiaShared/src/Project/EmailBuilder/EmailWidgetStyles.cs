@@ -3,10 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Text.Json.Serialization;
 using Border = RalreLia.Shared.Project.EmailBuilder.EmailElementStyles.BorderStyle;
 using FontStyle = RalreLia.Shared.Project.EmailBuilder.EmailElementStyles.FontStyle;
-namespace RalreLia.Shared.Project.EmailBuilder
-{
-
-    public class EmailWidgetStyles
+namespace RalreLia.Shared.Project.EmailBuilder.EmailWidgetStyles
     {
         [JsonDerivedType(typeof(ButtonStyle), "ButtonStyle")]
         [JsonDerivedType(typeof(ImageStyle), "ImageStyle")]
@@ -78,5 +75,3 @@ namespace RalreLia.Shared.Project.EmailBuilder
         {
         }
     }
-
-}

@@ -7,9 +7,7 @@ using System.Net;
 using System.Text.Json.Serialization;
 
 #nullable disable
-namespace RalreLia.Shared.Project.EmailBuilder
-{
-    public class EmailWidgets
+namespace RalreLia.Shared.Project.EmailBuilder.EmailWidgets
     {
         [JsonDerivedType(typeof(Button), "Button")]
         [JsonDerivedType(typeof(Image), "Image")]
@@ -275,5 +273,3 @@ namespace RalreLia.Shared.Project.EmailBuilder
             }
         }
     }
-
-}

@@ -18,5 +18,14 @@ namespace RalreLia.Shared.Project.Notes
         public Guid AddedByUserId { get; set; }
         public string AddedBy { get; set; }
         public DateTime LastModifiedDate { get; set; }
+
+        /// <summary>
+        /// An item that a note refers to, which the notes panel can open.
+        /// </summary>
+        public class ItemLink
+        {
+            public int ModuleId { get; set; }
+            public int InstanceId { get; set; }
+        }
     }
 }

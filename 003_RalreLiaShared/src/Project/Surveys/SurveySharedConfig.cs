@@ -14,6 +14,7 @@ namespace RalreLia.Shared.Project.Surveys
         public string SurveyName { get; set; }
         public bool IsEnabled { get; set; }
         public bool IsTestingExtSurvey { get; set; }
+        public bool IsNewItemSurvey { get; set; }
 
         public List<SurveyDisplayField> DisplayFields { get; set; } = new List<SurveyDisplayField>();
         public SurveyDisplayField SelectedDisplayField { get; set; }

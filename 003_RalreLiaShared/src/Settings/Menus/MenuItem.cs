@@ -16,6 +16,7 @@ namespace RalreLia.Shared.Settings.Menus
         private bool _isExpanded;
         private bool _isVisible = true;
         private bool _isEnabled = true;
+        private bool _isChecked;
 
         public string Text { get; set; }
         public string FontIcon { get; set; }
@@ -30,9 +31,9 @@ namespace RalreLia.Shared.Settings.Menus
         public string FilterLabel { get; set; }
 
         /// <summary>
-        /// Ids of the items the entry stands for, when it filters by an explicit list.
+        /// Keys (ids as text) of the items the entry stands for, when it filters by an explicit list.
         /// </summary>
-        public List<int> FilterKeys { get; set; } = new List<int>();
+        public List<string> FilterKeys { get; set; } = new List<string>();
 
         public MenuItem Parent { get; set; }
         public bool HasParent => Parent != null;
@@ -54,6 +55,19 @@ namespace RalreLia.Shared.Settings.Menus
             set
             {
                 _isEnabled = value;
+                OnPropertyChanged();
+            }
+        }
+
+        /// <summary>
+        /// Ticked in a pick list, e.g. a link tag chosen for a readiness tier.
+        /// </summary>
+        public bool IsChecked
+        {
+            get => _isChecked;
+            set
+            {
+                _isChecked = value;
                 OnPropertyChanged();
             }
         }

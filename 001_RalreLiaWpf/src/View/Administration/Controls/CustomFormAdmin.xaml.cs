@@ -7,6 +7,7 @@ using System.Windows.Input;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using CommunityToolkit.Mvvm.Messaging;
 using RalreLia.Api;
+using RalreLia.Shared.Enum;
 using RalreLia.Shared.Extensions;
 using RalreLia.Shared.Project;
 using RalreLia.Shared.Project.CustomForms;
@@ -193,7 +194,7 @@ namespace RalreLia.Wpf.View.Administration.Controls
             if (cf.Count == 0)
             {
                 //new custom forms
-                _formTabs.Add(new CustomClientSectionExt("New Tab", _customFormId, CustomSectionTabOrientation.Right));
+                _formTabs.Add(new CustomClientSectionExt("New Tab", _customFormId, _formTabs.Count));
             }
             else
             {
@@ -316,7 +317,7 @@ namespace RalreLia.Wpf.View.Administration.Controls
             }
 
             // The name is trimmed. Duplicate names are only caught when saving.
-            var tab = new CustomClientSectionExt(tabName.TrimSafe(), _customFormId, CustomSectionTabOrientation.Right);
+            var tab = new CustomClientSectionExt(tabName.TrimSafe(), _customFormId, _formTabs!.Count);
             _formTabs!.Add(tab);
             var index = _formTabs.IndexOf(tab);
             TabControl.SelectedIndex = index;
@@ -385,7 +386,7 @@ namespace RalreLia.Wpf.View.Administration.Controls
             _moveToWin ??= new ItemSelectorWindow();
             _moveToWin.SetupDialog("Select Form", "Select Form to move Tab to",
                 cfs, "Label", false,
-                saveButtonText: "Move To");
+                confirmButtonText: "Move To", largeWindow: false);
             var result = _moveToWin.ShowDialog();
             if (result != true)
             {

@@ -50,7 +50,7 @@ namespace RalreLia.Wpf.View.Administration.Controls
 
             // Script blocks get JavaScript highlighting. Every other type gets XML folding regions
             // instead.
-            if (blockType == PortalBlockTypes.Script) Editor.TaggersRegistry.RegisterTagger<ClassificationTag>(new JavaScriptTagger(Editor));
+            if (blockType == PortalBlockTypes.Js) Editor.TaggersRegistry.RegisterTagger<ClassificationTag>(new JavaScriptTagger(Editor));
             else Editor.TaggersRegistry.RegisterTagger<FoldingRegionTag>(new XmlFoldingTagger((ITextDocumentEditor)this.Editor));
 
             GetBlock(blockId, blockType).FireAndForgetSafeAsync();
@@ -63,8 +63,8 @@ namespace RalreLia.Wpf.View.Administration.Controls
         {
             ShowMarkdownOption = true;
 
-            // DynaForm and Script blocks hide the markdown option. Every other type shows it.
-            if (blockType is PortalBlockTypes.DynaForm or PortalBlockTypes.Script)
+            // CSS and JavaScript blocks hide the markdown option. Every other type shows it.
+            if (blockType is PortalBlockTypes.Css or PortalBlockTypes.Js)
                 ShowMarkdownOption = false;
 
 

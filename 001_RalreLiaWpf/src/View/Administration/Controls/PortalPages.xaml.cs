@@ -8,11 +8,14 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
+using CommunityToolkit.Mvvm.DependencyInjection;
 using CommunityToolkit.Mvvm.Messaging;
 using RalreLia.Shared.Enum;
 using RalreLia.Shared.Project;
 using RalreLia.Shared.Project.Portal;
 using RalreLia.Wpf.Assets.Controls;
+using RalreLia.Wpf.Extensions;
+using RalreLia.Wpf.ViewModel;
 using RalreLia.Wpf.View.Administration.Controls.PageDesigner;
 using RalreLia.Wpf.ViewModel.Administration;
 using RalreLia.Wpf.ViewModel.Administration.PortalPages;
@@ -347,6 +350,21 @@ namespace RalreLia.Wpf.View.Administration.Controls
 
         private void SavePortalPageClick(object sender, EventArgs e)
         {
+            if (DataContext is not PortalPageViewModel vm)
+                return;
+
+            SavePortalPage(vm).FireAndForgetSafeAsync();
+        }
+
+        private async Task SavePortalPage(PortalPageViewModel vm)
+        {
+            // The designed rows are written into the page before sending, as the block editor
+            // copies its editor text into the block.
+            vm.ApplyDesign();
+            var response = await Ioc.Default.GetService<MainViewModel>().Api.Project.Portal.SavePortalPageAsync(vm.Page);
+            // The server's InstanceId is the saved page's id, also for a new page.
+            vm.Page.PageId = response.InstanceId;
+            WeakReferenceMessenger.Default.Send(response);
         }
 
         private void CopyBuilderHelpToRawHtml_OnButtonClick(object sender, EventArgs e)
@@ -354,6 +372,7 @@ namespace RalreLia.Wpf.View.Administration.Controls
             if (DataContext is not PortalPageViewModel vm)
                 return;
 
+            vm.ApplyDesign();
             var pageDesigner = PortalPageDesignTools.Deserialize(vm.Page.BodyDesignObjectJson);
             var html = pageDesigner.ToHtml();
             // The placeholder becomes a link token for this page's id.

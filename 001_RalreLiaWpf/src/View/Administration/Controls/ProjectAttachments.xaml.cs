@@ -1,3 +1,4 @@
+using System.IO;
 using System.Windows.Controls;
 using RalreLia.Shared.Project.Common;
 using RalreLia.Wpf.Assets.Controls;

@@ -75,7 +75,7 @@ namespace RalreLia.Wpf.View.Dashboard.Support
 			InfoPanel.Visibility = this.WidgetInfo.ShowLegend ?? false ? Visibility.Visible : Visibility.Collapsed;
 
 			#region cartesian chart
-			if (ChartTypeFlags.Cartesian.HasFlag(type))
+			if (ChartTypeFlags.CartesianCharts.HasFlag(type))
 			{
 				WidgetElement = this.GetCartesianChart();
 				this.ChartArea.Child = WidgetElement;
@@ -83,7 +83,7 @@ namespace RalreLia.Wpf.View.Dashboard.Support
 			#endregion
 
 			#region pie chart
-			if (ChartTypeFlags.Pie.HasFlag(type))
+			if (ChartTypeFlags.PieCharts.HasFlag(type))
 			{
 				WidgetElement = this.GetPieChart();
 				this.ChartArea.Child = WidgetElement;
@@ -91,7 +91,7 @@ namespace RalreLia.Wpf.View.Dashboard.Support
 			#endregion
 
 			#region gauge
-			if (ChartTypeFlags.Gauge.HasFlag(type))
+			if (ChartTypeFlags.Gauges.HasFlag(type))
 			{
 				WidgetElement = this.GetGaugeChart(type);
 				this.ChartArea.Child = WidgetElement;
@@ -100,7 +100,7 @@ namespace RalreLia.Wpf.View.Dashboard.Support
 			#endregion
 
 			#region heatmap
-			if (ChartTypeFlags.Heatmap.HasFlag(type))
+			if (ChartTypeFlags.HeatMaps.HasFlag(type))
 			{
 				WidgetElement = this.GetHeatMap(type);
 				this.ChartArea.Child = WidgetElement;
@@ -108,7 +108,7 @@ namespace RalreLia.Wpf.View.Dashboard.Support
 			#endregion
 
 			#region text
-			if (ChartTypeFlags.Text.HasFlag(type))
+			if (ChartTypeFlags.NonChartText.HasFlag(type))
 			{
 				WidgetElement = this.GetTextChart();
 				this.ChartArea.Child = WidgetElement;
@@ -150,17 +150,17 @@ namespace RalreLia.Wpf.View.Dashboard.Support
 			// The variant text is lower-cased before matching, so "DateCategory" in any casing
 			// turns on date handling even when IsDateCategory is false.
 			var isDate = this.WidgetInfo.IsDateCategory || this.WidgetInfo.SelectedVariant.TrimSafe().ToLower().Contains("datecategory");
-			// The AllLines block runs first and the Lines block after it, so a type inside both
-			// ends with labels hidden and a categorical horizontal axis. The Lines settings win.
-			if (ChartTypeFlags.AllLines.HasFlag(type))
+			// The BarCharts block runs first and the LineCharts block after it, so a type inside
+			// both ends with labels hidden and a categorical horizontal axis. The line settings win.
+			if (ChartTypeFlags.BarCharts.HasFlag(type))
 			{
 				this.ShowLabels = true;
-				// For LinesH the axes swap: values go on the vertical axis and categories on the
-				// horizontal axis.
-				chart.VerticalAxis = ChartTypeFlags.LinesH.HasFlag(type) ? DashboardUtilities.GetCartesianAxis(isLogarithmic, "N0") : DashboardUtilities.GetCategoricalAxis(isDate);
-				chart.HorizontalAxis = ChartTypeFlags.LinesH.HasFlag(type) ? DashboardUtilities.GetCategoricalAxis(isDate) : DashboardUtilities.GetCartesianAxis(isLogarithmic, "N0");
+				// For VerticalBarCharts the axes swap: values go on the vertical axis and categories
+				// on the horizontal axis.
+				chart.VerticalAxis = ChartTypeFlags.VerticalBarCharts.HasFlag(type) ? DashboardUtilities.GetCartesianAxis(isLogarithmic, "N0") : DashboardUtilities.GetCategoricalAxis(isDate);
+				chart.HorizontalAxis = ChartTypeFlags.VerticalBarCharts.HasFlag(type) ? DashboardUtilities.GetCategoricalAxis(isDate) : DashboardUtilities.GetCartesianAxis(isLogarithmic, "N0");
 			}
-			if (ChartTypeFlags.Lines.HasFlag(type))
+			if (ChartTypeFlags.LineCharts.HasFlag(type))
 			{
 				this.ShowLabels = false;
 				chart.HorizontalAxis = DashboardUtilities.GetCategoricalAxis(isDate);
@@ -195,21 +195,21 @@ namespace RalreLia.Wpf.View.Dashboard.Support
 		private UIElement GetGaugeChart(ChartTypeFlags chartType)
 		{
 
-			if (ChartTypeFlags.Circular.HasFlag(chartType))
+			if (ChartTypeFlags.GaugeGauge.HasFlag(chartType))
 			{
 				this.Legend.HoverMode = LegendHoverMode.None;
 				this.ShowLabelsSwitch.Visibility = Visibility.Collapsed;
 				return new RadRadialGauge { OuterBorderThickness = 0 };
 			}
 
-			if (ChartTypeFlags.NorthGauge.HasFlag(chartType))
+			if (ChartTypeFlags.GaugeHalfGauge.HasFlag(chartType))
 			{
 				this.Legend.HoverMode = LegendHoverMode.None;
 				this.ShowLabelsSwitch.Visibility = Visibility.Collapsed;
 				return new RadSemicircleNorthGauge { OuterBorderThickness = 0 };
 			}
 
-			if (ChartTypeFlags.Linear.HasFlag(chartType))
+			if (ChartTypeFlags.GaugeThermometer.HasFlag(chartType))
 			{
 				this.Legend.HoverMode = LegendHoverMode.None;
 				this.ShowLabelsSwitch.Visibility = Visibility.Collapsed;
@@ -281,7 +281,7 @@ namespace RalreLia.Wpf.View.Dashboard.Support
 			var chartType = (ChartTypeFlags)this.WidgetInfo.ChartTypeFlag;
 			// Line charts stop here before any service call, because their point ids cannot be
 			// mapped back to a category and child category.
-			if (ChartTypeFlags.Lines.HasFlag(chartType))
+			if (ChartTypeFlags.LineCharts.HasFlag(chartType))
 			{
 				// linechart ids are unknown, need to determine based on orientation
 				WeakReferenceMessenger.Default.Send(new MsMessage("Datamining Line Charts is not supported at the moment", MsMessageStatus.Error));
@@ -297,21 +297,21 @@ namespace RalreLia.Wpf.View.Dashboard.Support
 			// checked. On failure it is closed again and only a warning is sent.
 			if (widgetDatamining.DmrId == 0)
 			{
-				reportWindow = new DataMiningReportWindow((ModuleType)this.WidgetInfo.ModuleId, [], showSubProcess, false);
+				reportWindow = new DataMiningReportWindow((ModuleType)this.WidgetInfo.ModuleId, [], false, showSubProcess);
 
 				// The tier match is a case-insensitive substring search, so any DatamineTiers text
 				// containing the module name adds that tier.
-				if (StringExtensionMethods.TrimSafe(this.WidgetInfo.DatamineTiers).IndexOf(ModuleType.DriverProcess.ToString(), StringComparison.OrdinalIgnoreCase) >= 0)
+				if (StringExtensionMethods.TrimSafe(this.WidgetInfo.DatamineTiers).IndexOf(ModuleType.Applications.ToString(), StringComparison.OrdinalIgnoreCase) >= 0)
 				{
-					if (reportWindow.DataContext is DataMiningReportViewModel vm) vm.AddReportTier(ModuleType.DriverProcess);
+					if (reportWindow.DataContext is DataMiningReportViewModel vm) vm.AddReportTier((int)ModuleType.Applications);
 				}
-				if (StringExtensionMethods.TrimSafe(this.WidgetInfo.DatamineTiers).IndexOf(ModuleType.PullTab.ToString(), StringComparison.OrdinalIgnoreCase) >= 0)
+				if (StringExtensionMethods.TrimSafe(this.WidgetInfo.DatamineTiers).IndexOf(ModuleType.UserMigrations.ToString(), StringComparison.OrdinalIgnoreCase) >= 0)
 				{
-					if (reportWindow.DataContext is DataMiningReportViewModel vm) vm.AddReportTier(ModuleType.PullTab);
+					if (reportWindow.DataContext is DataMiningReportViewModel vm) vm.AddReportTier((int)ModuleType.UserMigrations);
 				}
-				if (StringExtensionMethods.TrimSafe(this.WidgetInfo.DatamineTiers).IndexOf(ModuleType.WorkDriver.ToString(), StringComparison.OrdinalIgnoreCase) >= 0)
+				if (StringExtensionMethods.TrimSafe(this.WidgetInfo.DatamineTiers).IndexOf(ModuleType.Devices.ToString(), StringComparison.OrdinalIgnoreCase) >= 0)
 				{
-					if (reportWindow.DataContext is DataMiningReportViewModel vm) vm.AddReportTier(ModuleType.WorkDriver);
+					if (reportWindow.DataContext is DataMiningReportViewModel vm) vm.AddReportTier((int)ModuleType.Devices);
 				}
 
 				reportWindow.Show();
@@ -330,7 +330,7 @@ namespace RalreLia.Wpf.View.Dashboard.Support
 				// module check below applies only to the DmrId 0 path.
 				var report = await main.Api.Reporting.GetDataminingReportAsync(widgetDatamining.DmrId);
 				report.ReportDescription.ReportId = -1; //fix for apply to all dm when loading the same report
-				reportWindow = new DataMiningReportWindow((ModuleType)widgetDatamining.ModuleId, [], showSubProcess, false);
+				reportWindow = new DataMiningReportWindow((ModuleType)widgetDatamining.ModuleId, [], false, showSubProcess);
 
 				reportWindow.LoadReport(report, widgetDatamining.Ids);
 				reportWindow.Show();
@@ -347,7 +347,7 @@ namespace RalreLia.Wpf.View.Dashboard.Support
 			else
 			{
 				reportWindow.Close();
-				reportWindow = new DataMiningReportWindow((ModuleType)widgetDatamining.ModuleId, [], showSubProcess, false);
+				reportWindow = new DataMiningReportWindow((ModuleType)widgetDatamining.ModuleId, [], false, showSubProcess);
 				reportWindow.Show();
 				reportWindow.LoadIds(widgetDatamining.Ids);
 			}

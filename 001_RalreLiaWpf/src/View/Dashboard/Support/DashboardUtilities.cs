@@ -173,18 +173,18 @@ namespace RalreLia.Wpf.View.Dashboard.Support
         public static ChartSeriesCombineMode GetCombineMode(ChartTypeFlags chartType)
         {
             // HasFlag is called on the constant, so this matches when every bit of chartType is
-            // contained in BarStacked. A zero chartType matches the first check.
-            if (ChartTypeFlags.BarStacked.HasFlag(chartType))
+            // contained in BarChartCluster. A zero chartType matches the first check.
+            if (ChartTypeFlags.BarChartCluster.HasFlag(chartType))
             {
                 return ChartSeriesCombineMode.Cluster;
             }
 
-            if (ChartTypeFlags.BarFilled.HasFlag(chartType))
+            if (ChartTypeFlags.BarChartStack.HasFlag(chartType))
             {
                 return ChartSeriesCombineMode.Stack;
             }
 
-            if (ChartTypeFlags.BarPercent.HasFlag(chartType))
+            if (ChartTypeFlags.BarChartStack100.HasFlag(chartType))
             {
                 return ChartSeriesCombineMode.Stack100;
             }

@@ -351,7 +351,7 @@ public partial class DataMiningModuleContextMenu : RadMenuItem, IDisposable
         var lastMod = _addLinkTargetPicker.FollowUpLinkModule;
 
         // Only ask for next link choice is the linking module has a follow up module defined.
-        if (lastMod != ModuleType.None)
+        if (lastMod != ModuleType.Invalid)
         {
             nextLinkMsg = "link msg here...";
 
@@ -649,7 +649,7 @@ public partial class DataMiningModuleContextMenu : RadMenuItem, IDisposable
 
         // The window is reused and reset on every use. A disabled window after Reset means defects
         // cannot be created now, so the dialog is not shown.
-        _newDefectWindow ??= new NewItemWindow(ProjectConfig, ModuleType.Defect);
+        _newDefectWindow ??= new NewItemWindow(ProjectConfig, ModuleType.Defects);
         _newDefectWindow.Reset();
 
         if (!_newDefectWindow.IsEnabled)
@@ -669,7 +669,7 @@ public partial class DataMiningModuleContextMenu : RadMenuItem, IDisposable
         var response = await _api.ServiceLocator.Base(ModuleTypeId).Defects.AddAsync(newDefect);
         
         if (openDetailsInNewWindow)
-            WeakReferenceMessenger.Default.Send(new OpenDetailsWindowMsg(ModuleType.Defect, response.Id));
+            WeakReferenceMessenger.Default.Send(new OpenDetailsWindowMsg(ModuleType.Defects, response.Id));
         
         ReloadReportRequest?.Invoke(this, new MsMessage("Created: " + response.GetTitle(ProjectConfig.Project)));
     }
@@ -694,7 +694,7 @@ public partial class DataMiningModuleContextMenu : RadMenuItem, IDisposable
         _defectSelectorWindow ??= new ItemSelectorWindow();
         {
             var records = await _api.Defects.Filters.AllAsync();
-            _defectSelectorWindow.SetupDialog("Select Defect(s)", "Add existing Defect(s)", records, "Title", true, "Add Defect(s)");
+            _defectSelectorWindow.SetupDialog("Select Defect(s)", "Add existing Defect(s)", records, "Title", true, "Add Defect(s)", true);
         }
 
         var result = _defectSelectorWindow.ShowDialog();
@@ -765,7 +765,7 @@ public partial class DataMiningModuleContextMenu : RadMenuItem, IDisposable
         _taskSelectorWindow ??= new ItemSelectorWindow();
         {
             var records = await _api.Tasks.Filters.AllAsync();
-            _taskSelectorWindow.SetupDialog("Select Task", "Add existing Task", records, "Title", true, "Add Task");
+            _taskSelectorWindow.SetupDialog("Select Task", "Add existing Task", records, "Title", true, "Add Task", true);
         }
 
         var result = _taskSelectorWindow.ShowDialog();
@@ -1048,7 +1048,7 @@ public partial class DataMiningModuleContextMenu : RadMenuItem, IDisposable
                 // meaning of the flags is decided by the API.
                 response = await _api.ServiceLocator.Base(ModuleTypeId).Update.DeleteAsync(ids, true, true);
                 break;
-            case LockArchiveDelete.UnDelete:
+            case LockArchiveDelete.Undelete:
                 response = await _api.ServiceLocator.Base(ModuleTypeId).Update.DeleteAsync(ids, false, false);
                 break;
         }
@@ -1139,7 +1139,7 @@ public partial class DataMiningModuleContextMenu : RadMenuItem, IDisposable
         UpdateCustomFormMenuItem.Visibility = canWrite ? Visibility.Visible : Visibility.Collapsed;
 
         // App rationalisation menu items
-        if (ModuleType == ModuleType.Application)
+        if (ModuleType == ModuleType.Applications)
             AppRationalisationMenuItem.Visibility = canWrite ? Visibility.Visible : Visibility.Collapsed;
         else
             AppRationalisationMenuItem.Visibility = Visibility.Collapsed;
@@ -1207,27 +1207,27 @@ public partial class DataMiningModuleContextMenu : RadMenuItem, IDisposable
             // Don't link to self
             switch (ModuleType)
             {
-                case ModuleType.Application:
+                case ModuleType.Applications:
                     AddLinksToAppsBtn.Visibility = Visibility.Collapsed;
                     RemoveLinksToAppsBtn.Visibility = Visibility.Collapsed;
                     break;
 
-                case ModuleType.User:
+                case ModuleType.UserMigrations:
                     AddLinksToUsersBtn.Visibility = Visibility.Collapsed;
                     RemoveLinksToUsersBtn.Visibility = Visibility.Collapsed;
                     break;
 
-                case ModuleType.Device:
+                case ModuleType.Devices:
                     AddLinksToDevicesBtn.Visibility = Visibility.Collapsed;
                     RemoveLinksToDevicesBtn.Visibility = Visibility.Collapsed;
                     break;
 
-                case ModuleType.Email:
+                case ModuleType.Mailboxes:
                     AddLinksToMailBtn.Visibility = Visibility.Collapsed;
                     RemoveLinksToMailBtn.Visibility = Visibility.Collapsed;
                     break;
 
-                case ModuleType.Custom:
+                case ModuleType.BespokeModule:
                     AddLinksToBespokeBtn.Visibility = Visibility.Collapsed;
                     RemoveLinksToBespokeBtn.Visibility = Visibility.Collapsed;
                     break;
@@ -1241,11 +1241,11 @@ public partial class DataMiningModuleContextMenu : RadMenuItem, IDisposable
 
         switch ((ModuleType)ModuleTypeId)
         {
-            case ModuleType.Application:
+            case ModuleType.Applications:
                 ModuleActionSeparator.Visibility = Visibility.Visible;
                 break;
 
-            case ModuleType.Defect:
+            case ModuleType.Defects:
                 BlueprintsMenuItem.Visibility = Visibility.Collapsed;
                 DeploymentUnitsMenuItem.Visibility = Visibility.Collapsed;
                 DefectsAndTaskSeparator.Visibility = Visibility.Collapsed;
@@ -1335,11 +1335,11 @@ public partial class DataMiningModuleContextMenu : RadMenuItem, IDisposable
 
         // The picker is built once, on first use. Its description text, including the ids count,
         // keeps the first selection's count on later calls.
-        _supersedeTargetPicker ??= new ModuleItemPickerWindow(ModuleType.Application, 
+        _supersedeTargetPicker ??= new ModuleItemPickerWindow(ModuleType.Applications, 
             "Supersede " + ModuleConfig.ModuleSettings.PluralName, 
             $"Select an existing {ModuleConfig.ModuleSettings.SingularName} or create a new one to rationalise these {ids.Count} {ModuleConfig.ModuleSettings.PluralName} to. " +
             $"The selected {ModuleConfig.ModuleSettings.SingularName} will automatically be accepted into the main queue if it is not already present.", 
-            "Rationalise", "New " + ModuleConfig.ModuleSettings.SingularName, _api.User.CanCreate(ModuleType.Application), false,
+            "Rationalise", "New " + ModuleConfig.ModuleSettings.SingularName, _api.User.CanCreate(ModuleType.Applications), false,
             new GridViewExtensions { AppPendingQueue = { ShowAccepted = true, ShowPending = true, ShowRationalised = false }});
         {
             // The selected ids are passed as a space-separated filter, so the picker loads with

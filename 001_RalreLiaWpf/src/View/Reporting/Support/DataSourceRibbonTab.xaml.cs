@@ -184,7 +184,7 @@ public partial class DataSourceRibbonTab : RadRibbonTab
             nameof(BlueprintTreeModuleType),
             typeof(ModuleType),
             typeof(DataSourceRibbonTab),
-            new PropertyMetadata(ModuleType.Unknown, BlueprintTreeModuleTypeChangedCallback)
+            new PropertyMetadata(ModuleType.Invalid, BlueprintTreeModuleTypeChangedCallback)
         );
 
     private void RunReport_OnClick(object sender, RoutedEventArgs e)

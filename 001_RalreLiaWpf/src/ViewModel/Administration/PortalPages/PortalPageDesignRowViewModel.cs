@@ -19,6 +19,11 @@ public class PortalPageDesignRowViewModel : PortalPageUIElementBaseViewModel<Por
     public PortalPageDesignRowViewModel(PortalPageDesignRow model) : base("Row", model) { }
 
     /// <summary>
+    /// A one column row, as made when a lone element is dropped between rows.
+    /// </summary>
+    public PortalPageDesignRowViewModel() : this(1) { }
+
+    /// <summary>
     /// Starts from a fresh, empty row model.
     /// </summary>
     public PortalPageDesignRowViewModel(int numOfCells) : this(new PortalPageDesignRow())

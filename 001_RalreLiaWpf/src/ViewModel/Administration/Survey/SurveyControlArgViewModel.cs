@@ -167,7 +167,7 @@ public class SurveyControlArgViewModel<T> : SurveyControlArgViewModel
 public class OptionListControlArgViewModel : SurveyControlArgViewModel<string>
 {
     public OptionListControlArgViewModel(SurveyFieldControlArgs arg)
-        : base(arg, SurveyFieldControlArgs.ShowAsTypes.OPTIONLIST)
+        : base(arg, SurveyFieldControlArgs.ShowAsTypes.List)
     {
         ListOptions = arg.ListOptions;
     }

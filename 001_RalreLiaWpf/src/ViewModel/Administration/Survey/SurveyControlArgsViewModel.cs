@@ -18,22 +18,22 @@ public class SurveyControlArgsViewModel : ObservableObject
 {
     private readonly Dictionary<string, Type> _argTypes;
     /// <summary>
-    /// Picks the typed view model from ShowAs; NULLABLELONG and LONG both use int?, and an unknown
+    /// Picks the typed view model from ShowAs; Number and the survey and script pickers use int?, and an unknown
     /// ShowAs yields null.
     /// </summary>
     public SurveyControlArgViewModel GetArgViewModel(SurveyFieldControlArgs arg, string serialized)
     {
         return arg.ShowAs switch
         {
-            SurveyFieldControlArgs.ShowAsTypes.BOOL => new SurveyControlArgViewModel<bool>(arg, serialized, arg.ShowAs),
+            SurveyFieldControlArgs.ShowAsTypes.Bool => new SurveyControlArgViewModel<bool>(arg, serialized, arg.ShowAs),
 
-            SurveyFieldControlArgs.ShowAsTypes.INT => new SurveyControlArgViewModel<int>(arg, serialized, arg.ShowAs),
-            SurveyFieldControlArgs.ShowAsTypes.TEXT => new SurveyControlArgViewModel<string>(arg, serialized, arg.ShowAs),
-            SurveyFieldControlArgs.ShowAsTypes.LONGTEXT => new SurveyControlArgViewModel<string>(arg, serialized, arg.ShowAs),
-            SurveyFieldControlArgs.ShowAsTypes.OPTIONLIST => new OptionListControlArgViewModel(arg, serialized),
-            SurveyFieldControlArgs.ShowAsTypes.NULLABLEINT => new SurveyControlArgViewModel<int?>(arg, serialized, arg.ShowAs),
-            SurveyFieldControlArgs.ShowAsTypes.NULLABLELONG => new SurveyControlArgViewModel<int?>(arg, serialized, arg.ShowAs),
-            SurveyFieldControlArgs.ShowAsTypes.LONG => new SurveyControlArgViewModel<int?>(arg, serialized, arg.ShowAs),
+            SurveyFieldControlArgs.ShowAsTypes.DmrPicker => new SurveyControlArgViewModel<int>(arg, serialized, arg.ShowAs),
+            SurveyFieldControlArgs.ShowAsTypes.Text => new SurveyControlArgViewModel<string>(arg, serialized, arg.ShowAs),
+            SurveyFieldControlArgs.ShowAsTypes.TextBlock => new SurveyControlArgViewModel<string>(arg, serialized, arg.ShowAs),
+            SurveyFieldControlArgs.ShowAsTypes.List => new OptionListControlArgViewModel(arg, serialized),
+            SurveyFieldControlArgs.ShowAsTypes.Number => new SurveyControlArgViewModel<int?>(arg, serialized, arg.ShowAs),
+            SurveyFieldControlArgs.ShowAsTypes.SurveyPicker => new SurveyControlArgViewModel<int?>(arg, serialized, arg.ShowAs),
+            SurveyFieldControlArgs.ShowAsTypes.ScriptButtonPicker => new SurveyControlArgViewModel<int?>(arg, serialized, arg.ShowAs),
             _ => null
         };
     }
@@ -154,14 +154,14 @@ public class SurveyControlArgsViewModel : ObservableObject
     {
         return shownType switch
         {
-            SurveyFieldControlArgs.ShowAsTypes.TEXT => typeof(string),
-            SurveyFieldControlArgs.ShowAsTypes.BOOL => typeof(bool),
-            SurveyFieldControlArgs.ShowAsTypes.INT => typeof(int),
-            SurveyFieldControlArgs.ShowAsTypes.NULLABLEINT => typeof(int),
-            SurveyFieldControlArgs.ShowAsTypes.OPTIONLIST => typeof(List<string>),
-            SurveyFieldControlArgs.ShowAsTypes.LONGTEXT => typeof(string),
-            SurveyFieldControlArgs.ShowAsTypes.NULLABLELONG => typeof(int),
-            SurveyFieldControlArgs.ShowAsTypes.LONG => typeof(int),
+            SurveyFieldControlArgs.ShowAsTypes.Text => typeof(string),
+            SurveyFieldControlArgs.ShowAsTypes.Bool => typeof(bool),
+            SurveyFieldControlArgs.ShowAsTypes.DmrPicker => typeof(int),
+            SurveyFieldControlArgs.ShowAsTypes.Number => typeof(int),
+            SurveyFieldControlArgs.ShowAsTypes.List => typeof(List<string>),
+            SurveyFieldControlArgs.ShowAsTypes.TextBlock => typeof(string),
+            SurveyFieldControlArgs.ShowAsTypes.SurveyPicker => typeof(int),
+            SurveyFieldControlArgs.ShowAsTypes.ScriptButtonPicker => typeof(int),
             _ => throw new ArgumentException("shownType")
         };
     }

@@ -72,7 +72,7 @@ public class ReportTierFields : INotifyPropertyChanged
         IsHistoryVisible = showHistory && IsVisible; 
     }
 
-    public ReportTierFields(string label, string internalName, bool isVisible, string? tooltip)
+    public ReportTierFields(string label, string internalName, bool isVisible, string? tooltip = null)
     {
         Label = label;
         InternalName = internalName;

@@ -4,7 +4,8 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows;
-using DataMiningUIConfig;
+using RalreLia.Shared.Enum;
+using static RalreLia.Wpf.ViewModel.Reporting.Support.DataMiningUIConfig;
 using JetBrains.Annotations;
 
 // ReSharper disable once CheckNamespace
@@ -141,8 +142,8 @@ public class ReportTierPanel : INotifyPropertyChanged, ITierPanel
         get
         {
             // Both modules show the filter, but the constructor adds the "No Survey Filter" entry
-            // only for AftSurvey. A DefaultViews panel shows an empty list.
-            if (ModuleId == (int)DataminingModule.AftSurvey || ModuleId == (int)DataminingModule.DefaultViews)
+            // only for Surveys. An EmailReport panel starts with an empty list.
+            if (ModuleId == (int)ModuleType.Surveys || ModuleId == (int)ModuleType.EmailReport)
             {
                 return Visibility.Visible;
             }
@@ -239,7 +240,7 @@ public class ReportTierPanel : INotifyPropertyChanged, ITierPanel
 
         // Always created, so it is never null, even for modules that hide the filter.
         SurveyListFilter = new ObservableCollection<KeyValuePair<int, string>>();
-        if (moduleId == (int)DataminingModule.AftSurvey)
+        if (moduleId == (int)ModuleType.Surveys)
         {
             SurveyListFilter.Add(new KeyValuePair<int, string>(0, "No Survey Filter"));
         }

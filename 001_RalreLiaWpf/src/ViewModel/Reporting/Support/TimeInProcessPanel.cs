@@ -1,5 +1,5 @@
 using System;
-using DataMiningUIConfig;
+using static RalreLia.Wpf.ViewModel.Reporting.Support.DataMiningUIConfig;
 
 namespace RalreLia.Wpf.ViewModel.Reporting.Support;
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 
 namespace RalreLia.Shared.Project.Reporting.Support
 {
@@ -14,7 +15,7 @@ namespace RalreLia.Shared.Project.Reporting.Support
             public string ColorHexName { get; set; }
         }
 
-        public List<string> TargetColumns { get; set; } = new List<string>();
+        public ObservableCollection<string> TargetColumns { get; set; } = new ObservableCollection<string>();
         public List<ColorStyleRule> ColorStyleRules { get; set; } = new List<ColorStyleRule>();
     }
 }

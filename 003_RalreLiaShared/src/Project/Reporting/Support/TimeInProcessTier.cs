@@ -5,22 +5,25 @@ using RalreLia.Shared.Enum;
 namespace RalreLia.Shared.Project.Reporting.Support
 {
     /// <summary>
-    /// Adds the time each item spent per process (or per process status) to a report, counted in
-    /// whole days or in working time between StartTimeOfDay and EndTimeOfDay, leaving out the
-    /// excluded statuses, weekdays, dates and date ranges.
+    /// Adds the time each item spent per process (or per process status, or as a list) to a
+    /// report, counted in whole days, in working time between StartTimeOfDay and EndTimeOfDay, or
+    /// in hours or minutes, leaving out the excluded statuses, weekdays, dates and date ranges.
     /// </summary>
     public class TimeInProcessTier
     {
         public enum DisplayModes
         {
             Process,
-            Status
+            Status,
+            List
         }
 
         public enum UnitModes
         {
             Day24Hours,
-            WorkDay
+            WorkDay,
+            Hours,
+            Minutes
         }
 
         public class ExcludeDateRange

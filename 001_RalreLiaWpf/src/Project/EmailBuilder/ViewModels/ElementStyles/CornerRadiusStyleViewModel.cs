@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Windows;
 using RalreLia.Shared.Project.EmailBuilder.EmailElementStyles;

@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using RalreLia.Shared.Project.EmailBuilder.EmailElementStyles;
 using RalreLia.Shared.Project.EmailBuilder.Enums;
@@ -20,7 +21,7 @@ public class FontStyleViewModel: StyleViewModel<FontStyle>
         set => SetProperty(ref _fontFamily, value);
     }
      
-    private FontWeights _fontWeight = FontWeights.Normal;
+    private FontWeights _fontWeight = FontWeights.Regular;
     
     [Display(Order = 2)]
     [DisplayName("Font Weight")]
@@ -81,11 +82,11 @@ public class FontStyleViewModel: StyleViewModel<FontStyle>
     /// <summary>
     /// Leaves FontSize unchanged.
     /// </summary>
-    public void Load(FontFamilies fontFamily, FontWeights fontWeight, string fontColor)
+    public void Load(FontFamilies defaultFontFamily, FontWeights defaultFontWeight, string defaultFontColor)
     {
-        FontFamily = fontFamily;
-        FontWeight = fontWeight;
-        FontColor.ColorHex = fontColor;
+        FontFamily = defaultFontFamily;
+        FontWeight = defaultFontWeight;
+        FontColor.ColorHex = defaultFontColor;
     }
     
     public override FontStyle GetModel()

@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using RalreLia.Shared.Project.EmailBuilder.EmailElementStyles;
 using RalreLia.Shared.Project.EmailBuilder.Enums;
 

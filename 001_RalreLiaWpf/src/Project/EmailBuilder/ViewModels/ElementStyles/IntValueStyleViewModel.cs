@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using RalreLia.Shared.Project.EmailBuilder.EmailElementStyles;
 
 namespace RalreLia.Wpf.Project.EmailBuilder.ViewModels.ElementStyles;
@@ -75,12 +76,12 @@ public class IntValueStyleViewModel: StyleViewModel<IntValueStyle>
     /// <summary>
     /// IntValue is set before the limits, so it is never checked against the new range.
     /// </summary>
-    public void Load(int size, int min, int max, int step)
+    public void Load(int defaultValue, int minValue, int maxValue, int stepValue)
     {
-        IntValue = size;
-        Min = min;
-        Max = max;
-        Step = step;
+        IntValue = defaultValue;
+        Min = minValue;
+        Max = maxValue;
+        Step = stepValue;
     }
 
 }

@@ -50,7 +50,7 @@ public class EmailPageViewModel : ElementViewModelBase<Page>
         MasterTable.Table.Rows[rowIndex].Cells[0].Content = WidgetFactory.NewWidgetViewModel(WidgetFactory.WidgetTypes.Title);
         ((TitleWidgetViewModel)MasterTable.Table.Rows[rowIndex].Cells[0].Content).Text = "RalreLia";
         ((TitleWidgetViewModel)MasterTable.Table.Rows[rowIndex].Cells[0].Content).Style.FontStyle.FontFamily = Shared.Project.EmailBuilder.Enums.FontFamilies.Arial;
-        ((TitleWidgetViewModel)MasterTable.Table.Rows[rowIndex].Cells[0].Content).Style.FontStyle.FontWeight = Shared.Project.EmailBuilder.Enums.FontWeights.Normal;
+        ((TitleWidgetViewModel)MasterTable.Table.Rows[rowIndex].Cells[0].Content).Style.FontStyle.FontWeight = Shared.Project.EmailBuilder.Enums.FontWeights.Regular;
         MasterTable.Table.Rows[rowIndex].Cells[1].Content = WidgetFactory.NewWidgetViewModel(WidgetFactory.WidgetTypes.Image);
         ((ImageWidgetViewModel)MasterTable.Table.Rows[rowIndex].Cells[1].Content).ImgUrl = "https://www.emailbuilder.example/wp-content/uploads/2021/11/Logo.png";
         rowIndex++;
@@ -82,7 +82,7 @@ public class EmailPageViewModel : ElementViewModelBase<Page>
             $"\r\nPowered by RalreLia";
         ((ParagraphWidgetViewModel)MasterTable.Table.Rows[rowIndex].Cells[0].Content).Style.TextAlign = System.Windows.TextAlignment.Center;
         ((ParagraphWidgetViewModel)MasterTable.Table.Rows[rowIndex].Cells[0].Content).Style.FontStyle.FontFamily = Shared.Project.EmailBuilder.Enums.FontFamilies.Arial;
-        ((ParagraphWidgetViewModel)MasterTable.Table.Rows[rowIndex].Cells[0].Content).Style.FontStyle.FontWeight = Shared.Project.EmailBuilder.Enums.FontWeights.Normal;
+        ((ParagraphWidgetViewModel)MasterTable.Table.Rows[rowIndex].Cells[0].Content).Style.FontStyle.FontWeight = Shared.Project.EmailBuilder.Enums.FontWeights.Regular;
         ((ParagraphWidgetViewModel)MasterTable.Table.Rows[rowIndex].Cells[0].Content).Style.FontStyle.FontSize.IntValue = 12;
         ((ParagraphWidgetViewModel)MasterTable.Table.Rows[rowIndex].Cells[0].Content).Style.FontStyle.FontColor.ColorHex = "#999999";
     }

@@ -65,7 +65,7 @@ namespace RalreLia.Wpf.Project.EmailBuilder.ViewModels.Widgets.Styles
 
         private void Init()
         {
-            FontStyle.Load(defaultFontFamily: Shared.Project.EmailBuilder.Enums.FontFamilies.Arial, defaultFontWeight: Shared.Project.EmailBuilder.Enums.FontWeights.Normal, defaultFontColor: "#000000"); 
+            FontStyle.Load(defaultFontFamily: Shared.Project.EmailBuilder.Enums.FontFamilies.Arial, defaultFontWeight: Shared.Project.EmailBuilder.Enums.FontWeights.Regular, defaultFontColor: "#000000"); 
             // The font size limits are set separately from the family, weight and colour defaults
             // passed to FontStyle.Load.
             FontStyle.FontSize.Load(defaultValue: 16, minValue: 1, maxValue: 100, stepValue: 1);

@@ -1,0 +1,27 @@
+using RalreLia.Shared.Project.CustomForms;
+using RalreLia.Wpf.Assets.Controls;
+using RalreLia.Wpf.Project.CustomForms;
+
+namespace RalreLia.Wpf.View.Administration.Controls;
+
+/// <summary>
+/// Shows the custom form being edited in CustomFormAdmin as users will see it, without saving.
+/// </summary>
+public partial class CustomFormPreviewWindow : ProjectWindowBase
+{
+    public CustomFormPreviewWindow()
+    {
+        InitializeComponent();
+        // Hidden rather than closed, so CustomFormAdmin can show the same window again.
+        PreviewClosed += (s, e) =>
+        {
+            e.Cancel = true;
+            Hide();
+        };
+    }
+
+    public void LoadPreview(List<CustomClientSectionExt> tabs, string activeTab)
+    {
+        FormView.PreviewCustomForm(tabs.Cast<CustomClientSection>().ToList(), activeTab);
+    }
+}
