@@ -1364,8 +1364,6 @@ namespace RalreLia.Wpf
             // The login window is created on Loaded, so Logout and project switching depend on
             // Loaded having run.
             _loginWindow = new LoginWindow();
-            // The login view fills the main area until ConfigLoaded navigates to a page.
-            MainFrame.Child = _loginWindow;
 
             // Window bounds restored in OnInitialized may lie off-screen if the monitor setup
             // changed; this moves the window back into view.

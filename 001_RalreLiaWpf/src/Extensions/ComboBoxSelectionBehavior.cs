@@ -133,8 +133,7 @@ public class ComboBoxSelectionBehavior<T> : Behavior<RadComboBox>
             if (SelectedValues is not null)
             {
                 SelectedValues.Clear();
-                foreach (var value in values)
-                    SelectedValues.Add(value);
+                SelectedValues.AddRange(values);
             }
         }
     }

@@ -204,6 +204,17 @@ namespace Telerik.Windows.Controls.ChartView
     {
     }
 
+    /// <summary>A series of slices, one per point.</summary>
+    public class PieSeries : ChartSeries
+    {
+        public ObservableCollection<PieDataPoint> DataPoints { get; } = new();
+    }
+
+    /// <summary>A pie series with a hole in the middle.</summary>
+    public class DoughnutSeries : PieSeries
+    {
+    }
+
     /// <summary>Base of chart axes.</summary>
     public abstract class Axis : Control
     {

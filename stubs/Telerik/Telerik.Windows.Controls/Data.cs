@@ -226,6 +226,45 @@ namespace Telerik.Windows.Data
     {
     }
 
+    /// <summary>One member of an enum, with the name to show for it.</summary>
+    public class EnumMemberViewModel
+    {
+        public EnumMemberViewModel(object value, string displayName)
+        {
+            Value = value;
+            DisplayName = displayName;
+        }
+
+        public object Value { get; }
+
+        public string DisplayName { get; }
+
+        public override string ToString() => DisplayName;
+    }
+
+    /// <summary>Lists the members of an enum for a selector.</summary>
+    public static class EnumDataSource
+    {
+        /// <summary>
+        /// The browsable members of T in declared order, each shown by its Display name, else its
+        /// Description, else its own name.
+        /// </summary>
+        public static IEnumerable<EnumMemberViewModel> FromType<T>()
+            where T : Enum
+        {
+            return typeof(T).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static)
+                .Where(field => field.GetCustomAttributes(typeof(BrowsableAttribute), false)
+                    .Cast<BrowsableAttribute>().All(attribute => attribute.Browsable))
+                .Select(field => new EnumMemberViewModel(field.GetValue(null),
+                    field.GetCustomAttributes(typeof(System.ComponentModel.DataAnnotations.DisplayAttribute), false)
+                        .Cast<System.ComponentModel.DataAnnotations.DisplayAttribute>().FirstOrDefault()?.GetName()
+                    ?? field.GetCustomAttributes(typeof(DescriptionAttribute), false)
+                        .Cast<DescriptionAttribute>().FirstOrDefault()?.Description
+                    ?? field.Name))
+                .ToList();
+        }
+    }
+
     /// <summary>A list view over any sequence, with current-item tracking, sorting and filtering.</summary>
     public class QueryableCollectionView : ListCollectionView
     {

@@ -937,7 +937,9 @@ namespace Telerik.Windows.Controls.GridView
         private GridViewColumnCollection _columns;
         private DataItemCollection _items;
         private readonly HashSet<object> _newItems = new();
+        private readonly ObservableCollection<object> _selectedItems = new();
         private bool _dataLoadedPending;
+        private bool _syncingSelection;
 
         public GridViewDataControl()
         {
@@ -953,6 +955,7 @@ namespace Telerik.Windows.Controls.GridView
             ((INotifyCollectionChanged)base.Items).CollectionChanged += (s, e) => ScheduleDataLoaded();
             base.Columns.CollectionChanged += OnColumnsChanged;
             Loaded += (s, e) => ScheduleDataLoaded();
+            _selectedItems.CollectionChanged += OnSelectedItemsChanged;
         }
 
         public new GridViewColumnCollection Columns => _columns ??= new GridViewColumnCollection(base.Columns);
@@ -964,6 +967,9 @@ namespace Telerik.Windows.Controls.GridView
             get => base.SelectionMode == DataGridSelectionMode.Single ? SelectionMode.Single : SelectionMode.Extended;
             set => base.SelectionMode = value == SelectionMode.Single ? DataGridSelectionMode.Single : DataGridSelectionMode.Extended;
         }
+
+        /// <summary>The selected items, kept in step with the rows selected in the grid both ways.</summary>
+        public new ObservableCollection<object> SelectedItems => _selectedItems;
 
         public FilterDescriptorCollection FilterDescriptors { get; } = new();
 
@@ -1099,7 +1105,73 @@ namespace Telerik.Windows.Controls.GridView
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
         {
             base.OnSelectionChanged(e);
+            if (!_syncingSelection)
+            {
+                _syncingSelection = true;
+                try
+                {
+                    foreach (var item in e.RemovedItems)
+                    {
+                        _selectedItems.Remove(item);
+                    }
+
+                    foreach (var item in e.AddedItems)
+                    {
+                        if (!_selectedItems.Contains(item))
+                        {
+                            _selectedItems.Add(item);
+                        }
+                    }
+                }
+                finally
+                {
+                    _syncingSelection = false;
+                }
+            }
+
             SelectionChanged?.Invoke(this, new SelectionChangeEventArgs(e.RemovedItems, e.AddedItems));
+        }
+
+        /// <summary>Selects in the grid what the program adds to or removes from SelectedItems.</summary>
+        private void OnSelectedItemsChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (_syncingSelection)
+            {
+                return;
+            }
+
+            _syncingSelection = true;
+            try
+            {
+                if (base.SelectionMode == DataGridSelectionMode.Single)
+                {
+                    SelectedItem = _selectedItems.LastOrDefault();
+                }
+                else if (e.Action == NotifyCollectionChangedAction.Reset)
+                {
+                    base.SelectedItems.Clear();
+                    foreach (var item in _selectedItems)
+                    {
+                        base.SelectedItems.Add(item);
+                    }
+                }
+                else
+                {
+                    foreach (var item in e.OldItems ?? Array.Empty<object>())
+                    {
+                        base.SelectedItems.Remove(item);
+                    }
+
+                    foreach (var item in e.NewItems ?? Array.Empty<object>())
+                    {
+                        base.SelectedItems.Add(item);
+                    }
+                }
+            }
+            finally
+            {
+                _syncingSelection = false;
+            }
         }
 
         protected override void OnSelectedCellsChanged(SelectedCellsChangedEventArgs e)

@@ -632,7 +632,24 @@ namespace Telerik.Windows.Controls
             set => SetValue(SearchTextProperty, value);
         }
 
-        public IList SelectedItems => _selectedItems;
+        /// <summary>The picked items; setting a list picks its items, setting null clears the picks.</summary>
+        public IList SelectedItems
+        {
+            get => _selectedItems;
+            set
+            {
+                if (ReferenceEquals(value, _selectedItems))
+                {
+                    return;
+                }
+
+                _selectedItems.Clear();
+                foreach (var item in value ?? Array.Empty<object>())
+                {
+                    _selectedItems.Add(item);
+                }
+            }
+        }
 
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
         {

@@ -43,7 +43,8 @@ namespace Telerik.Windows.Controls
     /// <summary>
     /// A top-level window. Header is the title, Owner takes any content control inside the owner
     /// window, DialogResult may be set at any time, and closing raises PreviewClosed (cancellable)
-    /// then Closed with the dialog result.
+    /// then Closed with the dialog result. A closed window can be shown again: it only hides,
+    /// except the application's main window, whose close ends the program.
     /// </summary>
     public class RadWindow : Window
     {
@@ -52,6 +53,7 @@ namespace Telerik.Windows.Controls
 
         private ContentControl _owner;
         private object _icon;
+        private bool _closingForGood;
 
         public object Header
         {
@@ -146,7 +148,9 @@ namespace Telerik.Windows.Controls
         protected override void OnClosing(CancelEventArgs e)
         {
             base.OnClosing(e);
-            if (e.Cancel)
+
+            // A hidden window was closed already; when the program ends it goes unasked.
+            if (e.Cancel || !IsVisible)
             {
                 return;
             }
@@ -156,13 +160,27 @@ namespace Telerik.Windows.Controls
             if (args.Cancel == true)
             {
                 e.Cancel = true;
+                return;
             }
+
+            if (!ReferenceEquals(Application.Current?.MainWindow, this))
+            {
+                e.Cancel = true;
+                Hide();
+                Closed?.Invoke(this, new WindowClosedEventArgs { DialogResult = DialogResult });
+                return;
+            }
+
+            _closingForGood = true;
         }
 
         protected override void OnClosed(EventArgs e)
         {
             base.OnClosed(e);
-            Closed?.Invoke(this, new WindowClosedEventArgs { DialogResult = DialogResult });
+            if (_closingForGood)
+            {
+                Closed?.Invoke(this, new WindowClosedEventArgs { DialogResult = DialogResult });
+            }
         }
 
         private void TryApplyOwner()
