@@ -22,7 +22,7 @@ namespace RalreLia.Stubs.Server
                 .FirstOrDefault(x => !string.IsNullOrWhiteSpace(x));
         }
 
-        public static void Map(RouteGroupBuilder api, Store store, Accounts accounts)
+        public static void Map(RouteGroupBuilder api, Store store, Accounts accounts, JsonObject settings)
         {
             static bool Has(JsonObject item, string text) => item.Any(p => p.Value is JsonValue v && v.ToString().Contains(text, StringComparison.OrdinalIgnoreCase));
 
@@ -141,10 +141,14 @@ namespace RalreLia.Stubs.Server
                 });
             });
 
-            // The project settings: the CoreSettings last saved (else only the project's id), with
-            // no module settings yet.
+            // The project settings: the CoreSettings last saved, else those given at start (else
+            // only the project's id), with the module settings given at start (else none).
             api.MapGet("/Config/Project/Get", (int projectId) => store.With(projectId, "ProjectSettings", t =>
-                Json.Send(new JsonObject { ["Project"] = Json.Obj(t.Rows.FirstOrDefault() ?? new JsonObject { ["ProjectId"] = projectId }), ["Core"] = new JsonObject() })));
+            {
+                var project = Json.Obj(t.Rows.FirstOrDefault() ?? settings["Project"]);
+                project["ProjectId"] = projectId;
+                return Json.Send(new JsonObject { ["Project"] = project, ["Core"] = Json.Obj(settings["Core"]) });
+            }));
             api.MapPost("/Config/Project/Update/Core", async (int projectId, HttpRequest r) =>
             {
                 var core = Json.Obj(await Json.BodyAsync(r));

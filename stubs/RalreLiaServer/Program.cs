@@ -6,7 +6,9 @@
 //
 //   dotnet run --project stubs/RalreLiaServer -- --urls http://127.0.0.1:5080 --users users.json
 //   dotnet run --project stubs/RalreLiaServer -- --urls http://127.0.0.1:5080 --user alice:secret
+//   ... --project stubs/RalreLiaServer/settings.json (the settings every project starts with)
 using System;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
@@ -29,14 +31,18 @@ namespace RalreLia.Stubs.Server
         }
 
         /// <summary>
-        /// Builds the server from the same arguments as Main (--urls, --users, --user), starts it
-        /// and returns it running; app.Urls then holds the address it listens on (a port of 0 is
-        /// picked by the system). Tests start it in their own process this way.
+        /// Builds the server from the same arguments as Main (--urls, --users, --user, --project),
+        /// starts it and returns it running; app.Urls then holds the address it listens on (a port
+        /// of 0 is picked by the system). Tests start it in their own process this way.
         /// </summary>
         public static WebApplication Start(string[] args)
         {
             var accounts = new Accounts(args);
             var store = new Store();
+            // "--project path": the project settings as Config/Project/Get answers them
+            // ({ "Project": CoreSettings, "Core": module settings by module id }).
+            var at = Array.IndexOf(args, "--project");
+            var settings = at >= 0 && at < args.Length - 1 ? Json.Obj(JsonNode.Parse(File.ReadAllText(args[at + 1]), Json.Options)) : new JsonObject(Json.Options);
             var app = WebApplication.CreateBuilder(args).Build();
 
             // Every other call under {projectId}/api needs a token this server issued, to a user
@@ -64,7 +70,7 @@ namespace RalreLia.Stubs.Server
             MapLicence(api);
             ModuleRoutes.Map(api, store);
             ProjectRoutes.Map(api, store, accounts);
-            CommonRoutes.Map(api, store, accounts);
+            CommonRoutes.Map(api, store, accounts, settings);
 
             app.Start();
             Console.WriteLine($"RalreLia server stand-in: {accounts.Count} user(s) on {string.Join(", ", app.Urls)}");

@@ -29,6 +29,7 @@ public partial class ModuleGridView : UserControl
         GridContextMenu.ModuleTypeId = (int)module;
         GridContextMenu.GridView = PrimaryGrid;
         GridContextMenu.InitialiseMenu();
+        RibbonSegments.ModuleTypeId = (int)module;
 
         detailsPanelView.SetBinding(DataContextProperty, new Binding("DetailsViewModel"));
         DetailsPanel.Content = detailsPanelView;

@@ -29,6 +29,11 @@ namespace Telerik.Windows.Controls
         public static readonly DependencyProperty IconTemplateProperty =
             DependencyProperty.Register(nameof(IconTemplate), typeof(DataTemplate), typeof(RadMenuItem), new PropertyMetadata(null, OnIconTemplateChanged));
 
+        static RadMenuItem()
+        {
+            IconProperty.OverrideMetadata(typeof(RadMenuItem), new FrameworkPropertyMetadata(null, OnIconChanged));
+        }
+
         public bool IsSeparator
         {
             get => (bool)GetValue(IsSeparatorProperty);
@@ -63,6 +68,16 @@ namespace Telerik.Windows.Controls
             var item = (RadMenuItem)d;
             var icon = item.Icon is TemplatedIcon wrapped ? wrapped.Content : item.Icon;
             item.Icon = e.NewValue == null ? icon : new TemplatedIcon { Content = icon, ContentTemplate = (DataTemplate)e.NewValue };
+        }
+
+        /// <summary>An Icon set after IconTemplate is shown through the template too.</summary>
+        private static void OnIconChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var item = (RadMenuItem)d;
+            if (item.IconTemplate != null && e.NewValue != null && e.NewValue is not TemplatedIcon)
+            {
+                item.Icon = new TemplatedIcon { Content = e.NewValue, ContentTemplate = item.IconTemplate };
+            }
         }
 
         /// <summary>An icon shown through IconTemplate.</summary>

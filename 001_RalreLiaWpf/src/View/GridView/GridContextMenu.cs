@@ -643,6 +643,8 @@ public partial class GridContextMenu : RadContextMenu
         {
             Header = msButton.ButtonLabel,
             IconTemplate = iconDataTemplate,
+            // Top-level buttons sit in the menu itself, which gives them no container style.
+            Style = customButtonStyle,
             ItemContainerStyle = customButtonStyle,
             CommandParameter = msButton,
             Visibility = msButton.IsEnabled ? Visibility.Visible : Visibility.Collapsed

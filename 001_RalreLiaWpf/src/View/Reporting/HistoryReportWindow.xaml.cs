@@ -23,7 +23,8 @@ public partial class HistoryReportWindow : ProjectWindowBase
         Width = Application.Current.MainWindow.ActualWidth * 0.9;
 
         _dataContext = new HistoryReportViewModel();
-        DataContext = _dataContext;
+        // HistoryTargets raises no change notice, so Init fills it before the bindings read it.
         _dataContext.Init(module, ids, reportType);
+        DataContext = _dataContext;
     }
 }

@@ -47,6 +47,8 @@ public partial class LinksTabView : UserControl
         // the handler only assigns selectors.
         ProcessColorBtn.IsChecked = true;
         SetColumnHeaders();
+        // The link actions act on the rows selected here.
+        PrimaryGrid.SelectionChanged += (_, _) => (DataContext as IDetailsObservableObjectCommands)?.LinksGridSelectionChangedCommand.Execute(PrimaryGrid.SelectedItems);
     }
 
     /// <summary>

@@ -136,8 +136,8 @@ namespace RalreLia.Wpf.View.Windows
         }
         private void AttachBlueprintStyleFromModule()
         {
-            // The Visibility setter is added to a shared Style found by resource lookup, so this
-            // guard stops the same setter being added again each time it is called on this window.
+            // The Visibility setter is added to this window's own Style, so this guard stops the
+            // same setter being added again each time it is called on this window.
             if (blueprintMenuLoaded)
             {
                 return;
@@ -173,7 +173,7 @@ namespace RalreLia.Wpf.View.Windows
                 var col7 = new GridViewDataColumn();
                 col7.Header = "Status";
                 col7.DataMemberBinding = new System.Windows.Data.Binding("AppStatus");
-                col7.CellStyleSelector = (FindResource("IdColumnStyle") as ConditionalStyleSelector)!;
+                col7.CellStyleSelector = (FindResource("AppProcessStatusCellStyleSelector") as ConditionalStyleSelector)!;
                 PrimaryGrid.Columns.Add(col7);
             }
 

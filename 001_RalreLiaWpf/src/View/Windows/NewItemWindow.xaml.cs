@@ -412,6 +412,15 @@ namespace RalreLia.Wpf.View.Windows
         }
 
         /// <summary>
+        /// Confirm the form; the caller then reads the fields with GetItemItemDto.
+        /// </summary>
+        private void Create_Click(object sender, EventArgs e)
+        {
+            DialogResult = true;
+            Close();
+        }
+
+        /// <summary>
         /// Cancel the form.
         /// </summary>
         private void Cancel_Click(object sender, EventArgs e)

@@ -89,12 +89,12 @@ public partial class AdministrationViewModel : ObservableObject, IAlertUI
 
         if (_api.User.IsInRole("Manage-Module-Surveys") && !ignorePage.Contains("Surveys"))
         {
-            parent.Children.Add(new AdminNavItem("Surveys (Moved)", CategorySubMain5Module, 30, "PortalSettings", moduleId, FontIcons.GetIcon("poll-people"), "Create data collection Surveys to validate User data, allow Apps to be update anonymously etc.") { HelpTopicId = "14000108615" });
+            parent.Children.Add(new AdminNavItem("Surveys (Moved)", CategorySubMain5Module, 30, "Surveys", moduleId, FontIcons.GetIcon("poll-people"), "Create data collection Surveys to validate User data, allow Apps to be update anonymously etc.") { HelpTopicId = "14000108615" });
         }
 
         if (_api.User.IsInRole("Manage-Module-TestTypes") && !ignorePage.Contains("TestTypes"))
         {
-            parent.Children.Add(new AdminNavItem("Test Sign-Offs (Moved)", CategorySubMain5Module, 32, "PortalSettings", moduleId, FontIcons.GetIcon("vials"), "Create UAT's , QA's, Compatibility Tests etc. An item can have multiple tests of the same  time against it.") { HelpTopicId = "14000114323" });
+            parent.Children.Add(new AdminNavItem("Test Sign-Offs (Moved)", CategorySubMain5Module, 32, "TestTypes", moduleId, FontIcons.GetIcon("vials"), "Create UAT's , QA's, Compatibility Tests etc. An item can have multiple tests of the same  time against it.") { HelpTopicId = "14000114323" });
         }
 
         if (_api.User.IsInRole("DeploymentUnit-Configuration"))

@@ -1,9 +1,11 @@
 using System.Collections.ObjectModel;
 using CommunityToolkit.Mvvm.ComponentModel;
+using RalreLia.Shared.Enum;
 using RalreLia.Shared.Project.Portal;
 using RalreLia.Shared.Settings;
 using RalreLia.Wpf.Assets.Controls;
 using RalreLia.Wpf.Extensions;
+using RalreLia.Wpf.View.Administration.Controls;
 using RalreLia.Wpf.ViewModel.Administration.PortalPages;
 
 namespace RalreLia.Wpf.ViewModel.Administration;
@@ -74,7 +76,8 @@ public class PortalConfigModel : ObservableObject
     }
 
     /// <summary>
-    /// Selecting a page node loads that page into the designer.
+    /// Selecting a page node loads that page into the designer; a block node opens the block
+    /// editor.
     /// </summary>
     public PortalConfigNavItem SelectedNavItem
     {
@@ -85,6 +88,10 @@ public class PortalConfigModel : ObservableObject
             if (value?.Item is PortalPage page)
             {
                 LoadPageTask(page.PageId).FireAndForgetAsync(IsBusy, "Getting Portal Page");
+            }
+            else if (value?.Item is PortalBlock block)
+            {
+                EditBlock(block);
             }
         }
     }
@@ -136,7 +143,29 @@ public class PortalConfigModel : ObservableObject
         }
         navItems.Add(authRules);
 
+        var blocks = new PortalConfigNavItem { Label = "Blocks" };
+        foreach (var block in Blocks.BannerBlocks.Concat(Blocks.NavBarBlocks).Concat(Blocks.CssBlocks)
+                     .Concat(Blocks.JsBlocks).Concat(Blocks.HtmlHeadBlocks).Concat(Blocks.FooterBlocks))
+        {
+            blocks.Children.Add(new PortalConfigNavItem { Label = block.Label, Item = block });
+        }
+        navItems.Add(blocks);
+
         NavItems = navItems;
+    }
+
+    /// <summary>
+    /// The editor saves or deletes the block itself; the tree is reloaded when it closes with
+    /// either.
+    /// </summary>
+    private void EditBlock(PortalBlock block)
+    {
+        var editor = new PortalBlockEditorWindow(_api);
+        editor.Init(block.BlockId, (PortalBlockTypes)block.BlockType, "");
+        if (editor.ShowDialog() == true)
+        {
+            ReloadAll();
+        }
     }
 
     private async Task LoadPageTask(int pageId)

@@ -12,6 +12,7 @@ using RalreLia.Shared.Interfaces;
 using RalreLia.Shared.Modules.Defects;
 using RalreLia.Shared.Project;
 using RalreLia.Shared.Project.Account;
+using RalreLia.Shared.Project.Blueprints;
 using RalreLia.Shared.Project.Common;
 using RalreLia.Shared.Project.CustomForms;
 using RalreLia.Shared.Project.History;
@@ -43,6 +44,7 @@ public partial class DetailsViewModelBase<TDetails>
     public RelayCommand<string> LockInstanceCommand { get; private set; }
     public RelayCommand<string> ArchiveInstanceCommand { get; private set; }
     public RelayCommand<string> DeleteInstanceCommand { get; private set; }
+    public RelayCommand<object> AddToBlueprintCommand { get; private set; }
 
     public bool ShowDeploymentUnitToolbar
     {
@@ -61,6 +63,7 @@ public partial class DetailsViewModelBase<TDetails>
         LockInstanceCommand = new RelayCommand<string>(LockArchiveDeleteInstance, CanLockSetting);
         ArchiveInstanceCommand = new RelayCommand<string>(LockArchiveDeleteInstance, CanArchiveRecord);
         DeleteInstanceCommand = new RelayCommand<string>(LockArchiveDeleteInstance, CanDeleteRecord);
+        AddToBlueprintCommand = new RelayCommand<object>(AddToBlueprint, _ => Api.User.CanWrite(Module) && IsNotLad());
     }
 
     private void CanExecuteChangedDetailsCommands()
@@ -71,6 +74,7 @@ public partial class DetailsViewModelBase<TDetails>
         LockInstanceCommand.NotifyCanExecuteChanged();
         ArchiveInstanceCommand.NotifyCanExecuteChanged();
         DeleteInstanceCommand.NotifyCanExecuteChanged();
+        AddToBlueprintCommand.NotifyCanExecuteChanged();
     }
 
     /// <summary>
@@ -239,6 +243,23 @@ public partial class DetailsViewModelBase<TDetails>
         // A hard-deleted item cannot be loaded again.
         if (lad == LockArchiveDelete.Delete) return;
         await GetInstanceTask(false);
+    }
+
+    /// <summary>
+    /// Adds the item to the blueprint picked on the details tab; a folder can not take items.
+    /// </summary>
+    private void AddToBlueprint(object item)
+    {
+        if (item is not BlueprintTreeItem { IsBlueprint: true } blueprint) return;
+
+        TaskUtilities.FireAndForgetAsync(AddToBlueprintTask(blueprint.ItemId), IsBusy["Details"], "Updating Blueprints");
+    }
+
+    private async Task AddToBlueprintTask(int blueprintId)
+    {
+        MsMessage msg = await Api.ServiceLocator.Base(Module).Blueprints.AddToBlueprintIdAsync([InstanceId], blueprintId);
+        this.AlertUI(msg);
+        await RefreshTabCountsTask();
     }
 
     /// <summary>

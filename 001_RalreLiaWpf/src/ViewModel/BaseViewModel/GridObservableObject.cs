@@ -2108,8 +2108,8 @@ public class GridObservableObject<TGridView, TDetailsViewModel> : CommonViewMode
                 return "Segment: Database Search / Filter";
         }
 
-        // A null ParentFilterType throws here for names that the switch does not handle.
-        if (filter.ParentFilterType.ToLower() == "team")
+        // Filters built from a name or a blueprint carry no ParentFilterType.
+        if (filter.ParentFilterType?.ToLower() == "team")
         {
             return $"Segment: {(_myItemsOnly ? "(My) " : "")}{ModuleConfig.ModuleSettings.PluralName}: {GetMenuItemsCollectionPath("", ModuleConfig.TeamsMenu, filter.FilterStr)}";
         }

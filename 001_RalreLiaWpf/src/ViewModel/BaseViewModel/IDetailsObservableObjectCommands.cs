@@ -1,3 +1,4 @@
+using System.Collections;
 using CommunityToolkit.Mvvm.Input;
 using RalreLia.Shared.Project.Account;
 
@@ -63,4 +64,9 @@ public interface IDetailsObservableObjectCommands
     /// Adds a dependency into this project for the project selected in the Other Project dependency dropdown
     /// </summary>
     RelayCommand<ProjectMembership?> AddOtherProjectDependencyCommand { get; }
+
+    /// <summary>
+    /// Passes the rows selected on a links grid to the link actions.
+    /// </summary>
+    RelayCommand<IList> LinksGridSelectionChangedCommand { get; }
 }

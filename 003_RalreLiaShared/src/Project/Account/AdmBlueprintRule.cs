@@ -1,12 +1,13 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
+using RalreLia.Shared.Interfaces;
 
 namespace RalreLia.Shared.Project.Account
 {
     /// <summary>
     /// Limits the accounts it is given to the listed blueprints and blueprint folders.
     /// </summary>
-    public class AdmBlueprintRule
+    public class AdmBlueprintRule : IHasUpdates, IHasEditMode
     {
         public int BlueprintRuleId { get; set; }
 
@@ -25,5 +26,11 @@ namespace RalreLia.Shared.Project.Account
         public List<int> FolderIds { get; set; } = new List<int>();
         public bool HasUpdates { get; set; }
         public bool DeleteThis { get; set; }
+
+        /// <summary>
+        /// Whether the rule is the one being edited in the blueprint rules grid; client state only.
+        /// </summary>
+        [JsonIgnore]
+        public bool InEditMode { get; set; }
     }
 }

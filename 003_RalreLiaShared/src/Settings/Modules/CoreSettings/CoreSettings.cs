@@ -36,6 +36,7 @@ namespace RalreLia.Shared.Settings.Modules.CoreSettings
         public List<MenuItemViewDto> CombinedLinkTagsVisible { get; set; } = new List<MenuItemViewDto>();
         public List<PortalWrapper> PortalWrappers { get; set; } = new List<PortalWrapper>();
 
+        public MainModuleSettings Dashboard { get; set; } = new MainModuleSettings();
         public MainModuleSettings Applications { get; set; } = new MainModuleSettings();
         public MainModuleSettings UserMigrations { get; set; } = new MainModuleSettings();
         public MainModuleSettings Devices { get; set; } = new MainModuleSettings();
@@ -53,7 +54,7 @@ namespace RalreLia.Shared.Settings.Modules.CoreSettings
         {
             return new List<MainModuleSettings>
             {
-                Applications, UserMigrations, Devices, Mailboxes, BespokeModule, DeploymentUnits, Defects, Tasks, Contacts
+                Dashboard, Applications, UserMigrations, Devices, Mailboxes, BespokeModule, DeploymentUnits, Defects, Tasks, Contacts
             }.Where(x => x != null).ToList();
         }
 
