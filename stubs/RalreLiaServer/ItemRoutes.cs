@@ -84,17 +84,55 @@ namespace RalreLia.Stubs.Server
         private static string KeyOf(int moduleType) => ModuleRoutes.Modules.Values.FirstOrDefault(x => x.Type == moduleType).Key;
 
         /// <summary>
+        /// The links grid's columns for the item of each module a link joins: the columns read
+        /// from that item's own fields (column, field), and the prefix of its Process, SubProcess
+        /// and ProcessStatus columns (AppProcess, UserSubProcess...).
+        /// </summary>
+        private static readonly (string Key, string Prefix, (string Column, string Field)[] Fields)[] LinkedItemColumns =
+        {
+            ("AppId", "App", new[] { ("AppVendor", "AppVendor"), ("AppName", "AppName"), ("AppVersion", "AppVersion") }),
+            ("MigrationId", "User", new[] { ("FirstName", "FirstName"), ("LastName", "LastName"), ("SamAccount", "SamAccount"), ("Domain", "Domain") }),
+            ("DeviceId", "Device", new[] { ("HostName", "HostName"), ("DeviceDomain", "Domain"), ("OperatingSystem", "OperatingSystem") }),
+            ("MailId", "Mail", new[] { ("MailName1", "MailName1"), ("MailName2", "MailName2"), ("MailName3", "MailName3") }),
+            ("BespokeId", "Bespoke", new[] { ("BespokeName1", "BespokeName1"), ("BespokeName2", "BespokeName2"), ("BespokeName3", "BespokeName3") }),
+        };
+
+        /// <summary>
+        /// A link row with the columns of each item it joins, read from that item as it is stored
+        /// now; a column whose field the item has not stored is left out.
+        /// </summary>
+        private static JsonObject WithLinkedItems(Store store, int projectId, JsonObject link)
+        {
+            var row = Json.Obj(link);
+            foreach (var (key, prefix, fields) in LinkedItemColumns.Where(x => link[x.Key] != null))
+            {
+                var module = ModuleRoutes.Modules.First(m => m.Value.Key == key).Key;
+                var item = store.With(projectId, module, t => t.Rows.FirstOrDefault(x => (Json.Int(x, key) is var k and > 0 ? k : Json.Int(x, "Id")) == Json.Int(link, key)));
+                foreach (var (column, field) in fields.Concat(new[] { "Process", "SubProcess", "ProcessStatus" }.Select(f => (prefix + f, f))))
+                {
+                    if (item?[field] != null)
+                    {
+                        row[column] = item[field].DeepClone();
+                    }
+                }
+            }
+            return row;
+        }
+
+        /// <summary>
         /// Links of a project, one table for every module: a row holds the key of each item it
         /// joins (AppId, MigrationId, DeviceId...), a LinkId and IsRejected.
         /// </summary>
         public static void MapLinks(RouteGroupBuilder g, Store store, string key)
         {
-            // The links of one item, to the modules whose include header is not False.
+            // The links of one item, to the modules whose include header is not False, each with
+            // the columns of the items it joins.
             g.MapGet("/Links/{instanceId:int}", (int projectId, int instanceId, HttpRequest r) => store.With(projectId, "Links", t =>
             {
                 bool Off(string header) => r.Headers[header].ToString().Equals("False", StringComparison.OrdinalIgnoreCase);
                 return Json.Send(Json.Array(t.Rows.Where(x => Json.Int(x, key) == instanceId && !(Off("includeRejectedLinks") && Json.Flag(x, "IsRejected"))
-                    && Includes.Where(i => i.Key != key && x[i.Key] != null).ToList() is var others && (others.Count == 0 || others.Any(i => !Off(i.Header))))));
+                    && Includes.Where(i => i.Key != key && x[i.Key] != null).ToList() is var others && (others.Count == 0 || others.Any(i => !Off(i.Header))))
+                    .Select(x => WithLinkedItems(store, projectId, x))));
             }));
 
             // Body AddLinksDto: a link from each LinkFromIds item to each LinkToIds item (and to

@@ -6,6 +6,7 @@ using System.Windows.Data;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using RalreLia.Shared.Enum;
 using RalreLia.Shared.Project.CustomForms;
+using RalreLia.Wpf.Interfaces;
 using RalreLia.Wpf.Project.CustomForms;
 using RalreLia.Wpf.ViewModel;
 using Telerik.Windows.Controls;
@@ -45,6 +46,9 @@ public partial class ModuleDetailsView : DetailsViewBase
                 tab.Content = new Grid { Children = { NewCustomFormTab(formName) } };
             }
         }
+
+        // The test sign-off commands act on the rows selected here.
+        TestSignOffsGridView.SelectionChanged += (_, _) => (DataContext as ITestingGrid)?.TestingGridSelectionChanged(TestSignOffsGridView.SelectedItems);
 
         var moduleConfig = Ioc.Default.GetService<MainViewModel>().ProjectConfig.Core[(int)module];
         BuildModuleTabs(ModuleTabControl, moduleConfig.Tabs.ToList());

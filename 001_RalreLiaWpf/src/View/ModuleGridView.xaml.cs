@@ -30,6 +30,7 @@ public partial class ModuleGridView : UserControl
         GridContextMenu.GridView = PrimaryGrid;
         GridContextMenu.InitialiseMenu();
         RibbonSegments.ModuleTypeId = (int)module;
+        RibbonReports.ModuleTypeId = (int)module;
 
         detailsPanelView.SetBinding(DataContextProperty, new Binding("DetailsViewModel"));
         DetailsPanel.Content = detailsPanelView;

@@ -97,8 +97,9 @@ namespace RalreLia.Tests.Api
         public async Task Links_AddedFromAnApplication_ShowOnBothItems()
         {
             var api = await _server.LoginAsync();
-            var app = (await api.Applications.Crud.CreateAsync(new NewApplication(Unique("Linked")))).AppId;
-            var device = (await api.Devices.Crud.CreateAsync(new NewDevice { HostName = Unique("PC") })).DeviceId;
+            var (appName, hostName) = (Unique("Linked"), Unique("PC"));
+            var app = (await api.Applications.Crud.CreateAsync(new NewApplication(appName))).AppId;
+            var device = (await api.Devices.Crud.CreateAsync(new NewDevice { HostName = hostName })).DeviceId;
 
             var added = await api.Applications.Links.AddLinksAsync(new List<int> { app }, (int)ModuleType.Devices, new List<int> { device });
             var fromApp = await api.Applications.Links.GetLinksAsync(app, true, true, true, true, true, true, true, true, false, false, false, false);
@@ -108,6 +109,9 @@ namespace RalreLia.Tests.Api
             var link = Assert.Single(fromApp.Item1);
             Assert.Equal((app, device, false), (link.AppId, link.DeviceId, link.IsRejected));
             Assert.Equal(link.LinkId, Assert.Single(fromDevice.Item1).LinkId);
+            // The links grid shows each linked item by its stored names.
+            Assert.Equal((appName, hostName), (link.AppName, link.HostName));
+            Assert.Equal(appName, fromDevice.Item1[0].AppName);
         }
 
         [Fact]

@@ -191,6 +191,7 @@ public partial class DetailsTabView : UserControl
 		if (moduleConfig.ModuleType is ModuleType.DeploymentUnits or ModuleType.Defects) {
 			AddDeploymentUnitButton.Visibility = Visibility.Collapsed;
 			RemoveDeploymentUnitButton.Visibility = Visibility.Collapsed;
+			OpenDeploymentUnitButton.Visibility = Visibility.Collapsed;
 		}
 
 		BuildLayoutForm(detailsFields);

@@ -102,7 +102,7 @@ public partial class AdministrationViewModel
 
     #region Blueprints
     private List<BlueprintTreeItem> _blueprints;
-    private List<BlueprintTreeItem> _selectedBlueprintsTreeItems;
+    private List<BlueprintTreeItem> _selectedBlueprintsTreeItems = new List<BlueprintTreeItem>();
     #endregion
 
     #region Cross Project

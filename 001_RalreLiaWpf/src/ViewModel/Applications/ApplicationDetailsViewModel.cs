@@ -33,12 +33,13 @@ public class ApplicationDetailsViewModel : DetailsViewModelBase<ApplicationDetai
     }
 
     /// <summary>
-    /// The parameterless constructor loads no instance and attaches no InstanceLoaded handler, so
-    /// command states are not refreshed by this class after a load.
+    /// The parameterless constructor loads no instance; the grid's details panel loads them later,
+    /// and each load refreshes the command states.
     /// </summary>
     public ApplicationDetailsViewModel() : base(ModuleType.Applications)
     {
 		WireCommands();
+		InstanceLoaded += OnInstanceLoaded;
     }
     public void InFocusTabChanged()
     {

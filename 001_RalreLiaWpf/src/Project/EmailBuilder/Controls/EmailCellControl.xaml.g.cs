@@ -230,10 +230,22 @@ namespace RalreLia.Wpf.Project.EmailBuilder.Controls {
             #line default
             #line hidden
             return;
+            case 2:
+            case 3:
+            case 4:
+            case 5:
+            ((System.Windows.Markup.IStyleConnector)(this)).Connect(connectionId, target);
+            return;
             case 6:
-            this.CellHeader = ((System.Windows.Controls.Border)(target));
+            ((Telerik.Windows.Controls.RadColorPicker)(target)).SelectedColorChanged += new System.EventHandler(this.FontColorChanged);
             return;
             case 7:
+            ((Telerik.Windows.Controls.RadColorPicker)(target)).SelectedColorChanged += new System.EventHandler(this.BackgroundColorChanged);
+            return;
+            case 8:
+            this.CellHeader = ((System.Windows.Controls.Border)(target));
+            return;
+            case 9:
             this.ControlTypeName = ((System.Windows.Controls.TextBlock)(target));
             return;
             }

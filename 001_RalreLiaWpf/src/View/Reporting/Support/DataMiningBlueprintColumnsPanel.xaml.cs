@@ -1,3 +1,8 @@
+using System.Windows;
+using RalreLia.Shared.Project.Blueprints;
+using RalreLia.Wpf.ViewModel.Reporting;
+using RalreLia.Wpf.ViewModel.Reporting.Support;
+
 namespace RalreLia.Wpf.View.Reporting.Support
 {
     /// <summary>
@@ -8,6 +13,19 @@ namespace RalreLia.Wpf.View.Reporting.Support
         public DataMiningBlueprintColumnsPanel()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// The remove command takes the column id paired with the item, a pair that a XAML binding
+        /// cannot build. The button's Tag holds the column, its DataContext the item.
+        /// </summary>
+        private void RemoveBlueprintFromColumn_Click(object sender, RoutedEventArgs e)
+        {
+            if (sender is FrameworkElement { DataContext: BlueprintSimpleItem item, Tag: BlueprintColumnUI column } &&
+                DataContext is DataMiningReportViewModel viewModel)
+            {
+                viewModel.RemoveBlueprintFromColumnCommand.Execute(new KeyValuePair<Guid, BlueprintSimpleItem>(column.Id, item));
+            }
         }
     }
 }

@@ -100,11 +100,13 @@ namespace RalreLia.Wpf.ViewModel.BaseViewModel.Services
         }
 
         /// <summary>
-        /// Called after the instance state changes so the email buttons re-evaluate the permission
-        /// and flag checks.
+        /// Called after the instance state changes so the lock, reset and email buttons re-evaluate
+        /// the permission and flag checks.
         /// </summary>
         private void CanExecuteChangedSurveysCommands()
         {
+            ToggleSurveyLockedStatusCommand.NotifyCanExecuteChanged();
+            ResetSurveyEmailStatsCommand.NotifyCanExecuteChanged();
             SendRequestSurveyEmailCommand.NotifyCanExecuteChanged();
             SendReminderSurveyEmailCommand.NotifyCanExecuteChanged();
             SendCompleteSurveyEmailCommand.NotifyCanExecuteChanged();
