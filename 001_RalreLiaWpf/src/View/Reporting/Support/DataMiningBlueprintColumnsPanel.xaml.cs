@@ -2,6 +2,7 @@ using System.Windows;
 using RalreLia.Shared.Project.Blueprints;
 using RalreLia.Wpf.ViewModel.Reporting;
 using RalreLia.Wpf.ViewModel.Reporting.Support;
+using Telerik.Windows;
 
 namespace RalreLia.Wpf.View.Reporting.Support
 {
@@ -13,6 +14,20 @@ namespace RalreLia.Wpf.View.Reporting.Support
         public DataMiningBlueprintColumnsPanel()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// The add command takes the column id paired with the picked tree item; the menu's Tag
+        /// holds the column, the clicked item's DataContext the blueprint or folder.
+        /// </summary>
+        private void AddBlueprintToColumn_ItemClick(object sender, RadRoutedEventArgs e)
+        {
+            if (sender is FrameworkElement { Tag: BlueprintColumnUI column } &&
+                (e.OriginalSource as FrameworkElement)?.DataContext is BlueprintTreeItem item &&
+                DataContext is DataMiningReportViewModel viewModel)
+            {
+                viewModel.AddBlueprintToColumnCommand.Execute(new KeyValuePair<Guid, BlueprintTreeItem>(column.Id, item));
+            }
         }
 
         /// <summary>

@@ -1,6 +1,8 @@
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using RalreLia.Wpf.ViewModel.Reporting;
 using RalreLia.Wpf.ViewModel.Reporting.Support;
 
 namespace RalreLia.Wpf.View.Reporting.Support
@@ -30,6 +32,23 @@ namespace RalreLia.Wpf.View.Reporting.Support
                 RoutedEvent = MouseWheelEvent, Source = sender,
             };
             (((Control)sender).Parent as UIElement)?.RaiseEvent(e2);
+        }
+
+        /// <summary>
+        /// Removes one What-If id; the report's remove commands take the id with this tier's
+        /// module id.
+        /// </summary>
+        private void RemoveWhatIfId_Click(object sender, RoutedEventArgs e)
+        {
+            if (DataContext is not ReadinessTierPanel tier || sender is not FrameworkElement { DataContext: int id } button
+                || ItemsControl.ItemsControlFromItemContainer(this)?.DataContext is not DataMiningReportViewModel vm)
+                return;
+
+            var remove = new KeyValuePair<int, int>(id, tier.ModuleId);
+            if (Equals(button.Tag, "Ready"))
+                vm.RemoveWhatIfReadyIdCommand.Execute(remove);
+            else
+                vm.RemoveWhatIfOosIdCommand.Execute(remove);
         }
 
         private void ReadinessPanel_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)

@@ -108,8 +108,8 @@ namespace RalreLia.Wpf.View.Reporting.Support
             // Whitespace-only text counts as reset; the per-field match below still uses the raw
             // text.
             var reset = string.IsNullOrWhiteSpace(FilterCustomTabsTextBox.Text);
-            // The predicate updates field and section visibility as it runs and then always
-            // returns false, so the tab list itself shows no items.
+            // The predicate updates field and section visibility as it runs and keeps every tab,
+            // so the match shows through the sections and fields within it.
             Predicate<object> predicate = (object item) =>
             {
                 var customTab = (item as ReportTierCustomTab);
@@ -146,7 +146,7 @@ namespace RalreLia.Wpf.View.Reporting.Support
                     }
                 }
 
-                return false;
+                return true;
             };
 
             itemSourceList.View.Filter = predicate;
