@@ -24,8 +24,6 @@ namespace RalreLia.Stubs.Server
 
         public static void Map(RouteGroupBuilder api, Store store, Accounts accounts, JsonObject settings)
         {
-            static bool Has(JsonObject item, string text) => item.Any(p => p.Value is JsonValue v && v.ToString().Contains(text, StringComparison.OrdinalIgnoreCase));
-
             // The items of every module (not deleted) with the term in any of their values; header
             // projectId names another project of the caller's to search instead (0 = this one).
             api.MapGet("/Common/GlobalSearch", (int projectId, HttpContext c) =>
@@ -41,7 +39,7 @@ namespace RalreLia.Stubs.Server
                 {
                     store.With(other > 0 ? other : projectId, module, t =>
                     {
-                        foreach (var item in t.Rows.Where(x => !Json.Flag(x, "IsDeleted") && term.Length > 0 && Has(x, term)))
+                        foreach (var item in t.Rows.Where(x => !Json.Flag(x, "IsDeleted") && term.Length > 0 && Json.HasText(x, term)))
                         {
                             hits.Add(new JsonObject { ["Id"] = Json.Int(item, key), ["ModuleId"] = type, ["Module"] = module, ["Title"] = TitleOf(item) });
                         }

@@ -107,7 +107,7 @@ namespace RalreLia.Stubs.Server
             foreach (var (key, prefix, fields) in LinkedItemColumns.Where(x => link[x.Key] != null))
             {
                 var module = ModuleRoutes.Modules.First(m => m.Value.Key == key).Key;
-                var item = store.With(projectId, module, t => t.Rows.FirstOrDefault(x => (Json.Int(x, key) is var k and > 0 ? k : Json.Int(x, "Id")) == Json.Int(link, key)));
+                var item = store.With(projectId, module, t => t.Rows.FirstOrDefault(x => Json.Int(x, key) == Json.Int(link, key)));
                 foreach (var (column, field) in fields.Concat(new[] { "Process", "SubProcess", "ProcessStatus" }.Select(f => (prefix + f, f))))
                 {
                     if (item?[field] != null)

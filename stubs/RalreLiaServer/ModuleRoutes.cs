@@ -154,7 +154,7 @@ namespace RalreLia.Stubs.Server
                     }
                     if (query["search"].ToString() is { Length: > 0 } search)
                     {
-                        rows = rows.Where(x => x.Any(p => p.Value is JsonValue v && v.ToString().Contains(search, StringComparison.OrdinalIgnoreCase)));
+                        rows = rows.Where(x => Json.HasText(x, search));
                     }
                     if (bool.TryParse(query["count"], out var count) && count)
                     {
@@ -240,7 +240,8 @@ namespace RalreLia.Stubs.Server
                     }
                     return With(projectId, t =>
                     {
-                        var items = Json.Ids(update["Ids"]).Select(id => Find(t, id)).Where(x => x != null).ToList();
+                        var ids = Json.Ids(update["Ids"]);
+                        var items = ids.Select(id => Find(t, id)).Where(x => x != null).ToList();
                         foreach (var item in items)
                         {
                             item[name] = item[name]?.GetValueKind() switch
@@ -250,7 +251,7 @@ namespace RalreLia.Stubs.Server
                                 _ => (JsonNode)value,
                             };
                         }
-                        return Json.Message($"{items.Count} of {Json.Ids(update["Ids"]).Count} item(s): {name} = {value}", items.Count == Json.Ids(update["Ids"]).Count ? 1 : 2);
+                        return Json.Message($"{items.Count} of {ids.Count} item(s): {name} = {value}", items.Count == ids.Count ? 1 : 2);
                     });
                 });
 

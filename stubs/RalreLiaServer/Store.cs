@@ -67,6 +67,7 @@ namespace RalreLia.Stubs.Server
         public static JsonObject Obj(JsonNode node) => node?.DeepClone() as JsonObject ?? new JsonObject(Options);
         public static string Str(JsonNode node, string name) => node?[name] is JsonValue v ? v.ToString() : null;
         public static bool Flag(JsonNode node, string name) => node?[name] is JsonValue v && v.TryGetValue(out bool b) && b;
+        public static bool HasText(JsonObject item, string text) => item.Any(p => p.Value is JsonValue v && v.ToString().Contains(text, StringComparison.OrdinalIgnoreCase));
         public static bool Header(HttpRequest request, string name) => bool.TryParse(request.Headers[name].ToString(), out var b) && b;
         public static JsonArray Array(IEnumerable<JsonNode> nodes) => new(nodes.Select(x => x?.DeepClone()).ToArray());
         public static IResult Send(JsonNode node, int status = 200) => Results.Text(node?.ToJsonString(Output) ?? "null", "application/json", null, status);
