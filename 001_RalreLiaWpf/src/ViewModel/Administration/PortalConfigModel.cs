@@ -39,8 +39,6 @@ public class PortalConfigModel : ObservableObject
     private readonly RalreLia.Api.Api _api;
     private ObservableCollection<PortalConfigNavItem> _navItems = new ObservableCollection<PortalConfigNavItem>();
     private List<PortalWrapper> _wrappers = new List<PortalWrapper>();
-    private PortalBlockLists _blocks = new PortalBlockLists();
-    private List<PortalAuthRule> _authRules = new List<PortalAuthRule>();
     private PortalConfigNavItem _selectedNavItem;
     private PortalPageViewModel _selectedPage;
 
@@ -55,24 +53,6 @@ public class PortalConfigModel : ObservableObject
     {
         get => _navItems;
         set => SetProperty(ref _navItems, value);
-    }
-
-    public List<PortalWrapper> Wrappers
-    {
-        get => _wrappers;
-        set => SetProperty(ref _wrappers, value);
-    }
-
-    public PortalBlockLists Blocks
-    {
-        get => _blocks;
-        set => SetProperty(ref _blocks, value);
-    }
-
-    public List<PortalAuthRule> AuthRules
-    {
-        get => _authRules;
-        set => SetProperty(ref _authRules, value);
     }
 
     /// <summary>
@@ -112,13 +92,13 @@ public class PortalConfigModel : ObservableObject
 
     private async Task ReloadAllTask()
     {
-        Wrappers = await _api.Project.Portal.GetPortalWrapperListAsync();
+        _wrappers = await _api.Project.Portal.GetPortalWrapperListAsync();
         var pages = await _api.Project.Portal.GetPortalPageListAsync();
-        Blocks = await _api.Project.Portal.GetPortalBlocksListAsync();
-        AuthRules = await _api.Project.Portal.GetPortalAuthRuleListAsync();
+        var blockLists = await _api.Project.Portal.GetPortalBlocksListAsync();
+        var rules = await _api.Project.Portal.GetPortalAuthRuleListAsync();
 
         var navItems = new ObservableCollection<PortalConfigNavItem>();
-        foreach (var wrapper in Wrappers)
+        foreach (var wrapper in _wrappers)
         {
             var wrapperItem = new PortalConfigNavItem { Label = wrapper.UiLabel, WrapperId = wrapper.WrapperId, Item = wrapper };
             foreach (var page in pages.Where(p => p.PortalWrapperId == wrapper.WrapperId))
@@ -130,22 +110,22 @@ public class PortalConfigModel : ObservableObject
 
         // Pages without a wrapper of this project are listed on their own.
         var unwrapped = new PortalConfigNavItem { Label = "Pages without Wrapper" };
-        foreach (var page in pages.Where(p => Wrappers.All(w => w.WrapperId != p.PortalWrapperId)))
+        foreach (var page in pages.Where(p => _wrappers.All(w => w.WrapperId != p.PortalWrapperId)))
         {
             unwrapped.Children.Add(new PortalConfigNavItem { Label = page.UiLabel, Item = page });
         }
         navItems.Add(unwrapped);
 
         var authRules = new PortalConfigNavItem { Label = "Auth Rules" };
-        foreach (var rule in AuthRules)
+        foreach (var rule in rules)
         {
             authRules.Children.Add(new PortalConfigNavItem { Label = rule.Label, Item = rule });
         }
         navItems.Add(authRules);
 
         var blocks = new PortalConfigNavItem { Label = "Blocks" };
-        foreach (var block in Blocks.BannerBlocks.Concat(Blocks.NavBarBlocks).Concat(Blocks.CssBlocks)
-                     .Concat(Blocks.JsBlocks).Concat(Blocks.HtmlHeadBlocks).Concat(Blocks.FooterBlocks))
+        foreach (var block in blockLists.BannerBlocks.Concat(blockLists.NavBarBlocks).Concat(blockLists.CssBlocks)
+                     .Concat(blockLists.JsBlocks).Concat(blockLists.HtmlHeadBlocks).Concat(blockLists.FooterBlocks))
         {
             blocks.Children.Add(new PortalConfigNavItem { Label = block.Label, Item = block });
         }
@@ -171,7 +151,7 @@ public class PortalConfigModel : ObservableObject
     private async Task LoadPageTask(int pageId)
     {
         var page = await _api.Project.Portal.GetPortalPageAsync(pageId);
-        SelectedPage = page == null ? null : new PortalPageViewModel(page, Wrappers);
+        SelectedPage = page == null ? null : new PortalPageViewModel(page, _wrappers);
     }
 }
 

@@ -12,12 +12,6 @@ public partial class CustomFormPreviewWindow : ProjectWindowBase
     public CustomFormPreviewWindow()
     {
         InitializeComponent();
-        // Hidden rather than closed, so CustomFormAdmin can show the same window again.
-        PreviewClosed += (s, e) =>
-        {
-            e.Cancel = true;
-            Hide();
-        };
     }
 
     public void LoadPreview(List<CustomClientSectionExt> tabs, string activeTab)

@@ -15,12 +15,6 @@ public partial class DetailsPreviewWindow : ProjectWindowBase
     public DetailsPreviewWindow()
     {
         InitializeComponent();
-        // Hidden rather than closed, so DetailsAdmin can show the same window again.
-        PreviewClosed += (s, e) =>
-        {
-            e.Cancel = true;
-            Hide();
-        };
     }
 
     public void LoadPreview(int module)

@@ -10,22 +10,15 @@ namespace RalreLia.Wpf.ViewModel.Administration.PortalPages;
 /// </summary>
 public class PortalPageViewModel : ObservableObject
 {
-    private PortalPage _page;
-    private PortalPageDesignCellViewModel _selectedCell;
-
     public PortalPageViewModel(PortalPage page, List<PortalWrapper> wrappers)
     {
-        _page = page;
+        Page = page;
         Wrappers = wrappers ?? new List<PortalWrapper>();
         var design = PortalPageDesignTools.Deserialize(page.BodyDesignObjectJson);
         Rows = new ObservableCollection<PortalPageDesignRowViewModel>(design.Rows.Select(r => new PortalPageDesignRowViewModel(r)));
     }
 
-    public PortalPage Page
-    {
-        get => _page;
-        set => SetProperty(ref _page, value);
-    }
+    public PortalPage Page { get; }
 
     public List<PortalWrapper> Wrappers { get; }
 
@@ -45,15 +38,6 @@ public class PortalPageViewModel : ObservableObject
     /// </summary>
     public List<IPortalPageUIElementViewModel<IPortalPageUIElement>> AvailableElements { get; } =
         PortalPageDesignTools.ControlList().Select(NewElementViewModel).Where(x => x != null).ToList();
-
-    /// <summary>
-    /// The cell whose element the configurator edits.
-    /// </summary>
-    public PortalPageDesignCellViewModel SelectedCell
-    {
-        get => _selectedCell;
-        set => SetProperty(ref _selectedCell, value);
-    }
 
     /// <summary>
     /// Writes the designed rows into the page's design JSON, ready to save or turn into HTML.
