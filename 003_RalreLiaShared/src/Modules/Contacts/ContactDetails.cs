@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using RalreLia.Shared.Enum;
 using RalreLia.Shared.Extensions;
@@ -12,7 +11,7 @@ namespace RalreLia.Shared.Modules.Contacts;
 /// members every module record has. Field-level presence is tracked in FieldStatus.
 /// </summary>
 [JsonConverter(typeof(JsonFieldStatusConvertor))]
-public class ContactDetails : ContactsList, IHasItemName, IHasFieldStatus, ITrim, IImportModuleDetails
+public class ContactDetails : ContactsList, IHasItemName, IHasFieldStatus
 {
     #region Properties
 
@@ -33,6 +32,7 @@ public class ContactDetails : ContactsList, IHasItemName, IHasFieldStatus, ITrim
     public bool IsArchived { get; set; }
     public bool IsDeleted { get; set; }
     public bool HasUpdates { get; set; }
+    public string ImportReference { get; set; }
 
     public Dictionary<string, FieldDeserializationStatus> FieldStatus { get; set; }
 
@@ -50,69 +50,6 @@ public class ContactDetails : ContactsList, IHasItemName, IHasFieldStatus, ITrim
         var newItem = new NewContact(this);
         ImportReference = newItem.ImportReference;
         return newItem;
-    }
-
-    #endregion
-
-    #region Methods
-
-    public void Trim()
-    {
-        FirstName = FirstName.TrimSafe();
-        LastName = LastName.TrimSafe();
-        Email = Email.TrimSafe();
-        PhoneWork = PhoneWork.TrimSafe();
-    }
-
-    #endregion
-
-    #region Interfaces
-
-    public string StatusMsg { get; set; }
-    public bool IsSuccess { get; set; }
-    public bool IsNewCreated { get; set; }
-    public bool IsDuplicate { get; set; }
-    public string ImportReference { get; set; }
-
-    /// <summary>
-    /// Keys are case-insensitive. Only "id" and "legacyid" are accepted, as for a new contact.
-    /// </summary>
-    public string GetLookup(string key)
-    {
-        return key.ToLower() switch
-        {
-            "id" => (ContactId.ToString()).ToLowerSafe() ?? "",
-            "legacyid" => (LegacyId.ToString()).ToLowerSafe() ?? "",
-            _ => throw new ArgumentException($"Invalid Key: {key}"),
-        };
-    }
-
-    public void Tidy()
-    {
-        FirstName = FirstName.TrimSafe(256);
-        LastName = LastName.TrimSafe(256);
-        Email = Email.TrimSafe(256);
-        PhoneWork = PhoneWork.TrimSafe(256);
-        Process = Process.TrimSafe();
-        SubProcess = SubProcess.TrimSafe();
-    }
-
-    /// <summary>
-    /// A first or last name is required.
-    /// </summary>
-    public bool RequiredFieldCheck()
-    {
-        if (!string.IsNullOrEmpty(FirstName) || !string.IsNullOrEmpty(LastName)) return true;
-        IsSuccess = false;
-        IsNewCreated = false;
-        StatusMsg = $"{nameof(FirstName)} or {nameof(LastName)} is required";
-        return false;
-    }
-
-    public void SetId(int id)
-    {
-        ContactId = id;
-        Id = id;
     }
 
     #endregion
