@@ -106,7 +106,6 @@ namespace RalreLia.Shared.Models.PortalConfig { }
 namespace RalreLia.Shared.Security { }
 namespace RalreLia.Shared.ModuleSettings { }
 namespace RalreLia.Shared.Project.Notifications { }
-namespace RalreLia.Shared.MSApi { }
 namespace RalreLia.Shared.Project.Enum { }
 namespace RalreLia.Shared.Utilities { }
 namespace RalreLia.Api.Exceptions { }
