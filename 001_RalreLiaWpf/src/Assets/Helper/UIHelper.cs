@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
@@ -13,19 +12,14 @@ namespace RalreLia.Wpf.Assets.Helper;
 public static class UIHelper
 {
     /// <summary>
-    /// The visual tree for a menu item of a BlueprintTreeItem: its name. Given a module id, the
-    /// blueprints and folders flagged "Hide in" that module (flag bit n for module id n, 1 to 6)
-    /// are hidden.
+    /// The visual tree for a menu item of a BlueprintTreeItem: its name. The menus hide the items
+    /// flagged "Hide in" their module through the item style's BlueprintTreeItem.IsVisible binding,
+    /// so the module id the callers pass changes nothing here.
     /// </summary>
     public static FrameworkElementFactory GetBlueprintMenuTemplate(int? moduleId = null)
     {
         var text = new FrameworkElementFactory(typeof(TextBlock));
         text.SetBinding(TextBlock.TextProperty, new Binding("ItemName"));
-        if (moduleId is >= 1 and <= 6)
-        {
-            text.SetBinding(UIElement.VisibilityProperty, new Binding("Flags") { Converter = new HiddenInModuleConverter(moduleId.Value) });
-        }
-
         return text;
     }
 
@@ -66,18 +60,5 @@ public static class UIHelper
         }
 
         return parent as T;
-    }
-
-    private class HiddenInModuleConverter(int moduleId) : IValueConverter
-    {
-        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            return value is long flags && (flags & (1L << moduleId)) != 0 ? Visibility.Collapsed : Visibility.Visible;
-        }
-
-        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
-        {
-            return Binding.DoNothing;
-        }
     }
 }

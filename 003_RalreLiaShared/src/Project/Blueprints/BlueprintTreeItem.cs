@@ -49,6 +49,19 @@ namespace RalreLia.Shared.Project.Blueprints
         }
 
         /// <summary>
+        /// Whether the item shows in a module's blueprint menus, read by module id as menus bind it
+        /// ("IsVisible[3]"): false where its flags hide it in that module (flag bit n for module
+        /// id n, 1 to 6), true for every other id.
+        /// </summary>
+        [JsonIgnore]
+        public ModuleVisibility IsVisible => new ModuleVisibility(Flags);
+
+        public class ModuleVisibility(long flags)
+        {
+            public bool this[int moduleId] => moduleId is < 1 or > 6 || (flags & (1L << moduleId)) == 0;
+        }
+
+        /// <summary>
         /// The item alone, without its children.
         /// </summary>
         public BlueprintSimpleItem GetBlueprintSimpleItem()
