@@ -10,15 +10,27 @@ using System.Windows.Media;
 
 namespace Telerik.Windows.Controls
 {
-    /// <summary>Builds the few control templates the stand-in needs from XAML text.</summary>
+    /// <summary>
+    /// Builds the few control templates the stand-in needs from XAML text, each once; the prefix g
+    /// names the grid types of this assembly.
+    /// </summary>
     internal static class TemplateFactory
     {
+        private static readonly System.Collections.Generic.Dictionary<string, ControlTemplate> Parsed = new();
+
         public static ControlTemplate Parse(string xaml)
         {
-            var context = new ParserContext();
-            context.XmlnsDictionary.Add(string.Empty, "http://schemas.microsoft.com/winfx/2006/xaml/presentation");
-            context.XmlnsDictionary.Add("x", "http://schemas.microsoft.com/winfx/2006/xaml");
-            return (ControlTemplate)XamlReader.Parse(xaml, context);
+            if (!Parsed.TryGetValue(xaml, out var template))
+            {
+                var context = new ParserContext();
+                context.XmlnsDictionary.Add(string.Empty, "http://schemas.microsoft.com/winfx/2006/xaml/presentation");
+                context.XmlnsDictionary.Add("x", "http://schemas.microsoft.com/winfx/2006/xaml");
+                context.XmlnsDictionary.Add("g", "clr-namespace:Telerik.Windows.Controls.GridView;assembly=" + typeof(TemplateFactory).Assembly.GetName().Name);
+                template = (ControlTemplate)XamlReader.Parse(xaml, context);
+                Parsed[xaml] = template;
+            }
+
+            return template;
         }
     }
 
@@ -82,8 +94,6 @@ namespace Telerik.Windows.Controls
             get => (Uri)GetValue(NavigateUriProperty);
             set => SetValue(NavigateUriProperty, value);
         }
-
-        public string TargetName { get; set; }
 
         protected override void OnClick()
         {

@@ -21,8 +21,6 @@ namespace Telerik.Charting
     /// <summary>One point of a chart series.</summary>
     public abstract class DataPoint
     {
-        public bool IsSelected { get; set; }
-
         public string Label { get; set; }
     }
 
@@ -99,12 +97,9 @@ namespace Telerik.Windows.Controls.ChartView
         public PaletteEntry(Brush fill)
         {
             Fill = fill;
-            Stroke = fill;
         }
 
         public Brush Fill { get; set; }
-
-        public Brush Stroke { get; set; }
     }
 
     public class PaletteEntryCollection : List<PaletteEntry>
@@ -320,15 +315,12 @@ namespace Telerik.Windows.Controls.ChartView
 
     public class ChartSelectionChangedEventArgs : EventArgs
     {
-        public ChartSelectionChangedEventArgs(IList<DataPoint> addedPoints, IList<DataPoint> removedPoints)
+        public ChartSelectionChangedEventArgs(IList<DataPoint> addedPoints)
         {
             AddedPoints = addedPoints;
-            RemovedPoints = removedPoints;
         }
 
         public IList<DataPoint> AddedPoints { get; }
-
-        public IList<DataPoint> RemovedPoints { get; }
     }
 
     public class ChartSelectionBehavior : ChartBehavior
@@ -336,8 +328,6 @@ namespace Telerik.Windows.Controls.ChartView
         public ChartSelectionMode DataPointSelectionMode { get; set; }
 
         public event EventHandler<ChartSelectionChangedEventArgs> SelectionChanged;
-
-        internal void RaiseSelectionChanged(ChartSelectionChangedEventArgs e) => SelectionChanged?.Invoke(this, e);
     }
 
     /// <summary>How a series provider makes series from one source item.</summary>
@@ -464,7 +454,7 @@ namespace Telerik.Windows.Controls
     {
     }
 
-    /// <summary>A tree map of items; selecting items raises SelectionChanged.</summary>
+    /// <summary>A tree map of items, listed plainly; the stand-in has no selection to report.</summary>
     public class RadTreeMap : ItemsControl
     {
         public TreeMap.LayoutStrategyBase LayoutStrategy { get; set; }
@@ -474,8 +464,6 @@ namespace Telerik.Windows.Controls
         public SelectionMode SelectionMode { get; set; }
 
         public event EventHandler<TreeMap.SelectionChangedRoutedEventArgs> SelectionChanged;
-
-        internal void RaiseSelectionChanged(TreeMap.SelectionChangedRoutedEventArgs e) => SelectionChanged?.Invoke(this, e);
     }
 
     /// <summary>A horizontal bar showing Value between Minimum and Maximum.</summary>
@@ -484,12 +472,10 @@ namespace Telerik.Windows.Controls
         public static readonly DependencyProperty BarHeightPercentProperty =
             DependencyProperty.Register(nameof(BarHeightPercent), typeof(double), typeof(RadDataBar), new PropertyMetadata(1.0));
 
-        private static ControlTemplate _template;
-
         public RadDataBar()
         {
             Maximum = 100;
-            Template = _template ??= TemplateFactory.Parse(
+            Template = TemplateFactory.Parse(
                 "<ControlTemplate TargetType=\"RangeBase\"><ProgressBar Minimum=\"{TemplateBinding Minimum}\" Maximum=\"{TemplateBinding Maximum}\" Value=\"{TemplateBinding Value}\" BorderThickness=\"0\" Background=\"Transparent\"/></ControlTemplate>");
         }
 
@@ -538,15 +524,12 @@ namespace Telerik.Windows.Controls.TreeMap
 
     public class SelectionChangedRoutedEventArgs : RadRoutedEventArgs
     {
-        public SelectionChangedRoutedEventArgs(IList addedItems, IList removedItems)
+        public SelectionChangedRoutedEventArgs(IList addedItems)
         {
             AddedItems = addedItems;
-            RemovedItems = removedItems;
         }
 
         public IList AddedItems { get; }
-
-        public IList RemovedItems { get; }
     }
 }
 

@@ -62,8 +62,10 @@ namespace Telerik.Windows.Data
             }
 
             field = value;
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+            OnPropertyChanged(name);
         }
+
+        protected void OnPropertyChanged(string name) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(name));
     }
 
     /// <summary>Compares one member of an item with a value.</summary>
@@ -119,10 +121,8 @@ namespace Telerik.Windows.Data
 
         public CompositeFilterDescriptor()
         {
-            FilterDescriptors.CollectionChanged += (s, e) => Set(ref _changeCount, _changeCount + 1, nameof(FilterDescriptors));
+            FilterDescriptors.CollectionChanged += (s, e) => OnPropertyChanged(nameof(FilterDescriptors));
         }
-
-        private int _changeCount;
 
         public FilterCompositionLogicalOperator LogicalOperator
         {
@@ -154,17 +154,6 @@ namespace Telerik.Windows.Data
 
         public bool IsSuspended => _suspended > 0;
 
-        public void AddRange(IEnumerable<IFilterDescriptor> items)
-        {
-            SuspendNotifications();
-            foreach (var item in items)
-            {
-                Add(item);
-            }
-
-            ResumeNotifications();
-        }
-
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
         {
             if (_suspended > 0)
@@ -177,18 +166,8 @@ namespace Telerik.Windows.Data
         }
     }
 
-    /// <summary>An observable collection that can take several items at once.</summary>
     public class ObservableItemCollection<T> : ObservableCollection<T>
     {
-        public void AddRange(IEnumerable<T> items)
-        {
-            foreach (var item in items)
-            {
-                Items.Add(item);
-            }
-
-            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
-        }
     }
 
     public interface ISortDescriptor
@@ -207,19 +186,16 @@ namespace Telerik.Windows.Data
     {
     }
 
-    /// <summary>A summary computed over the items of a column.</summary>
+    /// <summary>A summary of the items of a column, for its footer (the stand-in draws no footers).</summary>
     public abstract class AggregateFunction
     {
         public string Caption { get; set; }
 
         public string ResultFormatString { get; set; }
-
-        public abstract object Compute(IEnumerable items);
     }
 
     public class CountFunction : AggregateFunction
     {
-        public override object Compute(IEnumerable items) => items.Cast<object>().Count();
     }
 
     public class AggregateFunctionCollection : Collection<AggregateFunction>
@@ -301,16 +277,12 @@ namespace Telerik.Windows.Data
 
         public object this[int index] => _items[index];
 
-        public IEnumerable SourceCollection => _items.SourceCollection;
-
         public ReadOnlyCollection<ItemPropertyInfo> ItemProperties => ((IItemProperties)_items).ItemProperties
             ?? new ReadOnlyCollection<ItemPropertyInfo>(new List<ItemPropertyInfo>());
 
         public int IndexOf(object item) => _items.IndexOf(item);
 
         public bool Contains(object item) => _items.Contains(item);
-
-        public void Refresh() => _items.Refresh();
 
         public IEnumerator GetEnumerator() => ((IEnumerable)_items).GetEnumerator();
     }

@@ -40,7 +40,6 @@ namespace Telerik.Windows
             }
         }
     }
-
 }
 
 namespace Telerik.Windows.DragDrop
@@ -115,16 +114,6 @@ namespace Telerik.Windows.DragDrop
 
         public IDataObject Data => _inner.Data;
 
-        public DragDropEffects Effects
-        {
-            get => _inner.Effects;
-            set => _inner.Effects = value;
-        }
-
-        public DragDropEffects AllowedEffects => _inner.AllowedEffects;
-
-        public DragDropKeyStates KeyStates => _inner.KeyStates;
-
         public Point GetPosition(IInputElement relativeTo) => _inner.GetPosition(relativeTo);
 
         internal void CopyBack() => _inner.Handled = Handled;
@@ -142,8 +131,6 @@ namespace Telerik.Windows.DragDrop
             Source = inner.Source;
             Handled = inner.Handled;
         }
-
-        public DragDropEffects Effects => _inner.Effects;
 
         public void SetCursor(Cursor cursor)
         {
@@ -169,7 +156,7 @@ namespace Telerik.Windows.DragDrop
     /// </summary>
     public static class DragDropManager
     {
-        public static readonly RoutedEvent DragInitializeEvent =
+        private static readonly RoutedEvent DragInitializeEvent =
             EventManager.RegisterRoutedEvent("DragInitialize", RoutingStrategy.Bubble, typeof(DragInitializeEventHandler), typeof(DragDropManager));
 
         public static readonly DependencyProperty AllowDragProperty =
@@ -300,13 +287,5 @@ namespace Telerik.Windows.DragDrop
             public Point Start;
             public UIElement PressedOn;
         }
-    }
-}
-
-namespace Telerik.Windows.DragDrop.Behaviors
-{
-    /// <summary>Drag-drop behaviour of a list box; the program imports only this namespace.</summary>
-    public class ListBoxDragDropBehavior
-    {
     }
 }

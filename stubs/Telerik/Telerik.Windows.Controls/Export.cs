@@ -1,16 +1,16 @@
 // Stand-in for Telerik UI for WPF, written from this program's calls: the grid's streaming
-// export to an xlsx or csv file, writing the visible columns and rows as shown.
+// export to an xlsx or csv file, writing the visible columns and rows as shown (xlsx through
+// ClosedXML).
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
-using System.Security;
 using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
+using ClosedXML.Excel;
 using Telerik.Windows.Data;
 
 namespace Telerik.Windows.Controls.GridView.SpreadsheetStreamingExport
@@ -120,42 +120,17 @@ namespace Telerik.Windows.Controls.GridView.SpreadsheetStreamingExport
 
         private static void WriteXlsx(string fileName, List<string[]> rows)
         {
-            using var stream = File.Create(fileName);
-            using var zip = new ZipArchive(stream, ZipArchiveMode.Create);
-            Write(zip, "[Content_Types].xml",
-                "<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?><Types xmlns=\"http://schemas.openxmlformats.org/package/2006/content-types\">"
-                + "<Default Extension=\"rels\" ContentType=\"application/vnd.openxmlformats-package.relationships+xml\"/><Default Extension=\"xml\" ContentType=\"application/xml\"/>"
-                + "<Override PartName=\"/xl/workbook.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.sheet.main+xml\"/>"
-                + "<Override PartName=\"/xl/worksheets/sheet1.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.worksheet+xml\"/></Types>");
-            Write(zip, "_rels/.rels",
-                "<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?><Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\">"
-                + "<Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/officeDocument\" Target=\"xl/workbook.xml\"/></Relationships>");
-            Write(zip, "xl/workbook.xml",
-                "<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?><workbook xmlns=\"http://schemas.openxmlformats.org/spreadsheetml/2006/main\" xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\">"
-                + "<sheets><sheet name=\"Sheet1\" sheetId=\"1\" r:id=\"rId1\"/></sheets></workbook>");
-            Write(zip, "xl/_rels/workbook.xml.rels",
-                "<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?><Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\">"
-                + "<Relationship Id=\"rId1\" Type=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships/worksheet\" Target=\"worksheets/sheet1.xml\"/></Relationships>");
-            var sheet = new StringBuilder("<?xml version=\"1.0\" encoding=\"UTF-8\" standalone=\"yes\"?><worksheet xmlns=\"http://schemas.openxmlformats.org/spreadsheetml/2006/main\"><sheetData>");
-            foreach (var row in rows)
+            using var book = new XLWorkbook();
+            var sheet = book.AddWorksheet("Sheet1");
+            for (var r = 0; r < rows.Count; r++)
             {
-                sheet.Append("<row>");
-                foreach (var value in row)
+                for (var c = 0; c < rows[r].Length; c++)
                 {
-                    sheet.Append("<c t=\"inlineStr\"><is><t xml:space=\"preserve\">").Append(SecurityElement.Escape(value)).Append("</t></is></c>");
+                    sheet.Cell(r + 1, c + 1).Value = rows[r][c];
                 }
-
-                sheet.Append("</row>");
             }
 
-            sheet.Append("</sheetData></worksheet>");
-            Write(zip, "xl/worksheets/sheet1.xml", sheet.ToString());
-        }
-
-        private static void Write(ZipArchive zip, string name, string content)
-        {
-            using var writer = new StreamWriter(zip.CreateEntry(name).Open(), new UTF8Encoding(false));
-            writer.Write(content);
+            book.SaveAs(fileName);
         }
     }
 }

@@ -131,8 +131,6 @@ namespace Telerik.Windows.Controls
             DataGridLengthUnitType.Star => new GridViewLength(length.Value, GridViewLengthUnitType.Star),
             _ => new GridViewLength(length.Value),
         };
-
-        public static implicit operator GridViewLength(double value) => new(value);
     }
 
     public class GridViewLengthConverter : TypeConverter
@@ -347,9 +345,6 @@ namespace Telerik.Windows.Controls
         public static readonly DependencyProperty CellTemplateProperty =
             DependencyProperty.Register(nameof(CellTemplate), typeof(DataTemplate), typeof(GridViewColumn), new PropertyMetadata(null));
 
-        public static readonly DependencyProperty CellEditTemplateProperty =
-            DependencyProperty.Register(nameof(CellEditTemplate), typeof(DataTemplate), typeof(GridViewColumn), new PropertyMetadata(null));
-
         private string _uniqueName;
         private Style _headerCellStyle;
 
@@ -381,12 +376,6 @@ namespace Telerik.Windows.Controls
             set => SetValue(CellTemplateProperty, value);
         }
 
-        public DataTemplate CellEditTemplate
-        {
-            get => (DataTemplate)GetValue(CellEditTemplateProperty);
-            set => SetValue(CellEditTemplateProperty, value);
-        }
-
         public StyleSelector CellStyleSelector { get; set; }
 
         /// <summary>Style of the header cell (GridViewHeaderCell), applied to the DataGrid header.</summary>
@@ -407,12 +396,6 @@ namespace Telerik.Windows.Controls
         public AggregateFunctionCollection AggregateFunctions { get; } = new();
 
         public bool IsFilterable { get; set; } = true;
-
-        public TextAlignment TextAlignment { get; set; } = TextAlignment.Left;
-
-        public TextWrapping TextWrapping { get; set; } = TextWrapping.NoWrap;
-
-        public TextTrimming TextTrimming { get; set; } = TextTrimming.None;
 
         public SortingState SortingState
         {
@@ -442,7 +425,7 @@ namespace Telerik.Windows.Controls
 
         public virtual FrameworkElement CreateCellEditElement(GridViewCell cell, object dataItem)
         {
-            return CellEditTemplate?.LoadContent() as FrameworkElement ?? CreateCellElement(cell, dataItem);
+            return CreateCellElement(cell, dataItem);
         }
 
         protected override FrameworkElement GenerateElement(DataGridCell cell, object dataItem)
@@ -598,14 +581,14 @@ namespace Telerik.Windows.Controls
                 return check;
             }
 
-            var text = new TextBlock { TextAlignment = TextAlignment, TextWrapping = TextWrapping, TextTrimming = TextTrimming, VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(2, 0, 2, 0) };
+            var text = new TextBlock { VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(2, 0, 2, 0) };
             text.SetBinding(TextBlock.TextProperty, CopyBinding(BindingMode.OneWay, DataFormatString));
             return text;
         }
 
         public override FrameworkElement CreateCellEditElement(GridViewCell cell, object dataItem)
         {
-            if (CellEditTemplate != null || DataMemberBinding == null)
+            if (DataMemberBinding == null)
             {
                 return base.CreateCellEditElement(cell, dataItem);
             }
@@ -617,7 +600,7 @@ namespace Telerik.Windows.Controls
                 return check;
             }
 
-            var box = new TextBox { TextAlignment = TextAlignment, BorderThickness = new Thickness(0), Padding = new Thickness(0) };
+            var box = new TextBox { BorderThickness = new Thickness(0), Padding = new Thickness(0) };
             box.SetBinding(TextBox.TextProperty, CopyBinding(BindingMode.TwoWay, null, UpdateSourceTrigger.Explicit));
             return box;
         }
@@ -677,7 +660,7 @@ namespace Telerik.Windows.Controls
 
         public override FrameworkElement CreateCellEditElement(GridViewCell cell, object dataItem)
         {
-            if (CellEditTemplate != null || DataMemberBinding == null)
+            if (DataMemberBinding == null)
             {
                 return base.CreateCellEditElement(cell, dataItem);
             }
@@ -864,9 +847,6 @@ namespace Telerik.Windows.Controls
 
             return current as T;
         }
-
-        public static T ParentOfType<T>(this DependencyObject element)
-            where T : DependencyObject => element.GetVisualParent<T>();
 
         private static DependencyObject Parent(DependencyObject element)
             => element is Visual or System.Windows.Media.Media3D.Visual3D ? VisualTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element);
@@ -1513,11 +1493,20 @@ namespace Telerik.Windows.Controls.GridView
             DependencyProperty.Register(nameof(IsExpanded), typeof(bool), typeof(GridViewRow),
                 new PropertyMetadata(false, (d, e) => ((DataGridRow)d).DetailsVisibility = (bool)e.NewValue ? Visibility.Visible : Visibility.Collapsed));
 
-        private static ControlTemplate _template;
-
         public GridViewRow()
         {
-            Template = _template ??= ParseTemplate();
+            Template = TemplateFactory.Parse(
+                "<ControlTemplate TargetType=\"DataGridRow\"><Border Background=\"{TemplateBinding Background}\" BorderBrush=\"{TemplateBinding BorderBrush}\" BorderThickness=\"{TemplateBinding BorderThickness}\" SnapsToDevicePixels=\"True\">"
+                + "<SelectiveScrollingGrid><SelectiveScrollingGrid.ColumnDefinitions><ColumnDefinition Width=\"Auto\"/><ColumnDefinition Width=\"Auto\"/><ColumnDefinition Width=\"*\"/></SelectiveScrollingGrid.ColumnDefinitions>"
+                + "<SelectiveScrollingGrid.RowDefinitions><RowDefinition Height=\"*\"/><RowDefinition Height=\"Auto\"/></SelectiveScrollingGrid.RowDefinitions>"
+                + "<g:GridViewCellsPresenter Grid.Column=\"2\" ItemsPanel=\"{TemplateBinding ItemsPanel}\" SnapsToDevicePixels=\"{TemplateBinding SnapsToDevicePixels}\"/>"
+                + "<DataGridDetailsPresenter Grid.Column=\"2\" Grid.Row=\"1\" Visibility=\"{TemplateBinding DetailsVisibility}\" SelectiveScrollingGrid.SelectiveScrollingOrientation=\"{Binding AreRowDetailsFrozen, ConverterParameter={x:Static SelectiveScrollingOrientation.Vertical}, Converter={x:Static DataGrid.RowDetailsScrollingConverter}, RelativeSource={RelativeSource AncestorType={x:Type DataGrid}}}\"/>"
+                + "<DataGridRowHeader Grid.RowSpan=\"2\" SelectiveScrollingGrid.SelectiveScrollingOrientation=\"Vertical\" Visibility=\"{Binding HeadersVisibility, ConverterParameter={x:Static DataGridHeadersVisibility.Row}, Converter={x:Static DataGrid.HeadersVisibilityConverter}, RelativeSource={RelativeSource AncestorType={x:Type DataGrid}}}\"/>"
+                + "<ToggleButton x:Name=\"Expander\" Grid.Column=\"1\" Width=\"18\" Padding=\"0\" VerticalAlignment=\"Top\" Content=\"+\" Focusable=\"False\" Visibility=\"Collapsed\" SelectiveScrollingGrid.SelectiveScrollingOrientation=\"Vertical\""
+                + " IsChecked=\"{Binding IsExpanded, RelativeSource={RelativeSource TemplatedParent}, Mode=TwoWay}\"/>"
+                + "</SelectiveScrollingGrid></Border><ControlTemplate.Triggers>"
+                + "<DataTrigger Binding=\"{Binding IsExpandable, RelativeSource={RelativeSource Self}}\" Value=\"True\"><Setter TargetName=\"Expander\" Property=\"Visibility\" Value=\"Visible\"/></DataTrigger>"
+                + "</ControlTemplate.Triggers></ControlTemplate>");
         }
 
         public bool IsExpandable
@@ -1530,27 +1519,6 @@ namespace Telerik.Windows.Controls.GridView
         {
             get => (bool)GetValue(IsExpandedProperty);
             set => SetValue(IsExpandedProperty, value);
-        }
-
-        private static ControlTemplate ParseTemplate()
-        {
-            var context = new ParserContext();
-            context.XmlnsDictionary.Add(string.Empty, "http://schemas.microsoft.com/winfx/2006/xaml/presentation");
-            context.XmlnsDictionary.Add("x", "http://schemas.microsoft.com/winfx/2006/xaml");
-            context.XmlnsDictionary.Add("g", "clr-namespace:Telerik.Windows.Controls.GridView;assembly=" + typeof(GridViewRow).Assembly.GetName().Name);
-            return (ControlTemplate)XamlReader.Parse(
-                "<ControlTemplate TargetType=\"DataGridRow\"><Border Background=\"{TemplateBinding Background}\" BorderBrush=\"{TemplateBinding BorderBrush}\" BorderThickness=\"{TemplateBinding BorderThickness}\" SnapsToDevicePixels=\"True\">"
-                + "<SelectiveScrollingGrid><SelectiveScrollingGrid.ColumnDefinitions><ColumnDefinition Width=\"Auto\"/><ColumnDefinition Width=\"Auto\"/><ColumnDefinition Width=\"*\"/></SelectiveScrollingGrid.ColumnDefinitions>"
-                + "<SelectiveScrollingGrid.RowDefinitions><RowDefinition Height=\"*\"/><RowDefinition Height=\"Auto\"/></SelectiveScrollingGrid.RowDefinitions>"
-                + "<g:GridViewCellsPresenter Grid.Column=\"2\" ItemsPanel=\"{TemplateBinding ItemsPanel}\" SnapsToDevicePixels=\"{TemplateBinding SnapsToDevicePixels}\"/>"
-                + "<DataGridDetailsPresenter Grid.Column=\"2\" Grid.Row=\"1\" Visibility=\"{TemplateBinding DetailsVisibility}\" SelectiveScrollingGrid.SelectiveScrollingOrientation=\"{Binding AreRowDetailsFrozen, ConverterParameter={x:Static SelectiveScrollingOrientation.Vertical}, Converter={x:Static DataGrid.RowDetailsScrollingConverter}, RelativeSource={RelativeSource AncestorType={x:Type DataGrid}}}\"/>"
-                + "<DataGridRowHeader Grid.RowSpan=\"2\" SelectiveScrollingGrid.SelectiveScrollingOrientation=\"Vertical\" Visibility=\"{Binding HeadersVisibility, ConverterParameter={x:Static DataGridHeadersVisibility.Row}, Converter={x:Static DataGrid.HeadersVisibilityConverter}, RelativeSource={RelativeSource AncestorType={x:Type DataGrid}}}\"/>"
-                + "<ToggleButton x:Name=\"Expander\" Grid.Column=\"1\" Width=\"18\" Padding=\"0\" VerticalAlignment=\"Top\" Content=\"+\" Focusable=\"False\" Visibility=\"Collapsed\" SelectiveScrollingGrid.SelectiveScrollingOrientation=\"Vertical\""
-                + " IsChecked=\"{Binding IsExpanded, RelativeSource={RelativeSource TemplatedParent}, Mode=TwoWay}\"/>"
-                + "</SelectiveScrollingGrid></Border><ControlTemplate.Triggers>"
-                + "<DataTrigger Binding=\"{Binding IsExpandable, RelativeSource={RelativeSource Self}}\" Value=\"True\"><Setter TargetName=\"Expander\" Property=\"Visibility\" Value=\"Visible\"/></DataTrigger>"
-                + "</ControlTemplate.Triggers></ControlTemplate>",
-                context);
         }
     }
 

@@ -28,11 +28,9 @@ namespace Telerik.Windows.Controls
             + "</Grid></Border><ControlTemplate.Triggers><Trigger Property=\"Text\" Value=\"\"><Setter TargetName=\"Watermark\" Property=\"Visibility\" Value=\"Visible\"/></Trigger>"
             + "<Trigger Property=\"IsEnabled\" Value=\"False\"><Setter Property=\"Opacity\" Value=\"0.6\"/></Trigger></ControlTemplate.Triggers></ControlTemplate>";
 
-        private static ControlTemplate _template;
-
         public RadWatermarkTextBox()
         {
-            Template = _template ??= TemplateFactory.Parse(WatermarkTemplate);
+            Template = TemplateFactory.Parse(WatermarkTemplate);
             BorderBrush = SystemColors.ControlDarkBrush;
             BorderThickness = new Thickness(1);
             Background = SystemColors.WindowBrush;
@@ -137,8 +135,6 @@ namespace Telerik.Windows.Controls
         }
 
         public void Clear() => _box.Clear();
-
-        public new bool Focus() => _box.Focus();
 
         protected override int VisualChildrenCount => 1;
 
@@ -285,12 +281,6 @@ namespace Telerik.Windows.Controls
         public bool IsInteger { get; set; }
 
         public UpdateValueEvent UpdateValueEvent { get; set; } = UpdateValueEvent.LostFocus;
-
-        public bool IsEditable
-        {
-            get => !_text.IsReadOnly;
-            set => _text.IsReadOnly = !value;
-        }
 
         /// <summary>True stops typing and the up/down buttons.</summary>
         public bool IsReadOnly
@@ -606,9 +596,6 @@ namespace Telerik.Windows.Controls
     /// </summary>
     public class RadAutoCompleteBox : ComboBox
     {
-        public static readonly DependencyProperty SearchTextProperty =
-            DependencyProperty.Register(nameof(SearchText), typeof(string), typeof(RadAutoCompleteBox), new PropertyMetadata(string.Empty));
-
         private readonly ObservableCollection<object> _selectedItems = new();
 
         public RadAutoCompleteBox()
@@ -624,12 +611,6 @@ namespace Telerik.Windows.Controls
         {
             get => System.Windows.Controls.TextSearch.GetTextPath(this);
             set => System.Windows.Controls.TextSearch.SetTextPath(this, value);
-        }
-
-        public string SearchText
-        {
-            get => (string)GetValue(SearchTextProperty);
-            set => SetValue(SearchTextProperty, value);
         }
 
         /// <summary>The picked items; setting a list picks its items, setting null clears the picks.</summary>
@@ -699,7 +680,6 @@ namespace Telerik.Windows.Controls
         public static readonly RoutedEvent SelectionChangedEvent =
             EventManager.RegisterRoutedEvent("SelectionChanged", RoutingStrategy.Bubble, typeof(SelectionChangedEventHandler), typeof(RadDateTimePicker));
 
-        private static ControlTemplate _template;
         private ComboBox _time;
         private FrameworkElement _datePart;
         private InputMode _inputMode = InputMode.DateTimePicker;
@@ -710,7 +690,7 @@ namespace Telerik.Windows.Controls
 
         public RadDateTimePicker()
         {
-            Template = _template ??= TemplateFactory.Parse(
+            Template = TemplateFactory.Parse(
                 "<ControlTemplate TargetType=\"DatePicker\"><DockPanel>"
                 + "<ComboBox x:Name=\"PART_Time\" DockPanel.Dock=\"Right\" IsEditable=\"True\" MinWidth=\"80\"/>"
                 + "<Grid x:Name=\"PART_DatePart\"><Grid.ColumnDefinitions><ColumnDefinition/><ColumnDefinition Width=\"Auto\"/></Grid.ColumnDefinitions>"

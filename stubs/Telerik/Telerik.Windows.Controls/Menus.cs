@@ -24,8 +24,6 @@ namespace Telerik.Windows.Controls
         public static readonly DependencyProperty IsSeparatorProperty =
             DependencyProperty.Register(nameof(IsSeparator), typeof(bool), typeof(RadMenuItem), new PropertyMetadata(false, OnIsSeparatorChanged));
 
-        private static ControlTemplate _separatorTemplate;
-
         public static readonly DependencyProperty IconTemplateProperty =
             DependencyProperty.Register(nameof(IconTemplate), typeof(DataTemplate), typeof(RadMenuItem), new PropertyMetadata(null, OnIconTemplateChanged));
 
@@ -90,9 +88,8 @@ namespace Telerik.Windows.Controls
             var item = (RadMenuItem)d;
             if ((bool)e.NewValue)
             {
-                _separatorTemplate ??= TemplateFactory.Parse(
+                item.Template = TemplateFactory.Parse(
                     "<ControlTemplate TargetType=\"MenuItem\"><Separator Margin=\"2,2\"/></ControlTemplate>");
-                item.Template = _separatorTemplate;
                 item.Focusable = false;
                 item.IsHitTestVisible = false;
             }
@@ -115,7 +112,6 @@ namespace Telerik.Windows.Controls
     {
         public static readonly DependencyProperty OrientationProperty =
             DependencyProperty.Register(nameof(Orientation), typeof(Orientation), typeof(RadMenu), new PropertyMetadata(Orientation.Horizontal, OnOrientationChanged));
-
 
         public Orientation Orientation
         {

@@ -101,8 +101,6 @@ namespace Telerik.Windows.Controls
     public static class TextSearch
     {
         public static void SetTextPath(DependencyObject element, string path) => System.Windows.Controls.TextSearch.SetTextPath(element, path);
-
-        public static string GetTextPath(DependencyObject element) => System.Windows.Controls.TextSearch.GetTextPath(element);
     }
 
     public class RadRichTextBox : RichTextBox
@@ -118,7 +116,7 @@ namespace Telerik.Windows.Controls
     /// <summary>
     /// A text box that lists suggestions (ItemsSource) in a drop-down. Text changes raise
     /// TextChanged with their reason; Enter, or picking a suggestion from the open drop-down, raises
-    /// QuerySubmitted with the text and the suggestion picked, if any.
+    /// QuerySubmitted with the suggestion picked, if any.
     /// </summary>
     public class RadAutoSuggestBox : ComboBox
     {
@@ -178,7 +176,7 @@ namespace Telerik.Windows.Controls
         {
             _pickedWhileOpen = false;
             IsDropDownOpen = false;
-            QuerySubmitted?.Invoke(this, new QuerySubmittedEventArgs(Text, suggestion));
+            QuerySubmitted?.Invoke(this, new QuerySubmittedEventArgs(suggestion));
 
             // The pick is let go, so the same suggestion can be picked again; the text stays.
             var text = Text;
@@ -193,7 +191,7 @@ namespace Telerik.Windows.Controls
             var reason = _choosing ? TextChangeReason.SuggestionChosen
                 : IsKeyboardFocusWithin ? TextChangeReason.UserInput
                 : TextChangeReason.ProgrammaticChange;
-            TextChanged?.Invoke(this, new AutoSuggestBox.TextChangedEventArgs(Text, reason));
+            TextChanged?.Invoke(this, new AutoSuggestBox.TextChangedEventArgs(reason));
         }
     }
 
@@ -208,11 +206,9 @@ namespace Telerik.Windows.Controls
             DependencyProperty.Register(nameof(AppointmentsSource), typeof(IEnumerable), typeof(RadScheduleView),
                 new PropertyMetadata(null, (d, e) => ((ItemsControl)d).ItemsSource = (IEnumerable)e.NewValue));
 
-        private static ControlTemplate _template;
-
         public RadScheduleView()
         {
-            Template = _template ??= TemplateFactory.Parse(
+            Template = TemplateFactory.Parse(
                 "<ControlTemplate TargetType=\"ItemsControl\"><ScrollViewer><ItemsPresenter/></ScrollViewer></ControlTemplate>");
             var start = new FrameworkElementFactory(typeof(TextBlock));
             start.SetBinding(TextBlock.TextProperty, new Binding(nameof(Appointment.Start)) { StringFormat = "{0:ddd dd MMM HH:mm}  " });
@@ -289,7 +285,6 @@ namespace Telerik.Windows.Controls
             DependencyProperty.Register(nameof(Categories), typeof(TaskBoard.CategoryCollection), typeof(RadTaskBoard), new PropertyMetadata(null, (d, e) => ((RadTaskBoard)d).Items.Refresh()));
 
         private const string CardFormat = "Telerik.TaskBoardCard";
-        private static ControlTemplate _columnTemplate;
         private object _pressedCard;
         private Point _pressedAt;
 
@@ -301,7 +296,7 @@ namespace Telerik.Windows.Controls
             var columns = new FrameworkElementFactory(typeof(StackPanel));
             columns.SetValue(StackPanel.OrientationProperty, Orientation.Horizontal);
             var columnStyle = new Style(typeof(GroupItem));
-            columnStyle.Setters.Add(new Setter(TemplateProperty, _columnTemplate ??= TemplateFactory.Parse(
+            columnStyle.Setters.Add(new Setter(TemplateProperty, TemplateFactory.Parse(
                 "<ControlTemplate TargetType=\"GroupItem\"><Border BorderBrush=\"Gray\" BorderThickness=\"1\" Margin=\"2\" Width=\"250\" Background=\"Transparent\">"
                 + "<DockPanel><TextBlock DockPanel.Dock=\"Top\" FontWeight=\"Bold\" Margin=\"4\" Text=\"{Binding Name}\"/><ItemsPresenter/></DockPanel></Border></ControlTemplate>")));
             GroupStyle.Add(new GroupStyle { Panel = new ItemsPanelTemplate(columns), ContainerStyle = columnStyle });
@@ -370,13 +365,9 @@ namespace Telerik.Windows.Controls
         {
             base.OnDrop(e);
             var card = e.Data.GetData(CardFormat);
-            var column = e.OriginalSource as DependencyObject;
-            while (column != null && column is not GroupItem)
-            {
-                column = VisualTreeHelper.GetParent(column);
-            }
-
-            if (card == null || string.IsNullOrEmpty(GroupMemberPath) || (column as GroupItem)?.DataContext is not CollectionViewGroup group)
+            var source = e.OriginalSource as DependencyObject;
+            var column = source as GroupItem ?? source.GetVisualParent<GroupItem>();
+            if (card == null || string.IsNullOrEmpty(GroupMemberPath) || column?.DataContext is not CollectionViewGroup group)
             {
                 return;
             }
@@ -433,27 +424,21 @@ namespace Telerik.Windows.Controls.AutoSuggestBox
 
     public class TextChangedEventArgs : RadRoutedEventArgs
     {
-        public TextChangedEventArgs(string text, TextChangeReason reason)
+        public TextChangedEventArgs(TextChangeReason reason)
         {
-            Text = text;
             Reason = reason;
         }
-
-        public string Text { get; }
 
         public TextChangeReason Reason { get; }
     }
 
-    /// <summary>The text submitted in an auto-suggest box, and the suggestion picked, if any.</summary>
+    /// <summary>The suggestion picked when a query was submitted in an auto-suggest box, if any.</summary>
     public class QuerySubmittedEventArgs : RadRoutedEventArgs
     {
-        public QuerySubmittedEventArgs(string queryText, object suggestion)
+        public QuerySubmittedEventArgs(object suggestion)
         {
-            QueryText = queryText;
             Suggestion = suggestion;
         }
-
-        public string QueryText { get; }
 
         public object Suggestion { get; }
     }

@@ -1,145 +1,100 @@
 // Stand-in for Telerik UI for WPF, written from this program's calls: namespaces the program
-// imports without using a type from them. Each holds one small type of that area, so that the
-// import resolves.
+// imports without using a type from them. Each holds only an internal marker that makes the
+// namespace exist.
 namespace Telerik.Windows.Controls.RibbonView
 {
-    /// <summary>Where a ribbon control sits in the ribbon's collapsed layouts.</summary>
-    public enum CollapseThreshold
+    internal static class NamespaceMarker
     {
-        Never,
-        WhenGroupIsMedium,
-        WhenGroupIsSmall,
     }
 }
 
 namespace Telerik.Windows.Controls.TabControl
 {
-    /// <summary>Where the tab strip of a tab control sits.</summary>
-    public enum TabStripPlacement
+    internal static class NamespaceMarker
     {
-        Top,
-        Bottom,
-        Left,
-        Right,
     }
 }
 
 namespace Telerik.Windows.Controls.TreeView
 {
-    /// <summary>How a tree view item's check box follows its children.</summary>
-    public enum CheckState
+    internal static class NamespaceMarker
     {
-        Off,
-        On,
-        Indeterminate,
     }
 }
 
 namespace Telerik.Windows.Controls.Primitives
 {
-    /// <summary>Which edge a popup of a control opens on.</summary>
-    public enum PopupPlacement
+    internal static class NamespaceMarker
     {
-        Bottom,
-        Top,
     }
 }
 
 namespace Telerik.Windows.Controls.Docking
 {
-    /// <summary>The side a pane docks to.</summary>
-    public enum DockState
+    internal static class NamespaceMarker
     {
-        DockedLeft,
-        DockedRight,
-        DockedTop,
-        DockedBottom,
-        Floating,
     }
 }
 
 namespace Telerik.Windows.Controls.Data.DataFilter
 {
-    /// <summary>How the filter descriptors of a data filter combine.</summary>
-    public enum DataFilterLogicalOperator
+    internal static class NamespaceMarker
     {
-        And,
-        Or,
     }
 }
 
 namespace Telerik.Windows.Controls.DataConversion.Common
 {
-    /// <summary>Which way a value converter turns data.</summary>
-    public enum DataConversionMode
+    internal static class NamespaceMarker
     {
-        ToTarget,
-        ToSource,
     }
 }
 
 namespace Telerik.Windows.Controls.Input
 {
-    /// <summary>When an input control commits its text.</summary>
-    public enum UpdateTextMode
+    internal static class NamespaceMarker
     {
-        LostFocus,
-        PropertyChanged,
     }
 }
 
 namespace Telerik.Windows.Controls.TimeBar
 {
-    /// <summary>The span of time a time bar interval covers.</summary>
-    public enum IntervalKind
+    internal static class NamespaceMarker
     {
-        Day,
-        Week,
-        Month,
-        Year,
     }
 }
 
 namespace Telerik.Pivot.Core.Aggregate
 {
-    /// <summary>The summaries a pivot aggregate can compute.</summary>
-    public enum AggregateFunctions
+    internal static class NamespaceMarker
     {
-        Count,
-        Sum,
-        Average,
-        Min,
-        Max,
     }
 }
 
 namespace Telerik.Windows.Controls.Pivot
 {
-    /// <summary>Where a pivot places its subtotals.</summary>
-    public enum SubTotalsPosition
+    internal static class NamespaceMarker
     {
-        None,
-        Top,
-        Bottom,
     }
 }
 
 namespace Telerik.Windows.Controls.SyntaxEditor
 {
-    /// <summary>How the syntax editor wraps long lines.</summary>
-    public enum LineWrapping
+    internal static class NamespaceMarker
     {
-        None,
-        Wrap,
     }
 }
 
 namespace Telerik.Windows.SyntaxEditor.Core
 {
-    /// <summary>The line ending a document uses.</summary>
-    public enum LineEnding
+    internal static class NamespaceMarker
     {
-        CrLf,
-        Lf,
+    }
+}
+
+namespace Telerik.Windows.DragDrop.Behaviors
+{
+    internal static class NamespaceMarker
+    {
     }
 }

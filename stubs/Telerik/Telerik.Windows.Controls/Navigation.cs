@@ -211,15 +211,7 @@ namespace Telerik.Windows.Controls
             ItemReordered?.Invoke(this, new ItemReorderedEventArgs(item, oldIndex, newIndex));
         }
 
-        private static RadTabItem FindTab(DependencyObject element)
-        {
-            while (element != null && element is not RadTabItem)
-            {
-                element = element is Visual ? VisualTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element);
-            }
-
-            return element as RadTabItem;
-        }
+        private static RadTabItem FindTab(DependencyObject element) => element as RadTabItem ?? element.GetVisualParent<RadTabItem>();
     }
 
     public class RadTabItem : TabItem
@@ -250,7 +242,7 @@ namespace Telerik.Windows.Controls
             close.AddHandler(ButtonBase.ClickEvent, new RoutedEventHandler((s, e) =>
             {
                 e.Handled = true;
-                var tab = ItemsControl.ContainerFromElement(null, (DependencyObject)s) as RadTabItem ?? FindAncestorTab((DependencyObject)s);
+                var tab = ((DependencyObject)s).GetVisualParent<RadTabItem>();
                 if (tab != null && ItemsControl.ItemsControlFromItemContainer(tab) is RadTabControl owner)
                 {
                     owner.CloseTab(tab);
@@ -263,16 +255,6 @@ namespace Telerik.Windows.Controls
             dock.AppendChild(presenter);
             template.VisualTree = dock;
             HeaderTemplate = template;
-        }
-
-        private static RadTabItem FindAncestorTab(DependencyObject element)
-        {
-            while (element != null && element is not RadTabItem)
-            {
-                element = element is Visual ? VisualTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element);
-            }
-
-            return element as RadTabItem;
         }
     }
 
@@ -489,25 +471,10 @@ namespace Telerik.Windows.Controls
         protected override void OnMouseLeftButtonUp(MouseButtonEventArgs e)
         {
             base.OnMouseLeftButtonUp(e);
-            if (!e.Handled && IsHeaderHit(e.OriginalSource as DependencyObject))
+            if (!e.Handled && e.OriginalSource is DependencyObject source && ReferenceEquals(source as TreeViewItem ?? source.GetVisualParent<TreeViewItem>(), this))
             {
                 RaiseEvent(new RadRoutedEventArgs(RadTreeView.ItemClickEvent, this));
             }
-        }
-
-        private bool IsHeaderHit(DependencyObject element)
-        {
-            while (element != null && !ReferenceEquals(element, this))
-            {
-                if (element is TreeViewItem)
-                {
-                    return false;
-                }
-
-                element = element is Visual ? VisualTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element);
-            }
-
-            return element != null;
         }
 
         private static void OnIsCheckedChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
@@ -717,11 +684,9 @@ namespace Telerik.Windows.Controls
         public static readonly RoutedEvent ClickEvent =
             EventManager.RegisterRoutedEvent("Click", RoutingStrategy.Bubble, typeof(RoutedEventHandler), typeof(RadNavigationViewItem));
 
-        private static ControlTemplate _template;
-
         public RadNavigationViewItem()
         {
-            Template = _template ??= TemplateFactory.Parse(
+            Template = TemplateFactory.Parse(
                 "<ControlTemplate TargetType=\"ItemsControl\"><StackPanel>"
                 + "<Border x:Name=\"Header\" Background=\"Transparent\" Padding=\"8,6\"><DockPanel>"
                 + "<ContentPresenter DockPanel.Dock=\"Left\" Width=\"24\" Margin=\"0,0,8,0\" Visibility=\"{Binding IconVisibility, RelativeSource={RelativeSource TemplatedParent}}\" Content=\"{Binding Icon, RelativeSource={RelativeSource TemplatedParent}}\" ContentTemplate=\"{Binding IconTemplate, RelativeSource={RelativeSource TemplatedParent}}\"/>"
@@ -812,7 +777,7 @@ namespace Telerik.Windows.Controls
                 Command.Execute(CommandParameter);
             }
 
-            if (IsSelectable && FindView() is { } view)
+            if (IsSelectable && this.GetVisualParent<RadNavigationView>() is { } view)
             {
                 view.SelectedItem = this;
             }
@@ -832,17 +797,6 @@ namespace Telerik.Windows.Controls
 
             return element != null;
         }
-
-        private RadNavigationView FindView()
-        {
-            DependencyObject element = this;
-            while (element != null && element is not RadNavigationView)
-            {
-                element = VisualTreeHelper.GetParent(element);
-            }
-
-            return element as RadNavigationView;
-        }
     }
 
     public class NavigationButtonsEventArgs : RadRoutedEventArgs
@@ -858,11 +812,11 @@ namespace Telerik.Windows.Controls
         public bool Cancel { get; set; }
     }
 
-    /// <summary>One page of a wizard.</summary>
+    /// <summary>One page of a wizard; a change of AllowNext updates the wizard's buttons.</summary>
     public class WizardPage : ContentControl
     {
         public static readonly DependencyProperty AllowNextProperty =
-            DependencyProperty.Register(nameof(AllowNext), typeof(bool), typeof(WizardPage), new PropertyMetadata(true));
+            DependencyProperty.Register(nameof(AllowNext), typeof(bool), typeof(WizardPage), new PropertyMetadata(true, (d, e) => (((FrameworkElement)d).Parent as RadWizard)?.ShowPage()));
 
         public bool AllowNext
         {
@@ -995,34 +949,13 @@ namespace Telerik.Windows.Controls
             }
         }
 
-        private void ShowPage()
+        internal void ShowPage()
         {
             var page = SelectedPage;
             _page.Content = page;
             _previous.IsEnabled = page != null && SelectedPageIndex > 0;
             _next.IsEnabled = page != null && SelectedPageIndex < WizardPages.Count - 1 && page.AllowNext;
             _finish.IsEnabled = page != null;
-            if (page != null)
-            {
-                DependencyPropertyDescriptorHelper.Watch(page, WizardPage.AllowNextProperty, ShowPage);
-            }
-        }
-    }
-
-    /// <summary>Calls back when a dependency property of an object changes (once per object and property).</summary>
-    internal static class DependencyPropertyDescriptorHelper
-    {
-        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<DependencyObject, System.Collections.Generic.HashSet<DependencyProperty>> Watched = new();
-
-        public static void Watch(DependencyObject target, DependencyProperty property, Action callback)
-        {
-            var set = Watched.GetOrCreateValue(target);
-            if (!set.Add(property))
-            {
-                return;
-            }
-
-            System.ComponentModel.DependencyPropertyDescriptor.FromProperty(property, target.GetType())?.AddValueChanged(target, (s, e) => callback());
         }
     }
 }

@@ -50,6 +50,22 @@ namespace Telerik.Pivot.Core
             IEnumerable items => items,
             _ => null,
         };
+
+        /// <summary>Moves a control's handler from the old provider of a change to the new one, and runs it once.</summary>
+        internal static void Follow(DependencyPropertyChangedEventArgs e, PropertyChangedEventHandler handler)
+        {
+            if (e.OldValue is LocalDataSourceProvider oldProvider)
+            {
+                oldProvider.PropertyChanged -= handler;
+            }
+
+            if (e.NewValue is LocalDataSourceProvider provider)
+            {
+                provider.PropertyChanged += handler;
+            }
+
+            handler(null, null);
+        }
     }
 
     /// <summary>The series of a pivot chart, drawn from a pivot data provider.</summary>
@@ -76,28 +92,13 @@ namespace Telerik.Windows.Controls
     public class RadPivotFieldList : ListBox
     {
         public static readonly DependencyProperty DataProviderProperty =
-            DependencyProperty.Register(nameof(DataProvider), typeof(LocalDataSourceProvider), typeof(RadPivotFieldList), new PropertyMetadata(null, OnDataProviderChanged));
+            DependencyProperty.Register(nameof(DataProvider), typeof(LocalDataSourceProvider), typeof(RadPivotFieldList),
+                new PropertyMetadata(null, (d, e) => LocalDataSourceProvider.Follow(e, ((RadPivotFieldList)d).OnProviderChanged)));
 
         public LocalDataSourceProvider DataProvider
         {
             get => (LocalDataSourceProvider)GetValue(DataProviderProperty);
             set => SetValue(DataProviderProperty, value);
-        }
-
-        private static void OnDataProviderChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            var list = (RadPivotFieldList)d;
-            if (e.OldValue is LocalDataSourceProvider oldProvider)
-            {
-                oldProvider.PropertyChanged -= list.OnProviderChanged;
-            }
-
-            if (e.NewValue is LocalDataSourceProvider provider)
-            {
-                provider.PropertyChanged += list.OnProviderChanged;
-            }
-
-            list.OnProviderChanged(null, null);
         }
 
         private void OnProviderChanged(object sender, PropertyChangedEventArgs e)
@@ -110,7 +111,8 @@ namespace Telerik.Windows.Controls
     public class RadPivotGrid : DataGrid
     {
         public static readonly DependencyProperty DataProviderProperty =
-            DependencyProperty.Register(nameof(DataProvider), typeof(LocalDataSourceProvider), typeof(RadPivotGrid), new PropertyMetadata(null, OnDataProviderChanged));
+            DependencyProperty.Register(nameof(DataProvider), typeof(LocalDataSourceProvider), typeof(RadPivotGrid),
+                new PropertyMetadata(null, (d, e) => LocalDataSourceProvider.Follow(e, ((RadPivotGrid)d).OnProviderChanged)));
 
         public RadPivotGrid()
         {
@@ -122,22 +124,6 @@ namespace Telerik.Windows.Controls
         {
             get => (LocalDataSourceProvider)GetValue(DataProviderProperty);
             set => SetValue(DataProviderProperty, value);
-        }
-
-        private static void OnDataProviderChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        {
-            var grid = (RadPivotGrid)d;
-            if (e.OldValue is LocalDataSourceProvider oldProvider)
-            {
-                oldProvider.PropertyChanged -= grid.OnProviderChanged;
-            }
-
-            if (e.NewValue is LocalDataSourceProvider provider)
-            {
-                provider.PropertyChanged += grid.OnProviderChanged;
-            }
-
-            grid.OnProviderChanged(null, null);
         }
 
         private void OnProviderChanged(object sender, PropertyChangedEventArgs e)

@@ -1,8 +1,7 @@
 // Stand-in for Telerik UI for WPF, written from this program's calls: RadSyntaxEditor as a
 // multi-line TextBox whose text is held by a TextDocument; taggers and format definitions are
-// registered but the stand-in draws plain text.
+// taken but the stand-in draws plain text.
 using System;
-using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -41,8 +40,6 @@ namespace Telerik.Windows.SyntaxEditor.Core.Text
 
         public Span Span => new(0, _text.Length);
 
-        public int Length => _text.Length;
-
         public string GetText() => _text;
 
         public string GetText(Span span) => _text.Substring(span.Start, span.Length);
@@ -50,13 +47,10 @@ namespace Telerik.Windows.SyntaxEditor.Core.Text
 
     public class TextContentChangedEventArgs : EventArgs
     {
-        public TextContentChangedEventArgs(TextSnapshot beforeChangeSnapshot, TextSnapshot afterChangeSnapshot)
+        public TextContentChangedEventArgs(TextSnapshot afterChangeSnapshot)
         {
-            BeforeChangeSnapshot = beforeChangeSnapshot;
             AfterChangeSnapshot = afterChangeSnapshot;
         }
-
-        public TextSnapshot BeforeChangeSnapshot { get; }
 
         public TextSnapshot AfterChangeSnapshot { get; }
     }
@@ -86,21 +80,16 @@ namespace Telerik.Windows.SyntaxEditor.Core.Text
 
         public void Replace(Span span, string text)
         {
-            var before = CurrentSnapshot;
             _text = _text.Remove(span.Start, span.Length).Insert(span.Start, text ?? string.Empty);
-            TextContentChanged?.Invoke(this, new TextContentChangedEventArgs(before, CurrentSnapshot));
+            TextContentChanged?.Invoke(this, new TextContentChangedEventArgs(CurrentSnapshot));
         }
 
         internal void SetText(string text)
         {
-            if (_text == text)
+            if (_text != text)
             {
-                return;
+                Replace(new Span(0, _text.Length), text);
             }
-
-            var before = CurrentSnapshot;
-            _text = text ?? string.Empty;
-            TextContentChanged?.Invoke(this, new TextContentChangedEventArgs(before, CurrentSnapshot));
         }
     }
 }
@@ -153,18 +142,12 @@ namespace Telerik.Windows.SyntaxEditor.Core.Tagging
     {
     }
 
-    /// <summary>The taggers registered with an editor.</summary>
+    /// <summary>The taggers of an editor; the stand-in draws plain text, so it keeps none.</summary>
     public class TaggersRegistry
     {
-        private readonly List<object> _taggers = new();
-
         public void RegisterTagger<T>(ITagger<T> tagger)
             where T : ITag
         {
-            if (tagger != null && !_taggers.Contains(tagger))
-            {
-                _taggers.Add(tagger);
-            }
         }
     }
 }
@@ -196,13 +179,11 @@ namespace Telerik.Windows.Controls.SyntaxEditor.UI
         public FontStyle? FontStyle { get; }
     }
 
+    /// <summary>The formats of an editor's classifications; the stand-in draws plain text, so it keeps none.</summary>
     public class TextFormatDefinitionCollection
     {
-        private readonly Dictionary<string, TextFormatDefinition> _definitions = new();
-
         public void AddLast(ClassificationType classificationType, TextFormatDefinition formatDefinition)
         {
-            _definitions[classificationType.Name] = formatDefinition;
         }
     }
 }

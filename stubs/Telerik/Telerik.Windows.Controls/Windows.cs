@@ -218,8 +218,6 @@ namespace Telerik.Windows.Controls
         public static readonly DependencyProperty ThemeProperty =
             DependencyProperty.RegisterAttached("Theme", typeof(Theme), typeof(StyleManager), new PropertyMetadata(null));
 
-        public static Theme GetTheme(DependencyObject element) => (Theme)element.GetValue(ThemeProperty);
-
         public static void SetTheme(DependencyObject element, Theme value) => element.SetValue(ThemeProperty, value);
     }
 
@@ -334,7 +332,7 @@ namespace Telerik.Windows.Controls
 
             body.MouseLeftButtonUp += (s, e) =>
             {
-                if (!(e.OriginalSource is DependencyObject source && FindButton(source) != null))
+                if (!(e.OriginalSource is DependencyObject source && (source as Button ?? source.GetVisualParent<Button>()) != null))
                 {
                     alert.RaiseClick();
                 }
@@ -361,16 +359,6 @@ namespace Telerik.Windows.Controls
             window.Show();
             timer.Start();
         }
-
-        private static Button FindButton(DependencyObject element)
-        {
-            while (element != null && element is not Button)
-            {
-                element = element is Visual ? VisualTreeHelper.GetParent(element) : LogicalTreeHelper.GetParent(element);
-            }
-
-            return element as Button;
-        }
     }
 }
 
@@ -385,11 +373,7 @@ namespace Telerik.Windows.Controls.Navigation
         public static readonly DependencyProperty ShowInTaskbarProperty =
             DependencyProperty.RegisterAttached("ShowInTaskbar", typeof(bool), typeof(RadWindowInteropHelper), new PropertyMetadata(false, OnShowInTaskbarChanged));
 
-        public static string GetTitle(DependencyObject element) => (string)element.GetValue(TitleProperty);
-
         public static void SetTitle(DependencyObject element, string value) => element.SetValue(TitleProperty, value);
-
-        public static bool GetShowInTaskbar(DependencyObject element) => (bool)element.GetValue(ShowInTaskbarProperty);
 
         public static void SetShowInTaskbar(DependencyObject element, bool value) => element.SetValue(ShowInTaskbarProperty, value);
 
