@@ -5,13 +5,11 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Text.Json;
 using System.Text.Json.Nodes;
-using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
@@ -260,35 +258,35 @@ namespace RalreLia.Stubs.Server
                 g.MapPost("/archive/{value:bool}", async (int projectId, bool value, HttpRequest r) => Flag(projectId, await Json.IdsAsync(r), "IsArchived", value, false));
                 g.MapDelete("/delete/{value:bool}", async (int projectId, bool value, HttpRequest r) => Flag(projectId, await Json.IdsAsync(r), "IsDeleted", value, value && Json.Header(r, "allowRealDelete")));
 
-                // Multipart: the file and the ImportContract (ImportDataContract). Each row of a CSV
-                // file from StartDataRowIndex on becomes an item of its ImportDetailFields columns
-                // (blank cells left out unless ImportBlankFields), matched on the MatchOnKey fields,
-                // then created (CreateIfNotFound) or merged (UpdateIfFound, locked ones only with
-                // AllowUpdateLocked). The answer is the ImportDataReport. Excel files are not read.
+                // Multipart: the file and the ImportContract (ImportDataContract). Each row of the
+                // Excel or CSV file from StartDataRowIndex on becomes an item of its
+                // ImportDetailFields columns (blank cells left out unless ImportBlankFields), matched
+                // on the MatchOnKey fields, then created (CreateIfNotFound) or merged (UpdateIfFound,
+                // locked ones only with AllowUpdateLocked). The answer is the ImportDataReport.
                 g.MapPost("/ImportData/File", async (int projectId, HttpContext c) =>
                 {
                     var form = await c.Request.ReadFormAsync();
                     var contract = Json.Obj(JsonNode.Parse(form["ImportContract"].ToString(), Json.Options));
                     var file = form.Files.FirstOrDefault();
                     var report = new JsonObject { ["FileName"] = file?.FileName, ["StartTime"] = DateTime.Now, ["DeletedOrLocked"] = new JsonArray(), ["InvalidDataLog"] = new JsonArray() };
-                    if (file == null || Json.Int(contract, "FileType") != 2)
+                    if (file == null)
                     {
-                        report["ErrorMessage"] = "Only CSV files are read by this server.";
+                        report["ErrorMessage"] = "No file was sent.";
                         report["IsSuccess"] = false;
                         return Json.Send(report);
                     }
-                    var lines = new StreamReader(file.OpenReadStream()).ReadToEnd().Split('\n').Select(x => x.TrimEnd('\r')).ToList();
+                    var lines = Json.Cells(file, Json.Int(contract, "FileType"));
                     var keys = Json.Array(contract["MatchOnKey"] as JsonArray ?? new JsonArray()).Select(x => x.ToString()).ToList();
                     void Add(string name, int n = 1) => report[name] = Json.Int(report, name) + n;
                     return With(projectId, t =>
                     {
                         for (var row = Json.Int(contract, "StartDataRowIndex"); row < lines.Count; row++)
                         {
-                            if (lines[row].Length == 0)
+                            var cells = lines[row];
+                            if (cells.All(x => x.Length == 0))
                             {
                                 continue;
                             }
-                            var cells = Regex.Matches(lines[row], "(?<=^|,)(\"(?:[^\"]|\"\")*\"|[^,]*)").Select(m => m.Value.StartsWith('"') ? m.Value[1..^1].Replace("\"\"", "\"") : m.Value).ToList();
                             var item = new JsonObject(Json.Options);
                             foreach (var field in Json.Objects(contract["ImportDetailFields"]))
                             {

@@ -71,6 +71,12 @@ namespace RalreLia.Stubs.Server
             ModuleRoutes.Map(api, store);
             ProjectRoutes.Map(api, store, accounts);
             CommonRoutes.Map(api, store, accounts, settings);
+            ItemTabRoutes.Map(api, store, accounts, settings);
+            ItemActionRoutes.Map(api, store, accounts, settings);
+            SpecificRoutes.Map(api, store, accounts, settings);
+            ReportRoutes.Map(api, store, accounts, settings);
+            AdminRoutes.Map(api, store, accounts, settings);
+            RegistryRoutes.Map(api, store, accounts, settings);
 
             app.Start();
             Console.WriteLine($"RalreLia server stand-in: {accounts.Count} user(s) on {string.Join(", ", app.Urls)}");

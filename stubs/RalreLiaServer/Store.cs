@@ -7,7 +7,9 @@ using System.Linq;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using ClosedXML.Excel;
 using Microsoft.AspNetCore.Http;
 
 namespace RalreLia.Stubs.Server
@@ -23,6 +25,29 @@ namespace RalreLia.Stubs.Server
         public Dictionary<int, string> Owner { get; } = new();
         public HashSet<string> Seen { get; } = new();
         public int NextId() => ++_lastId;
+
+        public JsonObject Find(string idName, int id) => Rows.FirstOrDefault(x => Json.Int(x, idName) == id);
+
+        /// <summary>
+        /// Saves a row: with no id (0) it is added with the next one, else it replaces the stored
+        /// row of its id. The answer is the id, or 0 when there is no stored row of that id.
+        /// </summary>
+        public int Save(string idName, JsonObject row)
+        {
+            var id = Json.Int(row, idName);
+            if (id == 0)
+            {
+                row[idName] = id = NextId();
+            }
+            else if (Rows.RemoveAll(x => Json.Int(x, idName) == id) == 0)
+            {
+                return 0;
+            }
+            Rows.Add(row);
+            return id;
+        }
+
+        public bool Remove(string idName, int id) => Rows.RemoveAll(x => Json.Int(x, idName) == id) > 0;
     }
 
     /// <summary>The tables of every project, keyed "projectId/name", under one lock.</summary>
@@ -71,6 +96,24 @@ namespace RalreLia.Stubs.Server
         public static bool Header(HttpRequest request, string name) => bool.TryParse(request.Headers[name].ToString(), out var b) && b;
         public static JsonArray Array(IEnumerable<JsonNode> nodes) => new(nodes.Select(x => x?.DeepClone()).ToArray());
         public static IResult Send(JsonNode node, int status = 200) => Results.Text(node?.ToJsonString(Output) ?? "null", "application/json", null, status);
+
+        /// <summary>
+        /// The cells of an uploaded sheet, row by row: the first worksheet of an Excel file
+        /// (ImportContract FileType 1), else the lines of a CSV file (quoted cells may hold commas).
+        /// </summary>
+        public static List<List<string>> Cells(IFormFile file, int fileType)
+        {
+            using var stream = file.OpenReadStream();
+            if (fileType == 1)
+            {
+                using var workbook = new XLWorkbook(stream);
+                var sheet = workbook.Worksheets.First();
+                var columns = sheet.LastColumnUsed()?.ColumnNumber() ?? 0;
+                return Enumerable.Range(1, sheet.LastRowUsed()?.RowNumber() ?? 0).Select(r => Enumerable.Range(1, columns).Select(c => sheet.Cell(r, c).GetFormattedString()).ToList()).ToList();
+            }
+            return new StreamReader(stream).ReadToEnd().Split('\n').Select(x => x.TrimEnd('\r'))
+                .Select(line => line.Length == 0 ? new List<string>() : Regex.Matches(line, "(?<=^|,)(\"(?:[^\"]|\"\")*\"|[^,]*)").Select(m => m.Value.StartsWith('"') ? m.Value[1..^1].Replace("\"\"", "\"") : m.Value).ToList()).ToList();
+        }
 
         public static int Int(JsonNode node, string name)
         {

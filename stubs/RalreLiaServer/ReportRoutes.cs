@@ -1,0 +1,13 @@
+// Stand-in for the product's REST server: reports (to be written).
+using System.Text.Json.Nodes;
+using Microsoft.AspNetCore.Routing;
+
+namespace RalreLia.Stubs.Server
+{
+    public static class ReportRoutes
+    {
+        public static void Map(RouteGroupBuilder api, Store store, Accounts accounts, JsonObject settings)
+        {
+        }
+    }
+}
