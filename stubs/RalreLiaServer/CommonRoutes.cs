@@ -22,6 +22,16 @@ namespace RalreLia.Stubs.Server
                 .FirstOrDefault(x => !string.IsNullOrWhiteSpace(x));
         }
 
+        /// <summary>An email queued (table "EmailQueue") to be sent now.</summary>
+        public static void Enqueue(Table queue, int moduleId, int instanceId, string to, string subject, string body)
+        {
+            queue.Rows.Add(new JsonObject
+            {
+                ["EmailCentreId"] = queue.NextId(), ["ModuleId"] = moduleId, ["InstanceId"] = instanceId, ["EmailTo"] = to,
+                ["Subject"] = subject, ["Body"] = body, ["ScheduleSendAt"] = DateTime.Now, ["SentDate"] = null, ["IsSent"] = false,
+            });
+        }
+
         public static void Map(RouteGroupBuilder api, Store store, Accounts accounts, JsonObject settings)
         {
             // The items of every module (not deleted) with the term in any of their values; header
@@ -62,12 +72,7 @@ namespace RalreLia.Stubs.Server
                     {
                         foreach (var (user, item) in to.SelectMany(u => items.Select(i => (u, i))))
                         {
-                            t.Rows.Add(new JsonObject
-                            {
-                                ["EmailCentreId"] = t.NextId(), ["ModuleId"] = type, ["InstanceId"] = Json.Int(item, "Id"),
-                                ["EmailTo"] = Json.Str(accounts.Find(user), "Email") ?? user, ["Subject"] = $"{ModuleRoutes.UserName(c)} shared: {TitleOf(item)}",
-                                ["Body"] = Json.Str(share, "MessageToUsers"), ["ScheduleSendAt"] = DateTime.Now, ["SentDate"] = null, ["IsSent"] = false,
-                            });
+                            Enqueue(t, type, Json.Int(item, "Id"), Json.Str(accounts.Find(user), "Email") ?? user, $"{ModuleRoutes.UserName(c)} shared: {TitleOf(item)}", Json.Str(share, "MessageToUsers"));
                         }
                         return Json.Message($"{to.Count * items.Count} email(s) queued", to.Count > 0 && items.Count > 0 ? 1 : 2);
                     });
