@@ -358,21 +358,38 @@ namespace Telerik.Windows.Controls
             remove => RemoveHandler(UncheckedEvent, value);
         }
 
+        public static readonly new DependencyProperty SelectedItemProperty =
+            DependencyProperty.Register(nameof(SelectedItem), typeof(object), typeof(RadTreeView),
+                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSelectedItemChanged));
+
+        /// <summary>The selected item, following the selection; set, it selects the item's container (null clears it).</summary>
         public new object SelectedItem
         {
-            get => base.SelectedItem;
-            set
+            get => GetValue(SelectedItemProperty);
+            set => SetValue(SelectedItemProperty, value);
+        }
+
+        protected override void OnSelectedItemChanged(RoutedPropertyChangedEventArgs<object> e)
+        {
+            base.OnSelectedItemChanged(e);
+            SetCurrentValue(SelectedItemProperty, e.NewValue);
+        }
+
+        private static void OnSelectedItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var tree = (RadTreeView)d;
+            var selected = ((System.Windows.Controls.TreeView)tree).SelectedItem;
+            if (!ReferenceEquals(e.NewValue, selected) && ContainerOf(tree, e.NewValue ?? selected) is { } container)
             {
-                if (value is TreeViewItem container)
-                {
-                    container.IsSelected = true;
-                }
-                else if (value != null && ItemContainerGenerator.ContainerFromItem(value) is TreeViewItem found)
-                {
-                    found.IsSelected = true;
-                }
+                container.IsSelected = e.NewValue != null;
             }
         }
+
+        /// <summary>The generated container of an item at any depth.</summary>
+        private static TreeViewItem ContainerOf(ItemsControl parent, object item) =>
+            item as TreeViewItem ?? parent.ItemContainerGenerator.ContainerFromItem(item) as TreeViewItem
+            ?? parent.Items.Cast<object>().Select(i => parent.ItemContainerGenerator.ContainerFromItem(i) as ItemsControl)
+                .Where(c => c != null).Select(c => ContainerOf(c, item)).FirstOrDefault(c => c != null);
 
         public void ExpandAll()
         {
