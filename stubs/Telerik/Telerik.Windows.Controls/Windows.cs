@@ -44,7 +44,8 @@ namespace Telerik.Windows.Controls
     /// A top-level window. Header is the title, Owner takes any content control inside the owner
     /// window, DialogResult may be set at any time, and closing raises PreviewClosed (cancellable)
     /// then Closed with the dialog result. A closed window can be shown again: it only hides,
-    /// except the application's main window, whose close ends the program.
+    /// except the application's main window, whose close ends the program; shown again, it starts
+    /// with no dialog result and raises Loaded.
     /// </summary>
     public class RadWindow : Window
     {
@@ -99,13 +100,13 @@ namespace Telerik.Windows.Controls
 
         public new void Show()
         {
-            TryApplyOwner();
+            Open();
             base.Show();
         }
 
         public new bool? ShowDialog()
         {
-            TryApplyOwner();
+            Open();
             base.ShowDialog();
             return DialogResult;
         }
@@ -180,6 +181,17 @@ namespace Telerik.Windows.Controls
             if (_closingForGood)
             {
                 Closed?.Invoke(this, new WindowClosedEventArgs { DialogResult = DialogResult });
+            }
+        }
+
+        /// <summary>Each opening starts as a new window's: no dialog result, and Loaded raised once shown again.</summary>
+        private void Open()
+        {
+            TryApplyOwner();
+            if (IsLoaded && !IsVisible)
+            {
+                DialogResult = null;
+                Dispatcher.BeginInvoke(DispatcherPriority.Loaded, () => RaiseEvent(new RoutedEventArgs(LoadedEvent, this)));
             }
         }
 
