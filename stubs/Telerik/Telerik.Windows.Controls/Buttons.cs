@@ -170,6 +170,9 @@ namespace Telerik.Windows.Controls
             BorderBrush = SystemColors.ControlDarkBrush;
             BorderThickness = new Thickness(1);
             Padding = new Thickness(4, 2, 4, 2);
+
+            // The arrow's click only opens the drop-down: it goes no further than the button.
+            AddHandler(ClickEvent, new RoutedEventHandler((s, e) => e.Handled |= e.OriginalSource is ToggleButton arrow && arrow.TemplatedParent == this));
         }
 
         public object DropDownContent
