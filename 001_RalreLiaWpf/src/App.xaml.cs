@@ -4,6 +4,7 @@ using RalreLia.Wpf.Project.Messages;
 using RalreLia.Wpf.Project.Messages.SharedMessages;
 using RalreLia.Wpf.ViewModel;
 using System.Windows;
+using Velopack;
 
 namespace RalreLia.Wpf
 {
@@ -15,6 +16,8 @@ namespace RalreLia.Wpf
     {
         protected override void OnStartup(StartupEventArgs e)
         {
+            // Velopack handles its install hooks first, as it needs before any UpdateManager is made.
+            VelopackApp.Build().Run();
             base.OnStartup(e);
 
             // MainWindow reads the arguments back when it builds the jump list.
