@@ -255,7 +255,7 @@ namespace Telerik.Windows.Data
         }
     }
 
-    /// <summary>The items a grid shows, after its filters and sorting.</summary>
+    /// <summary>The items a grid shows, after its filters and sorting; the new-row placeholder is not one of them.</summary>
     public class DataItemCollection : IEnumerable, INotifyCollectionChanged
     {
         private readonly ItemCollection _items;
@@ -271,9 +271,9 @@ namespace Telerik.Windows.Data
             remove => ((INotifyCollectionChanged)_items).CollectionChanged -= value;
         }
 
-        public int Count => _items.Count;
+        public int Count => _items.Count - (((IEditableCollectionView)_items).NewItemPlaceholderPosition == NewItemPlaceholderPosition.None ? 0 : 1);
 
-        public int TotalItemCount => _items.Count;
+        public int TotalItemCount => Count;
 
         public object this[int index] => _items[index];
 
@@ -284,7 +284,7 @@ namespace Telerik.Windows.Data
 
         public bool Contains(object item) => _items.Contains(item);
 
-        public IEnumerator GetEnumerator() => ((IEnumerable)_items).GetEnumerator();
+        public IEnumerator GetEnumerator() => _items.Cast<object>().Where(item => item != CollectionView.NewItemPlaceholder).GetEnumerator();
     }
 
     /// <summary>Turns text such as "ProcessId = 1" or "Status = 'Open'" into a test of an item.</summary>

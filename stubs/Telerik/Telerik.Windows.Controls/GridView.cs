@@ -430,6 +430,12 @@ namespace Telerik.Windows.Controls
 
         protected override FrameworkElement GenerateElement(DataGridCell cell, object dataItem)
         {
+            // The new-item row is blank, its templates' buttons included, until a row is added through it.
+            if (dataItem == CollectionView.NewItemPlaceholder)
+            {
+                return new ContentPresenter();
+            }
+
             ApplyCellStyle(cell, dataItem);
             return CreateCellElement(cell as GridViewCell, dataItem);
         }
@@ -920,6 +926,7 @@ namespace Telerik.Windows.Controls.GridView
         private readonly ObservableCollection<object> _selectedItems = new();
         private bool _dataLoadedPending;
         private bool _syncingSelection;
+        private GridViewNewRowPosition _newRowPosition;
 
         public GridViewDataControl()
         {
@@ -975,10 +982,15 @@ namespace Telerik.Windows.Controls.GridView
             set => SetValue(RowIndicatorVisibilityProperty, value);
         }
 
+        /// <summary>Top or Bottom shows WPF's new-item row, which stands at the bottom; Insert adds a row at any position.</summary>
         public GridViewNewRowPosition NewRowPosition
         {
-            get => CanUserAddRows ? GridViewNewRowPosition.Bottom : GridViewNewRowPosition.None;
-            set => CanUserAddRows = value != GridViewNewRowPosition.None;
+            get => _newRowPosition;
+            set
+            {
+                _newRowPosition = value;
+                CanUserAddRows = value != GridViewNewRowPosition.None;
+            }
         }
 
         /// <summary>True covers the grid with a loading message.</summary>
@@ -1211,7 +1223,33 @@ namespace Telerik.Windows.Controls.GridView
                 NewData = item,
                 Row = e.Row as GridViewRowItem,
             };
-            Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => RowEditEnded?.Invoke(this, args)));
+            Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
+            {
+                // The new-item row shown for Insert goes once no row is being added.
+                if (!((IEditableCollectionView)base.Items).IsAddingNew)
+                {
+                    CanUserAddRows = NewRowPosition != GridViewNewRowPosition.None;
+                }
+
+                RowEditEnded?.Invoke(this, args);
+            }));
+        }
+
+        /// <summary>Insert starts a new row in the first column, through the new-item row shown while it is added.</summary>
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            if (e.Key == Key.Insert && base.Columns.Count > 0 && CommitEdit(DataGridEditingUnit.Row, true))
+            {
+                CanUserAddRows = true;
+                if (CanUserAddRows)
+                {
+                    ScrollIntoView(CollectionView.NewItemPlaceholder, base.Columns[0]);
+                    CurrentCell = new DataGridCellInfo(CollectionView.NewItemPlaceholder, base.Columns[0]);
+                    e.Handled = BeginEdit();
+                }
+            }
+
+            base.OnKeyDown(e);
         }
 
         protected override void OnCellEditEnding(DataGridCellEditEndingEventArgs e)
