@@ -258,7 +258,8 @@ namespace Telerik.Windows.Controls
             set => SetValue(ItemsSourceProperty, value);
         }
 
-        internal string ChildPath => BindingOperations.GetBinding(this, ItemsSourceProperty)?.Path?.Path;
+        /// <summary>The path of the children, from the binding set on ItemsSource or given as its value.</summary>
+        internal string ChildPath => (ItemsSource as Binding ?? BindingOperations.GetBinding(this, ItemsSourceProperty))?.Path?.Path;
     }
 
     /// <summary>A grid of a tree of items: every item is listed, each after its parent.</summary>
