@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using RalreLia.Shared.Settings;
 using RalreLia.Wpf.Assets.Controls;
 using Telerik.Windows.Controls;
 
@@ -13,9 +14,15 @@ namespace RalreLia.Wpf.View.Windows;
 /// </summary>
 public partial class ShareToWindow : ProjectWindowBase
 {
-   public ShareToWindow()
+   /// <summary>
+   /// The users to pick from are the project's team members, as its modules' config lists them
+   /// (user name to display name), each user once.
+   /// </summary>
+   public ShareToWindow(ProjectSettings projectConfig)
    {
       InitializeComponent();
+      NotifyUsers.ItemsSource = projectConfig.Core.Values.SelectMany(x => x.SetTeamMemberDictionary.Values)
+         .SelectMany(users => users).DistinctBy(x => x.Key).ToList();
 
       WindowStartupLocation = WindowStartupLocation.CenterOwner;
       DialogResult = false;

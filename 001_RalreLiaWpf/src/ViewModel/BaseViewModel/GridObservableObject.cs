@@ -1537,7 +1537,7 @@ public class GridObservableObject<TGridView, TDetailsViewModel> : CommonViewMode
     {
         if (!SelectedIdsCheck(false, out List<int> ids)) return;
 
-        _shareToWindow ??= new ShareToWindow();
+        _shareToWindow ??= new ShareToWindow(ProjectConfig);
 
         _shareToWindow.Reset();
         if (_shareToWindow.ShowDialog() != true) return;

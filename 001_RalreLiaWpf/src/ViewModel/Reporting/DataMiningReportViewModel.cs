@@ -854,7 +854,7 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
 
         if (_shareToWindow == null)
         {
-            _shareToWindow = new ShareToWindow();
+            _shareToWindow = new ShareToWindow(ProjectConfig);
         }
 
         _shareToWindow.Reset();
