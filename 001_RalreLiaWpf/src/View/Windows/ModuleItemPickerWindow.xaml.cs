@@ -379,9 +379,9 @@ namespace RalreLia.Wpf.View.Windows
         {
             var button = (RadMenuItem)e.Source;
             var commandParameter = button.CommandParameter.ToString();
-            // CommandParameter holds a ModuleType name from the XAML. If parsing fails, TryParse
-            // writes the default value, which may not be None, so the XAML names must match enum
-            // members.
+            // CommandParameter holds a ModuleType name from the XAML ("Invalid" for no follow-up).
+            // If parsing fails, TryParse writes the default value 0, not Invalid, so the XAML
+            // names must match enum members.
             _ = Enum.TryParse(commandParameter, out FollowUpLinkModule);
             CloseOk();
         }
