@@ -510,6 +510,7 @@ public partial class DetailsViewModelBase<TDetails> : CommonViewModelBase, IDeta
         // default and is used only in the window title, while the raw name is still what gets
         // sent.
         Enum.TryParse(emailTypeName, true, out Std5EmailTypes emailType);
+        _scheduleSendEmailWindow ??= new ScheduleSendEmailWindow();
         _scheduleSendEmailWindow.Reset($"Test Sign-Off Email: {emailType}", true);
         var result = _scheduleSendEmailWindow.ShowDialog();
         if (result != true)
