@@ -85,6 +85,9 @@ public partial class DetailsViewModelBase<TDetails>
         // Set before loading because GetInstanceTask reads InstanceId.
         InstanceId = newInstanceId;
         TaskUtilities.FireAndForgetAsync(GetInstanceTask(false), IsBusy["Details"], "Getting Details");
+        // The tab in focus loads its data for the new id here rather than on every instance load,
+        // because a tab that reloads the instance (the schedule config) would load itself again.
+        InFocusTabChangedBase();
     }
 
     public void ReloadInstance()
@@ -111,7 +114,6 @@ public partial class DetailsViewModelBase<TDetails>
 
         InstanceLoaded?.Invoke(this, EventArgs.Empty);
         (this as IInstanceLoaded)?.OnInstanceLoaded();
-        InFocusTabChangedBase();
 
         if (isReload)
             this.AlertUI(new MsMessage("Reloaded...", MsMessageStatus.Info) { AddToSideBar = false });
