@@ -6,6 +6,7 @@ using RalreLia.Wpf.Extensions;
 using RalreLia.Wpf.Project.CustomForms;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 using System.Windows.Input;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
@@ -156,6 +157,8 @@ public partial class TestTypeAdmin : UserControl
                 next = f.DisplayOrder + 5;
         }
         sc.DisplayFields.Add(new SurveyDisplayField { DisplayOrder = next });
+        // The list raises no change of its own, so the grid's view over it is refreshed.
+        CollectionViewSource.GetDefaultView(sc.DisplayFields).Refresh();
     }
     
     /// <summary>
