@@ -68,6 +68,7 @@ public partial class EmailBuilderWindow : ProjectWindowBase
         _vm = new EmailBuilderViewModel(emailTemplateId);
 
         DataContext = _vm;
+        SelectedCellStyles.DataContext = null;
 
         // Ctrl+S is bound only when the view model exposes a save command.
         if (_vm.SaveEmailCommand is {} saveCommand)
@@ -495,6 +496,15 @@ public partial class EmailBuilderWindow : ProjectWindowBase
         }
 
         return null;
+    }
+
+    /// <summary>
+    /// A click on a cell of the page shows the style of that cell and of its widget.
+    /// </summary>
+    private void EmailRows_OnPreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+    {
+        if (GetTableCellViewModelOfTarget(e.OriginalSource) is { } cell)
+            SelectedCellStyles.DataContext = cell;
     }
 
     private TableCellViewModel? GetTableCellViewModelOfTarget(object? target)

@@ -117,19 +117,19 @@ public partial class AdministrationViewModel : ObservableObject, IAlertUI
         //RegistryTree
         if (_api.User.IsInRole("Manage-Project-Scripts") && !ignorePage.Contains("Scripts"))
         {
-            parent.Children.Add(new AdminNavItem("PowerShell Scripts", CategorySubMain4Module, 42, "RegistryTree", moduleId, FontIcons.GetIcon("scroll"), "Edit PowerShell Scripts") { HelpTopicId = "14000111736", Tag = "Scripts" });
+            parent.Children.Add(new AdminNavItem("PowerShell Scripts", CategorySubMain4Module, 42, "RegistryTree", moduleId, FontIcons.GetIcon("scroll"), "Edit PowerShell Scripts") { HelpTopicId = "14000111736", Tag = "Scripts", Children = { new AdminNavItem("Script List", CategorySubMain4Module, 43, "ProjectScriptRegistry", moduleId, FontIcons.GetIcon("scroll")) } });
         }
 
         //RegistryTree
         if (_api.User.IsInRole("Manage-Module-EmailTemplates") && !ignorePage.Contains("EmailTemplates"))
         {
-            parent.Children.Add(new AdminNavItem("Email Templates", CategorySubMain4Module, 44, "RegistryTree", moduleId, FontIcons.GetIcon("mail-bulk"), "Edit Email Templates ") { HelpTopicId = "14000111733", Tag = "Emails" });
+            parent.Children.Add(new AdminNavItem("Email Templates", CategorySubMain4Module, 44, "RegistryTree", moduleId, FontIcons.GetIcon("mail-bulk"), "Edit Email Templates ") { HelpTopicId = "14000111733", Tag = "Emails", Children = { new AdminNavItem("Template List", CategorySubMain4Module, 45, "EmailTemplates", moduleId, FontIcons.GetIcon("mail-bulk")) } });
         }
 
         //RegistryTree
         if (_api.User.IsInRole("Manage-Module-UIButtons") && !ignorePage.Contains("UIButtons"))
         {
-            parent.Children.Add(new AdminNavItem("UI Buttons", CategorySubMain4Module, 46, "RegistryTree", moduleId, FontIcons.GetIcon("bullseye-pointer"), "Edit UI Buttons on Grid Context menus") { HelpTopicId = "14000111732", Tag = "Buttons" });
+            parent.Children.Add(new AdminNavItem("UI Buttons", CategorySubMain4Module, 46, "RegistryTree", moduleId, FontIcons.GetIcon("bullseye-pointer"), "Edit UI Buttons on Grid Context menus") { HelpTopicId = "14000111732", Tag = "Buttons", Children = { new AdminNavItem("Button List", CategorySubMain4Module, 47, "UiButtons", moduleId, FontIcons.GetIcon("bullseye-pointer")) } });
         }
 
         // The same parent instance is returned, with the permitted children appended.
