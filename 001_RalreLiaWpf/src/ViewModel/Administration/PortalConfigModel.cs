@@ -1,6 +1,10 @@
 using System.Collections.ObjectModel;
 using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using CommunityToolkit.Mvvm.Messaging;
 using RalreLia.Shared.Enum;
+using RalreLia.Shared.Extensions;
+using RalreLia.Shared.Project;
 using RalreLia.Shared.Project.Portal;
 using RalreLia.Shared.Settings;
 using RalreLia.Wpf.Assets.Controls;
@@ -12,7 +16,7 @@ namespace RalreLia.Wpf.ViewModel.Administration;
 
 /// <summary>
 /// The Portal Settings page: wrappers, pages, blocks and auth rules of the project's web portal as
-/// one navigation tree, and the page open in the page designer.
+/// one navigation tree, and the page, wrapper or auth rule open beside it.
 /// </summary>
 public class PortalConfigModel : ObservableObject
 {
@@ -39,12 +43,17 @@ public class PortalConfigModel : ObservableObject
     private readonly RalreLia.Api.Api _api;
     private ObservableCollection<PortalConfigNavItem> _navItems = new ObservableCollection<PortalConfigNavItem>();
     private List<PortalWrapper> _wrappers = new List<PortalWrapper>();
+    private PortalBlockLists _blocks = new PortalBlockLists();
     private PortalConfigNavItem _selectedNavItem;
-    private PortalPageViewModel _selectedPage;
+    private object _editedItem;
 
     public PortalConfigModel(RalreLia.Api.Api api, ProjectSettings projectConfig)
     {
         _api = api;
+        NewPageCommand = new RelayCommand(NewPage);
+        NewBlockCommand = new RelayCommand<PortalBlockTypes>(NewBlock);
+        DeletePageCommand = new RelayCommand(DeletePage);
+        SaveCommand = new RelayCommand(() => SaveTask().FireAndForgetAsync(IsBusy, "Saving Portal Config"));
     }
 
     public ObservableIsBusy IsBusy { get; } = new ObservableIsBusy();
@@ -56,7 +65,16 @@ public class PortalConfigModel : ObservableObject
     }
 
     /// <summary>
-    /// Selecting a page node loads that page into the designer; a block node opens the block
+    /// The blocks of every type, with the auth rules, that a wrapper can use.
+    /// </summary>
+    public PortalBlockLists Blocks
+    {
+        get => _blocks;
+        set => SetProperty(ref _blocks, value);
+    }
+
+    /// <summary>
+    /// Selecting a page, wrapper or auth rule node loads it to edit; a block node opens the block
     /// editor.
     /// </summary>
     public PortalConfigNavItem SelectedNavItem
@@ -65,22 +83,46 @@ public class PortalConfigModel : ObservableObject
         set
         {
             SetProperty(ref _selectedNavItem, value);
-            if (value?.Item is PortalPage page)
+            switch (value?.Item)
             {
-                LoadPageTask(page.PageId).FireAndForgetAsync(IsBusy, "Getting Portal Page");
-            }
-            else if (value?.Item is PortalBlock block)
-            {
-                EditBlock(block);
+                case PortalPage page:
+                    Edit(LoadPageTask(page.PageId));
+                    break;
+                case PortalWrapper wrapper:
+                    Edit(_api.Project.Portal.GetPortalWrapperAsync(wrapper.WrapperId));
+                    break;
+                case PortalAuthRule rule:
+                    Edit(_api.Project.Portal.GetPortalAuthRuleAsync(rule.AuthRuleId));
+                    break;
+                case PortalBlock block:
+                    EditBlock(block);
+                    break;
             }
         }
     }
 
-    public PortalPageViewModel SelectedPage
+    /// <summary>
+    /// The page (in the page designer), wrapper or auth rule being edited.
+    /// </summary>
+    public object EditedItem
     {
-        get => _selectedPage;
-        set => SetProperty(ref _selectedPage, value);
+        get => _editedItem;
+        set => SetProperty(ref _editedItem, value);
     }
+
+    public RelayCommand NewPageCommand { get; }
+
+    /// <summary>
+    /// Opens the block editor on a new block of the given type; AuthRule opens a new auth rule.
+    /// </summary>
+    public RelayCommand<PortalBlockTypes> NewBlockCommand { get; }
+
+    public RelayCommand DeletePageCommand { get; }
+
+    /// <summary>
+    /// Saves the page, wrapper or auth rule being edited and reloads the tree.
+    /// </summary>
+    public RelayCommand SaveCommand { get; }
 
     /// <summary>
     /// Fetches every list of the portal again and rebuilds the tree.
@@ -96,6 +138,8 @@ public class PortalConfigModel : ObservableObject
         var pages = await _api.Project.Portal.GetPortalPageListAsync();
         var blockLists = await _api.Project.Portal.GetPortalBlocksListAsync();
         var rules = await _api.Project.Portal.GetPortalAuthRuleListAsync();
+        blockLists.AuthRules = rules;
+        Blocks = blockLists;
 
         var navItems = new ObservableCollection<PortalConfigNavItem>();
         foreach (var wrapper in _wrappers)
@@ -148,10 +192,82 @@ public class PortalConfigModel : ObservableObject
         }
     }
 
-    private async Task LoadPageTask(int pageId)
+    /// <summary>
+    /// Shows the page, wrapper or auth rule once it has loaded.
+    /// </summary>
+    private void Edit<T>(Task<T> load)
+    {
+        EditTask(load).FireAndForgetAsync(IsBusy, "Getting Portal Config");
+    }
+
+    private async Task EditTask<T>(Task<T> load)
+    {
+        EditedItem = await load;
+    }
+
+    private async Task<PortalPageViewModel> LoadPageTask(int pageId)
     {
         var page = await _api.Project.Portal.GetPortalPageAsync(pageId);
-        SelectedPage = page == null ? null : new PortalPageViewModel(page, _wrappers);
+        return page == null ? null : new PortalPageViewModel(page, _wrappers);
+    }
+
+    /// <summary>
+    /// A new page is named first and then opened in the designer; it is stored by Save.
+    /// </summary>
+    private void NewPage()
+    {
+        if (GetInputWindow.TryGetInput("New Portal Page", "Page Name", "", false, "", null, out var label))
+            EditedItem = new PortalPageViewModel(new PortalPage { Label = label.TrimSafe() }, _wrappers);
+    }
+
+    private void NewBlock(PortalBlockTypes blockType)
+    {
+        if (blockType == PortalBlockTypes.AuthRule)
+            EditedItem = new PortalAuthRule();
+        else
+            EditBlock(new PortalBlock(blockType));
+    }
+
+    private void DeletePage()
+    {
+        if (EditedItem is PortalPageViewModel page && ConfirmWindow.ShowDelete("Delete Portal Page", $"Delete '{page.Page.Label}'", "Delete"))
+            DeletePageTask(page.Page.PageId).FireAndForgetAsync(IsBusy, "Deleting Portal Page");
+    }
+
+    private async Task DeletePageTask(int pageId)
+    {
+        WeakReferenceMessenger.Default.Send(await _api.Project.Portal.DeletePortalPageAsync(pageId));
+        EditedItem = null;
+        await ReloadAllTask();
+    }
+
+    /// <summary>
+    /// The server's InstanceId is the saved item's id, also for a new one.
+    /// </summary>
+    private async Task SaveTask()
+    {
+        MsMessage response;
+        switch (EditedItem)
+        {
+            case PortalPageViewModel page:
+                // The designed rows are written into the page before sending.
+                page.ApplyDesign();
+                response = await _api.Project.Portal.SavePortalPageAsync(page.Page);
+                page.Page.PageId = response.InstanceId;
+                break;
+            case PortalWrapper wrapper:
+                response = await _api.Project.Portal.SavePortalWrapperAsync(wrapper);
+                break;
+            case PortalAuthRule rule:
+                response = await _api.Project.Portal.SavePortalAuthRuleAsync(rule);
+                rule.AuthRuleId = response.InstanceId;
+                break;
+            default:
+                return;
+        }
+
+        WeakReferenceMessenger.Default.Send(response);
+        await ReloadAllTask();
     }
 }
 

@@ -14,8 +14,6 @@ using RalreLia.Shared.Enum;
 using RalreLia.Shared.Project;
 using RalreLia.Shared.Project.Portal;
 using RalreLia.Wpf.Assets.Controls;
-using RalreLia.Wpf.Extensions;
-using RalreLia.Wpf.ViewModel;
 using RalreLia.Wpf.View.Administration.Controls.PageDesigner;
 using RalreLia.Wpf.ViewModel.Administration;
 using RalreLia.Wpf.ViewModel.Administration.PortalPages;
@@ -52,6 +50,9 @@ namespace RalreLia.Wpf.View.Administration.Controls
 
             DragDropManager.AddDropHandler(PageRowsListBox, OnDrop);
             DragDropManager.AddDropHandler(RemoveArea, OnDrop);
+
+            // Another page starts with nothing in the configurator.
+            DataContextChanged += (s, e) => ControlConfigurator.DataContext = null;
         }
 
         private void OnDragInitialize(object sender, DragInitializeEventArgs args)
@@ -350,21 +351,18 @@ namespace RalreLia.Wpf.View.Administration.Controls
 
         private void SavePortalPageClick(object sender, EventArgs e)
         {
-            if (DataContext is not PortalPageViewModel vm)
-                return;
-
-            SavePortalPage(vm).FireAndForgetSafeAsync();
+            // The page shown here is the one the portal settings edit.
+            Ioc.Default.GetService<AdministrationViewModel>().PortalConfigModel.SaveCommand.Execute(null);
         }
 
-        private async Task SavePortalPage(PortalPageViewModel vm)
+        /// <summary>
+        /// A press in a row has selected the cell under the pointer; its element is shown in the
+        /// configurator.
+        /// </summary>
+        private void PageRowsListBox_OnPreviewMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            // The designed rows are written into the page before sending, as the block editor
-            // copies its editor text into the block.
-            vm.ApplyDesign();
-            var response = await Ioc.Default.GetService<MainViewModel>().Api.Project.Portal.SavePortalPageAsync(vm.Page);
-            // The server's InstanceId is the saved page's id, also for a new page.
-            vm.Page.PageId = response.InstanceId;
-            WeakReferenceMessenger.Default.Send(response);
+            if ((e.OriginalSource as DependencyObject)?.GetVisualParent<PortalPageRowContainer>() is { } row)
+                ControlConfigurator.DataContext = row.SelectedUIElement;
         }
 
         private void CopyBuilderHelpToRawHtml_OnButtonClick(object sender, EventArgs e)
