@@ -17,6 +17,15 @@ public partial class ProjectAttachments : UserControl
         InitializeComponent();
     }
 
+    /// <summary>
+    /// The grid lists the resources of the category picked here.
+    /// </summary>
+    private void Categories_OnSelectedItemChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<object> e)
+    {
+        if (e.NewValue is Shared.Settings.Menus.MenuItem category)
+            ((AdministrationViewModel)DataContext).SelectedResourceCategory = category;
+    }
+
     private void AddAttachments_OnButtonClick(object sender, EventArgs e)
     {
         OpenFileDialog openFileDialog = new OpenFileDialog();
