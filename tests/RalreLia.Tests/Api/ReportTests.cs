@@ -1,0 +1,232 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using RalreLia.Shared.Enum;
+using RalreLia.Shared.Modules.Applications;
+using RalreLia.Shared.Modules.Dashboard;
+using RalreLia.Shared.Modules.Devices;
+using RalreLia.Shared.Project;
+using RalreLia.Shared.Project.Common;
+using RalreLia.Shared.Project.Reporting;
+using RalreLia.Shared.Project.Reporting.Support;
+using Xunit;
+using Session = RalreLia.Api.Api;
+
+namespace RalreLia.Tests.Api
+{
+    /// <summary>
+    /// The report and dashboard jobs: data-mining reports, split and projection reports, viewing
+    /// and designing dashboards, called as their view models call them.
+    /// </summary>
+    [Collection("Server")]
+    public class ReportTests
+    {
+        private readonly ServerFixture _server;
+
+        public ReportTests(ServerFixture server)
+        {
+            _server = server;
+        }
+
+        private static string Unique(string name) => name + " " + Guid.NewGuid().ToString("N")[..8];
+
+        private static async Task<List<int>> DevicesAsync(Session api, params string[] processes)
+        {
+            var ids = new List<int>();
+            foreach (var process in processes)
+            {
+                var id = (await api.Devices.Crud.CreateAsync(new NewDevice { HostName = Unique("PC") })).DeviceId;
+                await api.Devices.Update.UpdatePropertyAsync(new UpdateSingleProperty(new List<int> { id }, "Process", process));
+                ids.Add(id);
+            }
+            return ids;
+        }
+
+        /// <summary>A report over the given items, as DataMiningReportViewModel builds it from its UI.</summary>
+        private static DataMiningReport Report(ModuleType module, List<int> ids, params string[] fields)
+        {
+            var dmr = new DataMiningReport((int)module) { DataSource = new ReportDataSource(ids) };
+            dmr.ReportDescription.ReportName = Unique("Report");
+            dmr.TopTier.FieldList.AddRange(fields);
+            return dmr;
+        }
+
+        [Fact]
+        public async Task DataMiningReport_RunSaveFavouriteAndDelete()
+        {
+            var api = await _server.LoginAsync();
+            var ids = new List<int>();
+            foreach (var name in new[] { "Zed", "Abc" })
+            {
+                ids.Add((await api.Applications.Crud.CreateAsync(new NewApplication(Unique(name)))).AppId);
+            }
+            var dmr = Report(ModuleType.Applications, ids, "AppId", "AppName");
+            dmr.DataSource.SortExpression = "Applications_AppName ASC";
+
+            var result = await api.Reporting.RunDataminingReportAsync(dmr, "PrefixedName", CancellationToken.None);
+            Assert.True(result.IsSuccess, result.ErrorMsg);
+            Assert.Equal(new[] { ids[1], ids[0] }, result.Data.Rows.Cast<DataRow>().Select(x => (int)x["Applications_AppId"]));
+            Assert.Equal("Applications_AppId", result.Columns[0].PrefixedName);
+
+            var saved = await api.Reporting.SaveDataminingReportSchemaAsync(dmr, dmr.ReportDescription.IsPublic);
+            Assert.True(saved.IsSuccess());
+            var listed = Assert.Single(await api.Reporting.ListDataminingReportsAsync((int)ModuleType.Applications), x => x.ReportDescription.ReportId == saved.InstanceId);
+            Assert.True(listed.ReportDescription.IsMyReport);
+            Assert.Equal(dmr.ReportDescription.ReportName, listed.ReportDescription.ReportName);
+
+            await api.Reporting.FavoriteDataminingReportSchemaAsync((int)ModuleType.Applications, saved.InstanceId, !listed.ReportDescription.IsFavorite);
+            Assert.Contains(await api.Reporting.ListFavoriteDataminingReportsAsync(), x => x.ReportId == saved.InstanceId);
+            Assert.True((await api.Reporting.GetDataminingReportAsync(saved.InstanceId)).ReportDescription.IsFavorite);
+
+            Assert.True(await api.Reporting.DeleteDataminingReportSchemaAsync((int)ModuleType.Applications, saved.InstanceId));
+            Assert.DoesNotContain(await api.Reporting.ListDataminingReportsAsync((int)ModuleType.Applications), x => x.ReportDescription.ReportId == saved.InstanceId);
+        }
+
+        [Fact]
+        public async Task DataMiningRun_AddsARowPerLinkedItemOfAnAdditionalTier_FiltersOnAnyColumn_AndFailsOnABadFilter()
+        {
+            var api = await _server.LoginAsync();
+            var devices = await DevicesAsync(api, "Build", "Build");
+            var apps = new List<int>();
+            foreach (var name in new[] { "Word", "Excel" })
+            {
+                apps.Add((await api.Applications.Crud.CreateAsync(new NewApplication(Unique(name)))).AppId);
+            }
+            await api.Devices.Links.AddLinksAsync(new List<int> { devices[0] }, (int)ModuleType.Applications, apps);
+            var dmr = Report(ModuleType.Devices, devices, "DeviceId");
+            dmr.AdditionalTiers.Add(new DataMiningTier { ModuleId = (int)ModuleType.Applications, FieldList = { "AppId" } });
+
+            var all = await api.Reporting.RunDataminingReportAsync(dmr, "PrefixedName");
+            dmr.DataSource.FilterExpression = $"Applications_AppId = {apps[1]}";
+            var filtered = await api.Reporting.RunDataminingReportAsync(dmr, "PrefixedName");
+            dmr.DataSource.FilterExpression = "NoSuchColumn = 1";
+            var failed = await api.Reporting.RunDataminingReportAsync(dmr, "PrefixedName");
+
+            // The unlinked device keeps one row, with an empty application cell.
+            Assert.Equal(new object[] { devices[0], devices[0], devices[1] }, all.Data.Rows.Cast<DataRow>().Select(x => x["Devices_DeviceId"]));
+            Assert.Equal(DBNull.Value, all.Data.Rows[2]["Applications_AppId"]);
+            Assert.Equal(devices[0], (int)Assert.Single(filtered.Data.Rows.Cast<DataRow>())["Devices_DeviceId"]);
+            Assert.False(failed.IsSuccess);
+            Assert.Null(failed.Data);
+            Assert.Contains("NoSuchColumn", failed.ErrorMsg);
+        }
+
+        [Fact]
+        public async Task SavedReports_APrivateOneIsOnlyItsCreators_AndSavingAgainKeepsThePreviousVersion()
+        {
+            var alice = await _server.LoginAsync(projectId: 2);
+            var bob = await _server.LoginAsync("bob", "pw", 2);
+            var dmr = Report(ModuleType.Devices, new List<int>(), "DeviceId");
+            var name = dmr.ReportDescription.ReportName;
+            var id = (await bob.Reporting.SaveDataminingReportSchemaAsync(dmr, false)).InstanceId;
+
+            Assert.DoesNotContain(await alice.Reporting.ListDataminingReportsAsync((int)ModuleType.Devices), x => x.ReportDescription.ReportId == id);
+            dmr.ReportDescription.ReportId = id;
+            dmr.ReportDescription.ReportName = name + " v2";
+            Assert.True((await bob.Reporting.SaveDataminingReportSchemaAsync(dmr, true)).IsSuccess());
+
+            var shared = Assert.Single(await alice.Reporting.ListDataminingReportsAsync((int)ModuleType.Devices), x => x.ReportDescription.ReportId == id);
+            Assert.False(shared.ReportDescription.IsMyReport);
+            Assert.Equal(name + " v2", shared.ReportDescription.ReportName);
+            var previous = Assert.Single(await bob.Reporting.ListPreviousDataminingReportVersionsAsync(id));
+            Assert.Equal(name, previous.ReportName);
+            Assert.Equal("bob", previous.ModifiedBy);
+        }
+
+        [Fact]
+        public async Task SplitAndProjectionReports_RunOverTheItemsPicked()
+        {
+            var api = await _server.LoginAsync();
+            var devices = await DevicesAsync(api, "Build", "Build");
+            var apps = new List<int>();
+            foreach (var name in new[] { "Ready", "Outstanding", "Outstanding too" })
+            {
+                apps.Add((await api.Applications.Crud.CreateAsync(new NewApplication(Unique(name)))).AppId);
+            }
+            await api.Devices.Links.AddLinksAsync(new List<int> { devices[0] }, (int)ModuleType.Applications, apps.Take(1).ToList());
+            await api.Devices.Links.AddLinksAsync(new List<int> { devices[1] }, (int)ModuleType.Applications, apps.Skip(1).ToList());
+
+            // Split: the summary report chosen from the module's list runs over the grid's ids.
+            var summary = Report(ModuleType.Devices, new List<int>(), "DeviceId", "Process");
+            summary.ReportDescription.IsPublic = true;
+            var id = (await api.Reporting.SaveDataminingReportSchemaAsync(summary, true)).InstanceId;
+            var chosen = Assert.Single(await api.Reporting.ListDataminingReportsAsync((int)ModuleType.Devices), x => x.ReportDescription.ReportId == id);
+            chosen.DataSource = new ReportDataSource(devices);
+            var rows = (await api.Reporting.RunDataminingReportAsync(chosen, "PrefixedName")).Data.Rows.Cast<DataRow>();
+            Assert.Equal(new[] { "Build", "Build" }, rows.Select(x => x["Devices_Process"]));
+
+            // Projection: a device a week, the one with nothing outstanding first; the next page
+            // carries the first forward.
+            var projection = new ProjectionReport
+            {
+                ModuleId = (int)ModuleType.Devices, ItemsPerWeek = 1, LookAheadWeeks = 1, DataSource = new ReportDataSource(devices),
+                ReadinessTier = new ReadinessTier { ModuleId = (int)ModuleType.Applications, ReadyItemIds = { apps[0] } },
+            };
+            var first = await api.Reporting.RunProjectionReportAsync(projection, null);
+            var next = await api.Reporting.RunProjectionReportAsync(projection, first);
+
+            Assert.Equal(new[] { devices[0] }, Assert.Single(first.DataPoints).ParentIdsThisStep);
+            Assert.Equal(new[] { "Week 1", "Week 2" }, next.DataPoints.Select(x => x.CategoryPoint));
+            Assert.Equal(new[] { devices[1] }, next.DataPoints[1].ParentIdsThisStep);
+            Assert.Equal(apps.Skip(1), next.GetAccumulatedChildIds(1));
+
+            // History: the view model shows whatever rows come back.
+            Assert.NotNull((await api.Reporting.RunHistoryReportAsync(new HistoryReportRequest((int)ModuleType.Devices) { DataSource = new ReportDataSource(devices) })).Data);
+        }
+
+        [Fact]
+        public async Task Dashboard_PanelCountsItemsByProcess_AndAWidgetDrillsDownToThem()
+        {
+            var api = await _server.LoginAsync();
+            var devices = await DevicesAsync(api, "Build", "Test", "Build");
+            var widget = new DashboardPanelItem
+            {
+                ModuleId = (int)ModuleType.Devices, Title = "Devices by process", ChartTypeFlag = (int)ChartTypeFlags.PieChartPie,
+                DataSourceType = "Custom", DataSourceJson = new ReportDataSource(devices).ToJson(),
+            };
+            var saved = await api.Dashboards.UpdateDashboardConfigAsync(new ClientDashboard
+                { Title = Unique("Board"), Panels = { new DashboardPanel { TabHeader = "Devices", PanelItems = { widget } } } });
+
+            // DashboardView: the dashboard's panels, then each panel's content.
+            var panel = Assert.Single((await api.Dashboards.GetDashboardConfigAsync(int.Parse(saved.Tag.ToString()))).Panels);
+            var data = await api.Dashboards.GetPanelDataAsync(panel.PanelId, true);
+            var build = data.WidgetData.Single(x => x.Category == "Build");
+
+            Assert.Equal(panel.PanelItems[0].ItemId, build.ItemId);
+            Assert.Equal(new[] { ("Build", 2.0), ("Test", 1.0) }, data.WidgetData.Select(x => (x.Category, x.Total)).OrderBy(x => x.Category));
+            var drill = await api.Dashboards.GetWidgetDataminingIdsAsync(build.ItemId, build.CategoryId, build.ChildCategoryId);
+            Assert.True(drill.IsSuccess);
+            Assert.Equal((int)ModuleType.Devices, drill.ModuleId);
+            Assert.Equal(new[] { devices[0], devices[2] }, drill.Ids);
+        }
+
+        [Fact]
+        public async Task DashboardDesigner_OpensTheDefault_SavesLoadsListsAndDeletes()
+        {
+            var api = await _server.LoginAsync("bob", "pw", 2);
+
+            // With no default of the caller's, the designer opens an empty dashboard.
+            var opened = await api.Dashboards.GetDashboardConfigAsync(0);
+            Assert.Equal((0, 0), (opened.DashboardId, opened.Panels.Count));
+
+            opened.Title = Unique("Mine");
+            opened.IsDefault = true;
+            opened.Panels.Add(new DashboardPanel { TabHeader = "One", PanelItems = { new DashboardPanelItem { ModuleId = (int)ModuleType.Devices } } });
+            var saved = await api.Dashboards.UpdateDashboardConfigAsync(opened);
+            Assert.Equal(MsMessageStatus.Success, saved.Status);
+            var id = int.Parse(saved.Tag.ToString());
+
+            var loaded = await api.Dashboards.GetDashboardConfigAsync(id);
+            Assert.Equal(id, (await api.Dashboards.GetDashboardConfigAsync(0)).DashboardId);
+            Assert.NotEqual(0, loaded.Panels[0].PanelId);
+            Assert.NotEqual(0, loaded.Panels[0].PanelItems[0].ItemId);
+            Assert.Contains(await api.Dashboards.GetMyDashboardListAsync(), x => x.DashboardId == id);
+
+            Assert.Equal(MsMessageStatus.Success, (await api.Dashboards.DeleteDashboardConfigAsync(id)).Status);
+            Assert.Equal(0, (await api.Dashboards.GetDashboardConfigAsync(0)).DashboardId);
+        }
+    }
+}
