@@ -176,8 +176,7 @@ namespace RalreLia.Stubs.Server
             r.MapPost("/Datamining/Save", async (int projectId, HttpContext c) =>
             {
                 var report = Json.Obj(await Json.BodyAsync(c.Request));
-                var description = Description(report) ?? new JsonObject();
-                report["ReportDescription"] = description;
+                var description = Description(report);
                 return Reports(projectId, t =>
                 {
                     var id = Json.Int(description, "ReportId");
