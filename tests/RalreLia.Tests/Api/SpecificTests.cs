@@ -1,0 +1,270 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using ClosedXML.Excel;
+using RalreLia.Shared.Enum;
+using RalreLia.Shared.Modules;
+using RalreLia.Shared.Modules.Applications;
+using RalreLia.Shared.Modules.Applications.AppConfidenceEngine;
+using RalreLia.Shared.Modules.DeploymentUnits;
+using RalreLia.Shared.Modules.Devices;
+using RalreLia.Shared.Modules.Tasks;
+using RalreLia.Shared.Modules.UserMigrations;
+using RalreLia.Shared.Project;
+using RalreLia.Shared.Project.Import;
+using RalreLia.Shared.Project.Links;
+using RalreLia.Shared.Project.MenuItems;
+using RalreLia.Shared.Settings.Modules.CoreSettings;
+using Xunit;
+
+namespace RalreLia.Tests.Api
+{
+    /// <summary>
+    /// The module-specific jobs: application rationalisation, deployment-unit scheduling, the task
+    /// board, contacts and the link import, called as their view models call them.
+    /// </summary>
+    [Collection("Server")]
+    public class SpecificTests
+    {
+        private readonly ServerFixture _server;
+
+        public SpecificTests(ServerFixture server)
+        {
+            _server = server;
+        }
+
+        private static string Unique(string name) => name + " " + Guid.NewGuid().ToString("N")[..8];
+
+        [Fact]
+        public async Task Rationalisation_SupersedeAcceptReject_ThenApprovedRecommendations()
+        {
+            var api = await _server.LoginAsync();
+            var name = Unique("Editor");
+            async Task<int> App(string vendor, string version) => (await api.Applications.Crud.CreateAsync(new NewApplication { AppName = name, AppVendor = vendor, AppVersion = version })).AppId;
+            var (old, other, newest) = (await App("Acme", "1.9"), await App("acme", "1.10"), await App("Acme", "2.0"));
+            var crud = api.Applications.Crud;
+
+            // ApplicationGridViewModel: supersede to an existing app, accept, reject.
+            Assert.Equal(MsMessageStatus.Success, (await crud.SupersedeAsync(new List<int> { old }, newest, moveFromIdsToRationalised: true)).Status);
+            await crud.AcceptAsync(new List<int> { newest });
+            await crud.RejectAsync(new List<int> { other });
+            var superseded = await crud.GetByIdAsync(old);
+            Assert.Equal((newest, "Rationalised", $"Acme {name} 2.0"), (superseded.SupersededBy, superseded.AppStatus, superseded.SupersededTo));
+            Assert.Equal((int)AppStatus.Rejected, (await crud.GetByIdAsync(other)).AppStatusId);
+
+            // AppAceApproveWindow: load the recommendations, approve every delta ("Approve-All-All"), save.
+            var ids = new List<int> { old, other, newest };
+            var report = await api.Applications.Rationalisation.GetAppRatRecommendationsAsync(ids);
+            Assert.True(report.IsSuccess);
+            var changes = report.Items.Where(x => x.AnyDelta).ToList();
+            var item = Assert.Single(changes);
+            Assert.Equal((other, "Acme", AppStatusToEnum.Superseded), (item.AppId, item.AppVendorTo, item.AppStatusToEnum));
+            changes.ForEach(x => (x.ApproveAppVendor, x.ApproveStatus) = (x.AppVendorDelta, x.AppStatusDelta));
+            await api.Applications.Rationalisation.ApproveAppRatRecommendationsAsync(changes);
+            var approved = await crud.GetByIdAsync(other);
+            Assert.Equal(("Acme", newest), (approved.AppVendor, approved.SupersededBy));
+            Assert.DoesNotContain((await api.Applications.Rationalisation.GetAppRatRecommendationsAsync(ids)).Items, x => x.AnyDelta);
+
+            // Clear the rationalisation: no target, not moved to Rationalised.
+            await crud.SupersedeAsync(new List<int> { old }, null, moveFromIdsToRationalised: false);
+            Assert.Null((await crud.GetByIdAsync(old)).SupersededBy);
+        }
+
+        [Fact]
+        public async Task DeploymentUnitScheduling_SlotsBlocksAutoScheduleAndItems()
+        {
+            var api = await _server.LoginAsync();
+            var du = api.DeploymentUnits;
+            var day = DateTime.Today.AddDays(7);
+            var unit = (await du.Crud.CreateAsync(new NewDeploymentUnit(Unique("Wave"), (int)ModuleType.Devices) { StartDate = day, EndDate = day })).DeployUnitId;
+            var devices = new List<int>();
+            for (var i = 0; i < 3; i++)
+            {
+                devices.Add((await api.Devices.Crud.CreateAsync(new NewDevice { HostName = Unique("PC") })).DeviceId);
+            }
+
+            // The schedule config tab: the unit's own rule of two slots a day from 9 to 10, saved.
+            var config = await du.GetScheduleConfigAsync(unit, "slot");
+            config.SlotConfig.Add(new SlotScheduleGlobalConfig
+            {
+                StartTime = TimeSpan.FromHours(9), EndTime = TimeSpan.FromHours(10), NumOfSlots = 2,
+                Monday = true, Tuesday = true, Wednesday = true, Thursday = true, Friday = true, Saturday = true, Sunday = true,
+            });
+            Assert.Equal(MsMessageStatus.Success, (await du.UpdateSlotScheduleAsync(unit, config)).Status);
+            await du.AddItemsAsync(unit, devices, (int)ModuleType.Devices);
+            var slot = Assert.Single((await du.GetScheduleConfigAsync(unit, "slot")).SlotUtilisation);
+            Assert.Equal((day.AddHours(9), 2), (slot.SlotsStartTime, slot.FreeSlots));
+
+            // One slot blocked leaves room for one device of the three.
+            await du.BlockDeploymentUnitSlotsAsync(unit, new List<DateTime> { slot.SlotsStartTime });
+            var auto = await du.AutoScheduleMigrationSlotsByInstanceIdsAsync((int)ModuleType.Devices, devices, null, null, 0, false);
+            Assert.Equal((1, 2), (auto.GetUpdatedIds().Count, auto.GetNoSlotsIds().Count));
+            Assert.Equal(MsMessageStatus.Warning, auto.GetApiClientResult().Status);
+            await du.UnblockDeploymentUnitSlotsAsync(unit, new List<DateTime> { slot.SlotsStartTime });
+
+            // Picking the slot for another device fills it; a third is refused unless overbooked.
+            var rest = devices.Except(auto.GetUpdatedIds()).ToList();
+            Assert.Equal(MsMessageStatus.Success, (await du.UpdateSpecificMigrationSlotsAsync(unit, rest.Take(1).ToList(), slot.SlotsStartTime, true, false)).Status);
+            Assert.Equal(MsMessageStatus.Warning, (await du.UpdateSpecificMigrationSlotsAsync(unit, rest.Skip(1).ToList(), slot.SlotsStartTime, true, false)).Status);
+            Assert.Equal(0, Assert.Single(await du.GetMigrationSlotsAsync(unit)).FreeSlots);
+            Assert.Equal(day.AddHours(10), (await api.Devices.Crud.GetByIdAsync(rest[0])).DeployUnitSlotEnd);
+
+            // Clearing a slot and removing a device from the unit.
+            Assert.Single((await du.ClearMigrationSlotsByInstanceIdsAsync((int)ModuleType.Devices, rest.Take(1).ToList())).GetUpdatedIds());
+            await du.RemoveItemsAsync(rest.Skip(1).ToList(), (int)ModuleType.Devices);
+            Assert.Null((await api.Devices.Crud.GetByIdAsync(rest[1])).DeployUnitId);
+            Assert.Equal(1, Assert.Single(await du.GetMigrationSlotsAsync(unit)).UsedSlots);
+        }
+
+        [Fact]
+        public async Task TaskBoard_CreateThenTagAndUntagTasks()
+        {
+            var api = await _server.LoginAsync();
+            var subject = Unique("Board");
+            var board = new GridViewExtensions();
+
+            // TaskManagerViewModel: a new task, then the board's tag menu on the selected cards.
+            var first = (await api.Tasks.Crud.CreateAsync(new NewTask(subject + " one"))).TaskId;
+            var second = (await api.Tasks.Crud.CreateAsync(new NewTask(subject + " two"))).TaskId;
+            await api.Tasks.Crud.AddTagAsync(new List<int> { first, second }, 7, false, "Urgent");
+            await api.Tasks.Crud.AddTagAsync(new List<int> { first }, 9, false, "Later");
+            await api.Tasks.Crud.RemoveTagAsync(new List<int> { second }, 7, false, "Urgent");
+
+            var cards = (await api.Tasks.Filters.AllAsync(board, subject)).OrderBy(x => x.Subject).ToList();
+            Assert.Equal(new[] { "7,9", "" }, cards.Select(x => x.TagIdList ?? ""));
+            Assert.Equal("Urgent,Later", cards[0].TagList);
+            Assert.Equal(new[] { 7, 9 }, (await api.Tasks.Crud.GetByIdAsync(first)).TagIds);
+        }
+
+        [Fact]
+        public async Task Contacts_GridDetailsAndSearch()
+        {
+            var api = await _server.LoginAsync();
+            var last = Unique("Smith").Replace(" ", "");
+
+            // ContactGridViewModel: create, then the grid with related counts.
+            var contact = await api.Contacts.Crud.CreateAsync("Ann", last, "ann@example.test", "0100");
+            var row = Assert.Single(await api.Contacts.Crud.GetAllAsync(true), x => x.ContactId == contact.ContactId);
+            Assert.Equal((last, 0), (row.LastName, row.RelatedCount));
+
+            // ContactDetailsViewModel: open, save, the related items tab.
+            var details = await api.Contacts.Crud.GetByIdAsync(contact.ContactId);
+            details.PhoneWork = "0200";
+            await api.Contacts.Crud.UpdateAsync(details, false);
+            Assert.Equal("0200", (await api.Contacts.Crud.GetByIdAsync(contact.ContactId)).PhoneWork);
+            Assert.Empty(await api.Contacts.Crud.GetRelatedInstancesAsync(contact.ContactId));
+
+            // An item's contacts tab searches contacts and user migrations.
+            var user = (await api.UserMigrations.Crud.CreateAsync(new NewUserMigration("Bob", last, "bsmith", "CORP"))).MigrationId;
+            var found = await api.Contacts.Crud.SearchAsync(last, true);
+            Assert.Equal(new[] { (12, contact.ContactId, 0), (2, 0, user) }, found.Select(x => (x.ModuleId, x.ContactId, x.MigrationId)));
+            Assert.Single(await api.Contacts.Crud.SearchAsync(last, false));
+        }
+
+        [Fact]
+        public async Task ImportLinksFromExcel_PreviewsThenLinksTheNamedItems()
+        {
+            var api = await _server.LoginAsync();
+            var (appName, hostName) = (Unique("Viewer"), Unique("PC"));
+            var app = (await api.Applications.Crud.CreateAsync(new NewApplication(appName))).AppId;
+            var device = (await api.Devices.Crud.CreateAsync(new NewDevice { HostName = hostName })).DeviceId;
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xlsx");
+            // ImportLinksViewModel.BuildImportDataContract: header row skipped, one column per module.
+            var contract = new ImportLinksContract
+            {
+                FileType = ImportLinksContract.FileTypes.Excel, StartDataRowIndex = 1, LinkTag = "Imported",
+                AppLinkFields = { new ImportContractField(0, "AppName") }, DeviceLinkFields = { new ImportContractField(1, "HostName") },
+            };
+            try
+            {
+                using (var workbook = new XLWorkbook())
+                {
+                    var sheet = workbook.AddWorksheet("Links");
+                    sheet.Cell(1, 1).Value = "Application";
+                    sheet.Cell(1, 2).Value = "Device";
+                    sheet.Cell(2, 1).Value = appName;
+                    sheet.Cell(2, 2).Value = hostName;
+                    sheet.Cell(3, 1).Value = appName;
+                    sheet.Cell(3, 2).Value = "unknown-host";
+                    workbook.SaveAs(file);
+                }
+
+                var preview = await api.Links.ImportFromFileAsync(file, contract, true);
+                Assert.Equal((1, 1), (preview.LinksCreated, preview.InvalidDevicesCount));
+                Assert.Empty((await api.Applications.Links.GetLinksAsync(app, true, true, true, true, true, true, true, true, false, false, false, false)).Item1);
+
+                var imported = await api.Links.ImportFromFileAsync(file, contract, false);
+                var again = await api.Links.ImportFromFileAsync(file, contract, false);
+                Assert.Contains("Created: 1", imported.GetOneLineReport());
+                Assert.Equal((0, 1), (again.LinksCreated, again.ExistingLinks));
+                // The application's links tab shows the link and its tag.
+                var link = Assert.Single((await api.Applications.Links.GetLinksAsync(app, true, true, true, true, true, true, true, true, false, false, false, false)).Item1);
+                Assert.Equal((device, hostName, "Imported"), (link.DeviceId, link.HostName, link.LinkTags));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public async Task ImportLinkRows_CreateMissingItems_ThenRejectAndDeleteTheirLinks()
+        {
+            var api = await _server.LoginAsync();
+            var (user, app, host) = (Unique("u"), Unique("App"), Unique("PC"));
+            var rows = new ImportUserAppDeviceLinkContract
+            {
+                UserMatchField = "SamAccount", AppMatchField = "AppName", DeviceMatchField = "HostName", CreateMissingItems = true,
+                Rows = { new ImportUserAppDeviceLinkContract.Row { User = user, App = app, Device = host } },
+            };
+
+            var log = await api.Links.ImportUserAppDeviceLinksAsync(rows);
+            var appId = Assert.Single(await api.Applications.Filters.AllAsync(null, app)).AppId;
+            var linkId = Assert.Single(await api.Links.SearchLinksIdsOnlyAsync(new LinkSearcher { LimitToAppIds = { appId } }));
+            Assert.Equal((1, 1, 1, 1), (log.LinksCreated, log.CreatedUsersCount, log.CreatedAppsCount, log.CreatedDevicesCount));
+            // One link of three items: three pairs in the short form.
+            Assert.Equal(3, (await api.Links.SearchLiteLinksAsync(new LinkSearcher { LimitToLinkIds = { linkId } })).Count);
+
+            // The same rows from a sheet, with the reject and delete actions.
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".csv");
+            var contract = new ImportLinksContract { FileType = ImportLinksContract.FileTypes.Csv, AppLinkFields = { new ImportContractField(0, "AppName") }, UserLinkFields = { new ImportContractField(1, "SamAccount") } };
+            try
+            {
+                File.WriteAllText(file, $"{app},{user}\n");
+                contract.ImportLinkAction = ImportLinkActions.Reject;
+                Assert.Equal(1, (await api.Links.ImportFromFileAsync(file, contract, false)).LinksRejected);
+                Assert.Empty(await api.Links.SearchLinksIdsOnlyAsync(new LinkSearcher { LimitToAppIds = { appId } }));
+                Assert.True(Assert.Single(await api.Links.SearchFullLinksAsync(new LinkSearcher { LimitToAppIds = { appId }, IncludeRejectedLinks = true })).IsRejected);
+                contract.ImportLinkAction = ImportLinkActions.DeleteWhole;
+                Assert.Equal(1, (await api.Links.ImportFromFileAsync(file, contract, false)).LinksDeleted);
+                Assert.Empty(await api.Links.SearchLinksIdsOnlyAsync(new LinkSearcher { LimitToAppIds = { appId }, IncludeRejectedLinks = true }));
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public async Task LinkTags_AddedByIdShowByName_AndNarrowTheSearch()
+        {
+            // Project 2's link tags, as the administration saves them.
+            var api = await _server.LoginAsync(projectId: 2);
+            await api.Project.Admin.UpdateCoreAsync(new CoreSettings { LinkTagsVisible = { new MenuItemViewDto { MenuItemId = 4, ItemValue = "Pilot" } } });
+            var app = (await api.Applications.Crud.CreateAsync(new NewApplication(Unique("Tagged")))).AppId;
+            var devices = new List<int> { (await api.Devices.Crud.CreateAsync(new NewDevice { HostName = Unique("PC") })).DeviceId, (await api.Devices.Crud.CreateAsync(new NewDevice { HostName = Unique("PC") })).DeviceId };
+            await api.Applications.Links.AddLinksAsync(new List<int> { app }, (int)ModuleType.Devices, devices);
+            var links = await api.Links.SearchFullLinksAsync(new LinkSearcher { LimitToAppIds = { app } });
+
+            // DetailsViewModelBase.AddRemoveLinkTagsByLinkIds: the tag's MenuItemId.
+            await api.Links.AddLinkTagsAsync(new UpdateLinkTagsDto(links.Select(x => x.LinkId).ToList(), 4));
+            await api.Links.RemoveLinkTagsAsync(new UpdateLinkTagsDto(links[1].LinkId, 4));
+
+            Assert.Equal(new[] { "Pilot" }, Assert.Single(await api.Links.GetLinkTagsAsync(new List<int> { links[0].LinkId })).Tags);
+            Assert.Equal(links[0].LinkId, Assert.Single(await api.Links.SearchLinksIdsOnlyAsync(new LinkSearcher { LimitToAppIds = { app }, LimitToLinkTags = { "Pilot" } })));
+            Assert.Equal(links[1].LinkId, Assert.Single(await api.Links.SearchLinksIdsOnlyAsync(new LinkSearcher { LimitToAppIds = { app }, LimitToLinksWithoutTags = true })));
+        }
+    }
+}
