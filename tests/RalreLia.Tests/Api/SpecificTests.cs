@@ -227,12 +227,14 @@ namespace RalreLia.Tests.Api
             // One link of three items: three pairs in the short form.
             Assert.Equal(3, (await api.Links.SearchLiteLinksAsync(new LinkSearcher { LimitToLinkIds = { linkId } })).Count);
 
-            // The same rows from a sheet, with the reject and delete actions.
+            // The same rows from a sheet: the contract checked against header rows, then rejected and deleted.
             var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".csv");
             var contract = new ImportLinksContract { FileType = ImportLinksContract.FileTypes.Csv, AppLinkFields = { new ImportContractField(0, "AppName") }, UserLinkFields = { new ImportContractField(1, "SamAccount") } };
             try
             {
                 File.WriteAllText(file, $"{app},{user}\n");
+                Assert.Equal(MsMessageStatus.Success, (await api.Links.ValidateLinksImportContractAsync(contract, "Application,User")).Status);
+                Assert.Equal(MsMessageStatus.Error, (await api.Links.ValidateLinksImportContractAsync(contract, "Application")).Status);
                 contract.ImportLinkAction = ImportLinkActions.Reject;
                 Assert.Equal(1, (await api.Links.ImportFromFileAsync(file, contract, false)).LinksRejected);
                 Assert.Empty(await api.Links.SearchLinksIdsOnlyAsync(new LinkSearcher { LimitToAppIds = { appId } }));
