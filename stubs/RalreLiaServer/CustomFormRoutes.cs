@@ -79,7 +79,14 @@ namespace RalreLia.Stubs.Server
                 {
                     foreach (var section in sections)
                     {
-                        _ = Json.Flag(section, "DeleteThis") ? t.Remove("SectionId", Json.Int(section, "SectionId")) : SaveSection(t, section) > 0;
+                        if (Json.Flag(section, "DeleteThis"))
+                        {
+                            t.Remove("SectionId", Json.Int(section, "SectionId"));
+                        }
+                        else
+                        {
+                            SaveSection(t, section);
+                        }
                     }
                     return Results.Ok();
                 });

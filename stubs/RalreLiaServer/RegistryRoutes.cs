@@ -189,7 +189,8 @@ namespace RalreLia.Stubs.Server
                 row.Remove("Items");
                 if (Json.Flag(row, "DeleteThis"))
                 {
-                    messages.Add(Msg(Drop(t, idName, id) ? name + " deleted" : name + " not found", true, id));
+                    var dropped = Drop(t, idName, id);
+                    messages.Add(Msg(dropped ? name + " deleted" : name + " not found", dropped, id));
                     continue;
                 }
                 row["ParentId"] = parentId ?? Json.Int(t.Find(idName, id), "ParentId");
