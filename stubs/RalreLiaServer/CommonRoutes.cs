@@ -1,7 +1,7 @@
-// Stand-in for the product's REST server: the global search, the email queue, the user's alert
-// preferences and the project settings, written from the client's calls (Modules/Common.cs,
-// Modules/Shared/Emails.cs ShareItemsViaEmail, Projects/MyPrefs.cs, Projects/Project.cs and
-// ProjectAdmin.UpdateCore). Each answers from what the client stored before.
+// Stand-in for the product's REST server: the global search, the email queue and the user's alert
+// preferences, written from the client's calls (Modules/Common.cs, Modules/Shared/Emails.cs
+// ShareItemsViaEmail, Projects/MyPrefs.cs). Each answers from what the client stored before. The
+// project settings are AdminRoutes'.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -141,26 +141,6 @@ namespace RalreLia.Stubs.Server
                     }
                     t.Rows.Add(alert);
                     return Json.Message("Alert saved", 1, id);
-                });
-            });
-
-            // The project settings: the CoreSettings last saved, else those given at start (else
-            // only the project's id), with the module settings given at start (else none).
-            api.MapGet("/Config/Project/Get", (int projectId) => store.With(projectId, "ProjectSettings", t =>
-            {
-                var project = Json.Obj(t.Rows.FirstOrDefault() ?? settings["Project"]);
-                project["ProjectId"] = projectId;
-                return Json.Send(new JsonObject { ["Project"] = project, ["Core"] = Json.Obj(settings["Core"]) });
-            }));
-            api.MapPost("/Config/Project/Update/Core", async (int projectId, HttpRequest r) =>
-            {
-                var core = Json.Obj(await Json.BodyAsync(r));
-                core["ProjectId"] = projectId;
-                return store.With(projectId, "ProjectSettings", t =>
-                {
-                    t.Rows.Clear();
-                    t.Rows.Add(core);
-                    return Json.Send(1);
                 });
             });
         }

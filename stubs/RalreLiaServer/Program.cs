@@ -37,8 +37,8 @@ namespace RalreLia.Stubs.Server
         /// </summary>
         public static WebApplication Start(string[] args)
         {
-            var accounts = new Accounts(args);
             var store = new Store();
+            var accounts = new Accounts(args, store);
             // "--project path": the project settings as Config/Project/Get answers them
             // ({ "Project": CoreSettings, "Core": module settings by module id }).
             var at = Array.IndexOf(args, "--project");
@@ -110,6 +110,10 @@ namespace RalreLia.Stubs.Server
             if (user == null)
             {
                 return Results.BadRequest("Login Failed. Wrong user name or password.");
+            }
+            if (!Accounts.Enabled(user))
+            {
+                return Results.BadRequest($"Login Failed. The account {Json.Str(user, "UserName")} is disabled.");
             }
             return Accounts.ResolveProject(user, projectId) is { } resolved
                 ? Json.Send(accounts.Account(user, resolved))

@@ -9,8 +9,9 @@ using Session = RalreLia.Api.Api;
 namespace RalreLia.Tests.Api
 {
     /// <summary>
-    /// The server stand-in, started in this process on a loopback port the system picks, with
-    /// alice (project 1, also a member of project 2) and bob (project 2 only).
+    /// The server stand-in, started in this process on a loopback port the system picks, with the
+    /// sample project settings beside it and alice (project 1, also a member of project 2) and bob
+    /// (project 2 only).
     /// </summary>
     public sealed class ServerFixture : IDisposable
     {
@@ -21,6 +22,11 @@ namespace RalreLia.Tests.Api
             """;
 
         private readonly string _usersFile = Path.GetTempFileName();
+
+        /// <summary>stubs/RalreLiaServer/settings.json, found from the test's folder upwards.</summary>
+        public static readonly string Settings = Path.Combine(
+            Enumerable.Range(0, 8).Select(n => Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, string.Concat(Enumerable.Repeat("../", n)))))
+                .First(x => File.Exists(Path.Combine(x, "stubs/RalreLiaServer/settings.json"))), "stubs/RalreLiaServer/settings.json");
         private WebApplication _app;
 
         public string Url { get; private set; }
@@ -34,7 +40,7 @@ namespace RalreLia.Tests.Api
         /// <summary>(Re)starts the server, empty, on the given address.</summary>
         public void Start(string url)
         {
-            _app = RalreLia.Stubs.Server.Program.Start(new[] { "--urls", url, "--users", _usersFile, "--Logging:LogLevel:Default=Warning" });
+            _app = RalreLia.Stubs.Server.Program.Start(new[] { "--urls", url, "--users", _usersFile, "--project", Settings, "--Logging:LogLevel:Default=Warning" });
             Url = _app.Urls.First();
         }
 

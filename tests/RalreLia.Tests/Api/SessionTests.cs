@@ -45,7 +45,7 @@ namespace RalreLia.Tests.Api
             // Later calls go to the project the server named, with the token.
             var config = await api.Project.GetProjectConfigAsync();
             Assert.Equal(1, config.Project.ProjectId);
-            Assert.Empty(config.Core);
+            Assert.Equal("Applications", config.Core[1].ModuleSettings.PluralName);
         }
 
         [Fact]
