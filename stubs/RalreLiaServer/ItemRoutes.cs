@@ -1,5 +1,6 @@
-// Stand-in for the product's REST server: an item's notes and the links between items, written
-// from the client's calls (Modules/Shared/Notes.cs and Modules/Shared/Links.cs).
+// Stand-in for the product's REST server: an item's notes and the links between items (each
+// change to a link kept in its history), written from the client's calls (Modules/Shared/Notes.cs
+// and Modules/Shared/Links.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -120,6 +121,27 @@ namespace RalreLia.Stubs.Server
         }
 
         /// <summary>
+        /// A change to a link (Add, Reject, UnReject, Delete, LastUsedDate) recorded in
+        /// "History/Links" as a LinksHistoryView row: the keys of the items it joins, with their
+        /// titles (ApplicationTitle, UserMigrationTitle, DeviceTitle, MailMigrationTitle, BespokeTitle).
+        /// </summary>
+        private static void LinkHistory(Store store, int projectId, JsonObject link, string action, HttpContext c)
+        {
+            var row = new JsonObject { ["LinkId"] = Json.Int(link, "LinkId"), ["Action"] = action, ["IsRejected"] = Json.Flag(link, "IsRejected"), ["IsDeleted"] = action == "Delete" };
+            if (action == "Delete")
+            {
+                row["DeletedDate"] = DateTime.Now;
+                row["DeletedBy"] = ModuleRoutes.UserName(c);
+            }
+            foreach (var (key, title) in new[] { ("AppId", "ApplicationTitle"), ("MigrationId", "UserMigrationTitle"), ("DeviceId", "DeviceTitle"), ("MailId", "MailMigrationTitle"), ("BespokeId", "BespokeTitle") }.Where(x => link[x.Item1] != null))
+            {
+                row[key] = Json.Int(link, key);
+                row[title] = CommonRoutes.TitleOf(ItemTabRoutes.Item(store, projectId, ModuleRoutes.Modules.First(m => m.Value.Key == key).Key, Json.Int(link, key)) ?? new JsonObject());
+            }
+            ItemTabRoutes.History(store, projectId, "History/Links", ModuleRoutes.UserName(c), row);
+        }
+
+        /// <summary>
         /// Links of a project, one table for every module: a row holds the key of each item it
         /// joins (AppId, MigrationId, DeviceId...), a LinkId and IsRejected.
         /// </summary>
@@ -165,6 +187,7 @@ namespace RalreLia.Stubs.Server
                             link["LinkId"] = t.NextId();
                             link["IsRejected"] = false;
                             t.Rows.Add(link);
+                            LinkHistory(store, projectId, link, "Add", r.HttpContext);
                         }
                         return Json.Message($"{added.Count} link(s) added");
                     });
@@ -211,6 +234,7 @@ namespace RalreLia.Stubs.Server
                         {
                             row["IsRejected"] = change == "reject";
                         }
+                        LinkHistory(store, projectId, row, action.Replace("Specific", "", StringComparison.OrdinalIgnoreCase), r.HttpContext);
                     }
                     return Json.Message($"{rows.Count} link(s): {action}");
                 });

@@ -1,7 +1,7 @@
 // Stand-in for the product's REST server: the module item routes, written from the client's
 // calls (Modules/Shared/Crud.cs, Filters.cs, Update.cs and the Modules/Specific *Crud classes).
-// Every module answers the same patterns on its own table of items; grid rows go out in the wire
-// names of the client's grid row classes (RalreLia.Shared).
+// Every module answers the same patterns on its own table of items, each change to an item kept in
+// its history; grid rows go out in the wire names of the client's grid row classes (RalreLia.Shared).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -13,6 +13,7 @@ using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
+using RalreLia.Shared.Interfaces;
 using RalreLia.Shared.Modules.Applications;
 using RalreLia.Shared.Modules.Bespoke;
 using RalreLia.Shared.Modules.Contacts;
@@ -55,6 +56,79 @@ namespace RalreLia.Stubs.Server
 
         public static string UserName(HttpContext c) => Json.Str((JsonObject)c.Items["user"], "UserName");
 
+        /// <summary>Whether an item's ItemName, Title or other *Name property is one of the names.</summary>
+        public static bool Named(JsonObject item, ISet<string> names) => item.Any(p =>
+            (p.Key.EndsWith("Name", StringComparison.OrdinalIgnoreCase) || p.Key.Equals("Title", StringComparison.OrdinalIgnoreCase)) && p.Value is JsonValue v && names.Contains(v.ToString()));
+
+        /// <summary>A module's route name by its ModuleType number (null if none).</summary>
+        public static string ModuleOf(int type) => Modules.FirstOrDefault(m => m.Value.Type == type).Key;
+
+        /// <summary>A new item of a module, made by the user: the next id as Id and as the module's key.</summary>
+        public static JsonObject Create(Table t, string module, JsonObject item, string user)
+        {
+            var id = t.NextId();
+            item["Id"] = id;
+            item[Modules[module].Key] = id;
+            item["ModuleId"] = Modules[module].Type;
+            t.Rows.Add(item);
+            t.Owner[id] = user;
+            return item;
+        }
+
+        /// <summary>The client's own state on an item (change tracking, field status, the details view's extras).</summary>
+        private static readonly HashSet<string> ClientState = new[] { typeof(IHasUpdates), typeof(IHasFieldStatus), typeof(IDetailHistory) }
+            .SelectMany(x => x.GetProperties()).Select(p => p.Name).ToHashSet(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>
+        /// Sets a field of a stored item. A changed value adds a DetailsHistoryView row to
+        /// "History/{module}": the field with its old and new value. A field not stored reads as
+        /// blank, so a blank value (null, "", false, 0, no date, empty) given to it is no change; the
+        /// client's own state is no history.
+        /// </summary>
+        public static void Set(Store store, int projectId, string module, JsonObject item, string name, JsonNode value, string user)
+        {
+            static bool Blank(JsonNode node) => node is null or JsonArray { Count: 0 } or JsonObject { Count: 0 } || node is JsonValue && ItemTabRoutes.Text(node) is "" or "false" or "0" or "0001-01-01T00:00:00";
+            var old = item[name];
+            var changed = !JsonNode.DeepEquals(old, value) && !(Blank(old) && Blank(value)) && !ClientState.Contains(name);
+            item[name] = value?.DeepClone();
+            if (!changed)
+            {
+                return;
+            }
+            ItemTabRoutes.History(store, projectId, "History/" + module, user, new JsonObject
+            {
+                ["Module"] = module, ["ModuleId"] = Modules[module].Type, ["InstanceId"] = Json.Int(item, "Id"), ["Title"] = CommonRoutes.TitleOf(item),
+                ["PropertyName"] = name, ["PropertyLabel"] = name, ["OldValue"] = ItemTabRoutes.Text(old), ["NewValue"] = ItemTabRoutes.Text(value),
+            });
+        }
+
+        /// <summary>The sent fields set on a stored item, each change in its history; the ids stay.</summary>
+        public static void Merge(Store store, int projectId, string module, JsonObject stored, JsonObject item, string user)
+        {
+            foreach (var (name, value) in item.ToList().Where(p => !p.Key.Equals("Id", StringComparison.OrdinalIgnoreCase) && !p.Key.Equals(Modules[module].Key, StringComparison.OrdinalIgnoreCase)))
+            {
+                Set(store, projectId, module, stored, name, value, user);
+            }
+        }
+
+        /// <summary>
+        /// A module's items as grid rows, those with the query's search text in any value, then
+        /// counted (count) or paged (skip, take) and sent as rows or as their ids (idsOnly).
+        /// </summary>
+        public static IResult Page(string module, IEnumerable<JsonObject> rows, IQueryCollection query)
+        {
+            if (query["search"].ToString() is { Length: > 0 } search)
+            {
+                rows = rows.Where(x => Json.HasText(x, search));
+            }
+            if (bool.TryParse(query["count"], out var count) && count)
+            {
+                return Json.Send(rows.Count());
+            }
+            rows = rows.Skip(int.TryParse(query["skip"], out var skip) ? skip : 0).Take(int.TryParse(query["take"], out var take) && take > 0 ? take : int.MaxValue);
+            return bool.TryParse(query["idsOnly"], out var idsOnly) && idsOnly ? Json.Send(new JsonArray(rows.Select(x => (JsonNode)Json.Int(x, "Id")).ToArray())) : Json.Send(Json.Array(rows.Select(x => GridRow(module, x))));
+        }
+
         public static void Map(RouteGroupBuilder api, Store store)
         {
             foreach (var (module, (key, type)) in Modules)
@@ -63,30 +137,6 @@ namespace RalreLia.Stubs.Server
                 T With<T>(int projectId, Func<Table, T> work) => store.With(projectId, module, work);
                 int IdOf(JsonNode item) => Json.Int(item, key) is var k and > 0 ? k : Json.Int(item, "Id");
                 JsonObject Find(Table t, int id) => t.Rows.FirstOrDefault(x => IdOf(x) == id);
-
-                // A new item gets the next id as Id and as the module's key.
-                JsonObject Create(Table t, JsonObject item, HttpContext c)
-                {
-                    var id = t.NextId();
-                    item["Id"] = id;
-                    item[key] = id;
-                    item["ModuleId"] = type;
-                    t.Rows.Add(item);
-                    t.Owner[id] = UserName(c);
-                    return item;
-                }
-
-                // The sent fields replace the stored ones; the id stays.
-                void Merge(JsonObject stored, JsonObject item)
-                {
-                    var id = IdOf(stored);
-                    foreach (var (name, value) in item.ToList())
-                    {
-                        stored[name] = value?.DeepClone();
-                    }
-                    stored["Id"] = id;
-                    stored[key] = id;
-                }
 
                 // The stored item a new or partial one stands for: by id, else by each field
                 // named in a True "matchOn{Field}" header (matchOnLegacyId, matchOnCustomerId...).
@@ -101,12 +151,12 @@ namespace RalreLia.Stubs.Server
                     return fields.Count == 0 ? null : t.Rows.FirstOrDefault(x => fields.All(f => Json.Str(x, f) == Json.Str(item, f)));
                 }
 
-                IResult Flag(int projectId, List<int> ids, string flag, bool value, bool remove) => With(projectId, t =>
+                IResult Flag(int projectId, List<int> ids, string flag, bool value, bool remove, HttpContext c) => With(projectId, t =>
                 {
                     var items = ids.Distinct().Select(id => Find(t, id)).Where(x => x != null).ToList();
                     foreach (var item in items)
                     {
-                        item[flag] = value;
+                        Set(store, projectId, module, item, flag, value, UserName(c));
                         if (remove)
                         {
                             t.Rows.Remove(item);
@@ -125,16 +175,15 @@ namespace RalreLia.Stubs.Server
                 g.MapPost("/Filter/ByNames", async (int projectId, HttpRequest r) =>
                 {
                     var names = Json.Array(await Json.BodyAsync(r) as JsonArray ?? new JsonArray()).Select(x => x?.ToString()).ToHashSet(StringComparer.OrdinalIgnoreCase);
-                    return With(projectId, t => Json.Send(Json.Array(t.Rows.Where(x => x.Any(p =>
-                        (p.Key.EndsWith("Name", StringComparison.OrdinalIgnoreCase) || p.Key.Equals("Title", StringComparison.OrdinalIgnoreCase)) && p.Value is JsonValue v && names.Contains(v.ToString()))).Select(x => GridRow(module, x)))));
+                    return With(projectId, t => Json.Send(Json.Array(t.Rows.Where(x => Named(x, names)).Select(x => GridRow(module, x)))));
                 });
 
                 // The grid filters all, my (made by the caller), process and subprocess (by id or
-                // name), without deleted items; query search, skip, take, idsOnly and count.
+                // name) and those of ItemActionRoutes.Pick, without deleted items; query search,
+                // skip, take, idsOnly and count.
                 g.MapGet("/Filter/{name}/{value}", (int projectId, string name, string value, HttpContext c) => With(projectId, t =>
                 {
                     value = Uri.UnescapeDataString(value);
-                    var query = c.Request.Query;
                     var field = name.Equals("process", StringComparison.OrdinalIgnoreCase) ? "Process" : "SubProcess";
                     IEnumerable<JsonObject> rows = t.Rows.Where(x => !Json.Flag(x, "IsDeleted"));
                     switch (name.ToLowerInvariant())
@@ -148,24 +197,21 @@ namespace RalreLia.Stubs.Server
                             rows = rows.Where(x => int.TryParse(value, out var id) ? Json.Int(x, field + "Id") == id : string.Equals(Json.Str(x, field), value, StringComparison.OrdinalIgnoreCase));
                             break;
                         default:
-                            return Results.NotFound();
+                            var ids = ItemActionRoutes.Pick(store, projectId, module, name, value, "");
+                            if (ids == null)
+                            {
+                                return Results.NotFound();
+                            }
+                            rows = rows.Where(x => ids.Contains(IdOf(x)));
+                            break;
                     }
-                    if (query["search"].ToString() is { Length: > 0 } search)
-                    {
-                        rows = rows.Where(x => Json.HasText(x, search));
-                    }
-                    if (bool.TryParse(query["count"], out var count) && count)
-                    {
-                        return Json.Send(rows.Count());
-                    }
-                    rows = rows.Skip(int.TryParse(query["skip"], out var skip) ? skip : 0).Take(int.TryParse(query["take"], out var take) && take > 0 ? take : int.MaxValue);
-                    return bool.TryParse(query["idsOnly"], out var idsOnly) && idsOnly ? Json.Send(new JsonArray(rows.Select(x => (JsonNode)IdOf(x)).ToArray())) : Json.Send(Json.Array(rows.Select(x => GridRow(module, x))));
+                    return Page(module, rows, c.Request.Query);
                 }));
 
                 g.MapPost("/Create", async (int projectId, HttpContext c) =>
                 {
                     var item = Json.Obj(await Json.BodyAsync(c.Request));
-                    return With(projectId, t => Json.Send(Create(t, item, c)));
+                    return With(projectId, t => Json.Send(Create(t, module, item, UserName(c))));
                 });
 
                 // Each item is created unless one stored matches it (or lookupOnly); the answer is
@@ -175,7 +221,7 @@ namespace RalreLia.Stubs.Server
                     var items = Json.Objects(await Json.BodyAsync(c.Request));
                     return With(projectId, t => Json.Send(Json.Array(items.Select(item =>
                     {
-                        var stored = Match(t, item, c.Request.Headers) ?? (Json.Header(c.Request, "lookupOnly") ? null : Create(t, Json.Obj(item), c));
+                        var stored = Match(t, item, c.Request.Headers) ?? (Json.Header(c.Request, "lookupOnly") ? null : Create(t, module, Json.Obj(item), UserName(c)));
                         item["Id"] = stored == null ? 0 : IdOf(stored);
                         item[key] = Json.Int(item, "Id");
                         return item;
@@ -183,9 +229,9 @@ namespace RalreLia.Stubs.Server
                 });
 
                 // The stored item of the same id, with the sent fields merged in; 404 if none.
-                g.MapPost("/Update", async (int projectId, HttpRequest r) =>
+                g.MapPost("/Update", async (int projectId, HttpContext c) =>
                 {
-                    var item = Json.Obj(await Json.BodyAsync(r));
+                    var item = Json.Obj(await Json.BodyAsync(c.Request));
                     return With(projectId, t =>
                     {
                         var stored = Find(t, IdOf(item));
@@ -193,7 +239,7 @@ namespace RalreLia.Stubs.Server
                         {
                             return Results.NotFound();
                         }
-                        Merge(stored, item);
+                        Merge(store, projectId, module, stored, item, UserName(c));
                         return Json.Send(stored);
                     });
                 });
@@ -213,11 +259,11 @@ namespace RalreLia.Stubs.Server
                                 var stored = Match(t, item, c.Request.Headers);
                                 if (stored != null)
                                 {
-                                    Merge(stored, item);
+                                    Merge(store, projectId, module, stored, item, UserName(c));
                                 }
                                 else if (create)
                                 {
-                                    Create(t, item, c);
+                                    Create(t, module, item, UserName(c));
                                 }
                                 done += stored != null || create ? 1 : 0;
                             }
@@ -228,9 +274,9 @@ namespace RalreLia.Stubs.Server
 
                 // Body UpdateSingleProperty { Ids, PropertyName, Value }: the property set on each
                 // item, as a number or true/false where the stored value is one.
-                g.MapPost("/Update/Property", async (int projectId, HttpRequest r) =>
+                g.MapPost("/Update/Property", async (int projectId, HttpContext c) =>
                 {
-                    var update = Json.Obj(await Json.BodyAsync(r));
+                    var update = Json.Obj(await Json.BodyAsync(c.Request));
                     var (name, value) = (Json.Str(update, "PropertyName"), Json.Str(update, "Value"));
                     if (string.IsNullOrEmpty(name))
                     {
@@ -242,21 +288,21 @@ namespace RalreLia.Stubs.Server
                         var items = ids.Select(id => Find(t, id)).Where(x => x != null).ToList();
                         foreach (var item in items)
                         {
-                            item[name] = item[name]?.GetValueKind() switch
+                            Set(store, projectId, module, item, name, item[name]?.GetValueKind() switch
                             {
                                 JsonValueKind.Number when decimal.TryParse(value, CultureInfo.InvariantCulture, out var number) => number,
                                 JsonValueKind.True or JsonValueKind.False when bool.TryParse(value, out var flag) => flag,
                                 _ => (JsonNode)value,
-                            };
+                            }, UserName(c));
                         }
                         return Json.Message($"{items.Count} of {ids.Count} item(s): {name} = {value}", items.Count == ids.Count ? 1 : 2);
                     });
                 });
 
                 // Body: the item ids; path: the new value. A delete with allowRealDelete removes.
-                g.MapPost("/lock/{value:bool}", async (int projectId, bool value, HttpRequest r) => Flag(projectId, await Json.IdsAsync(r), "IsLocked", value, false));
-                g.MapPost("/archive/{value:bool}", async (int projectId, bool value, HttpRequest r) => Flag(projectId, await Json.IdsAsync(r), "IsArchived", value, false));
-                g.MapDelete("/delete/{value:bool}", async (int projectId, bool value, HttpRequest r) => Flag(projectId, await Json.IdsAsync(r), "IsDeleted", value, value && Json.Header(r, "allowRealDelete")));
+                g.MapPost("/lock/{value:bool}", async (int projectId, bool value, HttpContext c) => Flag(projectId, await Json.IdsAsync(c.Request), "IsLocked", value, false, c));
+                g.MapPost("/archive/{value:bool}", async (int projectId, bool value, HttpContext c) => Flag(projectId, await Json.IdsAsync(c.Request), "IsArchived", value, false, c));
+                g.MapDelete("/delete/{value:bool}", async (int projectId, bool value, HttpContext c) => Flag(projectId, await Json.IdsAsync(c.Request), "IsDeleted", value, value && Json.Header(c.Request, "allowRealDelete"), c));
 
                 // Multipart: the file and the ImportContract (ImportDataContract). Each row of the
                 // Excel or CSV file from StartDataRowIndex on becomes an item of its
@@ -304,7 +350,7 @@ namespace RalreLia.Stubs.Server
                                 Add("ToCreateCount");
                                 if (Json.Flag(contract, "CreateIfNotFound"))
                                 {
-                                    Create(t, item, c);
+                                    Create(t, module, item, UserName(c));
                                     Add("CreatedCount");
                                 }
                                 continue;
@@ -320,7 +366,7 @@ namespace RalreLia.Stubs.Server
                                 Add("DetailsUpdatesMadeCount", changed);
                                 Add("DetailsNotRequiredCount", item.Count - changed);
                                 Add("UpdatableItemsMadeCount", changed > 0 ? 1 : 0);
-                                Merge(stored, item);
+                                Merge(store, projectId, module, stored, item, UserName(c));
                             }
                         }
                         report["IsSuccess"] = true;
