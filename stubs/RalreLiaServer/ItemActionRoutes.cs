@@ -233,7 +233,7 @@ namespace RalreLia.Stubs.Server
                 return Add(projectId, Json.Ids(dto["InstanceIds"]), Json.Int(dto, "BlueprintId") is var id and > 0 ? id : null, Json.Str(dto, "BlueprintPath"), Json.Str(dto, "ExclusivePath"), Json.Header(r, "createBlueprint"));
             });
 
-            // Body BlueprintsAddToMany rows: each path's items; one path not found fails the call.
+            // Body BlueprintsAddToMany rows: each path's items; the answer is the first refusal, if any.
             g.MapPost("/Blueprints/AddMany", async (int projectId, HttpRequest r) =>
             {
                 var results = Json.Objects(await Json.BodyAsync(r)).Select(x => Add(projectId, Json.Ids(x["InstanceIds"]), null, Json.Str(x, "BlueprintPath"), null, Json.Header(r, "createBlueprint"))).ToList();
@@ -426,7 +426,7 @@ namespace RalreLia.Stubs.Server
                     var fields = store.With(projectId, "CustomForms", t => t.Rows.Where(s => Json.Int(s, "CustomFormId") == form.Id).SelectMany(s => Json.Objects(s["CustomFormFields"])).Select(f => Json.Int(f, "FieldId")).ToHashSet());
                     tabs.TryAdd(form.TabName, Rows("CustomFormValues/" + module, "InstanceId", null, x => fields.Contains(Json.Int(x, "FieldId"))));
                 }
-                foreach (var (table, field, idName, pick) in Json.Objects(clone["Options"]).Where(x => Json.Flag(x, "IsChecked")).SelectMany(x => tabs.GetValueOrDefault(Json.Str(x, "CloneData") ?? "") ?? Rows(null, null).Take(0).ToArray()))
+                foreach (var (table, field, idName, pick) in Json.Objects(clone["Options"]).Where(x => Json.Flag(x, "IsChecked")).SelectMany(x => tabs.GetValueOrDefault(Json.Str(x, "CloneData") ?? "") ?? []))
                 {
                     store.With(projectId, table, t =>
                     {

@@ -136,7 +136,7 @@ namespace RalreLia.Stubs.Server
             foreach (var (key, title) in new[] { ("AppId", "ApplicationTitle"), ("MigrationId", "UserMigrationTitle"), ("DeviceId", "DeviceTitle"), ("MailId", "MailMigrationTitle"), ("BespokeId", "BespokeTitle") }.Where(x => link[x.Item1] != null))
             {
                 row[key] = Json.Int(link, key);
-                row[title] = CommonRoutes.TitleOf(ItemTabRoutes.Item(store, projectId, ModuleRoutes.Modules.First(m => m.Value.Key == key).Key, Json.Int(link, key)) ?? new JsonObject());
+                row[title] = ItemTabRoutes.TitleOf(store, projectId, ModuleRoutes.Modules.First(m => m.Value.Key == key).Key, Json.Int(link, key));
             }
             ItemTabRoutes.History(store, projectId, "History/Links", ModuleRoutes.UserName(c), row);
         }

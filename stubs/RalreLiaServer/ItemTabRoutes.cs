@@ -38,6 +38,9 @@ namespace RalreLia.Stubs.Server
         /// <summary>A module's stored item, null if there is none of that id.</summary>
         public static JsonObject Item(Store store, int projectId, string module, int id) => store.With(projectId, module, t => t.Find("Id", id));
 
+        /// <summary>A module's stored item's title (CommonRoutes.TitleOf), null if there is no such item.</summary>
+        public static string TitleOf(Store store, int projectId, string module, int id) => Item(store, projectId, module, id) is { } item ? CommonRoutes.TitleOf(item) : null;
+
         /// <summary>
         /// An entry of a module's dropdown menu in the project settings (Core/{moduleId}/DropdownMenus/
         /// {menu}: MenuItemViewDto rows) by its id, else by its name: (MenuItemId, ItemValue), the
@@ -125,7 +128,7 @@ namespace RalreLia.Stubs.Server
                 History(store, projectId, $"History/{module}/Survey", user, new JsonObject
                 {
                     ["ModuleId"] = ModuleRoutes.Modules[module].Type, ["Module"] = module, ["SurveyId"] = Json.Int(result, "SurveyId"), ["SurveyName"] = Json.Str(result, "SurveyName"),
-                    ["InstanceId"] = Json.Int(result, "InstanceId"), ["Title"] = CommonRoutes.TitleOf(Item(store, projectId, module, Json.Int(result, "InstanceId")) ?? new JsonObject()),
+                    ["InstanceId"] = Json.Int(result, "InstanceId"), ["Title"] = TitleOf(store, projectId, module, Json.Int(result, "InstanceId")),
                     ["PropertyName"] = name, ["PropertyLabel"] = name, ["OldValue"] = Text(values[name]), ["NewValue"] = Text(value),
                 });
                 values[name] = value?.DeepClone();
@@ -142,7 +145,7 @@ namespace RalreLia.Stubs.Server
         {
             var contact = Item(store, projectId, "Contacts", Json.Int(row, "ContactId"));
             row["TestType"] = Json.Str(TestType(store, projectId, ModuleRoutes.Modules[module].Type, Json.Int(row, "TestTypeId")), "SurveyName");
-            row["Title"] = CommonRoutes.TitleOf(Item(store, projectId, module, Json.Int(row, "InstanceId")) ?? new JsonObject());
+            row["Title"] = TitleOf(store, projectId, module, Json.Int(row, "InstanceId"));
             row["FirstName"] = Json.Str(contact, "FirstName");
             row["LastName"] = Json.Str(contact, "LastName");
             row["ModuleDeviceName"] = Json.Str(Item(store, projectId, "Devices", Json.Int(row, "ModuleDeviceId")), "HostName");
@@ -327,7 +330,7 @@ namespace RalreLia.Stubs.Server
         /// <summary>
         /// Tasks or defects linked to items (table "Item{Tasks|Defects}/{module}": rows { InstanceId,
         /// TaskId | DefectId }), listed as the grid rows of those tasks or defects as stored now.
-        /// AddExisting and RemoveExisting take { TaskIds | DefectIds, InstanceIds }; Defects/Add
+        /// AddExisting (and, for defects, RemoveExisting) take { TaskIds | DefectIds, InstanceIds }; Defects/Add
         /// creates a defect for the items and Defects/Update saves one.
         /// </summary>
         private static void MapLinked(RouteGroupBuilder g, Store store, string module, string other, string idName)
@@ -359,7 +362,7 @@ namespace RalreLia.Stubs.Server
                 var ids = store.With(projectId, name, t => t.Rows.Where(x => Json.Int(x, "InstanceId") == instanceId).Select(x => Json.Int(x, idName)).ToHashSet());
                 return store.With(projectId, other, t => Json.Send(Json.Array(t.Rows.Where(x => ids.Contains(Json.Int(x, "Id"))).Select(x => ModuleRoutes.GridRow(other, x)))));
             });
-            foreach (var route in new[] { "AddExisting", "RemoveExisting" })
+            foreach (var route in other == "Defects" ? new[] { "AddExisting", "RemoveExisting" } : new[] { "AddExisting" })
             {
                 g.MapPost($"/{other}/{route}", async (int projectId, HttpRequest r) => Link(projectId, Pairs(Json.Obj(await Json.BodyAsync(r)), idName + "s"), route == "AddExisting"));
             }
