@@ -42,14 +42,15 @@ namespace RalreLia.Stubs.Server
         public static string TitleOf(Store store, int projectId, string module, int id) => Item(store, projectId, module, id) is { } item ? CommonRoutes.TitleOf(item) : null;
 
         /// <summary>
-        /// An entry of a module's dropdown menu in the project settings (Core/{moduleId}/DropdownMenus/
-        /// {menu}: MenuItemViewDto rows) by its id, else by its name: (MenuItemId, ItemValue), the
-        /// one given where there is no such entry.
+        /// An entry of a module's dropdown menu (the project's menu items, MenuItemViewDto rows of
+        /// table "MenuItems" that AdminRoutes keeps) by its id, else by its name: (MenuItemId,
+        /// ItemValue), the one given where there is no such entry.
         /// </summary>
-        public static (int Id, string Name) Menu(JsonObject settings, int type, string menu, int id, string name)
+        public static (int Id, string Name) Menu(Store store, int projectId, JsonObject settings, int type, string menu, int id, string name)
         {
-            var entry = Json.Objects(settings["Core"]?[type.ToString()]?["DropdownMenus"]?[menu])
-                .FirstOrDefault(x => id > 0 ? Json.Int(x, "MenuItemId") == id : string.Equals(Json.Str(x, "ItemValue"), name, StringComparison.OrdinalIgnoreCase));
+            AdminRoutes.Settings(store, projectId, settings);
+            var entry = store.With(projectId, "MenuItems", t => t.Rows.FirstOrDefault(x => AdminRoutes.ModuleId(Json.Str(x, "Module")) == type && string.Equals(Json.Str(x, "MenuName"), menu, StringComparison.OrdinalIgnoreCase)
+                && (id > 0 ? Json.Int(x, "MenuItemId") == id : string.Equals(Json.Str(x, "ItemValue"), name, StringComparison.OrdinalIgnoreCase))));
             return entry == null ? (id, name) : (Json.Int(entry, "MenuItemId"), Json.Str(entry, "ItemValue"));
         }
 
@@ -250,7 +251,7 @@ namespace RalreLia.Stubs.Server
                 {
                     return Json.Message($"{module} item {instanceId} not found", 3, null, 404);
                 }
-                var (typeId, typeName) = Menu(settings, type, "Attachment", int.TryParse(c.Request.Headers["typeId"], out var id) ? id : 0, c.Request.Headers["typeName"].ToString());
+                var (typeId, typeName) = Menu(store, projectId, settings, type, "Attachment", int.TryParse(c.Request.Headers["typeId"], out var id) ? id : 0, c.Request.Headers["typeName"].ToString());
                 return store.With(projectId, name, t =>
                 {
                     foreach (var file in form.Files)
@@ -299,11 +300,11 @@ namespace RalreLia.Stubs.Server
                     || t.Save("Id", new JsonObject { ["Id"] = 0, ["InstanceId"] = instanceId, ["ContactId"] = contactId, ["ContactTypeId"] = contactType.Id, ["ContactType"] = contactType.Name }) > 0);
             }
 
-            (int, string) TypeOf(int typeId, HttpRequest r) => Menu(settings, type, "ContactType", typeId, r.Headers["contactType"].ToString());
+            (int, string) TypeOf(int projectId, int typeId, HttpRequest r) => Menu(store, projectId, settings, type, "ContactType", typeId, r.Headers["contactType"].ToString());
 
             g.MapGet("/Contacts/{instanceId:int}", (int projectId, int instanceId) => Json.Send(Json.Array(ContactsOf(store, projectId, module, instanceId))));
             g.MapPost("/Contacts/Add/{instanceId:int}/{contactId:int}/{typeId:int}", (int projectId, int instanceId, int contactId, int typeId, HttpRequest r) =>
-                Link(projectId, instanceId, contactId, TypeOf(typeId, r)) ? Json.Message("Contact added") : Json.Message("Item or contact not found", 3, null, 404));
+                Link(projectId, instanceId, contactId, TypeOf(projectId, typeId, r)) ? Json.Message("Contact added") : Json.Message("Item or contact not found", 3, null, 404));
 
             // The contact made from a user migration: the one made from it before, else a new one
             // of its names and email. The answer is the contact's id.
@@ -316,14 +317,14 @@ namespace RalreLia.Stubs.Server
                 }
                 var contactId = store.With(projectId, "Contacts", t => Json.Int(t.Rows.FirstOrDefault(x => Json.Int(x, "MigrationId") == migrationId)
                     ?? ModuleRoutes.Create(t, "Contacts", new JsonObject(new[] { "FirstName", "LastName", "Email" }.Select(f => KeyValuePair.Create(f, user[f]?.DeepClone())), Json.Options) { ["MigrationId"] = migrationId }, ModuleRoutes.UserName(c)), "Id"));
-                return Link(projectId, instanceId, contactId, TypeOf(typeId, c.Request)) ? Json.Send(contactId) : Json.Message($"{module} item {instanceId} not found", 3, null, 404);
+                return Link(projectId, instanceId, contactId, TypeOf(projectId, typeId, c.Request)) ? Json.Send(contactId) : Json.Message($"{module} item {instanceId} not found", 3, null, 404);
             });
 
             // Without a type segment, every link of the contact to the item goes.
             IResult Unlink(int projectId, int instanceId, int contactId, (int Id, string Name)? contactType) => store.With(projectId, name, t =>
                 t.Rows.RemoveAll(x => Json.Int(x, "InstanceId") == instanceId && Json.Int(x, "ContactId") == contactId && (contactType == null || Json.Int(x, "ContactTypeId") == contactType.Value.Id)) > 0
                     ? Json.Message("Contact removed") : Results.NotFound());
-            g.MapDelete("/Contacts/Remove/{instanceId:int}/{contactId:int}/{typeId:int}", (int projectId, int instanceId, int contactId, int typeId, HttpRequest r) => Unlink(projectId, instanceId, contactId, TypeOf(typeId, r)));
+            g.MapDelete("/Contacts/Remove/{instanceId:int}/{contactId:int}/{typeId:int}", (int projectId, int instanceId, int contactId, int typeId, HttpRequest r) => Unlink(projectId, instanceId, contactId, TypeOf(projectId, typeId, r)));
             g.MapDelete("/Contacts/Remove/{instanceId:int}/{contactId:int}", (int projectId, int instanceId, int contactId) => Unlink(projectId, instanceId, contactId, null));
         }
 

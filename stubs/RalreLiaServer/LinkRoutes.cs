@@ -31,7 +31,7 @@ namespace RalreLia.Stubs.Server
 
         /// <summary>The project's link tags (CoreSettings LinkTagsVisible, as Config/Project/Get answers them).</summary>
         private static List<(int Id, string Name)> TagMenu(Store store, int projectId, JsonObject settings) =>
-            Json.Objects((store.With(projectId, "ProjectSettings", t => t.Rows.FirstOrDefault()) ?? settings["Project"])?["LinkTagsVisible"]).Select(x => (Json.Int(x, "MenuItemId"), Json.Str(x, "ItemValue"))).ToList();
+            Json.Objects(AdminRoutes.Settings(store, projectId, settings)["Project"]?["LinkTagsVisible"]).Select(x => (Json.Int(x, "MenuItemId"), Json.Str(x, "ItemValue"))).ToList();
 
         /// <summary>A link tag given by id (else by name): the project's tag of that id or name, else as given.</summary>
         private static (int Id, string Name) Tag(List<(int Id, string Name)> menu, int id, string name) =>

@@ -263,9 +263,8 @@ namespace RalreLia.Stubs.Server
                 {
                     var ids = await Json.IdsAsync(r);
                     var name = r.Headers["tagName"].ToString();
-                    var menu = Json.Objects(settings["Core"]?[$"{(int)ModuleType.Tasks}"]?["DropdownMenus"]?["Tag"]);
                     var tagId = !Json.Header(r, "useName") ? (int.TryParse(r.Headers["tagId"], out var given) ? given : 0)
-                        : menu.FirstOrDefault(x => string.Equals(Json.Str(x, "ItemValue"), name, StringComparison.OrdinalIgnoreCase)) is { } item ? Json.Int(item, "MenuItemId") : 0;
+                        : ItemTabRoutes.Menu(store, projectId, settings, (int)ModuleType.Tasks, "Tag", 0, name).Id;
                     if (tagId == 0)
                     {
                         return Json.Message($"No task tag {name}", 3, null, 400);

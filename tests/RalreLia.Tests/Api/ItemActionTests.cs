@@ -27,7 +27,6 @@ namespace RalreLia.Tests.Api
     [Collection("Server")]
     public class ItemActionTests
     {
-        private const string NeedsAdmin = "Seeds through server-admin's Config/Processes routes; runs once that branch is merged.";
 
         private readonly ServerFixture _server;
 
@@ -100,7 +99,7 @@ namespace RalreLia.Tests.Api
             Assert.Equal(ids, await Search(SearchByMode.AddTo));
         }
 
-        [Fact(Skip = NeedsAdmin)]
+        [Fact]
         public async Task MoveToProcess_FromTheGridMenu_SetsTheItemsProcess()
         {
             var api = await _server.LoginAsync();
@@ -116,7 +115,7 @@ namespace RalreLia.Tests.Api
             Assert.Equal(ids[0], Assert.Single(await api.Applications.Filters.ByProcessIdAsync(process.ProcessId, null)).AppId);
         }
 
-        [Fact(Skip = ItemTabTests.NeedsRegistry)]
+        [Fact]
         public async Task UiAndEmailButtons_RunOnTheRows_AndQueueTheButtonsEmail()
         {
             var api = await _server.LoginAsync();
@@ -137,7 +136,7 @@ namespace RalreLia.Tests.Api
             Assert.Equal(("Repackage " + name, "alice@example.test"), (email.Subject, email.EmailTo));
         }
 
-        [Fact(Skip = ItemTabTests.NeedsRegistry)]
+        [Fact]
         public async Task BulkCustomFormUpdate_SetsTheFieldOnEveryItem_ButNotAReadOnlyOne()
         {
             var api = await _server.LoginAsync();
@@ -154,7 +153,7 @@ namespace RalreLia.Tests.Api
             Assert.Equal(ids.Select(id => (id, owner, "Team B")), values.Select(x => (x.InstanceId, x.FieldId, x.FieldValue)));
         }
 
-        [Fact(Skip = ItemTabTests.NeedsRegistry)]
+        [Fact]
         public async Task TestSignOffWizard_CreatesASignOffPerTester_WhichCanBeReopenedAndUpdated()
         {
             var api = await _server.LoginAsync();
@@ -182,7 +181,7 @@ namespace RalreLia.Tests.Api
             Assert.Contains(await api.Common.GetEmailQueueAsync(DateTime.Now.AddHours(-1), DateTime.Now.AddHours(1)), x => x.EmailTo == "erin@example.test");
         }
 
-        [Fact(Skip = ItemTabTests.NeedsRegistry)]
+        [Fact]
         public async Task ImportSurveysFromExcel_AnswersEachRowsItem_AndPreviewStoresNothing()
         {
             var api = await _server.LoginAsync();

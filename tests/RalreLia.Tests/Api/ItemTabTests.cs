@@ -24,9 +24,6 @@ namespace RalreLia.Tests.Api
     [Collection("Server")]
     public class ItemTabTests
     {
-        /// <summary>Tests that seed data through another area's routes (custom-form designer, portal surveys).</summary>
-        public const string NeedsRegistry = "Seeds through server-registry's Config routes; runs once that branch is merged.";
-
         private readonly ServerFixture _server;
 
         public ItemTabTests(ServerFixture server)
@@ -130,7 +127,7 @@ namespace RalreLia.Tests.Api
             Assert.Equal(new[] { (app, 1), (runtime, 2) }, (await dependencies.GetDependenciesAsync(addIn, true, false, false, 5)).Items.Select(x => (x.InstanceId, x.Depth)));
         }
 
-        [Fact(Skip = NeedsRegistry)]
+        [Fact]
         public async Task CustomForm_SavedOnTheTab_ComesBackWithItsValues_AndInItsHistory()
         {
             var api = await _server.LoginAsync();
@@ -147,7 +144,7 @@ namespace RalreLia.Tests.Api
             Assert.Equal(("Owner", null, "Team A"), (change.FieldName, change.OldValue, change.NewValue));
         }
 
-        [Fact(Skip = NeedsRegistry)]
+        [Fact]
         public async Task Surveys_AnsweredForAnItem_ShowOnItsTab_AndLockedOnesKeepTheirAnswers()
         {
             var api = await _server.LoginAsync();
