@@ -373,7 +373,7 @@ namespace RalreLia.Stubs.Server
 
             MapProcesses(api, store);
             MapMenuItems(api, store, Stored);
-            MapAttachments(api.MapGroup("/Config"), store, "Attachments/Config", 0);
+            ItemTabRoutes.MapAttachments(api.MapGroup("/Config"), store, "Config", 0, settings);
             BlueprintRoutes.Map(api, store, settings);
             AccountRoutes.Map(api, store, accounts, settings);
         }
@@ -499,84 +499,6 @@ namespace RalreLia.Stubs.Server
                 }
                 return Json.Send(Json.Int(tag, "MenuItemId"));
             }));
-        }
-
-        /// <summary>
-        /// The attachment routes of a group ("Config": the project's resource files, instance
-        /// the project): table rows are AttachmentListItem with the file's bytes (Content,
-        /// base64), which only Download gives.
-        /// </summary>
-        public static void MapAttachments(RouteGroupBuilder g, Store store, string table, int moduleId)
-        {
-            T With<T>(int projectId, Func<Table, T> work) => store.With(projectId, table, work);
-            static JsonObject Info(JsonObject row)
-            {
-                var info = Json.Obj(row);
-                info.Remove("Content");
-                return info;
-            }
-
-            // The file's name, type, size and bytes, and who set them when.
-            static JsonObject Put(JsonObject row, IFormFile file, HttpContext c)
-            {
-                using var bytes = new MemoryStream();
-                file.CopyTo(bytes);
-                row["FileNameOrig"] = Path.GetFileName(file.FileName);
-                row["FileExtension"] = Path.GetExtension(file.FileName);
-                row["ContentType"] = file.ContentType;
-                row["FileSizeKb"] = (file.Length + 1023) / 1024;
-                row["Content"] = Convert.ToBase64String(bytes.ToArray());
-                row["LastModifiedBy"] = ModuleRoutes.UserName(c);
-                row["LastModifiedDate"] = DateTime.Now;
-                return row;
-            }
-
-            g.MapGet("/Attachments/{instanceId:int}", (int projectId, int instanceId) => With(projectId, t => Json.Send(Json.Array(t.Rows.Where(x => Json.Int(x, "InstanceId") == instanceId).Select(Info)))));
-            g.MapGet("/Attachments/Info/{id:int}", (int projectId, int id) => With(projectId, t => t.Find("AttachmentId", id) is { } row ? Json.Send(Info(row)) : Results.NotFound()));
-            g.MapGet("/Attachments/Download/{id:int}", (int projectId, int id) => With(projectId, t => t.Find("AttachmentId", id) is { } row
-                ? Results.File(Convert.FromBase64String(Json.Str(row, "Content")), Json.Str(row, "ContentType"), Json.Str(row, "FileNameOrig")) : Results.NotFound()));
-
-            // Body UpdateSingleProperty: Value set as the Comment or InternalName of the Ids.
-            foreach (var property in new[] { "Comment", "InternalName" })
-            {
-                g.MapPost("/Attachments/Update/" + property, async (int projectId, HttpRequest r) =>
-                {
-                    var update = Json.Obj(await Json.BodyAsync(r));
-                    return With(projectId, t =>
-                    {
-                        var rows = Json.Ids(update["Ids"]).Select(id => t.Find("AttachmentId", id)).Where(x => x != null).ToList();
-                        rows.ForEach(x => x[property] = Json.Str(update, "Value"));
-                        return Json.Send(rows.Count);
-                    });
-                });
-            }
-
-            // Multipart files for the instance of header instanceId, of the type named (typeName)
-            // or of the "Attachment" menu item of id typeId.
-            g.MapPost("/Attachments/Add", async (int projectId, HttpContext c) =>
-            {
-                var files = (await c.Request.ReadFormAsync()).Files;
-                var type = c.Request.Headers["typeName"].ToString() is { Length: > 0 } name ? name
-                    : store.With(projectId, "MenuItems", t => Json.Str(t.Find("MenuItemId", int.TryParse(c.Request.Headers["typeId"], out var id) ? id : 0), "ItemValue"));
-                var instanceId = int.TryParse(c.Request.Headers["instanceId"], out var i) ? i : 0;
-                return With(projectId, t =>
-                {
-                    foreach (var file in files)
-                    {
-                        var row = Put(new JsonObject { ["AttachmentId"] = 0, ["ProjectId"] = projectId, ["ModuleId"] = moduleId, ["InstanceId"] = instanceId, ["AttachmentType"] = type }, file, c);
-                        row["Id"] = t.Save("AttachmentId", row);
-                    }
-                    return Json.Send(files.Count > 0);
-                });
-            });
-            g.MapPost("/Attachments/Replace", async (int projectId, HttpContext c) =>
-            {
-                var file = (await c.Request.ReadFormAsync()).Files.FirstOrDefault();
-                return With(projectId, t => t.Find("AttachmentId", int.TryParse(c.Request.Headers["attachmentId"], out var id) ? id : 0) is { } row && file != null
-                    ? Json.Send(Put(row, file, c) != null) : Results.NotFound());
-            });
-            g.MapDelete("/Attachments/Remove/{instanceId:int}/{id:int}", (int projectId, int instanceId, int id) => With(projectId, t =>
-                t.Rows.RemoveAll(x => Json.Int(x, "AttachmentId") == id && Json.Int(x, "InstanceId") == instanceId) > 0 ? Json.Send("Removed") : Results.NotFound()));
         }
     }
 }

@@ -22,14 +22,19 @@ namespace RalreLia.Stubs.Server
                 .FirstOrDefault(x => !string.IsNullOrWhiteSpace(x));
         }
 
-        /// <summary>An email queued (table "EmailQueue") to be sent now.</summary>
-        public static void Enqueue(Table queue, int moduleId, int instanceId, string to, string subject, string body)
+        /// <summary>
+        /// An email queued (table "EmailQueue") to be sent at a time (now if none), noting the
+        /// template it came from (0: none). Answers its row.
+        /// </summary>
+        public static JsonObject Enqueue(Table queue, int moduleId, int instanceId, string to, string subject, string body, DateTime? at = null, int templateId = 0)
         {
-            queue.Rows.Add(new JsonObject
+            var email = new JsonObject
             {
-                ["EmailCentreId"] = queue.NextId(), ["ModuleId"] = moduleId, ["InstanceId"] = instanceId, ["EmailTo"] = to,
-                ["Subject"] = subject, ["Body"] = body, ["ScheduleSendAt"] = DateTime.Now, ["SentDate"] = null, ["IsSent"] = false,
-            });
+                ["EmailCentreId"] = queue.NextId(), ["ModuleId"] = moduleId, ["InstanceId"] = instanceId, ["EmailTo"] = to, ["Subject"] = subject,
+                ["Body"] = body, ["ScheduleSendAt"] = at ?? DateTime.Now, ["SentDate"] = null, ["IsSent"] = false, ["TemplateId"] = templateId,
+            };
+            queue.Rows.Add(email);
+            return email;
         }
 
         public static void Map(RouteGroupBuilder api, Store store, Accounts accounts, JsonObject settings)

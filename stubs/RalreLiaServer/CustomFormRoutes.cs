@@ -4,7 +4,7 @@
 // "CustomForms", rows CustomClientSection with their CustomFormFields) are the forms of the items,
 // of the test sign-offs and of the extensions; an extension is one instance of a section (table
 // "Extensions": InstanceId, SectionId, CustomFormId, ModuleId, SectionName, DataSource), and its
-// values, like an item's, are kept as CustomField_{FieldId} properties.
+// values are kept on it as CustomField_{FieldId} properties; items' values are ItemTabRoutes'.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -41,6 +41,22 @@ namespace RalreLia.Stubs.Server
             }
             section["CustomFormFields"] = new JsonArray(fields.ToArray<JsonNode>());
             return id;
+        }
+
+        /// <summary>A form as the client reads it (CustomFormClientFull): its type and its sections.</summary>
+        public static JsonObject Full(CustomFormType type, IEnumerable<JsonObject> sections) => new() { ["CustomForm"] = JsonSerializer.SerializeToNode(type), ["Sections"] = new JsonArray(sections.ToArray<JsonNode>()) };
+
+        /// <summary>A copy of a section as one instance's (an item, an extension): its id on the section and its fields, each field with its value.</summary>
+        public static JsonObject WithValues(JsonObject section, int instanceId, Func<JsonObject, JsonNode> valueOf)
+        {
+            var copy = Json.Obj(section);
+            copy["InstanceId"] = instanceId;
+            foreach (var field in FieldsOf(copy))
+            {
+                field["InstanceId"] = instanceId;
+                field["FieldValue"] = valueOf(field)?.DeepClone();
+            }
+            return copy;
         }
 
         /// <summary>The service plans: the extensions of the servicing settings form.</summary>
@@ -199,42 +215,18 @@ namespace RalreLia.Stubs.Server
             g.MapPost("/Fields/Copy", (int projectId, HttpRequest r) => CopyOrMove(projectId, r, false));
             g.MapPost("/Fields/Move", (int projectId, HttpRequest r) => CopyOrMove(projectId, r, true));
 
-            // The fields' value history (CustomFormsHistoryView rows of "CustomFormHistory").
+            // The fields' value history: the items' (CustomFormsHistoryView rows of each module's
+            // "History/{module}/CustomForm").
             g.MapPost("/Fields/History/Delete", (int projectId, HttpRequest r) =>
             {
                 var ids = Json.Ids(JsonNode.Parse(r.Headers["fieldIds"].ToString()));
-                return store.With(projectId, "CustomFormHistory", t => Json.Message($"{t.Rows.RemoveAll(x => ids.Contains(Json.Int(x, "FieldId")))} history row(s) deleted"));
+                var deleted = ModuleRoutes.Modules.Keys.Sum(module => store.With(projectId, $"History/{module}/CustomForm", t => t.Rows.RemoveAll(x => ids.Contains(Json.Int(x, "FieldId")))));
+                return Json.Message($"{deleted} history row(s) deleted");
             });
 
-            // Values of any module's items (CustomFormApiValueUpdates, by FieldId or path), set as the
-            // item's CustomField_{FieldId}; read-only and hidden fields and locked items only when
-            // their header says so, and appended on a new line with "append".
-            api.MapPost("/Common/CustomForm/Update", async (int projectId, HttpRequest r) =>
-            {
-                var updates = Json.Objects(await Json.BodyAsync(r));
-                var fields = Forms(projectId, t => t.Rows.SelectMany(s => FieldsOf(s).Select(f => (Section: Json.Obj(s), Field: Json.Obj(f)))).ToList());
-                var done = 0;
-                foreach (var update in updates)
-                {
-                    var (section, field) = fields.FirstOrDefault(x => Json.Int(update, "FieldId") is var id and > 0 ? Json.Int(x.Field, "FieldId") == id : FieldPath(x.Section, x.Field) == Json.Str(update, "FieldPath"));
-                    if (FormOf(section) is not { } form || Json.Flag(field, "IsReadOnly") && !Json.Header(r, "updateReadOnly") || !Json.Flag(field, "IsVisible") && !Json.Header(r, "updateInvisible"))
-                    {
-                        continue;
-                    }
-                    done += store.With(projectId, form.Module.GetModuleRouteName(), t =>
-                    {
-                        var item = t.Rows.FirstOrDefault(x => Json.Int(x, "Id") == Json.Int(update, "InstanceId"));
-                        if (item == null || Json.Flag(item, "IsLocked") && !Json.Header(r, "updateLocked"))
-                        {
-                            return 0;
-                        }
-                        var name = $"CustomField_{Json.Int(field, "FieldId")}";
-                        item[name] = Json.Header(r, "append") && Json.Str(item, name) is { Length: > 0 } old ? old + "\n" + Json.Str(update, "FieldValue") : Json.Str(update, "FieldValue");
-                        return 1;
-                    });
-                }
-                return Json.Message($"{done} of {updates.Count} value(s) updated", done == updates.Count ? 1 : 2);
-            });
+            // Values of any module's items (CustomFormApiValueUpdates: InstanceId, FieldId or
+            // FieldPath, FieldValue), set as the items' custom-form tab sets them.
+            api.MapPost("/Common/CustomForm/Update", (int projectId, HttpContext c) => ItemTabRoutes.UpdateValuesAsync(store, projectId, 0, c, "InstanceId", "FieldValue"));
 
             MapExtensions(api, store);
         }
@@ -247,15 +239,8 @@ namespace RalreLia.Stubs.Server
             // An extension as a section of its form: the section's fields with its values.
             static JsonObject Instance(Table forms, JsonObject extension)
             {
-                var (sectionId, id) = (Json.Int(extension, "SectionId"), Json.Int(extension, "InstanceId"));
-                var section = Json.Obj(forms.Find("SectionId", sectionId));
-                section["InstanceId"] = id;
+                var section = WithValues(forms.Find("SectionId", Json.Int(extension, "SectionId")), Json.Int(extension, "InstanceId"), f => extension[$"CustomField_{Json.Int(f, "FieldId")}"] ?? f["DefaultValue"]);
                 section["SectionName"] = Json.Str(extension, "SectionName") ?? Json.Str(section, "SectionName");
-                foreach (var field in FieldsOf(section))
-                {
-                    field["InstanceId"] = id;
-                    field["FieldValue"] = extension[$"CustomField_{Json.Int(field, "FieldId")}"]?.DeepClone() ?? field["DefaultValue"]?.DeepClone();
-                }
                 return section;
             }
 
@@ -303,11 +288,9 @@ namespace RalreLia.Stubs.Server
                     e.Save("InstanceId", new JsonObject { ["InstanceId"] = 0, ["SectionId"] = Json.Int(section, "SectionId"), ["CustomFormId"] = type.Id, ["ModuleId"] = 0 });
                 }
                 var rows = e.Rows.Where(r => Json.Int(r, "CustomFormId") == type.Id && Json.Int(r, "ModuleId") == moduleId).ToList();
-                return Json.Send(new JsonObject
-                {
-                    ["CustomForm"] = JsonSerializer.SerializeToNode(type), ["Sections"] = new JsonArray(rows.Select(r => Instance(f, r)).ToArray<JsonNode>()),
-                    ["PlanDataSources"] = new JsonObject(rows.Select(r => KeyValuePair.Create($"{Json.Int(r, "SectionId")}-{Json.Int(r, "InstanceId")}", (JsonNode)Json.Str(r, "DataSource")))),
-                });
+                var full = Full(type, rows.Select(r => Instance(f, r)));
+                full["PlanDataSources"] = new JsonObject(rows.Select(r => KeyValuePair.Create($"{Json.Int(r, "SectionId")}-{Json.Int(r, "InstanceId")}", (JsonNode)Json.Str(r, "DataSource"))));
+                return Json.Send(full);
             });
             x.MapGet("/CustomForm/{form}/{moduleId:int}", (int projectId, string form, int moduleId) => Form(projectId, form, moduleId, false));
             x.MapGet("/CustomForm/{form}/Names", (int projectId, string form) => !CustomFormTypes.TryGetCustomFormType(form, out var type) ? Results.NotFound() : With(projectId, (e, f) =>

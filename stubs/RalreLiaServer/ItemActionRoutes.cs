@@ -141,13 +141,8 @@ namespace RalreLia.Stubs.Server
         {
             var items = emails.Select(e => (Email: e, Item: ItemTabRoutes.Item(store, projectId, module, e.InstanceId))).Where(x => x.Item != null).ToList();
             var at = options?["ScheduleSendAt"] is JsonValue v && v.TryGetValue(out DateTime d) ? d : DateTime.Now;
-            return store.With(projectId, "EmailQueue", t => items.Select((x, i) =>
-            {
-                CommonRoutes.Enqueue(t, ModuleRoutes.Modules[module].Type, x.Email.InstanceId, x.Email.To, Parse(subject, x.Item, x.Email.Row), Parse(body, x.Item, x.Email.Row));
-                t.Rows[^1]["ScheduleSendAt"] = at.AddHours((double)Json.Int(options, "SpreadOverHours") * i / items.Count);
-                t.Rows[^1]["TemplateId"] = templateId;
-                return t.Rows[^1];
-            }).ToList());
+            return store.With(projectId, "EmailQueue", t => items.Select((x, i) => CommonRoutes.Enqueue(t, ModuleRoutes.Modules[module].Type, x.Email.InstanceId, x.Email.To,
+                Parse(subject, x.Item, x.Email.Row), Parse(body, x.Item, x.Email.Row), at.AddHours((double)Json.Int(options, "SpreadOverHours") * i / items.Count), templateId)).ToList());
         }
 
         /// <summary>The caller's email address, else the user name.</summary>
@@ -191,6 +186,9 @@ namespace RalreLia.Stubs.Server
                 MapUpdates(g, store, module, key, type);
                 MapEmails(g, store, module, type, accounts);
             }
+
+            // The project's own scripts (module 0) run through the Dashboards route (Api.Actions).
+            MapScripts(api.MapGroup("/Dashboards"), store, "Dashboards");
         }
 
         /// <summary>
@@ -255,39 +253,57 @@ namespace RalreLia.Stubs.Server
             });
         }
 
+        /// <summary>A script (table "Scripts": MsScript rows) by id, else by name, else by internal name.</summary>
+        private static JsonObject Script(Store store, int projectId, int id, string scriptName, string internalName) => store.With(projectId, "Scripts", t => t.Rows.FirstOrDefault(x => id > 0 ? Json.Int(x, "ScriptId") == id
+            : scriptName is { Length: > 0 } ? Json.Str(x, "Name") == scriptName : Json.Str(x, "InternalName") == internalName));
+
         /// <summary>
-        /// UI buttons (table "UiButtons": MsButton rows) and scripts (table "Scripts": MsScript
-        /// rows). With no script host here, running one answers that it ran on the items.
+        /// Scripts: Script/Get, and Script/Execute (body ExecuteScriptCmd: the script by ScriptId).
+        /// With no script host here, a run answers that it ran on the items, and is recorded in
+        /// the registry's script runs (RegistryRoutes.RecordRun).
+        /// </summary>
+        private static void MapScripts(RouteGroupBuilder g, Store store, string module)
+        {
+            g.MapPost("/Script/Get", (int projectId, HttpRequest r) => Script(store, projectId, int.TryParse(r.Headers["scriptId"], out var id) ? id : 0, r.Headers["scriptName"], r.Headers["internalName"]) is { } script
+                ? Json.Send(script) : Results.NotFound());
+            g.MapPost("/Script/Execute", async (int projectId, HttpContext c) =>
+            {
+                var cmd = Json.Obj(await Json.BodyAsync(c.Request));
+                if (Script(store, projectId, Json.Int(cmd, "ScriptId"), null, null) is not { } script)
+                {
+                    return Json.Message("Script not found", 3, null, 400);
+                }
+                RegistryRoutes.RecordRun(store, projectId, Json.Int(script, "ScriptId"), Json.Str(script, "Name"), module, ModuleRoutes.UserName(c));
+                return Json.Send(new JsonArray(new JsonObject { ["Header"] = $"{Json.Str(script, "Name")} ran on {Json.Ids(cmd["Ids"]).Count} item(s)", ["Status"] = 1 }));
+            });
+        }
+
+        /// <summary>
+        /// UI buttons (table "UiButtons": MsButton rows, answered with the buttons under them as
+        /// Items) and scripts. With no script host here, running a button answers that it ran on
+        /// the items; the run of its script (RunScriptId) is recorded as MapScripts records one.
         /// </summary>
         private static void MapActions(RouteGroupBuilder g, Store store, string module)
         {
-            JsonObject Button(int projectId, HttpRequest r) => store.With(projectId, "UiButtons", t => t.Find("ButtonId", int.TryParse(r.Headers["buttonId"], out var id) ? id : 0));
-            JsonObject Script(int projectId, int id, string scriptName, string internalName) => store.With(projectId, "Scripts", t => t.Rows.FirstOrDefault(x => id > 0 ? Json.Int(x, "ScriptId") == id
-                : scriptName is { Length: > 0 } ? Json.Str(x, "Name") == scriptName : Json.Str(x, "InternalName") == internalName));
+            JsonObject Button(int projectId, HttpRequest r) => store.With(projectId, "UiButtons", t => t.Find("ButtonId", int.TryParse(r.Headers["buttonId"], out var id) ? id : 0) is { } row ? RegistryRoutes.Node(t, "ButtonId", row) : null);
             g.MapPost("/Button/Get", (int projectId, HttpRequest r) => Button(projectId, r) is { } button ? Json.Send(button) : Results.NotFound());
-            g.MapPost("/Script/Get", (int projectId, HttpRequest r) => Script(projectId, int.TryParse(r.Headers["scriptId"], out var id) ? id : 0, r.Headers["scriptName"], r.Headers["internalName"]) is { } script
-                ? Json.Send(script) : Results.NotFound());
+            MapScripts(g, store, module);
 
             // Body: item ids. An enabled button runs on at most LimitNumItems items.
-            g.MapPost("/Button/Execute", async (int projectId, HttpRequest r) =>
+            g.MapPost("/Button/Execute", async (int projectId, HttpContext c) =>
             {
-                var ids = await Json.IdsAsync(r);
-                var button = Button(projectId, r);
+                var ids = await Json.IdsAsync(c.Request);
+                var button = Button(projectId, c.Request);
                 var limit = Json.Int(button, "LimitNumItems");
                 if (button == null || !Json.Flag(button, "IsEnabled") || limit > 0 && ids.Count > limit)
                 {
                     return Json.Message(button == null ? "Button not found" : $"{Json.Str(button, "ButtonLabel")} is disabled or takes at most {limit} item(s)", 3, null, 400);
                 }
+                if (Json.Int(button, "RunScriptId") is var scriptId and > 0 && Script(store, projectId, scriptId, null, null) is { } script)
+                {
+                    RegistryRoutes.RecordRun(store, projectId, Json.Int(script, "ScriptId"), Json.Str(script, "Name"), $"{module} button '{Json.Str(button, "ButtonLabel")}'", ModuleRoutes.UserName(c));
+                }
                 return Json.Send(new JsonArray(new JsonObject { ["Header"] = $"{Json.Str(button, "ButtonLabel")} ran on {ids.Count} item(s)", ["Status"] = 1 }));
-            });
-
-            // Body ExecuteScriptCmd: the script by ScriptId.
-            g.MapPost("/Script/Execute", async (int projectId, HttpRequest r) =>
-            {
-                var cmd = Json.Obj(await Json.BodyAsync(r));
-                return Script(projectId, Json.Int(cmd, "ScriptId"), null, null) is { } script
-                    ? Json.Send(new JsonArray(new JsonObject { ["Header"] = $"{Json.Str(script, "Name")} ran on {Json.Ids(cmd["Ids"]).Count} item(s)", ["Status"] = 1 }))
-                    : Json.Message("Script not found", 3, null, 400);
             });
 
             // Body: the text (a JSON string). Its [Field] keywords filled in from the item, and from
@@ -567,11 +583,12 @@ namespace RalreLia.Stubs.Server
         /// Emails about items: each is queued to the caller (the product mails the signed-in user
         /// where no one else is named) with the EmailOptions (the body: Ids, ScheduleSendAt,
         /// SpreadOverHours). Templates are the registry's (table "EmailTemplates": MsEmailTemplate
-        /// rows); a missing or disabled one sends nothing.
+        /// rows, answered with the templates under them as Items); a missing or disabled one sends
+        /// nothing.
         /// </summary>
         private static void MapEmails(RouteGroupBuilder g, Store store, string module, int type, Accounts accounts)
         {
-            JsonObject Template(int projectId, Func<JsonObject, bool> pick) => store.With(projectId, "EmailTemplates", t => t.Rows.FirstOrDefault(pick));
+            JsonObject Template(int projectId, Func<JsonObject, bool> pick) => store.With(projectId, "EmailTemplates", t => t.Rows.FirstOrDefault(pick) is { } row ? RegistryRoutes.Node(t, "EmailId", row) : null);
             IResult Sent(int count, int ids) => Json.Message($"{count} email(s) queued", count > 0 && count == ids ? 1 : 2);
             async Task<IResult> SendTemplate(int projectId, HttpContext c, Func<JsonObject, bool> pick)
             {

@@ -7,8 +7,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
@@ -69,12 +69,13 @@ namespace RalreLia.Stubs.Server
         }
 
         /// <summary>
-        /// The fields of a module's custom forms: the fields of the designer's sections (table
-        /// "CustomForms", CustomClientSection rows) whose form type is of the module.
+        /// The fields of a module's custom forms (type 0: of every form): the fields of the
+        /// designer's sections (table "CustomForms", CustomClientSection rows) whose form type is of
+        /// the module.
         /// </summary>
         private static List<(CustomFormType Form, JsonObject Section, JsonObject Field)> FormFields(Store store, int projectId, int type)
         {
-            return store.With(projectId, "CustomForms", t => t.Rows.Where(s => (int)CustomFormTypes.GetModuleType(Json.Int(s, "CustomFormId")) == type).ToList())
+            return store.With(projectId, "CustomForms", t => t.Rows.Where(s => type == 0 || (int)CustomFormTypes.GetModuleType(Json.Int(s, "CustomFormId")) == type).ToList())
                 .SelectMany(s => Json.Objects(s["CustomFormFields"]).Select(f => (CustomFormTypes.TryGetCustomFormType(Json.Int(s, "CustomFormId"), out var form) ? form : null, s, f))).ToList();
         }
 
@@ -192,9 +193,10 @@ namespace RalreLia.Stubs.Server
 
         /// <summary>
         /// Files attached to items (table "Attachments/{module}": AttachmentListItem rows, the file
-        /// in Content as base64, which only Download gives out).
+        /// in Content as base64, which only Download gives out); under Config (type 0), the
+        /// project's resource files, the instance the project.
         /// </summary>
-        private static void MapAttachments(RouteGroupBuilder g, Store store, string module, int type, JsonObject settings)
+        public static void MapAttachments(RouteGroupBuilder g, Store store, string module, int type, JsonObject settings)
         {
             var name = "Attachments/" + module;
             static JsonObject Listed(JsonObject row)
@@ -247,7 +249,7 @@ namespace RalreLia.Stubs.Server
             {
                 var form = await c.Request.ReadFormAsync();
                 var instanceId = int.TryParse(c.Request.Headers["instanceId"], out var i) ? i : 0;
-                if (Item(store, projectId, module, instanceId) == null)
+                if (ModuleRoutes.Modules.ContainsKey(module) && Item(store, projectId, module, instanceId) == null)
                 {
                     return Json.Message($"{module} item {instanceId} not found", 3, null, 404);
                 }
@@ -404,6 +406,59 @@ namespace RalreLia.Stubs.Server
             });
         }
 
+        /// <summary>An item's custom-form values (rows of table "CustomFormValues/{module}") by FieldId.</summary>
+        private static Dictionary<int, JsonObject> Values(Store store, int projectId, string module, int instanceId) =>
+            store.With(projectId, "CustomFormValues/" + module, t => t.Rows.Where(x => Json.Int(x, "InstanceId") == instanceId).ToDictionary(x => Json.Int(x, "FieldId")));
+
+        /// <summary>
+        /// Sets items' custom-form values, of the module's forms (type 0: of every module's, each
+        /// value on an item of its field's module); rows: the item (idName), the field by FieldId or
+        /// FieldPath, the value (valueName). A read-only or invisible field, or a locked item, is
+        /// only changed with the header updateReadOnly, updateInvisible or updateLocked; with append
+        /// the value goes on a new line after the stored one. Each change goes into
+        /// "History/{module}/CustomForm". The answer's Header is the CustomFieldUpdaterReport.
+        /// </summary>
+        public static async Task<IResult> UpdateValuesAsync(Store store, int projectId, int type, HttpContext c, string idName, string valueName)
+        {
+            var updates = Json.Objects(await Json.BodyAsync(c.Request));
+            var fields = FormFields(store, projectId, type);
+            var report = new CustomFieldUpdaterReport { UpdatesToMakeCount = updates.Count };
+            foreach (var update in updates)
+            {
+                var f = fields.FirstOrDefault(x => Json.Int(update, "FieldId") is var id and > 0 ? Json.Int(x.Field, "FieldId") == id : string.Equals(FieldPath(x), Json.Str(update, "FieldPath"), StringComparison.OrdinalIgnoreCase));
+                var module = ModuleRoutes.ModuleOf((int?)f.Form?.Module ?? 0);
+                var item = module == null ? null : Item(store, projectId, module, Json.Int(update, idName));
+                if (f.Field == null || item == null)
+                {
+                    report.FieldNotFoundCount++;
+                    continue;
+                }
+                var (fieldId, value) = (Json.Int(f.Field, "FieldId"), Json.Str(update, valueName));
+                var stored = Values(store, projectId, module, Json.Int(item, "Id")).GetValueOrDefault(fieldId);
+                value = Json.Header(c.Request, "append") && Json.Str(stored, "FieldValue") is { Length: > 0 } old ? old + "\n" + value : value;
+                if (Json.Str(stored, "FieldValue") == value || Json.Flag(f.Field, "IsReadOnly") && !Json.Header(c.Request, "updateReadOnly")
+                    || !Json.Flag(f.Field, "IsVisible") && !Json.Header(c.Request, "updateInvisible") || Json.Flag(item, "IsLocked") && !Json.Header(c.Request, "updateLocked"))
+                {
+                    report.UpdateNotRequiredCount++;
+                    continue;
+                }
+                History(store, projectId, $"History/{module}/CustomForm", ModuleRoutes.UserName(c), new JsonObject
+                {
+                    ["Module"] = module, ["ModuleId"] = (int)f.Form.Module, ["InstanceId"] = Json.Int(item, "Id"), ["Title"] = CommonRoutes.TitleOf(item), ["CustomFormId"] = f.Form.Id,
+                    ["FormName"] = f.Form.Name, ["SectionId"] = Json.Int(f.Section, "SectionId"), ["SectionName"] = Json.Str(f.Section, "SectionName"), ["FieldId"] = fieldId,
+                    ["FieldName"] = Json.Str(f.Field, "FieldName"), ["OldValue"] = Json.Str(stored, "FieldValue"), ["NewValue"] = value,
+                });
+                store.With(projectId, "CustomFormValues/" + module, t =>
+                {
+                    t.Rows.Remove(stored);
+                    t.Rows.Add(new JsonObject { ["InstanceId"] = Json.Int(item, "Id"), ["FieldId"] = fieldId, ["FieldValue"] = value, ["LastModifiedDate"] = DateTime.Now, ["LastModifiedBy"] = ModuleRoutes.UserName(c) });
+                    return 0;
+                });
+                report.UpdatesMadeCount++;
+            }
+            return Json.Message(report.ReportAsString(), report.FieldNotFoundCount == 0 ? 1 : 2);
+        }
+
         /// <summary>
         /// Items' values of custom-form fields (table "CustomFormValues/{module}": rows { InstanceId,
         /// FieldId, FieldValue, LastModifiedDate, LastModifiedBy }), for the fields the custom-form
@@ -411,73 +466,21 @@ namespace RalreLia.Stubs.Server
         /// </summary>
         private static void MapCustomForms(RouteGroupBuilder g, Store store, string module, int type)
         {
-            var name = "CustomFormValues/" + module;
-            Dictionary<int, JsonObject> Values(int projectId, int instanceId) => store.With(projectId, name, t => t.Rows.Where(x => Json.Int(x, "InstanceId") == instanceId).ToDictionary(x => Json.Int(x, "FieldId")));
-
-            // One form (by name or code) of the item: its type and its sections in display order,
-            // each field with the item's value.
+            // One form (by name or code) of the item: its sections in display order, each field
+            // with the item's value.
             g.MapGet("/CustomForm/{form}/{instanceId:int}", (int projectId, string form, int instanceId) =>
             {
                 if (!CustomFormTypes.TryGetCustomFormType(form, out var formType) || (int)formType.Module != type)
                 {
                     return Results.NotFound();
                 }
-                var values = Values(projectId, instanceId);
-                var sections = store.With(projectId, "CustomForms", t => t.Rows.Where(s => Json.Int(s, "CustomFormId") == formType.Id).OrderBy(s => Json.Int(s, "DisplayOrder")).Select(Json.Obj).ToList());
-                foreach (var section in sections)
-                {
-                    section["InstanceId"] = instanceId;
-                    foreach (var field in section["CustomFormFields"] as JsonArray ?? new JsonArray())
-                    {
-                        field["InstanceId"] = instanceId;
-                        field["FieldValue"] = values.GetValueOrDefault(Json.Int(field, "FieldId"))?["FieldValue"]?.DeepClone();
-                    }
-                }
-                return Json.Send(new JsonObject { ["CustomForm"] = JsonSerializer.SerializeToNode(formType), ["Sections"] = Json.Array(sections) });
+                var values = Values(store, projectId, module, instanceId);
+                var sections = store.With(projectId, "CustomForms", t => t.Rows.Where(s => Json.Int(s, "CustomFormId") == formType.Id).OrderBy(s => Json.Int(s, "DisplayOrder")).ToList());
+                return Json.Send(CustomFormRoutes.Full(formType, sections.Select(s => CustomFormRoutes.WithValues(s, instanceId, f => values.GetValueOrDefault(Json.Int(f, "FieldId"))?["FieldValue"]))));
             });
 
-            // Body CustomFieldUpdater rows (Id = the item, the field by FieldId or FieldPath). A
-            // read-only or invisible field, or a locked item, is only changed with the header
-            // updateReadOnly, updateInvisible or updateLocked. The answer's Header is the
-            // CustomFieldUpdaterReport.
-            g.MapPost("/CustomForm/Update", async (int projectId, HttpContext c) =>
-            {
-                var updates = Json.Objects(await Json.BodyAsync(c.Request));
-                var fields = FormFields(store, projectId, type);
-                var report = new CustomFieldUpdaterReport { UpdatesToMakeCount = updates.Count };
-                foreach (var update in updates)
-                {
-                    var f = fields.FirstOrDefault(x => Json.Int(update, "FieldId") is var id and > 0 ? Json.Int(x.Field, "FieldId") == id : string.Equals(FieldPath(x), Json.Str(update, "FieldPath"), StringComparison.OrdinalIgnoreCase));
-                    var item = Item(store, projectId, module, Json.Int(update, "Id"));
-                    if (f.Field == null || item == null)
-                    {
-                        report.FieldNotFoundCount++;
-                        continue;
-                    }
-                    var (fieldId, value) = (Json.Int(f.Field, "FieldId"), Json.Str(update, "DataValue"));
-                    var stored = Values(projectId, Json.Int(item, "Id")).GetValueOrDefault(fieldId);
-                    if (Json.Str(stored, "FieldValue") == value || Json.Flag(f.Field, "IsReadOnly") && !Json.Header(c.Request, "updateReadOnly")
-                        || !Json.Flag(f.Field, "IsVisible") && !Json.Header(c.Request, "updateInvisible") || Json.Flag(item, "IsLocked") && !Json.Header(c.Request, "updateLocked"))
-                    {
-                        report.UpdateNotRequiredCount++;
-                        continue;
-                    }
-                    History(store, projectId, $"History/{module}/CustomForm", ModuleRoutes.UserName(c), new JsonObject
-                    {
-                        ["Module"] = module, ["ModuleId"] = type, ["InstanceId"] = Json.Int(item, "Id"), ["Title"] = CommonRoutes.TitleOf(item), ["CustomFormId"] = f.Form?.Id,
-                        ["FormName"] = f.Form?.Name, ["SectionId"] = Json.Int(f.Section, "SectionId"), ["SectionName"] = Json.Str(f.Section, "SectionName"), ["FieldId"] = fieldId,
-                        ["FieldName"] = Json.Str(f.Field, "FieldName"), ["OldValue"] = Json.Str(stored, "FieldValue"), ["NewValue"] = value,
-                    });
-                    store.With(projectId, name, t =>
-                    {
-                        t.Rows.Remove(stored);
-                        t.Rows.Add(new JsonObject { ["InstanceId"] = Json.Int(item, "Id"), ["FieldId"] = fieldId, ["FieldValue"] = value, ["LastModifiedDate"] = DateTime.Now, ["LastModifiedBy"] = ModuleRoutes.UserName(c) });
-                        return 0;
-                    });
-                    report.UpdatesMadeCount++;
-                }
-                return Json.Message(report.ReportAsString(), report.FieldNotFoundCount == 0 ? 1 : 2);
-            });
+            // Body CustomFieldUpdater rows (Id = the item, the field by FieldId or FieldPath).
+            g.MapPost("/CustomForm/Update", (int projectId, HttpContext c) => UpdateValuesAsync(store, projectId, type, c, "Id", "DataValue"));
 
             // Body: the item ids (as a JSON string). Headers customFormIds and customFormPaths (JSON
             // lists; "FormName\SectionName[\FieldName]" paths) narrow the fields, includeBlanks keeps
@@ -491,7 +494,7 @@ namespace RalreLia.Stubs.Server
                 var fields = FormFields(store, projectId, type).Where(x => (formIds.Count == 0 || formIds.Contains(x.Form.Id))
                     && (paths.Count == 0 || paths.Any(p => FieldPath(x).StartsWith(p, StringComparison.OrdinalIgnoreCase)))).ToList();
                 var history = store.With(projectId, $"History/{module}/CustomForm", t => t.Rows.ToList());
-                var rows = ids.SelectMany(id => fields.Select(x => (Field: x, Value: Values(projectId, id).GetValueOrDefault(Json.Int(x.Field, "FieldId")), InstanceId: id)))
+                var rows = ids.SelectMany(id => fields.Select(x => (Field: x, Value: Values(store, projectId, module, id).GetValueOrDefault(Json.Int(x.Field, "FieldId")), InstanceId: id)))
                     .Where(x => x.Value != null || Json.Header(r, "includeBlanks")).Select(x => new JsonObject
                     {
                         ["InstanceId"] = x.InstanceId, ["FieldId"] = Json.Int(x.Field.Field, "FieldId"), ["FieldValue"] = Json.Str(x.Value, "FieldValue"),

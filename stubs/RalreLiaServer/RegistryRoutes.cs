@@ -60,14 +60,15 @@ namespace RalreLia.Stubs.Server
         /// A script run (ScriptsRanHistoryView), as this server records it: it ends at once and
         /// fails, as there is no script host to run it.
         /// </summary>
-        public static void RecordRun(Table runs, int? scriptId, string name, string source, string user)
+        public static void RecordRun(Store store, int projectId, int? scriptId, string name, string source, string user) => store.With(projectId, "ScriptRuns", runs =>
         {
             runs.Rows.Add(new JsonObject
             {
                 ["Success"] = false, ["ScriptId"] = scriptId, ["ScriptName"] = name, ["StartTime"] = DateTime.Now, ["EndTime"] = DateTime.Now,
                 ["Source"] = source, ["RanByUser"] = user, ["RanAsUser"] = user, ["ErrorMessage"] = "This server has no script host.",
             });
-        }
+            return 0;
+        });
 
         public static void Map(RouteGroupBuilder api, Store store, Accounts accounts, JsonObject settings)
         {
@@ -142,11 +143,7 @@ namespace RalreLia.Stubs.Server
                 {
                     return Json.Message($"Schedule {id} not found", 3, null, 404);
                 }
-                store.With(projectId, "ScriptRuns", runs =>
-                {
-                    RecordRun(runs, null, Json.Str(schedule, "Name"), "Schedule", ModuleRoutes.UserName(c));
-                    return 0;
-                });
+                RecordRun(store, projectId, null, Json.Str(schedule, "Name"), "Schedule", ModuleRoutes.UserName(c));
                 return Json.Message($"'{Json.Str(schedule, "Name")}' not run: this server has no script host", 2);
             }));
             api.MapGet("/Config/Schedules/Agent", () => Json.Send(new JsonArray()));
@@ -213,7 +210,8 @@ namespace RalreLia.Stubs.Server
         /// <summary>The rows under a parent (0: the top ones), each with the rows under it as Items.</summary>
         private static IEnumerable<JsonObject> Tree(Table t, string idName, int parentId) => t.Rows.Where(x => Json.Int(x, "ParentId") == parentId).Select(x => Node(t, idName, x));
 
-        private static JsonObject Node(Table t, string idName, JsonObject row)
+        /// <summary>A row with the rows under it as Items, as the registry's trees answer it.</summary>
+        public static JsonObject Node(Table t, string idName, JsonObject row)
         {
             var node = Json.Obj(row);
             node["Items"] = new JsonArray(Tree(t, idName, Json.Int(row, idName)).ToArray<JsonNode>());
