@@ -124,13 +124,16 @@ namespace RalreLia.Tests.Api
             var template = Unique("Repackage");
             await api.Project.Registry.UpdateEmailTemplateAsync(new MsEmailTemplate { ModuleId = 1, Name = template, Subject = "Repackage [AppName]", TemplateBodyText = "Please", IsEnabled = true });
             var emailId = (await api.Project.Registry.GetEmailTemplatesAsync(1)).Single(x => x.Name == template).EmailId;
-            await api.Project.Registry.UpdateUIButtonsAsync(new List<MsButton> { new() { ModuleId = 1, ButtonLabel = template, IsEnabled = true, RunScriptId = 1, SendEmailId = emailId } });
+            await api.Project.Registry.UpdateRegistryScriptsAsync(new List<MsScript> { new() { Name = template, ModuleId = 1 } });
+            var scriptId = (await api.Project.Registry.GetRegistryScriptsAsync()).Single(x => x.Name == template).ScriptId;
+            await api.Project.Registry.UpdateUIButtonsAsync(new List<MsButton> { new() { ModuleId = 1, ButtonLabel = template, IsEnabled = true, RunScriptId = scriptId, SendEmailId = emailId } });
             var buttonId = (await api.Project.Registry.GetUIButtonsAsync(1)).Single(x => x.ButtonLabel == template).ButtonId;
 
             var ran = await api.ServiceLocator.Base(ModuleType.Applications).Actions.ExecuteButtonAsync(buttonId, "", false, ids);
             var sent = await api.Emails.SendByButtonIdAsync(ModuleType.Applications, ids, buttonId, new EmailOptions(null, 0, false, 0));
 
             Assert.Equal(MsMessageStatus.Success, Assert.Single(ran).Status);
+            Assert.Contains(await api.Project.Registry.GetScriptRunHistoryAsync(scriptId), x => x.Source.Contains(template));
             Assert.Equal(MsMessageStatus.Success, sent.Status);
             var email = Assert.Single(await api.Common.GetEmailQueueAsync(DateTime.Now.AddHours(-1), DateTime.Now.AddHours(1)), x => x.InstanceId == ids[0]);
             Assert.Equal(("Repackage " + name, "alice@example.test"), (email.Subject, email.EmailTo));

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.Json;
 using System.Threading.Tasks;
 using RalreLia.Shared.Enum;
 using RalreLia.Shared.Modules.Applications;
@@ -128,20 +129,25 @@ namespace RalreLia.Tests.Api
         }
 
         [Fact]
-        public async Task CustomForm_SavedOnTheTab_ComesBackWithItsValues_AndInItsHistory()
+        public async Task CustomForm_SavedOnTheTabOrProjectWide_ComesBackWithItsValues_AndInItsHistoryUntilDeleted()
         {
             var api = await _server.LoginAsync();
             var id = await NewApplicationAsync(api, "Formed");
             var fieldId = await CustomFormFieldAsync(api, CustomFormTypes.ApplicationCustomTab1.Id, "Owner", false);
             var forms = api.ServiceLocator.Base(ModuleType.Applications).CustomForms;
+            var history = api.ServiceLocator.Base(ModuleType.Applications).History;
 
             var saved = await forms.UpdateManyAsync(new List<CustomFieldUpdater> { new(id, fieldId, "Team A") });
+            // The project-wide update (Projects/CustomForms.cs) appends to the same value.
+            Assert.True(await api.Project.CustomForms.UpdateValuesViaApiJsonAsync(JsonSerializer.Serialize(new[] { new CustomFormApiValueUpdates(fieldId, id, "Team B") }), false, false, false, true));
             var form = await forms.GetAsync(id, CustomFormTypes.ApplicationCustomTab1.Name);
 
             Assert.Equal(MsMessageStatus.Success, saved.Status);
-            Assert.Equal("Team A", form.Sections.SelectMany(x => x.CustomFormFields).Single(x => x.FieldId == fieldId).FieldValue);
-            var change = Assert.Single(await api.ServiceLocator.Base(ModuleType.Applications).History.GetCustomFormHistoryAsync(id, null, null));
-            Assert.Equal(("Owner", null, "Team A"), (change.FieldName, change.OldValue, change.NewValue));
+            Assert.Equal("Team A\nTeam B", form.Sections.SelectMany(x => x.CustomFormFields).Single(x => x.FieldId == fieldId).FieldValue);
+            Assert.Equal(new[] { ("Owner", null, "Team A"), ("Owner", "Team A", "Team A\nTeam B") }, (await history.GetCustomFormHistoryAsync(id, null, null)).Select(x => (x.FieldName, x.OldValue, x.NewValue)));
+            // CustomFormAdmin's delete of the field's history.
+            await api.Project.CustomForms.DeleteCustomFormFieldsHistoryAsync(new List<int> { fieldId });
+            Assert.Empty(await history.GetCustomFormHistoryAsync(id, null, null));
         }
 
         [Fact]

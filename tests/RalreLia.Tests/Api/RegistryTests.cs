@@ -77,7 +77,8 @@ namespace RalreLia.Tests.Api
         [Fact]
         public async Task Registry_SavesScriptsSchedulesTemplatesAndButtons_AndRunsASchedule()
         {
-            var registry = (await _server.LoginAsync()).Project.Registry;
+            var api = await _server.LoginAsync();
+            var registry = api.Project.Registry;
             var name = Unique("Nightly");
 
             // SaveChangesTask: the registry tree's scripts, templates and buttons, then the scheduled tasks.
@@ -91,8 +92,12 @@ namespace RalreLia.Tests.Api
             // GetRegistryTreeAsync and GetSchedulesAsync read them back; RunScheduledTaskTask.
             var schedule = (await registry.GetRegistrySchedulesAsync()).Single(x => x.Name == name);
             var run = await registry.RunScheduledTaskAsync(schedule.ScheduleId);
+            // RunScriptTask, then GetScriptRunHistoryTask.
+            var script = (await registry.GetRegistryScriptsAsync()).Single(x => x.Name == name);
+            await api.ServiceLocator.Base(script.ModuleId).Actions.ExecuteScriptAsync(script.ScriptId, userInput: "", callerInput: "", wait: true, ids: new List<int>());
 
-            Assert.Equal("Get-Date", (await registry.GetRegistryScriptsAsync()).Single(x => x.Name == name).ScriptText);
+            Assert.Equal("Get-Date", script.ScriptText);
+            Assert.Equal(("alice", false), Assert.Single(await registry.GetScriptRunHistoryAsync(script.ScriptId)) is var ran ? (ran.RanByUser, ran.Success) : default);
             Assert.Equal(MsMessageStatus.Success, Assert.Single(messages).Status);
             Assert.Equal("Hello", (await registry.GetEmailTemplatesAsync(1)).Single(x => x.Name == name).Subject);
             Assert.Equal(name + " sub", Assert.Single((await registry.GetUIButtonsAsync(-1)).Single(x => x.ButtonLabel == name).Items).ButtonLabel);
