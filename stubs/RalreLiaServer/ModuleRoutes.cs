@@ -112,6 +112,32 @@ namespace RalreLia.Stubs.Server
         }
 
         /// <summary>
+        /// The stored fields that a match name stands for, where they are not the field of that name:
+        /// the "matchOn{Name}" headers of the Specific *Crud classes and the import page's MatchOnKey,
+        /// as the client's DTOs build their lookups (GetLookup). The stand-in keeps no original
+        /// application name apart from the current one.
+        /// </summary>
+        private static readonly Dictionary<string, string[]> MatchFields = new(StringComparer.OrdinalIgnoreCase)
+        {
+            ["CurrentName"] = new[] { "AppVendor", "AppName", "AppVersion" }, ["OriginalName"] = new[] { "AppVendor", "AppName", "AppVersion" },
+            ["FullName"] = new[] { "FirstName", "LastName" }, ["HostnameAndDomain"] = new[] { "HostName", "Domain" }, ["DeployUnitName"] = new[] { "DeployUnit" },
+            ["MailboxName"] = new[] { "MailName1" }, ["MailboxNameAll"] = new[] { "MailName1", "MailName2", "MailName3" }, ["MailboxFullName"] = new[] { "MailName1", "MailName2", "MailName3" },
+            ["BespokeName"] = new[] { "BespokeName1" }, ["BespokeFullName"] = new[] { "BespokeName1", "BespokeName2", "BespokeName3" }, ["TaskSubject"] = new[] { "Subject" },
+        };
+
+        /// <summary>
+        /// The stored row an item stands for by the first of the match names (with or without
+        /// "matchOn") that it gives a value (an id of 0 is none) and that finds one: the first row
+        /// whose fields the name stands for are all the item's, case aside. Null if none does.
+        /// </summary>
+        public static JsonObject MatchOn(IEnumerable<JsonObject> rows, JsonObject item, IEnumerable<string> names)
+        {
+            return names.Select(n => n.StartsWith("matchOn", StringComparison.OrdinalIgnoreCase) ? n[7..] : n).Select(n => MatchFields.GetValueOrDefault(n) ?? new[] { n })
+                .Where(g => g.Any(f => Json.Str(item, f) is { Length: > 0 } and not "0"))
+                .Select(g => rows.FirstOrDefault(x => g.All(f => string.Equals(Json.Str(x, f) ?? "", Json.Str(item, f) ?? "", StringComparison.OrdinalIgnoreCase)))).FirstOrDefault(x => x != null);
+        }
+
+        /// <summary>
         /// A module's items as grid rows, those with the query's search text in any value, then
         /// counted (count) or paged (skip, take) and sent as rows or as their ids (idsOnly).
         /// </summary>
@@ -138,18 +164,10 @@ namespace RalreLia.Stubs.Server
                 int IdOf(JsonNode item) => Json.Int(item, key) is var k and > 0 ? k : Json.Int(item, "Id");
                 JsonObject Find(Table t, int id) => t.Rows.FirstOrDefault(x => IdOf(x) == id);
 
-                // The stored item a new or partial one stands for: by id, else by each field
-                // named in a True "matchOn{Field}" header (matchOnLegacyId, matchOnCustomerId...).
-                JsonObject Match(Table t, JsonObject item, IHeaderDictionary headers)
-                {
-                    if (IdOf(item) is var id and > 0)
-                    {
-                        return Find(t, id);
-                    }
-                    var fields = headers.Keys.Where(h => h.StartsWith("matchOn", StringComparison.OrdinalIgnoreCase) && bool.TryParse(headers[h], out var on) && on)
-                        .Select(h => h.Substring(7)).Where(f => Json.Str(item, f) is { Length: > 0 }).ToList();
-                    return fields.Count == 0 ? null : t.Rows.FirstOrDefault(x => fields.All(f => Json.Str(x, f) == Json.Str(item, f)));
-                }
+                // The stored item a new or partial one stands for: by id, else by the True
+                // "matchOn{Name}" headers (matchOnLegacyId, matchOnCurrentName...).
+                JsonObject Match(Table t, JsonObject item, IHeaderDictionary headers) => IdOf(item) is var id and > 0 ? Find(t, id)
+                    : MatchOn(t.Rows, item, headers.Keys.Where(h => h.StartsWith("matchOn", StringComparison.OrdinalIgnoreCase) && bool.TryParse(headers[h], out var on) && on));
 
                 IResult Flag(int projectId, List<int> ids, string flag, bool value, bool remove, HttpContext c) => With(projectId, t =>
                 {
@@ -178,23 +196,26 @@ namespace RalreLia.Stubs.Server
                     return With(projectId, t => Json.Send(Json.Array(t.Rows.Where(x => Named(x, names)).Select(x => GridRow(module, x)))));
                 });
 
-                // The grid filters all, my (made by the caller), process and subprocess (by id or
-                // name) and those of ItemActionRoutes.Pick, without deleted items; query search,
-                // skip, take, idsOnly and count.
+                // The grid filters all, my (made by the caller; so too any filter whose header
+                // gridViewExtensions has MyItemsOnly), process and subprocess (by id or name),
+                // deployunitid and deployunitname and those of ItemActionRoutes.Pick, without deleted
+                // items; query search, skip, take, idsOnly and count.
                 g.MapGet("/Filter/{name}/{value}", (int projectId, string name, string value, HttpContext c) => With(projectId, t =>
                 {
                     value = Uri.UnescapeDataString(value);
-                    var field = name.Equals("process", StringComparison.OrdinalIgnoreCase) ? "Process" : "SubProcess";
+                    var field = name.ToLowerInvariant() switch { "process" => "Process", "subprocess" => "SubProcess", _ => "DeployUnit" };
+                    var extensions = c.Request.Headers["gridViewExtensions"].ToString();
                     IEnumerable<JsonObject> rows = t.Rows.Where(x => !Json.Flag(x, "IsDeleted"));
+                    if (name.Equals("my", StringComparison.OrdinalIgnoreCase) || extensions.Length > 0 && Json.Flag(JsonNode.Parse(extensions), "MyItemsOnly"))
+                    {
+                        rows = rows.Where(x => t.Owner.GetValueOrDefault(IdOf(x)) == UserName(c));
+                    }
                     switch (name.ToLowerInvariant())
                     {
-                        case "all":
+                        case "all" or "my":
                             break;
-                        case "my":
-                            rows = rows.Where(x => t.Owner.GetValueOrDefault(IdOf(x)) == UserName(c));
-                            break;
-                        case "process" or "subprocess":
-                            rows = rows.Where(x => int.TryParse(value, out var id) ? Json.Int(x, field + "Id") == id : string.Equals(Json.Str(x, field), value, StringComparison.OrdinalIgnoreCase));
+                        case "process" or "subprocess" or "deployunitid" or "deployunitname":
+                            rows = rows.Where(x => int.TryParse(value, out var id) && !name.EndsWith("name", StringComparison.OrdinalIgnoreCase) ? Json.Int(x, field + "Id") == id : string.Equals(Json.Str(x, field), value, StringComparison.OrdinalIgnoreCase));
                             break;
                         default:
                             var ids = ItemActionRoutes.Pick(store, projectId, module, name, value, "");
@@ -305,10 +326,11 @@ namespace RalreLia.Stubs.Server
                 g.MapDelete("/delete/{value:bool}", async (int projectId, bool value, HttpContext c) => Flag(projectId, await Json.IdsAsync(c.Request), "IsDeleted", value, value && Json.Header(c.Request, "allowRealDelete"), c));
 
                 // Multipart: the file and the ImportContract (ImportDataContract). Each row of the
-                // Excel or CSV file from StartDataRowIndex on becomes an item of its
-                // ImportDetailFields columns (blank cells left out unless ImportBlankFields), matched
-                // on the MatchOnKey fields, then created (CreateIfNotFound) or merged (UpdateIfFound,
-                // locked ones only with AllowUpdateLocked). The answer is the ImportDataReport.
+                // CSV file or the Excel file's WorkSheetName from StartDataRowIndex on becomes an item
+                // of its ImportDetailFields columns (blank cells left out unless ImportBlankFields),
+                // matched by the MatchOnKey names (MatchOn), then created (CreateIfNotFound) or
+                // merged (UpdateIfFound, locked ones only with AllowUpdateLocked). The answer is the
+                // ImportDataReport.
                 g.MapPost("/ImportData/File", async (int projectId, HttpContext c) =>
                 {
                     var form = await c.Request.ReadFormAsync();
@@ -321,7 +343,7 @@ namespace RalreLia.Stubs.Server
                         report["IsSuccess"] = false;
                         return Json.Send(report);
                     }
-                    var lines = Json.Cells(file, Json.Int(contract, "FileType"));
+                    var lines = Json.Cells(file, Json.Int(contract, "FileType"), Json.Str(contract, "WorkSheetName"));
                     var keys = Json.Array(contract["MatchOnKey"] as JsonArray ?? new JsonArray()).Select(x => x.ToString()).ToList();
                     void Add(string name, int n = 1) => report[name] = Json.Int(report, name) + n;
                     return With(projectId, t =>
@@ -344,7 +366,7 @@ namespace RalreLia.Stubs.Server
                             }
                             Add("RowsCount");
                             Add("DetailsTotalDataCount", item.Count);
-                            var stored = keys.Count == 0 ? null : t.Rows.FirstOrDefault(x => keys.All(k => Json.Str(item, k) is { Length: > 0 } v && string.Equals(Json.Str(x, k), v, StringComparison.OrdinalIgnoreCase)));
+                            var stored = MatchOn(t.Rows, item, keys);
                             if (stored == null)
                             {
                                 Add("ToCreateCount");

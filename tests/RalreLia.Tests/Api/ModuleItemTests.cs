@@ -80,7 +80,7 @@ namespace RalreLia.Tests.Api
         }
 
         [Fact]
-        public async Task Notes_AddedToAnItem_AreListedWithTheirAuthor()
+        public async Task Notes_AddedToAnItem_AreListedWithTheirAuthor_AndEdited()
         {
             var api = await _server.LoginAsync();
             var id = (await api.Applications.Crud.CreateAsync(new NewApplication(Unique("Noted")))).AppId;
@@ -91,6 +91,12 @@ namespace RalreLia.Tests.Api
             Assert.Equal(MsMessageStatus.Success, added.Status);
             var note = Assert.Single(notes);
             Assert.Equal(("Needs a licence key", "alice", api.User.UserId), (note.Note, note.AddedBy, note.AddedByUserId));
+
+            // AddNoteWindow's edit: the text, process and public flag picked.
+            (note.Note, note.ProcessId, note.IsPublic) = ("Key found", 3, true);
+            await api.Applications.Notes.UpdateAsync(note);
+            var edited = Assert.Single(await api.Applications.Notes.GetNotesAsync(id));
+            Assert.Equal(("Key found", 3, true), (edited.Note, edited.ProcessId, edited.IsPublic));
         }
 
         [Fact]
@@ -123,22 +129,25 @@ namespace RalreLia.Tests.Api
             var contract = new ImportDataContract
             {
                 TargetModule = (int)ModuleType.Applications, FileType = ImportDataContract.FileTypes.Csv, StartDataRowIndex = 1,
-                CreateIfNotFound = true, UpdateIfFound = true, MatchOnKey = new List<string> { "AppName" },
-                ImportDetailFields = new List<ImportContractField> { new(0, "AppName"), new(1, "AppVendor") },
+                CreateIfNotFound = true, UpdateIfFound = true,
+                // ImportDataViewModel's match keys for applications, as checked at first.
+                MatchOnKey = new List<string> { "matchOnAppId", "matchOnCustomerId", "matchOnCurrentName" },
+                ImportDetailFields = new List<ImportContractField> { new(0, "AppName"), new(1, "AppVendor"), new(2, "CustomerId") },
             };
             var update = api.ServiceLocator.Base(ModuleType.Applications).Update;
             try
             {
-                File.WriteAllText(file, $"Name,Vendor\n\"{name}\",Acme\n");
+                File.WriteAllText(file, $"Name,Vendor,Customer\n\"{name}\",\"Acme, Inc.\",C1\n");
                 var first = await update.ImportDataFromFileAsync(file, contract);
-                File.WriteAllText(file, $"Name,Vendor\n\"{name}\",\"Acme, Inc.\"\n");
+                File.WriteAllText(file, $"Name,Vendor,Customer\n\"{name}\",\"Acme, Inc.\",C2\n");
                 var second = await update.ImportDataFromFileAsync(file, contract);
 
                 Assert.True(first.IsSuccess, first.ErrorMessage);
                 Assert.Equal((1, 1), (first.RowsCount, first.CreatedCount));
                 Assert.Equal((1, 0, 1), (second.UpdatableItemsMadeCount, second.CreatedCount, second.DetailsUpdatesMadeCount));
                 Assert.Contains("Created: 1", first.GetReport(true, "Applications"));
-                Assert.Equal("Acme, Inc.", Assert.Single(await api.Applications.Filters.AllAsync(null, name)).AppVendor);
+                var app = Assert.Single(await api.Applications.Filters.AllAsync(null, name));
+                Assert.Equal(("Acme, Inc.", "C2"), (app.AppVendor, app.CustomerId));
             }
             finally
             {
