@@ -517,7 +517,7 @@ namespace RalreLia.Stubs.Server
                     return Json.Send(report);
                 }
                 void Add(string name) => report[name] = Json.Int(report, name) + 1;
-                var lines = Json.Cells(file, Json.Int(contract, "FileType"));
+                var lines = Json.Cells(file, Json.Int(contract, "FileType"), Json.Str(contract, "WorkSheetName"));
                 var ids = new[] { "InstanceId", "LegacyInstanceId", "ContactId", "LegacyContactId" };
                 for (var row = Json.Int(contract, "StartDataRowIndex"); row < lines.Count; row++)
                 {

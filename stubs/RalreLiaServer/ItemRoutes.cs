@@ -59,7 +59,8 @@ namespace RalreLia.Stubs.Server
                 });
             }
 
-            // Only the text changes: the client sends the other fields with default values.
+            // Body NoteDto, as the note's edit window sends it: its text, ProcessId, SubProcessId,
+            // IsPublic and AlertUserNames are stored.
             g.MapPost("/Notes/Update", async (int projectId, HttpRequest r) =>
             {
                 var note = Json.Obj(await Json.BodyAsync(r));
@@ -70,7 +71,10 @@ namespace RalreLia.Stubs.Server
                     {
                         return Json.Message("Note not found", 3, null, 400);
                     }
-                    stored["Note"] = note["Note"]?.DeepClone();
+                    foreach (var field in new[] { "Note", "ProcessId", "SubProcessId", "IsPublic", "AlertUserNames" })
+                    {
+                        stored[field] = note[field]?.DeepClone();
+                    }
                     stored["LastModifiedDate"] = DateTime.Now;
                     return Json.Message("Note updated", 1, Json.Int(stored, "NoteId"));
                 });
@@ -102,7 +106,7 @@ namespace RalreLia.Stubs.Server
         /// A link row with the columns of each item it joins, read from that item as it is stored
         /// now; a column whose field the item has not stored is left out.
         /// </summary>
-        private static JsonObject WithLinkedItems(Store store, int projectId, JsonObject link)
+        public static JsonObject WithLinkedItems(Store store, int projectId, JsonObject link)
         {
             var row = Json.Obj(link);
             foreach (var (key, prefix, fields) in LinkedItemColumns.Where(x => link[x.Key] != null))
@@ -125,20 +129,20 @@ namespace RalreLia.Stubs.Server
         /// "History/Links" as a LinksHistoryView row: the keys of the items it joins, with their
         /// titles (ApplicationTitle, UserMigrationTitle, DeviceTitle, MailMigrationTitle, BespokeTitle).
         /// </summary>
-        private static void LinkHistory(Store store, int projectId, JsonObject link, string action, HttpContext c)
+        public static void LinkHistory(Store store, int projectId, JsonObject link, string action, string user)
         {
             var row = new JsonObject { ["LinkId"] = Json.Int(link, "LinkId"), ["Action"] = action, ["IsRejected"] = Json.Flag(link, "IsRejected"), ["IsDeleted"] = action == "Delete" };
             if (action == "Delete")
             {
                 row["DeletedDate"] = DateTime.Now;
-                row["DeletedBy"] = ModuleRoutes.UserName(c);
+                row["DeletedBy"] = user;
             }
             foreach (var (key, title) in new[] { ("AppId", "ApplicationTitle"), ("MigrationId", "UserMigrationTitle"), ("DeviceId", "DeviceTitle"), ("MailId", "MailMigrationTitle"), ("BespokeId", "BespokeTitle") }.Where(x => link[x.Item1] != null))
             {
                 row[key] = Json.Int(link, key);
                 row[title] = ItemTabRoutes.TitleOf(store, projectId, ModuleRoutes.Modules.First(m => m.Value.Key == key).Key, Json.Int(link, key));
             }
-            ItemTabRoutes.History(store, projectId, "History/Links", ModuleRoutes.UserName(c), row);
+            ItemTabRoutes.History(store, projectId, "History/Links", user, row);
         }
 
         /// <summary>
@@ -187,7 +191,7 @@ namespace RalreLia.Stubs.Server
                             link["LinkId"] = t.NextId();
                             link["IsRejected"] = false;
                             t.Rows.Add(link);
-                            LinkHistory(store, projectId, link, "Add", r.HttpContext);
+                            LinkHistory(store, projectId, link, "Add", ModuleRoutes.UserName(r.HttpContext));
                         }
                         return Json.Message($"{added.Count} link(s) added");
                     });
@@ -234,7 +238,7 @@ namespace RalreLia.Stubs.Server
                         {
                             row["IsRejected"] = change == "reject";
                         }
-                        LinkHistory(store, projectId, row, action.Replace("Specific", "", StringComparison.OrdinalIgnoreCase), r.HttpContext);
+                        LinkHistory(store, projectId, row, action.Replace("Specific", "", StringComparison.OrdinalIgnoreCase), ModuleRoutes.UserName(r.HttpContext));
                     }
                     return Json.Message($"{rows.Count} link(s): {action}");
                 });

@@ -50,12 +50,13 @@ namespace RalreLia.Stubs.Server
 
         /// <summary>
         /// Imports links, one a row: the row names items by field values (an item matches when it
-        /// has all of them, case aside), or a link by LinkId. An item not found is created when its
-        /// module's create flag is set (an application as Pending with pending), else the row is
-        /// invalid, as it is for an archived or deleted item. A row of two items or more then
-        /// creates their link unless there is one of exactly them (Create), or rejects or deletes
-        /// the links that join them all; the tags and LastUsedDate go on each link created or found.
-        /// A preview changes nothing; the answer is the LinkImportLog.
+        /// has all of them, case aside), or a link by LinkId. An item not found is created
+        /// (ModuleRoutes.Create) when its module's create flag is set (an application as Pending
+        /// with pending), else the row is invalid, as it is for an archived or deleted item. A row
+        /// of two items or more then creates their link unless there is one of exactly them
+        /// (Create), or rejects or deletes the links that join them all, each change in the links'
+        /// history; the tags and LastUsedDate go on each link created or found. A preview changes
+        /// nothing; the answer is the LinkImportLog.
         /// </summary>
         private static LinkImportLog Import(Store store, int projectId, string user, List<(Dictionary<string, string>[] Fields, int LinkId, DateTime? LastUsed, string Text)> rows,
             ImportLinkActions action, bool[] create, bool pending, List<(int, string)> tags, bool preview)
@@ -88,14 +89,7 @@ namespace RalreLia.Stubs.Server
                                 made["AppStatusId"] = (int)AppStatus.Pending;
                                 made["AppStatus"] = AppStatus.Pending.ToString();
                             }
-                            made["ModuleId"] = (int)type;
-                            if (preview)
-                            {
-                                return (LinkLookupStatus.Found, 0);
-                            }
-                            made["Id"] = t.Save(key, made);
-                            t.Owner[Json.Int(made, "Id")] = user;
-                            return (LinkLookupStatus.Found, Json.Int(made, "Id"));
+                            return (LinkLookupStatus.Found, preview ? 0 : Json.Int(ModuleRoutes.Create(t, module, made, user), "Id"));
                         });
                         if (status is LinkLookupStatus.NotFound or LinkLookupStatus.Blocked)
                         {
@@ -135,6 +129,7 @@ namespace RalreLia.Stubs.Server
                                 links.Rows.Add(link = Json.Obj(keys));
                                 link["LinkId"] = links.NextId();
                                 link["IsRejected"] = false;
+                                ItemRoutes.LinkHistory(store, projectId, link, "Add", user);
                             }
                         }
                         if (link != null && !preview)
@@ -152,12 +147,20 @@ namespace RalreLia.Stubs.Server
                     else if (action == ImportLinkActions.Reject)
                     {
                         log.LinksRejected += found.Count;
-                        found.Where(x => !preview).ToList().ForEach(x => x["IsRejected"] = true);
+                        found.Where(x => !preview).ToList().ForEach(x =>
+                        {
+                            x["IsRejected"] = true;
+                            ItemRoutes.LinkHistory(store, projectId, x, "Reject", user);
+                        });
                     }
                     else
                     {
                         log.LinksDeleted += found.Count;
-                        found.Where(x => !preview).ToList().ForEach(x => links.Rows.Remove(x));
+                        found.Where(x => !preview).ToList().ForEach(x =>
+                        {
+                            links.Rows.Remove(x);
+                            ItemRoutes.LinkHistory(store, projectId, x, "Delete", user);
+                        });
                     }
                 }
                 log.EndTime = DateTime.Now;
@@ -215,7 +218,7 @@ namespace RalreLia.Stubs.Server
                 {
                     return Json.Send(JsonSerializer.SerializeToNode(new LinkImportLog { ErrorReport = "No file was sent.", EndTime = DateTime.Now }));
                 }
-                var rows = Json.Cells(file, (int)contract.FileType).Skip(contract.StartDataRowIndex).Where(x => x.Any(y => y.Length > 0)).Select(cells =>
+                var rows = Json.Cells(file, (int)contract.FileType, contract.WorkSheetName).Skip(contract.StartDataRowIndex).Where(x => x.Any(y => y.Length > 0)).Select(cells =>
                 {
                     string Cell(ImportContractField field) => cells.ElementAtOrDefault(field.ColumnIndex)?.Trim() ?? "";
                     string Special(string name) => contract.SpecialLinkFields.FirstOrDefault(x => x.TargetField == name) is { } field ? Cell(field) : "";
@@ -289,14 +292,15 @@ namespace RalreLia.Stubs.Server
                 }).ToArray())));
             });
 
-            // Body: the LinkSearcher (as a JSON string). Full: the links as stored; Lite: a
-            // FastModuleLink per pair of items a link joins; IdsOnly: their LinkIds.
+            // Body: the LinkSearcher (as a JSON string). Full: the links with the columns of the
+            // items they join (ItemRoutes.WithLinkedItems); Lite: a FastModuleLink per pair of items
+            // a link joins; IdsOnly: their LinkIds.
             g.MapPost("/Search/{shape}", async (int projectId, string shape, HttpRequest r) =>
             {
                 var links = Search(store, projectId, (await Json.BodyAsync(r)).Deserialize<LinkSearcher>(SpecificRoutes.Dto) ?? new LinkSearcher());
                 return shape.ToLowerInvariant() switch
                 {
-                    "full" => Json.Send(Json.Array(links)),
+                    "full" => Json.Send(Json.Array(links.Select(x => ItemRoutes.WithLinkedItems(store, projectId, x)))),
                     "idsonly" => Json.Send(new JsonArray(links.Select(x => (JsonNode)Json.Int(x, "LinkId")).ToArray())),
                     "lite" => Json.Send(new JsonArray(links.SelectMany(x => Sides.Where(s => x[s.Key] != null).SelectMany((from, i) => Sides.Where(s => x[s.Key] != null).Skip(i + 1).Select(to => (JsonNode)new JsonObject
                     {

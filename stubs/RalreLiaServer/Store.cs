@@ -98,16 +98,17 @@ namespace RalreLia.Stubs.Server
         public static IResult Send(JsonNode node, int status = 200) => Results.Text(node?.ToJsonString(Output) ?? "null", "application/json", null, status);
 
         /// <summary>
-        /// The cells of an uploaded sheet, row by row: the first worksheet of an Excel file
-        /// (ImportContract FileType 1), else the lines of a CSV file (quoted cells may hold commas).
+        /// The cells of an uploaded sheet, row by row: the worksheet of that name of an Excel file
+        /// (ImportContract FileType 1; the first one if it has none of that name), else the lines of
+        /// a CSV file (quoted cells may hold commas).
         /// </summary>
-        public static List<List<string>> Cells(IFormFile file, int fileType)
+        public static List<List<string>> Cells(IFormFile file, int fileType, string sheetName = null)
         {
             using var stream = file.OpenReadStream();
             if (fileType == 1)
             {
                 using var workbook = new XLWorkbook(stream);
-                var sheet = workbook.Worksheets.First();
+                var sheet = workbook.Worksheets.TryGetWorksheet(sheetName ?? "", out var named) ? named : workbook.Worksheets.First();
                 var columns = sheet.LastColumnUsed()?.ColumnNumber() ?? 0;
                 return Enumerable.Range(1, sheet.LastRowUsed()?.RowNumber() ?? 0).Select(r => Enumerable.Range(1, columns).Select(c => sheet.Cell(r, c).GetFormattedString()).ToList()).ToList();
             }
