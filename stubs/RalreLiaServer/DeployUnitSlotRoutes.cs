@@ -1,6 +1,7 @@
 // Stand-in for the product's REST server: a deployment unit's items and migration slots, written
 // from the client's calls in Modules/DeploymentUnits.cs. An item of the unit's target module
-// belongs to it by DeployUnitId and is booked in one of its slots by DeployUnitSlotStart and End.
+// belongs to it by DeployUnitId and is booked in one of its slots by DeployUnitSlotStart and End,
+// set as ModuleRoutes sets an item's fields (each change in its history).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,7 +17,11 @@ namespace RalreLia.Stubs.Server
 {
     public static class DeployUnitSlotRoutes
     {
-        private static string ModuleOf(int type) => ModuleRoutes.Modules.FirstOrDefault(x => x.Value.Type == type).Key;
+        /// <summary>Fields set on an item of any module (ModuleRoutes.Merge), each change in its history.</summary>
+        private static void Set(Store store, int projectId, JsonObject item, JsonObject fields, string user) => ModuleRoutes.Merge(store, projectId, ModuleRoutes.ModuleOf(Json.Int(item, "ModuleId")), item, fields, user);
+
+        /// <summary>An item's slot: its start and end (null: none).</summary>
+        private static JsonObject Slot(DateTime? start, DateTime? end) => new() { ["DeployUnitSlotStart"] = start, ["DeployUnitSlotEnd"] = end };
 
         private static bool IsLocked(JsonObject item) => Json.Flag(item, "IsLocked") || Json.Flag(item, "SelfScheduleIsLocked");
 
@@ -24,7 +29,7 @@ namespace RalreLia.Stubs.Server
             int.TryParse(duId, out var id) && t.Find("DeployUnitId", id) is { } unit ? work(unit) : Json.Message($"Deployment unit {duId} not found", 3, null, 400));
 
         /// <summary>The items of the unit's target module that belong to it.</summary>
-        private static List<JsonObject> Members(Store store, int projectId, JsonObject unit) => ModuleOf(Json.Int(unit, "TargetModuleId")) is { } module
+        private static List<JsonObject> Members(Store store, int projectId, JsonObject unit) => ModuleRoutes.ModuleOf(Json.Int(unit, "TargetModuleId")) is { } module
             ? store.With(projectId, module, t => t.Rows.Where(x => Json.Int(x, "DeployUnitId") == Json.Int(unit, "DeployUnitId")).ToList())
             : new List<JsonObject>();
 
@@ -107,7 +112,7 @@ namespace RalreLia.Stubs.Server
         /// SelfScheduleIsLocked) or is booked already and not to be moved; its id goes in the
         /// report's list of that outcome.
         /// </summary>
-        private static void Book(DeploymentUnitUpdateReport.Report report, JsonObject item, IEnumerable<DeploymentUnitSlotUtilisation> slots, bool overwrite)
+        private static void Book(Store store, int projectId, string user, DeploymentUnitUpdateReport.Report report, JsonObject item, IEnumerable<DeploymentUnitSlotUtilisation> slots, bool overwrite)
         {
             var id = Json.Int(item, "Id");
             if (IsLocked(item))
@@ -124,8 +129,7 @@ namespace RalreLia.Stubs.Server
             }
             else
             {
-                item["DeployUnitSlotStart"] = slot.SlotsStartTime;
-                item["DeployUnitSlotEnd"] = slot.SlotsEndTime;
+                Set(store, projectId, item, Slot(slot.SlotsStartTime, slot.SlotsEndTime), user);
                 Use(slot, 1);
                 report.Updated.Add(id);
             }
@@ -141,7 +145,7 @@ namespace RalreLia.Stubs.Server
             var ids = await Json.IdsAsync(r);
             return store.With(projectId, "DeploymentUnits", units =>
             {
-                var targets = int.TryParse(r.Headers["moduleId"], out var type) && ModuleOf(type) is { } module
+                var targets = int.TryParse(r.Headers["moduleId"], out var type) && ModuleRoutes.ModuleOf(type) is { } module
                     ? store.With(projectId, module, t => ids.Select(id => t.Find("Id", id)).Where(x => x != null).GroupBy(x => Json.Int(x, "DeployUnitId")).Select(x => (Unit: units.Find("DeployUnitId", x.Key), Items: x.ToList())).ToList())
                     : ids.Select(id => units.Find("DeployUnitId", id)).Where(x => x != null).Select(x => (Unit: x, Items: Members(store, projectId, x))).ToList();
                 var result = new DeploymentUnitUpdateReport();
@@ -159,16 +163,16 @@ namespace RalreLia.Stubs.Server
         }
 
         /// <summary>The items join the unit (null: they leave theirs), booked in none of its slots yet.</summary>
-        private static IResult Join(Store store, int projectId, string module, List<int> ids, JsonObject unit) => store.With(projectId, module, t =>
+        private static IResult Join(Store store, int projectId, string module, List<int> ids, JsonObject unit, string user) => store.With(projectId, module, t =>
         {
             var items = ids.Select(id => t.Find("Id", id)).Where(x => x != null).ToList();
             foreach (var item in items.Where(x => unit == null || Json.Int(x, "DeployUnitId") != Json.Int(unit, "DeployUnitId")))
             {
-                item["DeployUnitId"] = unit == null ? null : Json.Int(unit, "DeployUnitId");
-                item["DeployUnit"] = Json.Str(unit, "DeployUnit");
-                item["DuShortLocation"] = Json.Str(unit, "ShortLocation");
-                item["DeployUnitSlotStart"] = null;
-                item["DeployUnitSlotEnd"] = null;
+                var fields = Slot(null, null);
+                fields["DeployUnitId"] = unit == null ? null : Json.Int(unit, "DeployUnitId");
+                fields["DeployUnit"] = Json.Str(unit, "DeployUnit");
+                fields["DuShortLocation"] = Json.Str(unit, "ShortLocation");
+                Set(store, projectId, item, fields, user);
             }
             return SpecificRoutes.Counted(items.Count, ids.Count, unit == null ? "item(s) removed from their deployment unit" : $"item(s) added to {Json.Str(unit, "DeployUnit")}");
         });
@@ -183,20 +187,20 @@ namespace RalreLia.Stubs.Server
             {
                 var ids = await Json.IdsAsync(r);
                 return WithUnit(store, projectId, r.Headers["duId"], unit => ModuleRoutes.Modules.TryGetValue(module, out var m) && m.Type == Json.Int(unit, "TargetModuleId")
-                    ? Join(store, projectId, module, ids, unit)
+                    ? Join(store, projectId, module, ids, unit, ModuleRoutes.UserName(r.HttpContext))
                     : Json.Message($"{Json.Str(unit, "DeployUnit")} does not take {module}", 3, null, 400));
             });
 
             // Body: ids of the module's items, which leave their unit.
             g.MapPost("/Remove/{module}", async (int projectId, string module, HttpRequest r) =>
-                ModuleRoutes.Modules.ContainsKey(module) ? Join(store, projectId, module, await Json.IdsAsync(r), null) : Results.NotFound());
+                ModuleRoutes.Modules.ContainsKey(module) ? Join(store, projectId, module, await Json.IdsAsync(r), null, ModuleRoutes.UserName(r.HttpContext)) : Results.NotFound());
 
             // The grid rows of the items of the unit's related tab's module (RelatedModule{tab}Id
             // of its target module's self-schedule settings) that its items are linked to.
             g.MapGet("/Related/{tab:int}/{duId:int}", (int projectId, int tab, int duId) => WithUnit(store, projectId, duId.ToString(), unit =>
             {
-                var related = ModuleOf(Json.Int(store.With(projectId, "SelfSchedule", t => t.Find("ModuleId", Json.Int(unit, "TargetModuleId"))), $"RelatedModule{tab}Id"));
-                if (related == null || ModuleOf(Json.Int(unit, "TargetModuleId")) is not { } target)
+                var related = ModuleRoutes.ModuleOf(Json.Int(store.With(projectId, "SelfSchedule", t => t.Find("ModuleId", Json.Int(unit, "TargetModuleId"))), $"RelatedModule{tab}Id"));
+                if (related == null || ModuleRoutes.ModuleOf(Json.Int(unit, "TargetModuleId")) is not { } target)
                 {
                     return Json.Send(new JsonArray());
                 }
@@ -224,10 +228,8 @@ namespace RalreLia.Stubs.Server
                         {
                             continue;
                         }
-                        foreach (var field in new[] { "DeployUnitSlotStart", "DeployUnitSlotEnd", "SelfScheduleIsLocked", "AllowExpiredSelfSchedule", "IsSchedulingException" }.Where(f => Json.Flag(update, f + "Specified")))
-                        {
-                            item[field] = update[field]?.DeepClone();
-                        }
+                        Set(store, projectId, item, new JsonObject(new[] { "DeployUnitSlotStart", "DeployUnitSlotEnd", "SelfScheduleIsLocked", "AllowExpiredSelfSchedule", "IsSchedulingException" }
+                            .Where(f => Json.Flag(update, f + "Specified")).Select(f => KeyValuePair.Create(f, update[f]?.DeepClone()))), ModuleRoutes.UserName(r.HttpContext));
                         done++;
                     }
                     return SpecificRoutes.Counted(done, updates.Count, "item(s) updated");
@@ -252,7 +254,7 @@ namespace RalreLia.Stubs.Server
                     var report = new DeploymentUnitUpdateReport.Report();
                     foreach (var item in ids.Select(id => members.FirstOrDefault(x => Json.Int(x, "Id") == id)).Where(x => x != null))
                     {
-                        Book(report, item, slot.Where(x => x.FreeSlots > 0 || Json.Header(r, "allowOverBooking")), Json.Header(r, "overwriteCurrentSlot"));
+                        Book(store, projectId, ModuleRoutes.UserName(r.HttpContext), report, item, slot.Where(x => x.FreeSlots > 0 || Json.Header(r, "allowOverBooking")), Json.Header(r, "overwriteCurrentSlot"));
                     }
                     var message = new DeploymentUnitUpdateReport { Results = { report } }.GetApiClientResult();
                     return Json.Message(message.Header, (int)message.Status);
@@ -273,7 +275,7 @@ namespace RalreLia.Stubs.Server
                         var slots = Slots(store, projectId, unit).Where(x => x.IsLive && x.SlotsStartTime >= from && x.SlotsStartTime.Date <= to.Date).ToList();
                         foreach (var item in items)
                         {
-                            Book(report, item, slots.Where(x => x.UsedSlots + x.BlockedSlots < Math.Ceiling(x.TotalSlots * fill)), Json.Header(r, "overwriteCurrentSlot"));
+                            Book(store, projectId, ModuleRoutes.UserName(r.HttpContext), report, item, slots.Where(x => x.UsedSlots + x.BlockedSlots < Math.Ceiling(x.TotalSlots * fill)), Json.Header(r, "overwriteCurrentSlot"));
                         }
                     });
                 });
@@ -288,8 +290,7 @@ namespace RalreLia.Stubs.Server
                     outcome.Add(Json.Int(item, "Id"));
                     if (outcome == report.Updated)
                     {
-                        item["DeployUnitSlotStart"] = null;
-                        item["DeployUnitSlotEnd"] = null;
+                        Set(store, projectId, item, Slot(null, null), ModuleRoutes.UserName(r.HttpContext));
                     }
                 }
             }));

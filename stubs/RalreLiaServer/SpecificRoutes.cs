@@ -32,9 +32,14 @@ namespace RalreLia.Stubs.Server
             MapContacts(api.MapGroup("/Contacts"), store);
             MapTasks(api.MapGroup("/Tasks"), store, settings);
 
-            // Session files are what the server's scripts leave for the client to download; no
-            // script host runs here, so there are none.
-            api.MapGet("/Common/Session/Download/{sessionId}", (string sessionId) => Json.Message($"No session file {sessionId}", 3, null, 404));
+            // Session files are what the server's scripts leave for the client to download (a
+            // message's DownloadSessionKey); no script host runs here, so there are none: a 404 that
+            // says so, as a text file (the client reads a file's name from Content-Disposition).
+            api.MapGet("/Common/Session/Download/{sessionId}", (string sessionId, HttpResponse response) =>
+            {
+                response.Headers.ContentDisposition = $"attachment; filename=\"{sessionId}.txt\"";
+                return Results.Text($"No session file {sessionId}", "text/plain", null, 404);
+            });
 
             DeployUnitSlotRoutes.Map(api, store);
             LinkRoutes.Map(api, store, settings);
@@ -43,11 +48,11 @@ namespace RalreLia.Stubs.Server
         /// <summary>"{done} of {count} {what}": a success when all were done, else a warning.</summary>
         internal static IResult Counted(int done, int count, string what) => Json.Message($"{done} of {count} {what}", done == count ? 1 : 2);
 
-        private static void SetStatus(JsonObject app, AppStatus status)
-        {
-            app["AppStatusId"] = (int)status;
-            app["AppStatus"] = status.ToString();
-        }
+        /// <summary>Fields set on an application as ModuleRoutes sets them, each change in its history.</summary>
+        private static void Set(Store store, int projectId, string user, JsonObject app, JsonObject fields) => ModuleRoutes.Merge(store, projectId, "Applications", app, fields, user);
+
+        private static void SetStatus(Store store, int projectId, string user, JsonObject app, AppStatus status) =>
+            Set(store, projectId, user, app, new JsonObject { ["AppStatusId"] = (int)status, ["AppStatus"] = status.ToString() });
 
         /// <summary>
         /// Supersedes the applications to toAppId (null: their supersedence is cleared), setting
@@ -55,7 +60,7 @@ namespace RalreLia.Stubs.Server
         /// Rationalised when asked. No application is superseded to itself or to one not stored.
         /// The answer is how many were changed.
         /// </summary>
-        private static int Supersede(Table apps, IEnumerable<int> fromIds, int? toAppId, bool rationalise)
+        private static int Supersede(Store store, int projectId, string user, Table apps, IEnumerable<int> fromIds, int? toAppId, bool rationalise)
         {
             var to = toAppId is { } id ? apps.Find("AppId", id) : null;
             if (toAppId != null && to == null)
@@ -65,11 +70,14 @@ namespace RalreLia.Stubs.Server
             var done = 0;
             foreach (var app in fromIds.Where(x => x != toAppId).Select(x => apps.Find("AppId", x)).Where(x => x != null))
             {
-                app["SupersededBy"] = toAppId;
-                app["SupersededTo"] = to == null ? null : string.Join(" ", new[] { "AppVendor", "AppName", "AppVersion" }.Select(f => Json.Str(to, f)).Where(x => !string.IsNullOrWhiteSpace(x)));
+                Set(store, projectId, user, app, new JsonObject
+                {
+                    ["SupersededBy"] = toAppId,
+                    ["SupersededTo"] = to == null ? null : string.Join(" ", new[] { "AppVendor", "AppName", "AppVersion" }.Select(f => Json.Str(to, f)).Where(x => !string.IsNullOrWhiteSpace(x))),
+                });
                 if (rationalise)
                 {
-                    SetStatus(app, AppStatus.Rationalised);
+                    SetStatus(store, projectId, user, app, AppStatus.Rationalised);
                 }
                 done++;
             }
@@ -126,14 +134,14 @@ namespace RalreLia.Stubs.Server
             {
                 var ids = await Json.IdsAsync(r);
                 var to = int.TryParse(r.Headers["toAppId"], out var id) ? id : (int?)null;
-                return store.With(projectId, "Applications", t => Counted(Supersede(t, ids, to, Json.Header(r, "moveFromIdsToRationalised")), ids.Count, to == null ? "application(s) no longer superseded" : $"application(s) superseded to {to}"));
+                return store.With(projectId, "Applications", t => Counted(Supersede(store, projectId, ModuleRoutes.UserName(r.HttpContext), t, ids, to, Json.Header(r, "moveFromIdsToRationalised")), ids.Count, to == null ? "application(s) no longer superseded" : $"application(s) superseded to {to}"));
             });
 
             // Body: BulkSupersedeApps { FromAppIds, ToAppId } list; header moveFromIdsToRationalised.
             g.MapPost("/SupersedeBulk", async (int projectId, HttpRequest r) =>
             {
                 var bulk = Json.Objects(await Json.BodyAsync(r));
-                return store.With(projectId, "Applications", t => Counted(bulk.Sum(x => Supersede(t, Json.Ids(x["FromAppIds"]), x["ToAppId"] == null ? null : Json.Int(x, "ToAppId"), Json.Header(r, "moveFromIdsToRationalised"))),
+                return store.With(projectId, "Applications", t => Counted(bulk.Sum(x => Supersede(store, projectId, ModuleRoutes.UserName(r.HttpContext), t, Json.Ids(x["FromAppIds"]), x["ToAppId"] == null ? null : Json.Int(x, "ToAppId"), Json.Header(r, "moveFromIdsToRationalised"))),
                     bulk.Sum(x => Json.Ids(x["FromAppIds"]).Count), "application(s) superseded"));
             });
 
@@ -146,7 +154,7 @@ namespace RalreLia.Stubs.Server
                     return store.With(projectId, "Applications", t =>
                     {
                         var apps = ids.Select(id => t.Find("AppId", id)).Where(x => x != null).ToList();
-                        apps.ForEach(x => SetStatus(x, status));
+                        apps.ForEach(x => SetStatus(store, projectId, ModuleRoutes.UserName(r.HttpContext), x, status));
                         return Counted(apps.Count, ids.Count, "application(s) " + status);
                     });
                 });
@@ -164,6 +172,7 @@ namespace RalreLia.Stubs.Server
             g.MapPost("/AppConfidenceEngine/ApproveRecommendations", async (int projectId, HttpRequest r) =>
             {
                 var items = (await Json.BodyAsync(r)).Deserialize<List<AceApproveItem>>(Dto) ?? new List<AceApproveItem>();
+                var user = ModuleRoutes.UserName(r.HttpContext);
                 return store.With(projectId, "Applications", t =>
                 {
                     var newest = Recommend(t, items.Select(x => x.AppId)).ToDictionary(x => x.Item.AppId, x => x.NewestId);
@@ -171,21 +180,18 @@ namespace RalreLia.Stubs.Server
                     foreach (var item in approved)
                     {
                         var app = t.Find("AppId", item.AppId);
-                        foreach (var (approve, field, value) in new[]
+                        Set(store, projectId, user, app, new JsonObject(new[]
                         {
                             (item.ApproveAppVendor, "AppVendor", item.AppVendorTo), (item.ApproveAppName, "AppName", item.AppNameTo), (item.ApproveAppVersion, "AppVersion", item.AppVersionTo),
                             (item.ApproveAppEdition, "AppEdition", item.AppEditionTo), (item.ApproveAceCategory, "AceCategory", item.AceCategoryTo), (item.ApproveAceDescription, "AceDescription", item.AceDescriptionTo),
-                        }.Where(x => x.Item1))
-                        {
-                            app[field] = value;
-                        }
+                        }.Where(x => x.Item1).Select(x => KeyValuePair.Create(x.Item2, (JsonNode)x.Item3))));
                         if (item.ApproveStatus && item.AppStatusToEnum == AppStatusToEnum.Superseded)
                         {
-                            Supersede(t, new[] { item.AppId }, newest[item.AppId], true);
+                            Supersede(store, projectId, user, t, new[] { item.AppId }, newest[item.AppId], true);
                         }
                         else if (item.ApproveStatus && item.AppStatusToEnum != AppStatusToEnum.NotSet)
                         {
-                            SetStatus(app, item.AppStatusToEnum == AppStatusToEnum.Accepted ? AppStatus.Accepted : AppStatus.Rejected);
+                            SetStatus(store, projectId, user, app, item.AppStatusToEnum == AppStatusToEnum.Accepted ? AppStatus.Accepted : AppStatus.Rejected);
                         }
                     }
                     return Counted(approved.Count, items.Count, "application(s) changed as approved");
@@ -203,14 +209,14 @@ namespace RalreLia.Stubs.Server
         }
 
         /// <summary>
-        /// Contacts and the items they are attached to: an item's contacts tab keeps, per module,
-        /// table "Contacts/{module}" of ContactInstance rows { InstanceId, ContactId, ContactTypeId,
-        /// ContactType }.
+        /// Contacts and the items they are attached to: an item's contacts tab (ItemTabRoutes) keeps,
+        /// per module, table "ItemContacts/{module}" of ContactInstance rows { Id, InstanceId,
+        /// ContactId, ContactTypeId, ContactType }.
         /// </summary>
         private static void MapContacts(RouteGroupBuilder g, Store store)
         {
             List<(string Module, int Type, JsonObject Row)> Attached(int projectId, int contactId) => ModuleRoutes.Modules.SelectMany(m =>
-                store.With(projectId, "Contacts/" + m.Key, t => t.Rows.Where(x => Json.Int(x, "ContactId") == contactId).Select(x => (m.Key, m.Value.Type, x)).ToList())).ToList();
+                store.With(projectId, "ItemContacts/" + m.Key, t => t.Rows.Where(x => Json.Int(x, "ContactId") == contactId).Select(x => (m.Key, m.Value.Type, x)).ToList())).ToList();
 
             // The contacts (not deleted); with header includeRelatedCount True each has RelatedCount,
             // the number of items it is attached to.
@@ -247,7 +253,7 @@ namespace RalreLia.Stubs.Server
             // The contacts attached to a user migration.
             g.MapGet("/ByMigration/{migrationId:int}", (int projectId, int migrationId) =>
             {
-                var ids = store.With(projectId, "Contacts/UserMigrations", t => t.Rows.Where(x => Json.Int(x, "InstanceId") == migrationId).Select(x => Json.Int(x, "ContactId")).ToHashSet());
+                var ids = ItemTabRoutes.ContactsOf(store, projectId, "UserMigrations", migrationId).Select(x => Json.Int(x, "ContactId")).ToHashSet();
                 return store.With(projectId, "Contacts", t => Json.Send(Json.Array(t.Rows.Where(x => ids.Contains(Json.Int(x, "ContactId"))))));
             });
         }
@@ -277,26 +283,34 @@ namespace RalreLia.Stubs.Server
                             var names = (Json.Str(task, "TagList") ?? "").Split(',');
                             var tags = (Json.Str(task, "TagIdList") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries).Select((x, i) => (Id: int.Parse(x), Name: names.ElementAtOrDefault(i)))
                                 .Where(x => x.Id != tagId).Concat(add ? new[] { (Id: tagId, Name: name) } : new (int Id, string Name)[0]).ToList();
-                            task["TagIdList"] = string.Join(",", tags.Select(x => x.Id));
-                            task["TagList"] = string.Join(",", tags.Select(x => x.Name));
-                            task["TagIds"] = new JsonArray(tags.Select(x => (JsonNode)x.Id).ToArray());
+                            ModuleRoutes.Merge(store, projectId, "Tasks", task, new JsonObject
+                            {
+                                ["TagIdList"] = string.Join(",", tags.Select(x => x.Id)), ["TagList"] = string.Join(",", tags.Select(x => x.Name)),
+                                ["TagIds"] = new JsonArray(tags.Select(x => (JsonNode)x.Id).ToArray()),
+                            }, ModuleRoutes.UserName(r.HttpContext));
                         }
                         return Counted(tasks.Count, ids.Count, add ? $"task(s) tagged {name}" : $"task(s) untagged {name}");
                     });
                 });
             }
 
-            // The items a task was made for (NewTask LinkedModuleId and LinkedInstanceIds), as TaskLinkedItems.
+            // The items a task was made for (NewTask LinkedModuleId and LinkedInstanceIds) and those
+            // it was added to later ({module}/Tasks/AddExisting: ItemActionRoutes.Pick "task"), as
+            // TaskLinkedItems.
             g.MapGet("/LinkedItems/{taskId:int}", (int projectId, int taskId) =>
             {
                 var task = store.With(projectId, "Tasks", t => t.Find("TaskId", taskId));
-                var (module, (_, type)) = ModuleRoutes.Modules.FirstOrDefault(x => x.Value.Type == Json.Int(task, "LinkedModuleId"));
-                return Json.Send(new JsonArray(module == null ? new JsonNode[0] : store.With(projectId, module, t => Json.Ids(task["LinkedInstanceIds"]).Select(id => t.Find("Id", id)).Where(x => x != null).Select(x => (JsonNode)new JsonObject
+                return Json.Send(new JsonArray(ModuleRoutes.Modules.SelectMany(m =>
                 {
-                    ["ProjectId"] = projectId, ["TaskId"] = taskId, ["TaskTitle"] = Json.Str(task, "Subject"), ["ModuleName"] = module, ["ModuleId"] = type,
-                    ["InstanceId"] = Json.Int(x, "Id"), ["InstanceTitle"] = CommonRoutes.TitleOf(x), ["InstanceName"] = Json.Str(x, "ItemName") ?? CommonRoutes.TitleOf(x),
-                    ["ProcessName"] = Json.Str(x, "Process"), ["SubProcessName"] = Json.Str(x, "SubProcess"), ["ProcessStatus"] = Json.Str(x, "ProcessStatus"),
-                }).ToArray())));
+                    var ids = ItemActionRoutes.Pick(store, projectId, m.Key, "task", taskId.ToString(), "");
+                    ids.UnionWith(Json.Int(task, "LinkedModuleId") == m.Value.Type ? Json.Ids(task["LinkedInstanceIds"]) : new List<int>());
+                    return store.With(projectId, m.Key, t => ids.Select(id => t.Find("Id", id)).Where(x => x != null).Select(x => (JsonNode)new JsonObject
+                    {
+                        ["ProjectId"] = projectId, ["TaskId"] = taskId, ["TaskTitle"] = Json.Str(task, "Subject"), ["ModuleName"] = m.Key, ["ModuleId"] = m.Value.Type,
+                        ["InstanceId"] = Json.Int(x, "Id"), ["InstanceTitle"] = CommonRoutes.TitleOf(x), ["InstanceName"] = Json.Str(x, "ItemName") ?? CommonRoutes.TitleOf(x),
+                        ["ProcessName"] = Json.Str(x, "Process"), ["SubProcessName"] = Json.Str(x, "SubProcess"), ["ProcessStatus"] = Json.Str(x, "ProcessStatus"),
+                    }).ToList());
+                }).ToArray()));
             });
         }
     }

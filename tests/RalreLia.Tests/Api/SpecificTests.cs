@@ -53,6 +53,9 @@ namespace RalreLia.Tests.Api
             var superseded = await crud.GetByIdAsync(old);
             Assert.Equal((newest, "Rationalised", $"Acme {name} 2.0"), (superseded.SupersededBy, superseded.AppStatus, superseded.SupersededTo));
             Assert.Equal((int)AppStatus.Rejected, (await crud.GetByIdAsync(other)).AppStatusId);
+            // The history tab shows what the supersede changed.
+            var history = await api.ServiceLocator.Base(ModuleType.Applications).History.GetDetailsHistoryAsync(old, null, null, false);
+            Assert.Equal(newest.ToString(), Assert.Single(history, x => x.PropertyLabel == "SupersededBy").NewValue);
 
             // AppAceApproveWindow: load the recommendations, approve every delta ("Approve-All-All"), save.
             var ids = new List<int> { old, other, newest };
@@ -85,15 +88,20 @@ namespace RalreLia.Tests.Api
                 devices.Add((await api.Devices.Crud.CreateAsync(new NewDevice { HostName = Unique("PC") })).DeviceId);
             }
 
+            // A rule of slots from the hour for an hour, every day.
+            static SlotScheduleGlobalConfig Rule(int hour, int slots) => new()
+            {
+                StartTime = TimeSpan.FromHours(hour), EndTime = TimeSpan.FromHours(hour + 1), NumOfSlots = slots,
+                Monday = true, Tuesday = true, Wednesday = true, Thursday = true, Friday = true, Saturday = true, Sunday = true,
+            };
+
             // The schedule config tab: the unit's own rule of two slots a day from 9 to 10, saved.
             var config = await du.GetScheduleConfigAsync(unit, "slot");
-            config.SlotConfig.Add(new SlotScheduleGlobalConfig
-            {
-                StartTime = TimeSpan.FromHours(9), EndTime = TimeSpan.FromHours(10), NumOfSlots = 2,
-                Monday = true, Tuesday = true, Wednesday = true, Thursday = true, Friday = true, Saturday = true, Sunday = true,
-            });
+            config.SlotConfig.Add(Rule(9, 2));
             Assert.Equal(MsMessageStatus.Success, (await du.UpdateSlotScheduleAsync(unit, config)).Status);
             await du.AddItemsAsync(unit, devices, (int)ModuleType.Devices);
+            // The unit's schedule grid: the items of its target module in it.
+            Assert.Equal(devices, (await api.Devices.Filters.ByDeployUnitIdAsync(unit, new GridViewExtensions())).Select(x => x.DeviceId));
             var slot = Assert.Single((await du.GetScheduleConfigAsync(unit, "slot")).SlotUtilisation);
             Assert.Equal((day.AddHours(9), 2), (slot.SlotsStartTime, slot.FreeSlots));
 
@@ -116,12 +124,26 @@ namespace RalreLia.Tests.Api
             await du.RemoveItemsAsync(rest.Skip(1).ToList(), (int)ModuleType.Devices);
             Assert.Null((await api.Devices.Crud.GetByIdAsync(rest[1])).DeployUnitId);
             Assert.Equal(1, Assert.Single(await du.GetMigrationSlotsAsync(unit)).UsedSlots);
+
+            // The portal's self-schedule settings for devices: a global rule of one slot from 14:00
+            // and applications on the first related tab; the unit then takes the global schedule.
+            var portal = await api.Project.Portal.GetSelfScheduleConfigAsync((int)ModuleType.Devices);
+            portal.RelatedModule1Id = (int)ModuleType.Applications;
+            portal.GlobalSlotConfig = new() { Rule(14, 1) };
+            await api.Project.Portal.UpdateSelfScheduleConfigAsync(portal);
+            var details = await du.Crud.GetByIdAsync(unit);
+            details.UseGlobalSchedule = true;
+            await du.Crud.UpdateAsync(details);
+            Assert.Equal(day.AddHours(14), Assert.Single(await du.GetMigrationSlotsAsync(unit)).SlotsStartTime);
+            var app = (await api.Applications.Crud.CreateAsync(new NewApplication(Unique("Related")))).AppId;
+            await api.Devices.Links.AddLinksAsync(new List<int> { rest[0] }, (int)ModuleType.Applications, new List<int> { app });
+            Assert.Equal(app, ((ApplicationsList)Assert.Single(await du.GetRelatedItemsAsync(unit, 1, (int)ModuleType.Applications))).AppId);
         }
 
         [Fact]
         public async Task TaskBoard_CreateThenTagAndUntagTasks()
         {
-            var api = await _server.LoginAsync();
+            var api = await _server.LoginAsync(projectId: 2);
             var subject = Unique("Board");
             var board = new GridViewExtensions();
 
@@ -136,6 +158,18 @@ namespace RalreLia.Tests.Api
             Assert.Equal(new[] { "7,9", "" }, cards.Select(x => x.TagIdList ?? ""));
             Assert.Equal("Urgent,Later", cards[0].TagList);
             Assert.Equal(new[] { 7, 9 }, (await api.Tasks.Crud.GetByIdAsync(first)).TagIds);
+
+            // "My tasks only": another user's task is left off the board.
+            await (await _server.LoginAsync("bob", "pw", 2)).Tasks.Crud.CreateAsync(new NewTask(subject + " bob's"));
+            Assert.Equal(3, (await api.Tasks.Filters.AllAsync(board, subject)).Count);
+            board.MyItemsOnly = true;
+            Assert.Equal(2, (await api.Tasks.Filters.AllAsync(board, subject)).Count);
+
+            // The task's related items: the one it was made for and one it was added to from a grid.
+            var (app, device) = ((await api.Applications.Crud.CreateAsync(new NewApplication(Unique("For")))).AppId, (await api.Devices.Crud.CreateAsync(new NewDevice { HostName = Unique("PC") })).DeviceId);
+            var task = (await api.Tasks.Crud.CreateAsync(new NewTask(subject + " linked") { LinkedModuleId = (int)ModuleType.Applications, LinkedInstanceIds = { app } })).TaskId;
+            await api.ServiceLocator.Base(ModuleType.Devices).Tasks.AddExistingTaskAsync(new AddExistingTasks(new List<int> { task }, new List<int> { device }));
+            Assert.Equal(new[] { (1, app), (3, device) }, (await api.Tasks.Crud.GetLinkedItemsAsync(task)).Select(x => (x.ModuleId, x.InstanceId)).OrderBy(x => x));
         }
 
         [Fact]
@@ -156,11 +190,18 @@ namespace RalreLia.Tests.Api
             Assert.Equal("0200", (await api.Contacts.Crud.GetByIdAsync(contact.ContactId)).PhoneWork);
             Assert.Empty(await api.Contacts.Crud.GetRelatedInstancesAsync(contact.ContactId));
 
-            // An item's contacts tab searches contacts and user migrations.
+            // An item's contacts tab searches contacts and user migrations, and adds the contact.
             var user = (await api.UserMigrations.Crud.CreateAsync(new NewUserMigration("Bob", last, "bsmith", "CORP"))).MigrationId;
             var found = await api.Contacts.Crud.SearchAsync(last, true);
             Assert.Equal(new[] { (12, contact.ContactId, 0), (2, 0, user) }, found.Select(x => (x.ModuleId, x.ContactId, x.MigrationId)));
             Assert.Single(await api.Contacts.Crud.SearchAsync(last, false));
+            Assert.True(await api.ServiceLocator.Base(ModuleType.UserMigrations).Contacts.AddAsync(user, contact.ContactId, 0));
+
+            // The contact's related items, its related count and the user migration's contacts.
+            var related = Assert.Single(await api.Contacts.Crud.GetRelatedInstancesAsync(contact.ContactId));
+            Assert.Equal((2, user), (related.ModuleId, related.InstanceId));
+            Assert.Equal(1, Assert.Single(await api.Contacts.Crud.GetAllAsync(true), x => x.ContactId == contact.ContactId).RelatedCount);
+            Assert.Equal(contact.ContactId, Assert.Single(await api.Contacts.Crud.GetContactsByMigrationIdAsync(user)).ContactId);
         }
 
         [Fact]
