@@ -338,10 +338,10 @@ namespace RalreLia.Stubs.Server
         /// </summary>
         private static void MapLinked(RouteGroupBuilder g, Store store, string module, string other, string idName)
         {
-            var name = $"Item{other}/{module}";
-
-            // Each pair of stored items linked (not twice) or unlinked.
-            IResult Link(int projectId, IEnumerable<(int Id, int InstanceId)> pairs, bool add) => store.With(projectId, name, t =>
+            // Each pair of stored items linked (not twice) or unlinked; the items are of this
+            // module, or of the one a DefectsToInstancesDto names (Defects/Defects/RemoveExisting
+            // takes the defects off items of any module).
+            IResult Link(int projectId, IEnumerable<(int Id, int InstanceId)> pairs, bool add, string module) => store.With(projectId, $"Item{other}/{module}", t =>
             {
                 var changed = 0;
                 foreach (var (id, instanceId) in pairs)
@@ -362,14 +362,18 @@ namespace RalreLia.Stubs.Server
 
             g.MapGet($"/{other}/{{instanceId:int}}", (int projectId, int instanceId) =>
             {
-                var ids = store.With(projectId, name, t => t.Rows.Where(x => Json.Int(x, "InstanceId") == instanceId).Select(x => Json.Int(x, idName)).ToHashSet());
+                var ids = store.With(projectId, $"Item{other}/{module}", t => t.Rows.Where(x => Json.Int(x, "InstanceId") == instanceId).Select(x => Json.Int(x, idName)).ToHashSet());
                 return store.With(projectId, other, t => Json.Send(Json.Array(t.Rows.Where(x => ids.Contains(Json.Int(x, "Id"))).Select(x => ModuleRoutes.GridRow(other, x)))));
             });
             foreach (var route in other == "Defects" ? new[] { "AddExisting", "RemoveExisting" } : new[] { "AddExisting" })
             {
-                g.MapPost($"/{other}/{route}", async (int projectId, HttpRequest r) => Link(projectId, Pairs(Json.Obj(await Json.BodyAsync(r)), idName + "s"), route == "AddExisting"));
+                g.MapPost($"/{other}/{route}", async (int projectId, HttpRequest r) =>
+                {
+                    var dto = Json.Obj(await Json.BodyAsync(r));
+                    return Link(projectId, Pairs(dto, idName + "s"), route == "AddExisting", ModuleRoutes.ModuleOf(Json.Int(dto, "ModuleId")) ?? module);
+                });
             }
-            g.MapDelete($"/{other}/Remove/{{instanceId:int}}/{{id:int}}", (int projectId, int instanceId, int id) => Link(projectId, new[] { (id, instanceId) }, false));
+            g.MapDelete($"/{other}/Remove/{{instanceId:int}}/{{id:int}}", (int projectId, int instanceId, int id) => Link(projectId, new[] { (id, instanceId) }, false, module));
             if (other != "Defects")
             {
                 return;
@@ -383,7 +387,7 @@ namespace RalreLia.Stubs.Server
                 var instanceIds = Json.Ids(defect["InstanceIds"]) is { Count: > 0 } many ? many : new List<int> { Json.Int(defect, "InstanceId") };
                 defect.Remove("InstanceIds");
                 store.With(projectId, other, t => ModuleRoutes.Create(t, other, defect, ModuleRoutes.UserName(c)));
-                Link(projectId, instanceIds.Select(i => (Json.Int(defect, "Id"), i)), true);
+                Link(projectId, instanceIds.Select(i => (Json.Int(defect, "Id"), i)), true, module);
                 return Json.Send(defect);
             });
 

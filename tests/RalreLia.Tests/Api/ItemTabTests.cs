@@ -94,6 +94,11 @@ namespace RalreLia.Tests.Api
             Assert.Equal(("Crashes on start", defect.DefectId), Assert.Single(await item.Defects.GetDefectsAsync(id)) is var d ? (d.ShortDescription, d.DefectId) : default);
             await item.Defects.RemoveAsync(id, defect.DefectId);
             Assert.Empty(await item.Defects.GetDefectsAsync(id));
+
+            // The defects grid takes a defect off its parent items of another module.
+            await item.Defects.AddExistingDefectAsync(new DefectsToInstancesDto((int)ModuleType.Applications, new List<int> { defect.DefectId }, new List<int> { id }));
+            Assert.True(await api.Defects.Crud.RemoveMultipleDefectsAsync(new DefectsToInstancesDto((int)ModuleType.Applications, new List<int> { defect.DefectId }, new List<int> { id })));
+            Assert.Empty(await item.Defects.GetDefectsAsync(id));
         }
 
         [Fact]
