@@ -436,10 +436,42 @@ namespace Telerik.Windows.Controls
         public LegendHoverMode HoverMode { get; set; }
     }
 
-    /// <summary>Base of gauges.</summary>
-    public abstract class GaugeBase : Control
+    /// <summary>Base of gauges: holds its scales in Items.</summary>
+    public abstract class GaugeBase : ItemsControl
     {
         public double OuterBorderThickness { get; set; }
+    }
+
+    /// <summary>A gauge's scale from Min to Max, holding the indicators that point at values on it.</summary>
+    public abstract class GaugeScale : Control
+    {
+        public double Min { get; set; }
+
+        public double Max { get; set; }
+
+        public Collection<GaugeIndicator> Indicators { get; } = new();
+    }
+
+    public class RadialScale : GaugeScale
+    {
+    }
+
+    public class LinearScale : GaugeScale
+    {
+    }
+
+    /// <summary>Base of a scale's indicators: the value it points at.</summary>
+    public abstract class GaugeIndicator : Control
+    {
+        public double Value { get; set; }
+    }
+
+    public class Needle : GaugeIndicator
+    {
+    }
+
+    public class BarIndicator : GaugeIndicator
+    {
     }
 
     public class RadRadialGauge : GaugeBase

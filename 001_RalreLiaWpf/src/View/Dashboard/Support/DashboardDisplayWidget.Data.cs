@@ -52,6 +52,18 @@ namespace RalreLia.Wpf.View.Dashboard.Support
 					pie.Series.Add(pieSeries);
 					break;
 
+				case GaugeBase gauge:
+					// One scale from 0 to the total of all points; a needle (a bar on the thermometer)
+					// points at the first point's total.
+					GaugeScale scale = gauge is RadVerticalLinearGauge ? new LinearScale() : new RadialScale();
+					scale.Max = data.Sum(d => d.Total);
+					GaugeIndicator indicator = gauge is RadVerticalLinearGauge ? new BarIndicator() : new Needle();
+					indicator.Value = data.FirstOrDefault()?.Total ?? 0;
+					scale.Indicators.Add(indicator);
+					gauge.Items.Clear();
+					gauge.Items.Add(scale);
+					break;
+
 				case RadTreeMap heatMap:
 					heatMap.ItemsSource = data;
 					this.BuildHeatMapLegendBrushes(data.Count == 0 ? 0 : (int)data.Max(d => d.Total));
