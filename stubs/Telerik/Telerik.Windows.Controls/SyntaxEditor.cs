@@ -78,19 +78,18 @@ namespace Telerik.Windows.SyntaxEditor.Core.Text
 
         public void Delete(Span span) => Replace(span, string.Empty);
 
+        /// <summary>Replaces the span's text; TextContentChanged is raised only when the text changes.</summary>
         public void Replace(Span span, string text)
         {
-            _text = _text.Remove(span.Start, span.Length).Insert(span.Start, text ?? string.Empty);
-            TextContentChanged?.Invoke(this, new TextContentChangedEventArgs(CurrentSnapshot));
-        }
-
-        internal void SetText(string text)
-        {
-            if (_text != text)
+            var changed = _text.Remove(span.Start, span.Length).Insert(span.Start, text ?? string.Empty);
+            if (changed != _text)
             {
-                Replace(new Span(0, _text.Length), text);
+                _text = changed;
+                TextContentChanged?.Invoke(this, new TextContentChangedEventArgs(CurrentSnapshot));
             }
         }
+
+        internal void SetText(string text) => Replace(new Span(0, _text.Length), text);
     }
 }
 
