@@ -2,10 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using CommunityToolkit.Mvvm.DependencyInjection;
 using RalreLia.Shared.Project.Notes;
 using RalreLia.Shared.Settings.ModuleParts;
 using RalreLia.Wpf.Assets.Controls;
 using RalreLia.Wpf.Properties;
+using RalreLia.Wpf.ViewModel;
 using Telerik.Windows.Controls;
 
 namespace RalreLia.Wpf.View.Windows;
@@ -33,6 +35,7 @@ public partial class AddNoteWindow : ProjectWindowBase
         // The process choices come from the settings passed in here, so they are fixed for the
         // lifetime of this window.
         Process.ItemsSource = config.ProcessMenu;
+        NotifyUsers.ItemsSource = ShareToWindow.TeamMembers(Ioc.Default.GetService<MainViewModel>().ProjectConfig);
 
         DialogResult = false;
     }

@@ -14,19 +14,22 @@ namespace RalreLia.Wpf.View.Windows;
 /// </summary>
 public partial class ShareToWindow : ProjectWindowBase
 {
-   /// <summary>
-   /// The users to pick from are the project's team members, as its modules' config lists them
-   /// (user name to display name), each user once.
-   /// </summary>
    public ShareToWindow(ProjectSettings projectConfig)
    {
       InitializeComponent();
-      NotifyUsers.ItemsSource = projectConfig.Core.Values.SelectMany(x => x.SetTeamMemberDictionary.Values)
-         .SelectMany(users => users).DistinctBy(x => x.Key).ToList();
+      NotifyUsers.ItemsSource = TeamMembers(projectConfig);
 
       WindowStartupLocation = WindowStartupLocation.CenterOwner;
       DialogResult = false;
    }
+
+   /// <summary>
+   /// The users to pick from (here and for a note's alerts) are the project's team members, as its
+   /// modules' config lists them (user name to display name), each user once.
+   /// </summary>
+   public static List<KeyValuePair<string, string>> TeamMembers(ProjectSettings projectConfig) =>
+      projectConfig.Core.Values.SelectMany(x => x.SetTeamMemberDictionary.Values)
+         .SelectMany(users => users).DistinctBy(x => x.Key).ToList();
 
    /// <summary>
    /// Clears only the note; the selected users stay as they were.
