@@ -1,5 +1,4 @@
 using RalreLia.Shared.Enum;
-using RalreLia.Shared.Project.Reporting;
 
 namespace RalreLia.Shared.Settings
 {
@@ -43,15 +42,16 @@ namespace RalreLia.Shared.Settings
         /// </summary>
         public static string GetIdColumnName(int moduleId)
         {
-            return DataminingHelper.GetModuleColumnIdName(moduleId, false);
+            return ModuleTypeHelper.GetModuleIdFieldName(moduleId, false);
         }
 
         /// <summary>
-        /// The prefixed id column of a module in report results, e.g. "Devices_DeviceId".
+        /// The prefixed id column of a module in report results, e.g. "Devices_DeviceId" or
+        /// "Tasks_TaskId".
         /// </summary>
         public static string GetPrefixedIdColumnName(int moduleId)
         {
-            return DataminingHelper.GetModuleColumnIdName(moduleId);
+            return $"{(ModuleType)moduleId}_{GetIdColumnName(moduleId)}";
         }
 
         private ModuleParts.SettingsCollection GetSettings(int moduleId)
