@@ -16,6 +16,8 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
 using RalreLia.Shared.Enum;
+using RalreLia.Shared.Modules.Dashboard;
+using RalreLia.Shared.Project.CustomForms;
 
 namespace RalreLia.Stubs.Server
 {
@@ -121,14 +123,33 @@ namespace RalreLia.Stubs.Server
 
         /// <summary>
         /// The ProjectSettings the client reads: the stored settings with the server-wide global
-        /// settings, the cross-project shares, the blueprint tree, and each module's settings
+        /// settings, the cross-project shares, the blueprint tree, the dashboards the user can
+        /// open (his own and the shared or public ones, without their panels), the self-schedule
+        /// settings last saved (table "SelfSchedule") over the seed's, and each module's settings
         /// completed from the project's own module settings (ModuleSettings), its Tabs
-        /// (TabDictionary), its dropdown menus and the lists other routes keep (ModuleLists); its
-        /// tabs, grid columns and detail fields carry its ModuleId.
+        /// (TabDictionary), its dropdown menus, the lists other routes keep (ModuleLists), its
+        /// custom forms (the designer's sections by form id) and its team lists (RawOwnerMenuLists:
+        /// for each ownership role "{Module}-Owner{Field}" the project's users hold, the field's
+        /// users by user name, with their names); its tabs, grid columns and detail fields carry
+        /// its ModuleId.
         /// </summary>
-        public static JsonObject Config(Store store, int projectId, JsonObject settings)
+        public static JsonObject Config(Store store, Accounts accounts, int projectId, JsonObject settings, JsonObject user)
         {
             var config = Json.Obj(Settings(store, projectId, settings));
+            var dashboard = Json.Obj(config["Dashboard"]);
+            dashboard["Dashboards"] = store.With(projectId, "Dashboards", t => Json.Array(t.Rows.Where(x => Json.Int(x, "Type") >= (int)ClientDashboard.DashboardType.Shared
+                || string.Equals(Json.Str(x, "OwnedById"), Json.Str(user, "UserId"), StringComparison.OrdinalIgnoreCase)).Select(x =>
+            {
+                var listed = Json.Obj(x);
+                listed.Remove("Panels");
+                return listed;
+            })));
+            config["Dashboard"] = dashboard;
+            var selfSchedule = Json.Obj(config["DeployUnitModuleConfigs"]);
+            store.With(projectId, "SelfSchedule", t => t.Rows.ToList()).ForEach(x => selfSchedule[Json.Int(x, "ModuleId").ToString()] = Json.Obj(x));
+            config["DeployUnitModuleConfigs"] = selfSchedule;
+            var users = accounts.Users.Where(x => Accounts.IsMember(x, projectId) && Accounts.Enabled(x)).ToList();
+            static string Name(JsonObject account) => $"{Json.Str(account, "FirstName")} {Json.Str(account, "LastName")}".Trim() is { Length: > 0 } name ? name : Json.Str(account, "UserName");
             var project = config["Project"].AsObject();
             project["ProjectId"] = projectId;
             project["GlobalSettings"] = Json.Obj(store.With(0, "GlobalSettings", t => t.Rows.FirstOrDefault()) ?? project["GlobalSettings"]);
@@ -154,9 +175,13 @@ namespace RalreLia.Stubs.Server
                     module[part] = store.With(projectId, table, t => Json.Array(t.Rows.Where(x => Json.Int(x, "ModuleId") == id)));
                 }
                 var menus = store.With(projectId, "MenuItems", t => t.Rows.Where(x => ModuleId(Json.Str(x, "Module")) == id && Json.Str(x, "MenuName") != null).OrderBy(x => Json.Int(x, "DisplayOrder")).ToList());
-                JsonObject Menus(IEnumerable<JsonObject> items) => new(items.GroupBy(x => Json.Str(x, "MenuName")).Select(g => KeyValuePair.Create(g.Key, (JsonNode)Json.Array(g))));
-                module["DropdownMenus"] = Menus(menus);
-                module["VisibleDropdownMenus"] = Menus(menus.Where(x => Json.Str(x, "IsVisible") != "false"));
+                JsonObject Group(IEnumerable<JsonObject> items, string key) => new(items.GroupBy(x => Json.Str(x, key)).Select(g => KeyValuePair.Create(g.Key, (JsonNode)Json.Array(g))));
+                module["DropdownMenus"] = Group(menus, "MenuName");
+                module["VisibleDropdownMenus"] = Group(menus.Where(x => Json.Str(x, "IsVisible") != "false"), "MenuName");
+                module["CustomFormDictionary"] = Group(store.With(projectId, "CustomForms", t => t.Rows.Where(x => (int)CustomFormTypes.GetModuleType(Json.Int(x, "CustomFormId")) == id).OrderBy(x => Json.Int(x, "DisplayOrder")).ToList()), "CustomFormId");
+                var owner = SecurityRoles.GetModuleConfigRoleName((ModuleType)id).Replace("-Configuration", "-Owner");
+                module["RawOwnerMenuLists"] = new JsonObject(users.SelectMany(u => accounts.Roles(u, projectId).Where(r => r.StartsWith(owner)).Select(r => (Field: r[owner.Length..], User: u))).GroupBy(x => x.Field)
+                    .Select(g => KeyValuePair.Create(g.Key, (JsonNode)new JsonObject(g.Select(x => KeyValuePair.Create(Json.Str(x.User, "UserName"), (JsonNode)Name(x.User)))))));
             }
             config["BlueprintTree"] = store.With(projectId, "Blueprints", t => BlueprintRoutes.SubItems(t, 0));
             return config;
@@ -184,7 +209,7 @@ namespace RalreLia.Stubs.Server
                 return row;
             });
 
-            api.MapGet("/Config/Project/Get", (int projectId) => Json.Send(Config(store, projectId, settings)));
+            api.MapGet("/Config/Project/Get", (int projectId, HttpContext c) => Json.Send(Config(store, accounts, projectId, settings, (JsonObject)c.Items["user"])));
 
             // Update/Core replaces the CoreSettings; General and ProjectEmails replace their
             // dictionary, Global that of every project; each answers what it saved.
@@ -255,7 +280,7 @@ namespace RalreLia.Stubs.Server
             {
                 var projects = Json.Objects(((JsonObject)c.Items["user"])["ProjectMembership"]).Where(x => Json.Int(x, "ProjectId") != projectId)
                     .Select(x => (JsonNode)new JsonObject { ["Key"] = Json.Int(x, "ProjectId"), ["Value"] = Json.Str(x, "ProjectName") });
-                var project = Config(store, projectId, settings)["Project"];
+                var project = Config(store, accounts, projectId, settings, (JsonObject)c.Items["user"])["Project"];
                 return Json.Send(new JsonObject
                 {
                     ["Projects"] = new JsonArray(projects.ToArray()), ["CrossProjectSettings"] = project["CrossProjectSettings"]?.DeepClone(),
