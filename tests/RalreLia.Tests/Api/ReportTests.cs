@@ -9,6 +9,7 @@ using RalreLia.Shared.Modules.Applications;
 using RalreLia.Shared.Modules.Dashboard;
 using RalreLia.Shared.Modules.Devices;
 using RalreLia.Shared.Project;
+using RalreLia.Shared.Project.Blueprints;
 using RalreLia.Shared.Project.Common;
 using RalreLia.Shared.Project.Reporting;
 using RalreLia.Shared.Project.Reporting.Support;
@@ -45,6 +46,16 @@ namespace RalreLia.Tests.Api
             return ids;
         }
 
+        private static async Task<List<int>> AppsAsync(Session api, params string[] names)
+        {
+            var ids = new List<int>();
+            foreach (var name in names)
+            {
+                ids.Add((await api.Applications.Crud.CreateAsync(new NewApplication(Unique(name)))).AppId);
+            }
+            return ids;
+        }
+
         /// <summary>A report over the given items, as DataMiningReportViewModel builds it from its UI.</summary>
         private static DataMiningReport Report(ModuleType module, List<int> ids, params string[] fields)
         {
@@ -58,11 +69,7 @@ namespace RalreLia.Tests.Api
         public async Task DataMiningReport_RunSaveFavouriteAndDelete()
         {
             var api = await _server.LoginAsync();
-            var ids = new List<int>();
-            foreach (var name in new[] { "Zed", "Abc" })
-            {
-                ids.Add((await api.Applications.Crud.CreateAsync(new NewApplication(Unique(name)))).AppId);
-            }
+            var ids = await AppsAsync(api, "Zed", "Abc");
             var dmr = Report(ModuleType.Applications, ids, "AppId", "AppName");
             dmr.DataSource.SortExpression = "Applications_AppName ASC";
 
@@ -90,11 +97,7 @@ namespace RalreLia.Tests.Api
         {
             var api = await _server.LoginAsync();
             var devices = await DevicesAsync(api, "Build", "Build");
-            var apps = new List<int>();
-            foreach (var name in new[] { "Word", "Excel" })
-            {
-                apps.Add((await api.Applications.Crud.CreateAsync(new NewApplication(Unique(name)))).AppId);
-            }
+            var apps = await AppsAsync(api, "Word", "Excel");
             await api.Devices.Links.AddLinksAsync(new List<int> { devices[0] }, (int)ModuleType.Applications, apps);
             var dmr = Report(ModuleType.Devices, devices, "DeviceId");
             dmr.AdditionalTiers.Add(new DataMiningTier { ModuleId = (int)ModuleType.Applications, FieldList = { "AppId" } });
@@ -141,11 +144,7 @@ namespace RalreLia.Tests.Api
         {
             var api = await _server.LoginAsync();
             var devices = await DevicesAsync(api, "Build", "Build");
-            var apps = new List<int>();
-            foreach (var name in new[] { "Ready", "Outstanding", "Outstanding too" })
-            {
-                apps.Add((await api.Applications.Crud.CreateAsync(new NewApplication(Unique(name)))).AppId);
-            }
+            var apps = await AppsAsync(api, "Ready", "Outstanding", "Outstanding too");
             await api.Devices.Links.AddLinksAsync(new List<int> { devices[0] }, (int)ModuleType.Applications, apps.Take(1).ToList());
             await api.Devices.Links.AddLinksAsync(new List<int> { devices[1] }, (int)ModuleType.Applications, apps.Skip(1).ToList());
 
@@ -173,8 +172,38 @@ namespace RalreLia.Tests.Api
             Assert.Equal(new[] { devices[1] }, next.DataPoints[1].ParentIdsThisStep);
             Assert.Equal(apps.Skip(1), next.GetAccumulatedChildIds(1));
 
-            // History: the view model shows whatever rows come back.
-            Assert.NotNull((await api.Reporting.RunHistoryReportAsync(new HistoryReportRequest((int)ModuleType.Devices) { DataSource = new ReportDataSource(devices) })).Data);
+            // History: a change saved from the details shows as a row of the device's history.
+            var details = await api.Devices.Crud.GetByIdAsync(devices[0]);
+            details.AssetTag = "AT-1";
+            await api.Devices.Crud.UpdateAsync(details);
+            var history = (await api.Reporting.RunHistoryReportAsync(new HistoryReportRequest((int)ModuleType.Devices) { DataSource = new ReportDataSource(devices) })).Data.Rows.Cast<DataRow>();
+            var change = Assert.Single(history, x => (string)x["PropertyLabel"] == "AssetTag");
+            Assert.Equal((devices[0], "AT-1"), (Convert.ToInt32(change["InstanceId"]), change["NewValue"]));
+        }
+
+        [Fact]
+        public async Task BlueprintReadiness_CountsTheReadyDevicesOfTheTickedFolder_OrOfEachItemOneLevelBelow()
+        {
+            var api = await _server.LoginAsync();
+            var blueprints = api.Project.Blueprints;
+            var folderId = await blueprints.CreateFolderAsync(new NewBlueprintPath((await blueprints.GetBlueprintTreeAsync(null)).ItemId, Unique("Wave")));
+            var created = await blueprints.CreateBlueprintsAsync([new NewBlueprintPath(folderId, "Desktops\\Finance"), new NewBlueprintPath(folderId, "Laptop")]);
+            var devices = await DevicesAsync(api, "Build", "Build");
+            await api.Devices.Blueprints.AddToBlueprintIdAsync(new[] { devices[0] }, created[0].BlueprintId);
+            await api.Devices.Blueprints.AddToBlueprintIdAsync(new[] { devices[1] }, created[1].BlueprintId);
+            var apps = await AppsAsync(api, "Ready", "Outstanding");
+            await api.Devices.Links.AddLinksAsync(new List<int> { devices[0] }, (int)ModuleType.Applications, apps.Take(1).ToList());
+            await api.Devices.Links.AddLinksAsync(new List<int> { devices[1] }, (int)ModuleType.Applications, apps.Skip(1).ToList());
+
+            // As BlueprintReadinessReportViewModel runs it: the ticked folder, the child module's tier.
+            BlueprintReadinessReportRequest Request(BlueprintReadinessReportType type) => new((int)ModuleType.Devices, type)
+                { FolderIds = { folderId }, ReadinessTier = new ReadinessTier { ModuleId = (int)ModuleType.Applications, ReadyItemIds = { apps[0] } } };
+            var exact = await api.Reporting.RunBlueprintReadinessReportAsync(Request(BlueprintReadinessReportType.Exact));
+            var below = await api.Reporting.RunBlueprintReadinessReportAsync(Request(BlueprintReadinessReportType.Sub1Level));
+
+            var folder = Assert.Single(exact.Results);
+            Assert.Equal((folderId, 2, 1, 2, 1), (folder.Id, folder.ModuleTotal, folder.ModuleReady, folder.SubModuleTotal, folder.SubModuleReady));
+            Assert.Equal(new[] { ("Desktops", false, 1, 1), ("Laptop", true, 1, 0) }, below.Results.Select(x => (x.Name, x.IsBlueprint, x.ModuleTotal, x.ModuleReady)).OrderBy(x => x.Name));
         }
 
         [Fact]
@@ -212,12 +241,16 @@ namespace RalreLia.Tests.Api
             var opened = await api.Dashboards.GetDashboardConfigAsync(0);
             Assert.Equal((0, 0), (opened.DashboardId, opened.Panels.Count));
 
+            // The widgets offered for the module picked are the project's (ProjectConfig.Dashboard).
+            var widget = Assert.Single((await api.Project.GetProjectConfigAsync()).Dashboard.DashboardMiniWidgets, x => ((ModuleTypeFlags)x.ModuleIdFlags).HasFlag(ModuleTypeFlags.Devices));
             opened.Title = Unique("Mine");
             opened.IsDefault = true;
-            opened.Panels.Add(new DashboardPanel { TabHeader = "One", PanelItems = { new DashboardPanelItem { ModuleId = (int)ModuleType.Devices } } });
+            opened.Panels.Add(new DashboardPanel { TabHeader = "One", PanelItems = { new DashboardPanelItem { ModuleId = (int)ModuleType.Devices, WidgetId = widget.WidgetId } } });
             var saved = await api.Dashboards.UpdateDashboardConfigAsync(opened);
             Assert.Equal(MsMessageStatus.Success, saved.Status);
             var id = int.Parse(saved.Tag.ToString());
+            // The menu lists the caller's dashboards from the project config.
+            Assert.Contains((await api.Project.GetProjectConfigAsync()).Dashboard.Dashboards, x => x.DashboardId == id && x.Title == opened.Title);
 
             var loaded = await api.Dashboards.GetDashboardConfigAsync(id);
             Assert.Equal(id, (await api.Dashboards.GetDashboardConfigAsync(0)).DashboardId);

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using RalreLia.Shared.Enum;
 using RalreLia.Shared.Modules.Applications;
 using RalreLia.Shared.Modules.Devices;
-using RalreLia.Shared.Modules.Dashboard;
 using RalreLia.Shared.Project;
 using RalreLia.Shared.Project.Registry;
 using Xunit;
@@ -15,7 +14,7 @@ using Session = RalreLia.Api.Api;
 namespace RalreLia.Tests.Api
 {
     /// <summary>
-    /// The session jobs: log in, the licence check, messages, global search, dashboards and my
+    /// The session jobs: log in, the licence check, messages, global search and my
     /// preferences, called the way MainViewModel and its pages call them.
     /// </summary>
     [Collection("Server")]
@@ -115,28 +114,6 @@ namespace RalreLia.Tests.Api
             Assert.Equal(2, result.Results.Count);
             Assert.Contains(result.Results, x => x.ModuleId == (int)ModuleType.Applications && x.Id == app.AppId && x.Title == word + " Editor");
             Assert.Contains(result.Results, x => x.ModuleId == (int)ModuleType.Devices && x.Id == device.DeviceId);
-        }
-
-        [Fact]
-        public async Task Dashboards_SaveListGetAndDelete()
-        {
-            var api = await _server.LoginAsync();
-
-            var saved = await api.Dashboards.UpdateDashboardConfigAsync(new ClientDashboard { Title = "Wave 1", Type = ClientDashboard.DashboardType.Shared });
-            Assert.Equal(MsMessageStatus.Success, saved.Status);
-            var id = int.Parse(saved.Tag.ToString());
-
-            var mine = await api.Dashboards.GetMyDashboardListAsync();
-            Assert.Equal(api.User.UserId, Assert.Single(mine, x => x.DashboardId == id).OwnedById);
-
-            var dashboard = await api.Dashboards.GetDashboardConfigAsync(id);
-            Assert.Equal(ClientDashboard.DashboardType.Shared, dashboard.Type);
-            dashboard.Title = "Wave 2";
-            Assert.Equal(MsMessageStatus.Success, (await api.Dashboards.UpdateDashboardConfigAsync(dashboard)).Status);
-            Assert.Equal("Wave 2", (await api.Dashboards.GetDashboardConfigAsync(id)).Title);
-
-            Assert.Equal(MsMessageStatus.Success, (await api.Dashboards.DeleteDashboardConfigAsync(id)).Status);
-            Assert.DoesNotContain(await api.Dashboards.GetMyDashboardListAsync(), x => x.DashboardId == id);
         }
 
         [Fact]
