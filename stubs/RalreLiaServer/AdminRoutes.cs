@@ -23,11 +23,14 @@ namespace RalreLia.Stubs.Server
 {
     public static class AdminRoutes
     {
-        /// <summary>The module settings' lists that other routes keep in tables of their own, by ModuleId.</summary>
-        private static readonly (string Part, string Table)[] ModuleLists =
+        /// <summary>
+        /// The module settings' lists that other routes keep in tables of their own, by ModuleId; a
+        /// tree (the UI buttons, by TreeId) goes out as its top rows with those under them as Items.
+        /// </summary>
+        private static readonly (string Part, string Table, string TreeId)[] ModuleLists =
         {
-            ("RawProcessList", "Processes"), ("SurveyList", "Surveys"), ("TestSignOffList", "TestTypes"),
-            ("RawUIButtonsList", "UiButtons"), ("RawEmailTemplatesList", "EmailTemplates"), ("DetailCustomFields", "DetailCustomFields"),
+            ("RawProcessList", "Processes", null), ("SurveyList", "Surveys", null), ("TestSignOffList", "TestTypes", null),
+            ("RawUIButtonsList", "UiButtons", "ButtonId"), ("RawEmailTemplatesList", "EmailTemplates", null), ("DetailCustomFields", "DetailCustomFields", null),
         };
 
         /// <summary>A module's id from its name ("Applications", "Bespoke"...) or number; -1 if none.</summary>
@@ -170,9 +173,10 @@ namespace RalreLia.Stubs.Server
                 var tabs = new JsonObject();
                 Json.Objects(module["Tabs"]).ForEach(x => tabs[Json.Str(x, "MsInternalName") ?? ""] = x);
                 module["TabDictionary"] = tabs;
-                foreach (var (part, table) in ModuleLists)
+                foreach (var (part, table, treeId) in ModuleLists)
                 {
-                    module[part] = store.With(projectId, table, t => Json.Array(t.Rows.Where(x => Json.Int(x, "ModuleId") == id)));
+                    module[part] = store.With(projectId, table, t => Json.Array(t.Rows.Where(x => Json.Int(x, "ModuleId") == id && (treeId == null || Json.Int(x, "ParentId") == 0))
+                        .Select(x => treeId == null ? x : RegistryRoutes.Node(t, treeId, x))));
                 }
                 var menus = store.With(projectId, "MenuItems", t => t.Rows.Where(x => ModuleId(Json.Str(x, "Module")) == id && Json.Str(x, "MenuName") != null).OrderBy(x => Json.Int(x, "DisplayOrder")).ToList());
                 JsonObject Group(IEnumerable<JsonObject> items, string key) => new(items.GroupBy(x => Json.Str(x, key)).Select(g => KeyValuePair.Create(g.Key, (JsonNode)Json.Array(g))));

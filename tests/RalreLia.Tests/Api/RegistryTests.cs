@@ -102,6 +102,8 @@ namespace RalreLia.Tests.Api
             Assert.Equal("Hello", (await registry.GetEmailTemplatesAsync(1)).Single(x => x.Name == name).Subject);
             Assert.Equal(name + " sub", Assert.Single((await registry.GetUIButtonsAsync(-1)).Single(x => x.ButtonLabel == name).Items).ButtonLabel);
             Assert.Empty((await registry.GetUIButtonsAsync(2)).Where(x => x.ButtonLabel == name));
+            // The grid's context menu builds its button tree from the project settings.
+            Assert.Equal(name + " sub", Assert.Single((await api.Project.GetProjectConfigAsync()).Core[1].RawUIButtonsList.Single(x => x.ButtonLabel.StartsWith(name)).Items).ButtonLabel);
             Assert.Equal(ScheduleInterval.EveryHour, schedule.Interval);
             Assert.Equal(MsMessageStatus.Warning, run.Status);
         }
