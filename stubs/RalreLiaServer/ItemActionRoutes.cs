@@ -533,15 +533,9 @@ namespace RalreLia.Stubs.Server
                     return Json.Send(report);
                 }
                 void Add(string name) => report[name] = Json.Int(report, name) + 1;
-                var lines = Json.Cells(file, Json.Int(contract, "FileType"), Json.Str(contract, "WorkSheetName"));
                 var ids = new[] { "InstanceId", "LegacyInstanceId", "ContactId", "LegacyContactId" };
-                for (var row = Json.Int(contract, "StartDataRowIndex"); row < lines.Count; row++)
+                foreach (var (row, cells) in Json.DataRows(file, Json.Int(contract, "FileType"), Json.Str(contract, "WorkSheetName"), Json.Int(contract, "StartDataRowIndex")))
                 {
-                    var cells = lines[row];
-                    if (cells.All(x => x.Length == 0))
-                    {
-                        continue;
-                    }
                     Add("RowsCount");
                     JsonObject Cells(string fields) => new(Json.Objects(contract[fields]).Select(x => KeyValuePair.Create(Json.Str(x, "TargetField"), (JsonNode)(cells.ElementAtOrDefault(Json.Int(x, "ColumnIndex")) ?? ""))), Json.Options);
                     var values = Cells("SurveyFields");

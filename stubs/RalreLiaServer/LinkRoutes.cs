@@ -218,7 +218,7 @@ namespace RalreLia.Stubs.Server
                 {
                     return Json.Send(JsonSerializer.SerializeToNode(new LinkImportLog { ErrorReport = "No file was sent.", EndTime = DateTime.Now }));
                 }
-                var rows = Json.Cells(file, (int)contract.FileType, contract.WorkSheetName).Skip(contract.StartDataRowIndex).Where(x => x.Any(y => y.Length > 0)).Select(cells =>
+                var rows = Json.DataRows(file, (int)contract.FileType, contract.WorkSheetName, contract.StartDataRowIndex).Select(x => x.Cells).Select(cells =>
                 {
                     string Cell(ImportContractField field) => cells.ElementAtOrDefault(field.ColumnIndex)?.Trim() ?? "";
                     string Special(string name) => contract.SpecialLinkFields.FirstOrDefault(x => x.TargetField == name) is { } field ? Cell(field) : "";

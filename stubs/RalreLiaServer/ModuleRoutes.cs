@@ -343,18 +343,13 @@ namespace RalreLia.Stubs.Server
                         report["IsSuccess"] = false;
                         return Json.Send(report);
                     }
-                    var lines = Json.Cells(file, Json.Int(contract, "FileType"), Json.Str(contract, "WorkSheetName"));
+                    var rows = Json.DataRows(file, Json.Int(contract, "FileType"), Json.Str(contract, "WorkSheetName"), Json.Int(contract, "StartDataRowIndex")).ToList();
                     var keys = Json.Array(contract["MatchOnKey"] as JsonArray ?? new JsonArray()).Select(x => x.ToString()).ToList();
                     void Add(string name, int n = 1) => report[name] = Json.Int(report, name) + n;
                     return With(projectId, t =>
                     {
-                        for (var row = Json.Int(contract, "StartDataRowIndex"); row < lines.Count; row++)
+                        foreach (var (row, cells) in rows)
                         {
-                            var cells = lines[row];
-                            if (cells.All(x => x.Length == 0))
-                            {
-                                continue;
-                            }
                             var item = new JsonObject(Json.Options);
                             foreach (var field in Json.Objects(contract["ImportDetailFields"]))
                             {

@@ -116,6 +116,12 @@ namespace RalreLia.Stubs.Server
                 .Select(line => line.Length == 0 ? new List<string>() : Regex.Matches(line, "(?<=^|,)(\"(?:[^\"]|\"\")*\"|[^,]*)").Select(m => m.Value.StartsWith('"') ? m.Value[1..^1].Replace("\"\"", "\"") : m.Value).ToList()).ToList();
         }
 
+        /// <summary>An import's rows (Cells) from StartDataRowIndex on, each with its index; blank rows are left out.</summary>
+        public static IEnumerable<(int Row, List<string> Cells)> DataRows(IFormFile file, int fileType, string sheetName, int start)
+        {
+            return Cells(file, fileType, sheetName).Select((cells, row) => (row, cells)).Skip(start).Where(x => x.cells.Any(c => c.Length > 0));
+        }
+
         public static int Int(JsonNode node, string name)
         {
             return node?[name] is JsonValue v && (v.TryGetValue(out int i) || v.TryGetValue(out string s) && int.TryParse(s, out i)) ? i : 0;
