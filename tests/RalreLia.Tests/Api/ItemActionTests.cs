@@ -14,6 +14,7 @@ using RalreLia.Shared.Project.Processes;
 using RalreLia.Shared.Project.Registry;
 using RalreLia.Shared.Project.Testing;
 using Xunit;
+using static RalreLia.Tests.Api.ServerFixture;
 using Session = RalreLia.Api.Api;
 
 namespace RalreLia.Tests.Api
@@ -34,8 +35,6 @@ namespace RalreLia.Tests.Api
         {
             _server = server;
         }
-
-        private static string Unique(string name) => name + " " + Guid.NewGuid().ToString("N")[..8];
 
         private static async Task<List<int>> NewApplicationsAsync(Session api, params string[] names)
         {

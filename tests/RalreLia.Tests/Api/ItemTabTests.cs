@@ -13,6 +13,7 @@ using RalreLia.Shared.Modules.UserMigrations;
 using RalreLia.Shared.Project.CustomForms;
 using RalreLia.Shared.Project.Surveys;
 using Xunit;
+using static RalreLia.Tests.Api.ServerFixture;
 using Session = RalreLia.Api.Api;
 
 namespace RalreLia.Tests.Api
@@ -32,7 +33,7 @@ namespace RalreLia.Tests.Api
             _server = server;
         }
 
-        private static async Task<int> NewApplicationAsync(Session api, string name) => (await api.Applications.Crud.CreateAsync(new NewApplication(name + " " + Guid.NewGuid().ToString("N")[..8]))).AppId;
+        private static async Task<int> NewApplicationAsync(Session api, string name) => (await api.Applications.Crud.CreateAsync(new NewApplication(Unique(name)))).AppId;
 
         [Fact]
         public async Task Attachments_UploadedToAnItem_AreListedDownloadedAndRemoved()

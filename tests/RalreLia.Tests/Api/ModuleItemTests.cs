@@ -10,6 +10,7 @@ using RalreLia.Shared.Project;
 using RalreLia.Shared.Project.Import;
 using RalreLia.Shared.Project.Notes;
 using Xunit;
+using static RalreLia.Tests.Api.ServerFixture;
 
 namespace RalreLia.Tests.Api
 {
@@ -26,8 +27,6 @@ namespace RalreLia.Tests.Api
         {
             _server = server;
         }
-
-        private static string Unique(string name) => name + " " + Guid.NewGuid().ToString("N")[..8];
 
         [Fact]
         public async Task Grid_AllShowsEveryUsersItems_MyOnlyTheCallers()

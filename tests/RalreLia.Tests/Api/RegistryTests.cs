@@ -11,6 +11,7 @@ using RalreLia.Shared.Project.Extensions;
 using RalreLia.Shared.Project.Portal;
 using RalreLia.Shared.Project.Registry;
 using Xunit;
+using static RalreLia.Tests.Api.ServerFixture;
 
 namespace RalreLia.Tests.Api
 {
@@ -27,8 +28,6 @@ namespace RalreLia.Tests.Api
         {
             _server = server;
         }
-
-        private static string Unique(string name) => name + " " + Guid.NewGuid().ToString("N")[..8];
 
         [Fact]
         public async Task CustomFormDesigner_SavesTabsWithTheirFields_AndMovesAField()

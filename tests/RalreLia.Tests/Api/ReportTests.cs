@@ -14,6 +14,7 @@ using RalreLia.Shared.Project.Common;
 using RalreLia.Shared.Project.Reporting;
 using RalreLia.Shared.Project.Reporting.Support;
 using Xunit;
+using static RalreLia.Tests.Api.ServerFixture;
 using Session = RalreLia.Api.Api;
 
 namespace RalreLia.Tests.Api
@@ -31,8 +32,6 @@ namespace RalreLia.Tests.Api
         {
             _server = server;
         }
-
-        private static string Unique(string name) => name + " " + Guid.NewGuid().ToString("N")[..8];
 
         private static async Task<List<int>> DevicesAsync(Session api, params string[] processes)
         {

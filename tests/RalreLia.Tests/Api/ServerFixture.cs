@@ -50,6 +50,9 @@ namespace RalreLia.Tests.Api
             ((IDisposable)_app).Dispose();
         }
 
+        /// <summary>A name no other test gives, as the tests share one server.</summary>
+        public static string Unique(string name) => name + " " + Guid.NewGuid().ToString("N")[..8];
+
         /// <summary>A session signed in the way LoginWindow does it (Api.LoginAsync).</summary>
         public async Task<Session> LoginAsync(string user = "alice", string password = "secret", int projectId = 1)
         {

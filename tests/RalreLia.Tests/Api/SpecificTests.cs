@@ -18,6 +18,7 @@ using RalreLia.Shared.Project.Links;
 using RalreLia.Shared.Project.MenuItems;
 using RalreLia.Shared.Settings.Modules.CoreSettings;
 using Xunit;
+using static RalreLia.Tests.Api.ServerFixture;
 
 namespace RalreLia.Tests.Api
 {
@@ -34,8 +35,6 @@ namespace RalreLia.Tests.Api
         {
             _server = server;
         }
-
-        private static string Unique(string name) => name + " " + Guid.NewGuid().ToString("N")[..8];
 
         [Fact]
         public async Task Rationalisation_SupersedeAcceptReject_ThenApprovedRecommendations()
