@@ -28,22 +28,11 @@ namespace RalreLia.Tests.Api
     [Collection("Server")]
     public class ItemActionTests
     {
-
         private readonly ServerFixture _server;
 
         public ItemActionTests(ServerFixture server)
         {
             _server = server;
-        }
-
-        private static async Task<List<int>> NewApplicationsAsync(Session api, params string[] names)
-        {
-            var ids = new List<int>();
-            foreach (var name in names)
-            {
-                ids.Add((await api.Applications.Crud.CreateAsync(new NewApplication(name))).AppId);
-            }
-            return ids;
         }
 
         [Fact]

@@ -45,16 +45,6 @@ namespace RalreLia.Tests.Api
             return ids;
         }
 
-        private static async Task<List<int>> AppsAsync(Session api, params string[] names)
-        {
-            var ids = new List<int>();
-            foreach (var name in names)
-            {
-                ids.Add((await api.Applications.Crud.CreateAsync(new NewApplication(Unique(name)))).AppId);
-            }
-            return ids;
-        }
-
         /// <summary>A report over the given items, as DataMiningReportViewModel builds it from its UI.</summary>
         private static DataMiningReport Report(ModuleType module, List<int> ids, params string[] fields)
         {
@@ -68,7 +58,7 @@ namespace RalreLia.Tests.Api
         public async Task DataMiningReport_RunSaveFavouriteAndDelete()
         {
             var api = await _server.LoginAsync();
-            var ids = await AppsAsync(api, "Zed", "Abc");
+            var ids = await NewApplicationsAsync(api, Unique("Zed"), Unique("Abc"));
             var dmr = Report(ModuleType.Applications, ids, "AppId", "AppName");
             dmr.DataSource.SortExpression = "Applications_AppName ASC";
 
@@ -96,7 +86,7 @@ namespace RalreLia.Tests.Api
         {
             var api = await _server.LoginAsync();
             var devices = await DevicesAsync(api, "Build", "Build");
-            var apps = await AppsAsync(api, "Word", "Excel");
+            var apps = await NewApplicationsAsync(api, Unique("Word"), Unique("Excel"));
             await api.Devices.Links.AddLinksAsync(new List<int> { devices[0] }, (int)ModuleType.Applications, apps);
             var dmr = Report(ModuleType.Devices, devices, "DeviceId");
             dmr.AdditionalTiers.Add(new DataMiningTier { ModuleId = (int)ModuleType.Applications, FieldList = { "AppId" } });
@@ -143,7 +133,7 @@ namespace RalreLia.Tests.Api
         {
             var api = await _server.LoginAsync();
             var devices = await DevicesAsync(api, "Build", "Build");
-            var apps = await AppsAsync(api, "Ready", "Outstanding", "Outstanding too");
+            var apps = await NewApplicationsAsync(api, Unique("Ready"), Unique("Outstanding"), Unique("Outstanding too"));
             await api.Devices.Links.AddLinksAsync(new List<int> { devices[0] }, (int)ModuleType.Applications, apps.Take(1).ToList());
             await api.Devices.Links.AddLinksAsync(new List<int> { devices[1] }, (int)ModuleType.Applications, apps.Skip(1).ToList());
 
@@ -190,7 +180,7 @@ namespace RalreLia.Tests.Api
             var devices = await DevicesAsync(api, "Build", "Build");
             await api.Devices.Blueprints.AddToBlueprintIdAsync(new[] { devices[0] }, created[0].BlueprintId);
             await api.Devices.Blueprints.AddToBlueprintIdAsync(new[] { devices[1] }, created[1].BlueprintId);
-            var apps = await AppsAsync(api, "Ready", "Outstanding");
+            var apps = await NewApplicationsAsync(api, Unique("Ready"), Unique("Outstanding"));
             await api.Devices.Links.AddLinksAsync(new List<int> { devices[0] }, (int)ModuleType.Applications, apps.Take(1).ToList());
             await api.Devices.Links.AddLinksAsync(new List<int> { devices[1] }, (int)ModuleType.Applications, apps.Skip(1).ToList());
 

@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
+using RalreLia.Shared.Modules.Applications;
 using Xunit;
 using Session = RalreLia.Api.Api;
 
@@ -52,6 +54,17 @@ namespace RalreLia.Tests.Api
 
         /// <summary>A name no other test gives, as the tests share one server.</summary>
         public static string Unique(string name) => name + " " + Guid.NewGuid().ToString("N")[..8];
+
+        /// <summary>New applications of the given names, as the grid's New command creates them.</summary>
+        public static async Task<List<int>> NewApplicationsAsync(Session api, params string[] names)
+        {
+            var ids = new List<int>();
+            foreach (var name in names)
+            {
+                ids.Add((await api.Applications.Crud.CreateAsync(new NewApplication(name))).AppId);
+            }
+            return ids;
+        }
 
         /// <summary>A session signed in the way LoginWindow does it (Api.LoginAsync).</summary>
         public async Task<Session> LoginAsync(string user = "alice", string password = "secret", int projectId = 1)
