@@ -25,7 +25,30 @@ namespace RalreLia.Stubs.Server
             }
         }
 
-        private static string PathOf(Table t, JsonObject item) => string.Join("\\", Lineage(t, item).Reverse().Select(x => Json.Str(x, "ItemName")));
+        public static string PathOf(Table t, JsonObject item) => string.Join("\\", Lineage(t, item).Reverse().Select(x => Json.Str(x, "ItemName")));
+
+        /// <summary>
+        /// The blueprint (else folder) at a path of names from the root ("\" around and doubled
+        /// aside); with create, made with the folders on the way when missing.
+        /// </summary>
+        public static JsonObject AtPath(Table t, string path, bool blueprint, bool create)
+        {
+            path = string.Join("\\", (path ?? "").Split('\\', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries));
+            return create ? Create(t, 0, path, blueprint) : t.Rows.FirstOrDefault(x => Json.Flag(x, "IsBlueprint") == blueprint && string.Equals(PathOf(t, x), path, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>The rows of the blueprint tree under the folders: their children, or every level below.</summary>
+        public static List<JsonObject> Below(List<JsonObject> tree, IEnumerable<int> folderIds, bool allLevels)
+        {
+            var below = new List<JsonObject>();
+            for (var parents = folderIds.ToHashSet(); parents.Count > 0;)
+            {
+                var level = tree.Where(x => parents.Contains(Json.Int(x, "ParentId"))).ToList();
+                below.AddRange(level);
+                parents = allLevels ? level.Select(x => Json.Int(x, "ItemId")).ToHashSet() : new HashSet<int>();
+            }
+            return below;
+        }
 
         /// <summary>The folders of a folder (0: the root), then its blueprints, by name.</summary>
         private static IEnumerable<JsonObject> Children(Table t, int folderId)
@@ -115,8 +138,7 @@ namespace RalreLia.Stubs.Server
             g.MapGet("/{id:int}", (int projectId, int id) => ViewOf(projectId, id, true));
             g.MapGet("/Folder/{id:int}", (int projectId, int id) => ViewOf(projectId, id, false));
             g.MapPost("/ByPath", (int projectId, HttpRequest r) => With(projectId, t =>
-                t.Rows.OrderByDescending(x => Json.Flag(x, "IsBlueprint")).FirstOrDefault(x => string.Equals(PathOf(t, x), r.Headers["path"].ToString().Trim('\\'), StringComparison.OrdinalIgnoreCase)) is { } item
-                    ? Json.Send(View(t, item)) : Results.NotFound()));
+                (AtPath(t, r.Headers["path"], true, false) ?? AtPath(t, r.Headers["path"], false, false)) is { } item ? Json.Send(View(t, item)) : Results.NotFound()));
 
             // Headers startFolderId and recurseFolders: the folders and blueprints in the folder
             // (and in its folders), each followed by what it holds.

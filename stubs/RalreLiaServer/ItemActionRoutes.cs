@@ -21,56 +21,13 @@ namespace RalreLia.Stubs.Server
 {
     public static class ItemActionRoutes
     {
-        /// <summary>A blueprint or folder of the tree (table "Blueprints") and the folders above it, upwards.</summary>
-        private static IEnumerable<JsonObject> Chain(Table t, JsonObject row)
-        {
-            for (var i = 0; row != null && i <= t.Rows.Count; i++, row = t.Find("ItemId", Json.Int(row, "ParentId")))
-            {
-                yield return row;
-            }
-        }
-
         /// <summary>The ids of the blueprints inside a folder, at any depth.</summary>
         private static HashSet<int> Under(Store store, int projectId, int folderId) => store.With(projectId, "Blueprints", t =>
-            t.Rows.Where(x => Json.Flag(x, "IsBlueprint") && Chain(t, x).Skip(1).Any(f => Json.Int(f, "ItemId") == folderId)).Select(x => Json.Int(x, "ItemId")).ToHashSet());
+            BlueprintRoutes.Below(t.Rows, new[] { folderId }, true).Where(x => Json.Flag(x, "IsBlueprint")).Select(x => Json.Int(x, "ItemId")).ToHashSet());
 
         /// <summary>Each blueprint's or folder's path: the names from the root down, joined by "\".</summary>
         public static Dictionary<int, string> BlueprintPaths(Store store, int projectId, IEnumerable<int> ids) => store.With(projectId, "Blueprints", t => ids.Distinct()
-            .Select(id => t.Find("ItemId", id)).Where(x => x != null).ToDictionary(x => Json.Int(x, "ItemId"), x => string.Join("\\", Chain(t, x).Reverse().Select(f => Json.Str(f, "ItemName")))));
-
-        /// <summary>
-        /// The blueprint or folder at a path of names (leading and doubled "\" aside); with create,
-        /// the folders and the blueprint missing on the way are added.
-        /// </summary>
-        private static JsonObject ByPath(Table t, string path, bool isBlueprint, bool create)
-        {
-            var names = (path ?? "").Split('\\', StringSplitOptions.RemoveEmptyEntries);
-            JsonObject row = null;
-            for (var i = 0; i < names.Length; i++)
-            {
-                var (parent, blueprint) = (row, isBlueprint && i == names.Length - 1);
-                row = t.Rows.FirstOrDefault(x => Json.Int(x, "ParentId") == Json.Int(parent, "ItemId") && Json.Flag(x, "IsBlueprint") == blueprint && string.Equals(Json.Str(x, "ItemName"), names[i], StringComparison.OrdinalIgnoreCase));
-                if (row == null && create)
-                {
-                    row = new JsonObject { ["ItemId"] = 0, ["ItemName"] = names[i], ["IsBlueprint"] = blueprint, ["Flags"] = 0, ["ParentId"] = parent?["ItemId"]?.DeepClone() };
-                    t.Save("ItemId", row);
-                }
-                if (row == null)
-                {
-                    return null;
-                }
-            }
-            return row;
-        }
-
-        /// <summary>The blueprint tree under a folder (null: the root), each item with its SubItems.</summary>
-        public static JsonArray BlueprintTree(Store store, int projectId, int? parentId) => Json.Array(store.With(projectId, "Blueprints", t => t.Rows.Where(x => Json.Int(x, "ParentId") == (parentId ?? 0)).ToList())
-            .Select(x =>
-            {
-                var item = Json.Obj(x);
-                item["SubItems"] = BlueprintTree(store, projectId, Json.Int(x, "ItemId"));
-                return item;
-            }));
+            .Select(id => t.Find("ItemId", id)).Where(x => x != null).ToDictionary(x => Json.Int(x, "ItemId"), x => BlueprintRoutes.PathOf(t, x)));
 
         /// <summary>
         /// The ids of a module's items that a grid filter picks, by name: blueprintId,
@@ -84,7 +41,7 @@ namespace RalreLia.Stubs.Server
             var id = int.TryParse(value, out var i) ? i : 0;
             HashSet<int> From(string table, string field, Func<JsonObject, bool> pick) => store.With(projectId, table, t => t.Rows.Where(pick).Select(x => Json.Int(x, field)).ToHashSet());
             HashSet<int> InBlueprints(HashSet<int> ids) => From("ItemBlueprints/" + module, "InstanceId", x => ids.Contains(Json.Int(x, "BlueprintId")));
-            int AtPath(bool isBlueprint) => Json.Int(store.With(projectId, "Blueprints", t => ByPath(t, value, isBlueprint, false)), "ItemId");
+            int AtPath(bool isBlueprint) => Json.Int(store.With(projectId, "Blueprints", t => BlueprintRoutes.AtPath(t, value, isBlueprint, false)), "ItemId");
             return name.ToLowerInvariant() switch
             {
                 "blueprintid" => InBlueprints(new HashSet<int> { id }),
@@ -204,12 +161,12 @@ namespace RalreLia.Stubs.Server
             // the other blueprints under it.
             IResult Add(int projectId, IEnumerable<int> instanceIds, int? blueprintId, string path, string exclusivePath, bool create)
             {
-                var blueprint = store.With(projectId, "Blueprints", t => blueprintId is { } id ? t.Find("ItemId", id) : ByPath(t, path, true, create));
+                var blueprint = store.With(projectId, "Blueprints", t => blueprintId is { } id ? t.Find("ItemId", id) : BlueprintRoutes.AtPath(t, path, true, create));
                 if (blueprint == null || !Json.Flag(blueprint, "IsBlueprint"))
                 {
                     return Json.Message($"Blueprint {blueprintId?.ToString() ?? path} not found", 3, null, 400);
                 }
-                var exclusive = exclusivePath is { Length: > 0 } ? Under(store, projectId, Json.Int(store.With(projectId, "Blueprints", t => ByPath(t, exclusivePath, false, false)), "ItemId")) : new HashSet<int>();
+                var exclusive = exclusivePath is { Length: > 0 } ? Under(store, projectId, Json.Int(store.With(projectId, "Blueprints", t => BlueprintRoutes.AtPath(t, exclusivePath, false, false)), "ItemId")) : new HashSet<int>();
                 var ids = instanceIds.Where(id => ItemTabRoutes.Item(store, projectId, module, id) != null).ToList();
                 return store.With(projectId, name, t =>
                 {
@@ -246,8 +203,8 @@ namespace RalreLia.Stubs.Server
                 var ids = Json.Ids(dto["InstanceIds"]);
                 var blueprints = store.With(projectId, "Blueprints", t =>
                 {
-                    var folder = Json.Int(dto, "FolderId") is var f and > 0 ? f : Json.Int(ByPath(t, Json.Str(dto, "FolderPath"), false, false), "ItemId");
-                    return folder > 0 ? Under(store, projectId, folder) : new HashSet<int> { Json.Int(dto, "BlueprintId") is var b and > 0 ? b : Json.Int(ByPath(t, Json.Str(dto, "BlueprintPath"), true, false), "ItemId") };
+                    var folder = Json.Int(dto, "FolderId") is var f and > 0 ? f : Json.Int(BlueprintRoutes.AtPath(t, Json.Str(dto, "FolderPath"), false, false), "ItemId");
+                    return folder > 0 ? Under(store, projectId, folder) : new HashSet<int> { Json.Int(dto, "BlueprintId") is var b and > 0 ? b : Json.Int(BlueprintRoutes.AtPath(t, Json.Str(dto, "BlueprintPath"), true, false), "ItemId") };
                 });
                 return store.With(projectId, name, t => Json.Message($"{t.Rows.RemoveAll(x => ids.Contains(Json.Int(x, "InstanceId")) && blueprints.Contains(Json.Int(x, "BlueprintId")))} blueprint place(s) removed"));
             });

@@ -698,7 +698,7 @@ namespace RalreLia.Stubs.Server
                     ["TestTypeConfig"] = includeConfig ? testType?.DeepClone() : new JsonObject(), ["TestSignOffObj"] = new JsonObject(SignOffFields.Where(f => signOff[f] != null).Select(f => KeyValuePair.Create(f, signOff[f].DeepClone()))) { ["ContactIds"] = Json.Int(signOff, "ContactId") is var contactId and > 0 ? new JsonArray(contactId) : new JsonArray() },
                     ["Contacts"] = Json.Array(ContactsOf(store, projectId, module, Json.Int(signOff, "InstanceId"))),
                     ["Devices"] = Json.Array(devices.Select(id => Item(store, projectId, "Devices", id)).Where(x => x != null).Select(x => ModuleRoutes.GridRow("Devices", x))),
-                    ["BlueprintTree"] = ItemActionRoutes.BlueprintTree(store, projectId, null), ["SendEmailAlert"] = false,
+                    ["BlueprintTree"] = store.With(projectId, "Blueprints", t => BlueprintRoutes.SubItems(t, 0)), ["SendEmailAlert"] = false,
                 });
             }
             g.MapGet("/TestSignOffs/NewTestScaffold/{typeId:int}/{instanceId:int}", (int projectId, int typeId, int instanceId) => TestType(store, projectId, type, typeId) is { } testType

@@ -46,7 +46,7 @@ namespace RalreLia.Stubs.Server
             source ??= new ReportDataSource();
             source.Tidy();
             var tree = store.With(projectId, "Blueprints", t => t.Rows.Select(Json.Obj).ToList());
-            var placed = Placed(store, projectId, table, Below(tree, source.BlueprintFolderIds, true).Select(x => Json.Int(x, "ItemId")).Concat(source.BlueprintIds));
+            var placed = Placed(store, projectId, table, BlueprintRoutes.Below(tree, source.BlueprintFolderIds, true).Select(x => Json.Int(x, "ItemId")).Concat(source.BlueprintIds));
             return store.With(projectId, table, t => t.Rows.Where(x => (source.AllIds || source.ExplicitIds.Contains(Id(x)) || placed.Contains(Id(x))
                     || source.ProcessIds.Contains(Json.Int(x, "ProcessId")) || source.SubProcessIds.Contains(Json.Int(x, "SubProcessId")))
                 && (source.IncludeArchived || !Json.Flag(x, "IsArchived")) && (source.IncludeDeleted || !Json.Flag(x, "IsDeleted"))).Select(Json.Obj).ToList());
@@ -57,19 +57,6 @@ namespace RalreLia.Stubs.Server
         {
             var ids = blueprintIds.ToHashSet();
             return store.With(projectId, "ItemBlueprints/" + table, t => t.Rows.Where(x => ids.Contains(Json.Int(x, "BlueprintId"))).Select(x => Json.Int(x, "InstanceId")).ToHashSet());
-        }
-
-        /// <summary>The rows of the blueprint tree under the folders: their children, or every level below.</summary>
-        private static List<JsonObject> Below(List<JsonObject> tree, IEnumerable<int> folderIds, bool allLevels)
-        {
-            var below = new List<JsonObject>();
-            for (var parents = folderIds.ToHashSet(); parents.Count > 0;)
-            {
-                var level = tree.Where(x => parents.Contains(Json.Int(x, "ParentId"))).ToList();
-                below.AddRange(level);
-                parents = allLevels ? level.Select(x => Json.Int(x, "ItemId")).ToHashSet() : new HashSet<int>();
-            }
-            return below;
         }
 
         /// <summary>The (not archived or deleted) items of one module linked to each item of another, by the other's id.</summary>
@@ -282,7 +269,7 @@ namespace RalreLia.Stubs.Server
                 var tree = store.With(projectId, "Blueprints", t => t.Rows.Select(Json.Obj).ToList());
                 var exact = report.ReportType == BlueprintReadinessReportType.Exact;
                 var rows = tree.Where(x => report.BlueprintIds.Contains(Json.Int(x, "ItemId")) || exact && report.FolderIds.Contains(Json.Int(x, "ItemId")))
-                    .Concat(exact ? new List<JsonObject>() : Below(tree, report.FolderIds, report.ReportType == BlueprintReadinessReportType.SubAllLevels));
+                    .Concat(exact ? new List<JsonObject>() : BlueprintRoutes.Below(tree, report.FolderIds, report.ReportType == BlueprintReadinessReportType.SubAllLevels));
                 var (main, whatIf) = report.CalcWhatIfSideBySide ? (report.DefaultReadiness ?? new ReadinessTier(), report.ReadinessTier) : (report.ReadinessTier, null);
                 var parents = Items(store, projectId, report.ModuleId, null);
                 var children = Linked(store, projectId, report.ModuleId, report.ReadinessTier.ModuleId);
@@ -290,7 +277,7 @@ namespace RalreLia.Stubs.Server
                 foreach (var row in rows)
                 {
                     var (id, isBlueprint) = (Json.Int(row, "ItemId"), Json.Flag(row, "IsBlueprint"));
-                    var blueprints = isBlueprint ? new[] { id } : Below(tree, new[] { id }, true).Where(x => Json.Flag(x, "IsBlueprint")).Select(x => Json.Int(x, "ItemId"));
+                    var blueprints = isBlueprint ? new[] { id } : BlueprintRoutes.Below(tree, new[] { id }, true).Where(x => Json.Flag(x, "IsBlueprint")).Select(x => Json.Int(x, "ItemId"));
                     var placed = Placed(store, projectId, ModuleOf(report.ModuleId).Table, blueprints);
                     var items = parents.Where(x => placed.Contains(Id(x))).ToList();
                     var (total, ready, subTotal, subReady) = Readiness(items, children, main);
