@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 using System.Windows.Markup;
 using System.Windows.Media;
 
@@ -142,6 +143,8 @@ namespace Telerik.Windows.Controls
     /// <summary>
     /// A button with a drop-down popup holding DropDownContent. A drop-down button opens the
     /// popup when clicked; a split button keeps its click and opens the popup from its arrow.
+    /// A context menu given as DropDownContent opens as itself, below the button and with its
+    /// DataContext, in place of the popup.
     /// </summary>
     public abstract class DropDownButtonBase : Button
     {
@@ -185,6 +188,20 @@ namespace Telerik.Windows.Controls
         {
             get => (bool)GetValue(IsOpenProperty);
             set => SetValue(IsOpenProperty, value);
+        }
+
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            if (DropDownContent is ContextMenu menu)
+            {
+                // A context menu can't stand in the popup, so it opens and closes with IsOpen instead.
+                BindingOperations.ClearBinding((Popup)GetTemplateChild("PART_Popup"), Popup.IsOpenProperty);
+                menu.PlacementTarget = this;
+                menu.Placement = PlacementMode.Bottom;
+                menu.SetBinding(DataContextProperty, new Binding(nameof(DataContext)) { Source = this });
+                menu.SetBinding(ContextMenu.IsOpenProperty, new Binding(nameof(IsOpen)) { Source = this, Mode = BindingMode.TwoWay });
+            }
         }
 
         /// <summary>True when the popup closed a moment ago, so the same click should not reopen it.</summary>

@@ -262,7 +262,10 @@ namespace Telerik.Windows.Controls
         internal string ChildPath => (ItemsSource as Binding ?? BindingOperations.GetBinding(this, ItemsSourceProperty))?.Path?.Path;
     }
 
-    /// <summary>A grid of a tree of items: every item is listed, each after its parent.</summary>
+    /// <summary>
+    /// A grid of a tree of items: every item is listed, each after its parent. A row added in the
+    /// grid is an item of the program's collection and goes into it as a top-level item.
+    /// </summary>
     public class RadTreeListView : GridViewDataControl
     {
         private bool _flattening;
@@ -274,6 +277,13 @@ namespace Telerik.Windows.Controls
                 if (_source == null && ItemsSource != null)
                 {
                     OnItemsSourceChanged(null, ItemsSource);
+                }
+            };
+            RowEditEnded += (s, e) =>
+            {
+                if (e.EditOperationType == GridViewEditOperationType.Insert && e.EditAction == GridViewEditAction.Commit && _source is IList source)
+                {
+                    source.Add(e.NewData);
                 }
             };
         }
@@ -305,6 +315,18 @@ namespace Telerik.Windows.Controls
         }
 
         private IEnumerable _source;
+
+        /// <summary>The listed rows are a flat copy, so a new row is made of the type the program's collection holds.</summary>
+        protected override void OnAddingNewItem(AddingNewItemEventArgs e)
+        {
+            base.OnAddingNewItem(e);
+            var itemType = _source?.GetType().GetInterfaces()
+                .FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IEnumerable<>))?.GetGenericArguments()[0];
+            if (e.NewItem == null && itemType != null)
+            {
+                e.NewItem = Activator.CreateInstance(itemType);
+            }
+        }
 
         private void OnSourceChanged(object sender, NotifyCollectionChangedEventArgs e)
         {

@@ -181,6 +181,12 @@ namespace Telerik.Windows.Controls
                 return;
             }
 
+            // XAML hands the menu over before it sets the menu's EventName, so it is attached once the XAML is read.
+            element.Dispatcher.BeginInvoke(new Action(() => Attach(element, menu)));
+        }
+
+        private static void Attach(FrameworkElement element, RadContextMenu menu)
+        {
             if (string.IsNullOrEmpty(menu.EventName))
             {
                 element.ContextMenu = menu;
@@ -199,6 +205,7 @@ namespace Telerik.Windows.Controls
             {
                 menu.PlacementTarget = element;
                 menu.Placement = PlacementMode.Bottom;
+                menu.DataContext = element.DataContext;
                 menu.IsOpen = true;
             }), true);
         }

@@ -251,6 +251,7 @@ namespace Telerik.Windows.Controls
             var presenter = new FrameworkElementFactory(typeof(ContentPresenter));
             presenter.SetBinding(ContentPresenter.ContentProperty, new Binding());
             presenter.SetValue(ContentPresenter.ContentTemplateProperty, inner);
+            presenter.SetValue(ContentPresenter.ContentTemplateSelectorProperty, HeaderTemplateSelector);
             dock.AppendChild(close);
             dock.AppendChild(presenter);
             template.VisualTree = dock;

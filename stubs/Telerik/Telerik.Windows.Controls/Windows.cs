@@ -45,7 +45,7 @@ namespace Telerik.Windows.Controls
     /// window, DialogResult may be set at any time, and closing raises PreviewClosed (cancellable)
     /// then Closed with the dialog result. A closed window can be shown again: it only hides,
     /// except the application's main window, whose close ends the program; shown again, it starts
-    /// with no dialog result and raises Loaded.
+    /// with the dialog result last set while it was hidden (none if never) and raises Loaded.
     /// </summary>
     public class RadWindow : Window
     {
@@ -55,6 +55,8 @@ namespace Telerik.Windows.Controls
         private ContentControl _owner;
         private object _icon;
         private bool _closingForGood;
+        private bool? _dialogResult;
+        private bool? _resultSetWhileHidden;
 
         public object Header
         {
@@ -74,7 +76,18 @@ namespace Telerik.Windows.Controls
         }
 
         /// <summary>The result reported to ShowDialog and Closed; setting it does not close.</summary>
-        public new bool? DialogResult { get; set; }
+        public new bool? DialogResult
+        {
+            get => _dialogResult;
+            set
+            {
+                _dialogResult = value;
+                if (!IsVisible)
+                {
+                    _resultSetWhileHidden = value;
+                }
+            }
+        }
 
         /// <summary>Any content for the icon; an image source also becomes the window icon.</summary>
         public new object Icon
@@ -184,13 +197,13 @@ namespace Telerik.Windows.Controls
             }
         }
 
-        /// <summary>Each opening starts as a new window's: no dialog result, and Loaded raised once shown again.</summary>
+        /// <summary>Each opening starts as a new window's: the dialog result set before showing, and Loaded raised once shown again.</summary>
         private void Open()
         {
             TryApplyOwner();
             if (IsLoaded && !IsVisible)
             {
-                DialogResult = null;
+                DialogResult = _resultSetWhileHidden;
                 Dispatcher.BeginInvoke(DispatcherPriority.Loaded, () => RaiseEvent(new RoutedEventArgs(LoadedEvent, this)));
             }
         }
