@@ -126,8 +126,9 @@ namespace RalreLia.Stubs.Server
 
         /// <summary>
         /// The ProjectSettings the client reads: the stored settings with the server-wide global
-        /// settings, the cross-project shares, the blueprint tree, the dashboards the user can
-        /// open (his own and the shared or public ones, without their panels), the self-schedule
+        /// settings, the cross-project shares, the blueprint tree, the data-mining reports the user
+        /// sees (ReportRoutes.Visible), the dashboards the user can open (his own and the shared or
+        /// public ones, without their panels), the self-schedule
         /// settings last saved (table "SelfSchedule") over the seed's, and each module's settings
         /// completed from the project's own module settings (ModuleSettings), its Tabs
         /// (TabDictionary), its dropdown menus, the lists other routes keep (ModuleLists), its
@@ -148,6 +149,7 @@ namespace RalreLia.Stubs.Server
                 return listed;
             })));
             config["Dashboard"] = dashboard;
+            config["DataminingReports"] = Json.Array(ReportRoutes.Visible(store, projectId, user));
             var selfSchedule = Json.Obj(config["DeployUnitModuleConfigs"]);
             store.With(projectId, "SelfSchedule", t => t.Rows.ToList()).ForEach(x => selfSchedule[Json.Int(x, "ModuleId").ToString()] = Json.Obj(x));
             config["DeployUnitModuleConfigs"] = selfSchedule;

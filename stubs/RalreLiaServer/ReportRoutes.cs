@@ -33,12 +33,15 @@ namespace RalreLia.Stubs.Server
 
         /// <summary>
         /// The items of a module that a report's data source picks: all of them (AllIds), else those
-        /// of its explicit ids, processes, sub-processes, blueprints and the blueprints below its
-        /// blueprint folders; archived and deleted ones only when it includes them.
+        /// of its explicit ids, processes and sub-processes, blueprints and the blueprints below its
+        /// blueprint folders, and deployment units (or, for each of these lists it excludes, those
+        /// not in it); then those of its AppStatusFlags (or not, with ExcludeAppStatus), with a link
+        /// tagged with one of its MustIncludeLinkTags and none of its MustExcludeLinkTags, archived
+        /// and deleted ones only when it includes them.
         /// </summary>
         public static List<JsonObject> Items(Store store, int projectId, int moduleId, ReportDataSource source)
         {
-            var table = ModuleOf(moduleId).Table;
+            var (table, key) = ModuleOf(moduleId);
             if (table == null)
             {
                 return new List<JsonObject>();
@@ -47,9 +50,24 @@ namespace RalreLia.Stubs.Server
             source.Tidy();
             var tree = store.With(projectId, "Blueprints", t => t.Rows.Select(Json.Obj).ToList());
             var placed = Placed(store, projectId, table, BlueprintRoutes.Below(tree, source.BlueprintFolderIds, true).Select(x => Json.Int(x, "ItemId")).Concat(source.BlueprintIds));
-            return store.With(projectId, table, t => t.Rows.Where(x => (source.AllIds || source.ExplicitIds.Contains(Id(x)) || placed.Contains(Id(x))
-                    || source.ProcessIds.Contains(Json.Int(x, "ProcessId")) || source.SubProcessIds.Contains(Json.Int(x, "SubProcessId")))
+            var (tagged, untagged) = (Tagged(store, projectId, key, source.MustIncludeLinkTags), Tagged(store, projectId, key, source.MustExcludeLinkTags));
+            return store.With(projectId, table, t => t.Rows.Where(x => (source.AllIds || source.ExplicitIds.Contains(Id(x)) || placed.Contains(Id(x)) != source.ExcludeBlueprints
+                    || (source.ProcessIds.Contains(Json.Int(x, "ProcessId")) || source.SubProcessIds.Contains(Json.Int(x, "SubProcessId"))) != source.ExcludeProcesses
+                    || source.DeployUnitIds.Contains(Json.Int(x, "DeployUnitId")) != source.ExcludeDeployUnits)
+                && (source.AppStatusFlags == 0 || source.AppStatusFlags.HasFlag((AppStatusFlags)(1 << Json.Int(x, "AppStatusId"))) != source.ExcludeAppStatus)
+                && (tagged == null || tagged.Contains(Id(x))) && untagged?.Contains(Id(x)) != true
                 && (source.IncludeArchived || !Json.Flag(x, "IsArchived")) && (source.IncludeDeleted || !Json.Flag(x, "IsDeleted"))).Select(Json.Obj).ToList());
+        }
+
+        /// <summary>
+        /// The ids of the items (by their module's key) that a link, not rejected, joins with one of
+        /// the comma separated tag names among its Tags (the names beside its TagIds); null for none.
+        /// </summary>
+        private static HashSet<int> Tagged(Store store, int projectId, string key, string names)
+        {
+            var tags = (names ?? "").Split(',', StringSplitOptions.TrimEntries | StringSplitOptions.RemoveEmptyEntries).ToHashSet(StringComparer.OrdinalIgnoreCase);
+            return tags.Count == 0 ? null : store.With(projectId, "Links", t => t.Rows.Where(x => x[key] != null && !Json.Flag(x, "IsRejected") && x["Tags"] is JsonArray on && on.Any(y => tags.Contains(y?.ToString())))
+                .Select(x => Json.Int(x, key)).ToHashSet());
         }
 
         /// <summary>The ids of a module's items placed in any of the blueprints ("ItemBlueprints/{Module}").</summary>
@@ -59,12 +77,12 @@ namespace RalreLia.Stubs.Server
             return store.With(projectId, "ItemBlueprints/" + table, t => t.Rows.Where(x => ids.Contains(Json.Int(x, "BlueprintId"))).Select(x => Json.Int(x, "InstanceId")).ToHashSet());
         }
 
-        /// <summary>The (not archived or deleted) items of one module linked to each item of another, by the other's id.</summary>
+        /// <summary>The (not archived or deleted) items of one module linked (by links not rejected) to each item of another, by the other's id.</summary>
         private static ILookup<int, JsonObject> Linked(Store store, int projectId, int fromModuleId, int toModuleId)
         {
             var (from, to) = (ModuleOf(fromModuleId).Key ?? "", ModuleOf(toModuleId).Key ?? "");
             var items = Items(store, projectId, toModuleId, null).ToDictionary(Id);
-            return store.With(projectId, "Links", t => t.Rows.Where(x => x[from] != null && items.ContainsKey(Json.Int(x, to)))
+            return store.With(projectId, "Links", t => t.Rows.Where(x => x[from] != null && !Json.Flag(x, "IsRejected") && items.ContainsKey(Json.Int(x, to)))
                 .ToLookup(x => Json.Int(x, from), x => items[Json.Int(x, to)]));
         }
 
@@ -119,38 +137,43 @@ namespace RalreLia.Stubs.Server
 
         private static JsonObject Description(JsonNode report) => report?["ReportDescription"] as JsonObject;
 
+        private static bool Mine(JsonObject report, JsonObject user) => string.Equals(Json.Str(Description(report), "CreatedById"), Json.Str(user, "UserId"), StringComparison.OrdinalIgnoreCase);
+
+        // Saved reports: "Reports" rows are the DataMiningReport JSON as saved, "Reports/History"
+        // rows each replaced version (DataminingHistoryReportsView) and "Reports/Favorites" rows
+        // each user's favourites { ReportId, UserName }. A report goes out with IsMyReport (the
+        // caller created it) and IsFavorite (the caller's favourite) in its ReportDescription.
+        private static JsonObject ForCaller(Store store, int projectId, JsonObject report, JsonObject user)
+        {
+            var copy = Json.Obj(report);
+            var description = Description(copy);
+            description["IsMyReport"] = Mine(copy, user);
+            description["IsFavorite"] = store.With(projectId, "Reports/Favorites", f => f.Rows.Any(x =>
+                Json.Int(x, "ReportId") == Json.Int(description, "ReportId") && Json.Str(x, "UserName") == Json.Str(user, "UserName")));
+            return copy;
+        }
+
+        /// <summary>The reports the user sees (the public ones and his own), as they go out to him.</summary>
+        public static List<JsonObject> Visible(Store store, int projectId, JsonObject user) => store.With(projectId, "Reports", t =>
+            t.Rows.Where(x => Json.Flag(Description(x), "IsPublic") || Mine(x, user)).Select(x => ForCaller(store, projectId, x, user)).ToList());
+
         public static void Map(RouteGroupBuilder api, Store store, Accounts accounts, JsonObject settings)
         {
-            static string UserId(HttpContext c) => Json.Str((JsonObject)c.Items["user"], "UserId");
-            static bool Mine(JsonObject report, HttpContext c) => string.Equals(Json.Str(Description(report), "CreatedById"), UserId(c), StringComparison.OrdinalIgnoreCase);
+            static JsonObject User(HttpContext c) => (JsonObject)c.Items["user"];
+            static string UserId(HttpContext c) => Json.Str(User(c), "UserId");
             T Reports<T>(int projectId, Func<Table, T> work) => store.With(projectId, "Reports", work);
             JsonObject Find(Table t, int id) => t.Rows.FirstOrDefault(x => Json.Int(Description(x), "ReportId") == id);
-            IEnumerable<JsonObject> Visible(Table t, HttpContext c) => t.Rows.Where(x => Json.Flag(Description(x), "IsPublic") || Mine(x, c));
-
-            // Saved reports: "Reports" rows are the DataMiningReport JSON as saved, "Reports/History"
-            // rows each replaced version (DataminingHistoryReportsView) and "Reports/Favorites" rows
-            // each user's favourites { ReportId, UserName }. A report goes out with IsMyReport (the
-            // caller created it) and IsFavorite (the caller's favourite) in its ReportDescription.
-            JsonObject ForCaller(int projectId, JsonObject report, HttpContext c)
-            {
-                var copy = Json.Obj(report);
-                var description = Description(copy);
-                description["IsMyReport"] = Mine(copy, c);
-                description["IsFavorite"] = store.With(projectId, "Reports/Favorites", f => f.Rows.Any(x =>
-                    Json.Int(x, "ReportId") == Json.Int(description, "ReportId") && Json.Str(x, "UserName") == ModuleRoutes.UserName(c)));
-                return copy;
-            }
-            IResult One(int projectId, HttpContext c, Func<JsonObject, bool> pick) => Reports(projectId, t => t.Rows.FirstOrDefault(pick) is { } found ? Json.Send(ForCaller(projectId, found, c)) : Results.NotFound());
+            IResult One(int projectId, HttpContext c, Func<JsonObject, bool> pick) => Reports(projectId, t => t.Rows.FirstOrDefault(pick) is { } found ? Json.Send(ForCaller(store, projectId, found, User(c))) : Results.NotFound());
 
             var r = api.MapGroup("/Reporting");
 
             // List/{moduleId}: the module's reports that are public or the caller's; List/Favorite
             // and AdminList: the descriptions of the caller's favourites and of every report.
-            r.MapGet("/Datamining/List/{moduleId:int}", (int projectId, int moduleId, HttpContext c) => Reports(projectId, t =>
-                Json.Send(Json.Array(Visible(t, c).Where(x => Json.Int(Description(x), "ModuleId") == moduleId).Select(x => ForCaller(projectId, x, c))))));
-            r.MapGet("/Datamining/List/Favorite", (int projectId, HttpContext c) => Reports(projectId, t =>
-                Json.Send(Json.Array(Visible(t, c).Select(x => Description(ForCaller(projectId, x, c))).Where(x => Json.Flag(x, "IsFavorite"))))));
-            r.MapGet("/Datamining/AdminList", (int projectId, HttpContext c) => Reports(projectId, t => Json.Send(Json.Array(t.Rows.Select(x => Description(ForCaller(projectId, x, c)))))));
+            r.MapGet("/Datamining/List/{moduleId:int}", (int projectId, int moduleId, HttpContext c) =>
+                Json.Send(Json.Array(Visible(store, projectId, User(c)).Where(x => Json.Int(Description(x), "ModuleId") == moduleId))));
+            r.MapGet("/Datamining/List/Favorite", (int projectId, HttpContext c) =>
+                Json.Send(Json.Array(Visible(store, projectId, User(c)).Select(Description).Where(x => Json.Flag(x, "IsFavorite")))));
+            r.MapGet("/Datamining/AdminList", (int projectId, HttpContext c) => Reports(projectId, t => Json.Send(Json.Array(t.Rows.Select(x => Description(ForCaller(store, projectId, x, User(c))))))));
             r.MapGet("/Datamining/List/History/{reportId:int}", (int projectId, int reportId) => store.With(projectId, "Reports/History", t =>
                 Json.Send(Json.Array(t.Rows.Where(x => Json.Int(x, "ReportId") == reportId)))));
             r.MapGet("/Datamining/Get/{reportId:int}", (int projectId, int reportId, HttpContext c) => One(projectId, c, x => Json.Int(Description(x), "ReportId") == reportId));
@@ -222,26 +245,39 @@ namespace RalreLia.Stubs.Server
                     return Results.NotFound();
                 }
                 Description(found)["CreatedById"] = owner.ToString();
-                return Json.Send(ForCaller(projectId, found, c));
+                return Json.Send(ForCaller(store, projectId, found, User(c)));
             }));
 
             // The rows of the top tier's items that the data source picks, each joined to the items
             // of every additional tier linked to it (a row per combination, empty cells where there
-            // are none), with each tier's FieldList as columns named {ModuleType}_{field}; then the
-            // data source's FilterExpression and SortExpression as a DataView row filter and sort (an
-            // expression it cannot run fails the report). Data starts with the row of sample values
-            // (AddJsonDataTypesRow) that the client takes off again; Columns are keyed by ordinal.
+            // are none) and to its readiness under each readiness tier: Links and ReadyCount, its
+            // linked items of the tier's module in scope and those ready, and IsReady, all of them
+            // ready, counted by Readiness (for a tier of its own module, the item itself). Each tier's
+            // FieldList are columns named {ModuleType}_{field}; then the data source's FilterExpression
+            // and SortExpression as a DataView row filter and sort (an expression it cannot run fails
+            // the report). Data starts with the row of sample values (AddJsonDataTypesRow) that the
+            // client takes off again; Columns are keyed by ordinal.
             r.MapPost("/Datamining/Run", async (int projectId, HttpRequest q) =>
             {
                 var dmr = await BodyAsync<DataMiningReport>(q);
-                var tiers = new[] { dmr.TopTier }.Concat(dmr.AdditionalTiers).ToList();
+                var tiers = new[] { dmr.TopTier }.Concat(dmr.AdditionalTiers).Select(t => (t.ModuleId, t.FieldList)).Concat(dmr.ReadinessTiers.Select(t => (t.ModuleId, t.FieldList))).ToList();
                 var fields = tiers.SelectMany((t, i) => t.FieldList.Select(f => (Tier: i, Column: new DataminingReportResult.ColumnInfo
                     { ModuleId = t.ModuleId, InternalName = f, DisplayName = f, PrefixedName = $"{(ModuleType)t.ModuleId}_{f}" }))).DistinctBy(x => x.Column.PrefixedName).ToList();
-                var rows = Items(store, projectId, dmr.TopTier.ModuleId, dmr.DataSource).Select(x => new List<JsonObject> { x });
+                var items = Items(store, projectId, dmr.TopTier.ModuleId, dmr.DataSource);
+                var rows = items.Select(x => new List<JsonObject> { x });
                 foreach (var tier in dmr.AdditionalTiers)
                 {
                     var linked = Linked(store, projectId, dmr.TopTier.ModuleId, tier.ModuleId);
                     rows = rows.SelectMany(row => linked[Id(row[0])].DefaultIfEmpty().Select(x => row.Append(x).ToList())).ToList();
+                }
+                foreach (var tier in dmr.ReadinessTiers)
+                {
+                    var children = tier.ModuleId == dmr.TopTier.ModuleId ? items.ToLookup(Id) : Linked(store, projectId, dmr.TopTier.ModuleId, tier.ModuleId);
+                    rows = rows.Select(row =>
+                    {
+                        var (_, ready, links, readyCount) = Readiness(new List<JsonObject> { row[0] }, children, tier);
+                        return row.Append(new JsonObject { ["Links"] = links, ["ReadyCount"] = readyCount, ["IsReady"] = ready == 1 }).ToList();
+                    }).ToList();
                 }
                 var table = ToTable(fields.Select(x => x.Column.PrefixedName).ToList(), rows.Select(row => fields.Select(x => row[x.Tier]?[x.Column.InternalName]).ToList()).ToList());
                 var result = new DataminingReportResult { ColumnLayouts = dmr.ColumnLayouts, Columns = fields.Select((x, i) => (x.Column, i)).ToDictionary(x => x.i, x => x.Column) };
@@ -291,40 +327,46 @@ namespace RalreLia.Stubs.Server
                 return Send(result);
             });
 
-            // Carries PreviousResult forward by LookAheadWeeks steps ("Week n"): the items that the
-            // data source picks and no earlier step holds become ready ItemsPerWeek a step, those with
-            // the fewest outstanding sub-items first; a parent's ChildIdsByParent are its linked items
-            // of the readiness tier's module that are in scope, not ready and in no earlier step.
+            // Carries PreviousResult forward by LookAheadWeeks steps ("Week n"): at each step, of the
+            // items that the data source picks and no earlier step holds, ItemsPerWeek become ready,
+            // those with the fewest outstanding sub-items first; a parent's ChildIdsByParent are its
+            // linked items of the readiness tier's module that are in scope, not ready and in no
+            // earlier step.
             r.MapPost("/Projection/Run", async (int projectId, HttpRequest q) =>
             {
                 var report = await BodyAsync<ProjectionReport>(q);
                 var result = report.PreviousResult ?? new ProjectionReportResult();
-                var (doneParents, doneChildren) = (result.AllParentIds, result.AllChildIds);
                 var children = Linked(store, projectId, report.ModuleId, report.ReadinessTier.ModuleId);
-                var outstanding = Items(store, projectId, report.ModuleId, report.DataSource).Where(x => !doneParents.Contains(Id(x))).ToDictionary(Id, x => children[Id(x)]
-                    .Where(c => InScope(report.ReadinessTier, c) && !Ready(report.ReadinessTier, c) && !doneChildren.Contains(Id(c))).Select(Id).Distinct().ToList());
-                var order = outstanding.OrderBy(x => x.Value.Count).ThenBy(x => x.Key).Select(x => x.Key).ToList();
+                var parents = Items(store, projectId, report.ModuleId, report.DataSource);
                 var start = result.DataPoints.Select(x => x.Index + 1).DefaultIfEmpty().Max();
                 for (var week = 0; week < report.LookAheadWeeks; week++)
                 {
-                    var step = order.Skip(week * report.ItemsPerWeek).Take(report.ItemsPerWeek).ToList();
+                    var (doneParents, doneChildren) = (result.AllParentIds, result.AllChildIds);
+                    var outstanding = parents.Where(x => !doneParents.Contains(Id(x))).ToDictionary(Id, x => children[Id(x)]
+                        .Where(c => InScope(report.ReadinessTier, c) && !Ready(report.ReadinessTier, c) && !doneChildren.Contains(Id(c))).Select(Id).Distinct().ToList());
+                    var step = outstanding.OrderBy(x => x.Value.Count).ThenBy(x => x.Key).Select(x => x.Key).Take(report.ItemsPerWeek).ToList();
                     result.DataPoints.Add(new ProjectionReportDataPoint(start + week) { CategoryPoint = $"Week {start + week + 1}", ParentIdsThisStep = step });
                     step.ForEach(x => result.ChildIdsByParent[x] = outstanding[x]);
                 }
                 return Send(result);
             });
 
-            // The recorded changes (History/{Module}: one DetailsHistoryView row per changed field)
-            // of the items that the data source picks; only details history is recorded here, so the
-            // other kinds have no rows.
+            // The recorded changes of the ReportType's kind of the items that the data source picks:
+            // Details (History/{Module}: one DetailsHistoryView row per changed field), CustomForm,
+            // TestSignOff and Survey (History/{Module}/{kind}, by InstanceId) or Links (History/Links,
+            // by the module's key).
             r.MapPost("/History/Run", async (int projectId, HttpRequest q) =>
             {
                 var report = await BodyAsync<HistoryReportRequest>(q);
                 var ids = Items(store, projectId, report.ModuleId, report.DataSource).Select(Id).ToHashSet();
-                return store.With(projectId, "History/" + ModuleOf(report.ModuleId).Table, t => Json.Send(new JsonObject
+                var (table, key) = ModuleOf(report.ModuleId);
+                var (history, idName) = report.ReportType switch
                 {
-                    ["Data"] = Json.Array(t.Rows.Where(x => report.ReportType == HistoryReportType.Details && ids.Contains(Json.Int(x, "InstanceId")))),
-                }));
+                    HistoryReportType.Details => ("History/" + table, "InstanceId"),
+                    HistoryReportType.Links => ("History/Links", key),
+                    _ => ($"History/{table}/{report.ReportType}", "InstanceId"),
+                };
+                return store.With(projectId, history, t => Json.Send(new JsonObject { ["Data"] = Json.Array(t.Rows.Where(x => ids.Contains(Json.Int(x, idName)))) }));
             });
 
             // The product's server runs a PowerShell script for this; there is no script host here.

@@ -11,6 +11,7 @@ using RalreLia.Shared.Modules.Devices;
 using RalreLia.Shared.Project;
 using RalreLia.Shared.Project.Blueprints;
 using RalreLia.Shared.Project.Common;
+using RalreLia.Shared.Project.Links;
 using RalreLia.Shared.Project.Reporting;
 using RalreLia.Shared.Project.Reporting.Support;
 using Xunit;
@@ -67,6 +68,12 @@ namespace RalreLia.Tests.Api
             Assert.Equal(new[] { ids[1], ids[0] }, result.Data.Rows.Cast<DataRow>().Select(x => (int)x["Applications_AppId"]));
             Assert.Equal("Applications_AppId", result.Columns[0].PrefixedName);
 
+            // The data source's status filter: here, the applications not rejected.
+            await api.Applications.Crud.RejectAsync(new List<int> { ids[0] });
+            dmr.DataSource.AppStatusFlags = AppStatusFlags.Rejected;
+            dmr.DataSource.ExcludeAppStatus = true;
+            Assert.Equal(new[] { ids[1] }, (await api.Reporting.RunDataminingReportAsync(dmr, "PrefixedName")).Data.Rows.Cast<DataRow>().Select(x => (int)x["Applications_AppId"]));
+
             var saved = await api.Reporting.SaveDataminingReportSchemaAsync(dmr, dmr.ReportDescription.IsPublic);
             Assert.True(saved.IsSuccess());
             var listed = Assert.Single(await api.Reporting.ListDataminingReportsAsync((int)ModuleType.Applications), x => x.ReportDescription.ReportId == saved.InstanceId);
@@ -104,6 +111,14 @@ namespace RalreLia.Tests.Api
             Assert.False(failed.IsSuccess);
             Assert.Null(failed.Data);
             Assert.Contains("NoSuchColumn", failed.ErrorMsg);
+
+            // A rejected link joins nothing; the data source's link tags pick the devices with a link so tagged.
+            await api.Devices.Links.RejectByModuleItemIdsAsync(devices[0], (int)ModuleType.Applications, new List<int> { apps[1] });
+            var link = Assert.Single(await api.Links.SearchLinksIdsOnlyAsync(new LinkSearcher { LimitToDeviceIds = { devices[0] }, LimitToAppIds = { apps[0] } }));
+            await api.Links.AddLinkTagsAsync(new UpdateLinkTagsDto(link, "Pilot"));
+            dmr.DataSource = new ReportDataSource(devices) { MustIncludeLinkTags = "Pilot" };
+            var tagged = Assert.Single((await api.Reporting.RunDataminingReportAsync(dmr, "PrefixedName")).Data.Rows.Cast<DataRow>());
+            Assert.Equal((devices[0], apps[0]), ((int)tagged["Devices_DeviceId"], (int)tagged["Applications_AppId"]));
         }
 
         [Fact]
@@ -132,10 +147,11 @@ namespace RalreLia.Tests.Api
         public async Task SplitAndProjectionReports_RunOverTheItemsPicked()
         {
             var api = await _server.LoginAsync();
-            var devices = await DevicesAsync(api, "Build", "Build");
-            var apps = await NewApplicationsAsync(api, Unique("Ready"), Unique("Outstanding"), Unique("Outstanding too"));
+            var devices = await DevicesAsync(api, "Build", "Build", "Build");
+            var apps = await NewApplicationsAsync(api, Unique("One"), Unique("Two"), Unique("Three"));
             await api.Devices.Links.AddLinksAsync(new List<int> { devices[0] }, (int)ModuleType.Applications, apps.Take(1).ToList());
             await api.Devices.Links.AddLinksAsync(new List<int> { devices[1] }, (int)ModuleType.Applications, apps.Skip(1).ToList());
+            await api.Devices.Links.AddLinksAsync(new List<int> { devices[2] }, (int)ModuleType.Applications, apps.Take(2).ToList());
 
             // Split: the summary report chosen from the module's list runs over the grid's ids.
             var summary = Report(ModuleType.Devices, new List<int>(), "DeviceId", "Process");
@@ -144,22 +160,33 @@ namespace RalreLia.Tests.Api
             var chosen = Assert.Single(await api.Reporting.ListDataminingReportsAsync((int)ModuleType.Devices), x => x.ReportDescription.ReportId == id);
             chosen.DataSource = new ReportDataSource(devices);
             var rows = (await api.Reporting.RunDataminingReportAsync(chosen, "PrefixedName")).Data.Rows.Cast<DataRow>();
-            Assert.Equal(new[] { "Build", "Build" }, rows.Select(x => x["Devices_Process"]));
+            Assert.Equal(new[] { "Build", "Build", "Build" }, rows.Select(x => x["Devices_Process"]));
 
-            // Projection: a device a week, the one with nothing outstanding first; the next page
-            // carries the first forward.
+            // Projection: a device a week, the one with the fewest applications outstanding (not
+            // in an earlier week) first; the next page carries the first forward, as one run of
+            // two weeks does.
             var projection = new ProjectionReport
             {
                 ModuleId = (int)ModuleType.Devices, ItemsPerWeek = 1, LookAheadWeeks = 1, DataSource = new ReportDataSource(devices),
-                ReadinessTier = new ReadinessTier { ModuleId = (int)ModuleType.Applications, ReadyItemIds = { apps[0] } },
+                ReadinessTier = new ReadinessTier { ModuleId = (int)ModuleType.Applications },
             };
             var first = await api.Reporting.RunProjectionReportAsync(projection, null);
             var next = await api.Reporting.RunProjectionReportAsync(projection, first);
+            projection.LookAheadWeeks = 2;
+            var whole = await api.Reporting.RunProjectionReportAsync(projection, null);
 
             Assert.Equal(new[] { devices[0] }, Assert.Single(first.DataPoints).ParentIdsThisStep);
             Assert.Equal(new[] { "Week 1", "Week 2" }, next.DataPoints.Select(x => x.CategoryPoint));
-            Assert.Equal(new[] { devices[1] }, next.DataPoints[1].ParentIdsThisStep);
-            Assert.Equal(apps.Skip(1), next.GetAccumulatedChildIds(1));
+            Assert.Equal(new[] { devices[2] }, next.DataPoints[1].ParentIdsThisStep);
+            Assert.Equal(apps.Take(2), next.GetAccumulatedChildIds(1));
+            Assert.Equal(next.DataPoints.Select(x => x.ParentIdsThisStep), whole.DataPoints.Select(x => x.ParentIdsThisStep));
+
+            // The child detail report of week 2: its readiness tier, with IsReady, counts the
+            // applications projected by then ready.
+            var detail = Report(ModuleType.Applications, apps, "AppId");
+            detail.ReadinessTiers.Add(new ReadinessTier { ModuleId = (int)ModuleType.Applications, FieldList = { "IsReady" }, ReadyItemIds = next.GetAccumulatedChildIds(1) });
+            var ready = (await api.Reporting.RunDataminingReportAsync(detail, "PrefixedName")).Data.Rows.Cast<DataRow>();
+            Assert.Equal(new[] { true, true, false }, ready.Select(x => (bool)x["Applications_IsReady"]));
 
             // History: a change saved from the details shows as a row of the device's history.
             var details = await api.Devices.Crud.GetByIdAsync(devices[0]);
@@ -168,6 +195,9 @@ namespace RalreLia.Tests.Api
             var history = (await api.Reporting.RunHistoryReportAsync(new HistoryReportRequest((int)ModuleType.Devices) { DataSource = new ReportDataSource(devices) })).Data.Rows.Cast<DataRow>();
             var change = Assert.Single(history, x => (string)x["PropertyLabel"] == "AssetTag");
             Assert.Equal((devices[0], "AT-1"), (Convert.ToInt32(change["InstanceId"]), change["NewValue"]));
+            // Links history: the devices' links added.
+            var links = (await api.Reporting.RunHistoryReportAsync(new HistoryReportRequest((int)ModuleType.Devices) { ReportType = HistoryReportType.Links, DataSource = new ReportDataSource(devices) })).Data.Rows.Cast<DataRow>();
+            Assert.Equal(5, links.Count(x => (string)x["Action"] == "Add"));
         }
 
         [Fact]

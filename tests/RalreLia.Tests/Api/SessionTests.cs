@@ -8,6 +8,7 @@ using RalreLia.Shared.Modules.Applications;
 using RalreLia.Shared.Modules.Devices;
 using RalreLia.Shared.Project;
 using RalreLia.Shared.Project.Registry;
+using RalreLia.Shared.Project.Reporting;
 using Xunit;
 using Session = RalreLia.Api.Api;
 
@@ -120,9 +121,13 @@ namespace RalreLia.Tests.Api
         public async Task MyPreferences_EventAndReportAlertsAreSavedAndRemoved()
         {
             var api = await _server.LoginAsync(projectId: 2);
+            // MyPrefsReportAlertWindow lists the caller's reports from the project config.
+            var dmr = new DataMiningReport((int)ModuleType.Devices) { ReportDescription = { ReportName = ServerFixture.Unique("Weekly") } };
+            var reportId = (await api.Reporting.SaveDataminingReportSchemaAsync(dmr, false)).InstanceId;
+            var report = Assert.Single((await api.Project.GetProjectConfigAsync()).DataminingReports, x => x.ReportDescription.ReportId == reportId);
 
             await api.Project.MyPrefs.UpdateMyPrefsEventAlertsAsync(new MyPrefsEvent { ModuleId = 1, EventTriggerId = 3, SendEmail = true });
-            await api.Project.MyPrefs.UpdateMyPrefsReportAlertsAsync(new MyPrefsReports { ReportId = 7, Interval = ScheduleInterval.Every15Min });
+            await api.Project.MyPrefs.UpdateMyPrefsReportAlertsAsync(new MyPrefsReports { ReportId = report.ReportDescription.ReportId, Interval = ScheduleInterval.Every15Min });
 
             var alert = Assert.Single(await api.Project.MyPrefs.GetMyPrefsEventAlertsAsync());
             Assert.True(alert.AlertId > 0 && alert.EventTriggerId == 3 && alert.SendEmail);
