@@ -281,7 +281,8 @@ namespace RalreLia.Stubs.Server
                 Fields(projectId, module).FirstOrDefault(x => Same(Json.Str(x, "MsInternalName"), field)) is { } found ? Json.Send(found) : Results.NotFound()));
 
             // Cross-project shares (table "CrossProject" of project 0): the caller's other
-            // projects, the shares from this project and the modules shared into it.
+            // projects, the shares from this project and the modules shared into it. A share is
+            // stored as the client's DTO serializes it, its HasUpdates (last) false.
             api.MapGet("/Config/Project/Get/CrossProject", (int projectId, HttpContext c) =>
             {
                 var projects = Json.Objects(((JsonObject)c.Items["user"])["ProjectMembership"]).Where(x => Json.Int(x, "ProjectId") != projectId)
@@ -296,7 +297,12 @@ namespace RalreLia.Stubs.Server
             api.MapPost("/Config/Project/Update/CrossProject", async (HttpRequest r) =>
             {
                 var shares = Json.Objects(await Json.BodyAsync(r));
-                return store.With(0, "CrossProject", t => Json.Send(new JsonObject(SaveAll(t, "CrossProjectId", shares).Select(x => KeyValuePair.Create(Json.Int(x, "CrossProjectId").ToString(), (JsonNode)"Saved")))));
+                return store.With(0, "CrossProject", t =>
+                {
+                    var saved = SaveAll(t, "CrossProjectId", shares);
+                    saved.ForEach(x => x["HasUpdates"] = false);
+                    return Json.Send(new JsonObject(saved.Select(x => KeyValuePair.Create(Json.Int(x, "CrossProjectId").ToString(), (JsonNode)"Saved"))));
+                });
             });
 
             // The projects known here: those whose settings were made (table "Projects" of

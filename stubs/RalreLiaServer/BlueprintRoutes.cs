@@ -118,7 +118,7 @@ namespace RalreLia.Stubs.Server
             var folder = blueprint ? Parent(t, item) : item;
             return new JsonObject
             {
-                ["FolderId"] = Json.Int(folder, "ItemId"), ["Folder"] = Json.Str(folder, "ItemName"), ["FolderPath"] = PathOf(t, folder), ["FolderFlags"] = Json.Int(folder, "Flags"),
+                ["FolderId"] = Json.Int(folder, "ItemId"), ["Folder"] = Json.Str(folder, "ItemName"), ["FolderPath"] = PathOf(t, folder), ["FolderFlags"] = Flags(folder),
                 ["BlueprintId"] = blueprint ? Json.Int(item, "ItemId") : 0, ["BlueprintName"] = blueprint ? Json.Str(item, "ItemName") : null,
                 ["BlueprintPath"] = blueprint ? PathOf(t, item) : null, ["BlueprintFlags"] = blueprint ? item["Flags"]?.DeepClone() : 0,
             };

@@ -92,11 +92,11 @@ namespace RalreLia.Stubs.Server
             // The middleware has checked the token; the account comes back with a new one.
             api.MapGet("/VerifyToken", (int projectId, HttpContext c) => SignIn(accounts, (JsonObject)c.Items["user"], projectId));
 
-            // A login token for another session (plain headers), until expiryDate or for a day. The
-            // client reads this 400 as an MsMessage, not as a string like the login's.
+            // A login token for another session (plain headers), until expiryDate or for a day. A
+            // wrong one gets an empty 400: the client reads the missing token as the failure.
             api.MapGet("/token", (HttpRequest r) => accounts.Find(r.Headers["username"].ToString(), r.Headers["password"].ToString()) is { } user
                 ? Json.Send("Bearer " + accounts.Issue(user, Accounts.ParseDate(r.Headers["expiryDate"].ToString()) ?? DateTime.Now.AddDays(1)))
-                : Json.Message("Wrong user name or password.", 3, null, 400));
+                : Results.BadRequest());
 
             // No directory, cloud or certificate sign-in is set up here.
             api.MapGet("/AzureLoginConfig", () => Json.Send(new JsonObject()));

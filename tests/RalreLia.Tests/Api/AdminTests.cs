@@ -57,6 +57,8 @@ namespace RalreLia.Tests.Api
             Assert.Equal("Portal", reloaded.Project.GeneralSettings["PublicUrlLabel"]);
             Assert.Equal("help@example.test", reloaded.ProjectEmails["Support"]);
             Assert.Contains(reloaded.Project.CrossProjectSettings, x => x.CrossProjectId > 0 && x.ToProjectId == 2);
+            // Reloaded, the page's shares are unchanged, so Sync Now runs without a save first.
+            Assert.DoesNotContain((await api.Project.Admin.GetCrossProjectAsync()).CrossProjectSettings, x => x.HasUpdates);
             var other = await (await _server.LoginAsync(projectId: 2)).Project.GetProjectConfigAsync();
             Assert.Equal("true", other.Project.GlobalSettings["DMR_Link_Cache_Enabled"]);
             Assert.Contains(1, other.Project.IsCrossProjectModuleChild);
@@ -142,6 +144,8 @@ namespace RalreLia.Tests.Api
             var token = new Session();
             Assert.True((await token.LoginViaTokenAsync(_server.Url, 1, await api.Project.Accounts.CreateLoginTokenAsync(carol.UserName, password, null))).Succeeded);
             Assert.Equal(carol.UserName, token.User.UserName);
+            // A wrong password gets no token, which the window reads as the failure.
+            await Assert.ThrowsAsync<NullReferenceException>(() => api.Project.Accounts.CreateLoginTokenAsync(carol.UserName, "wrong", null));
         }
 
         [Fact]
@@ -185,6 +189,7 @@ namespace RalreLia.Tests.Api
             Assert.Equal(folderName + "\\Desktops\\Finance", created[0].BlueprintPath);
             var folder = Assert.Single((await blueprints.GetBlueprintTreeAsync(null)).SubItems, x => x.ItemName == folderName);
             Assert.False(folder.IsVisible[1]);
+            Assert.Equal(BlueprintFolderFlags.HideAppsFolder, (await blueprints.GetBlueprintFolderByIdAsync(folderId)).FolderFlags);
             var desktops = Assert.Single(folder.SubItems);
             Assert.Equal(new[] { ("Finance", 4L), ("Laptops", 4L) }, desktops.SubItems.Select(x => (x.ItemName, x.Flags)));
             Assert.Equal(created[1].BlueprintId, (await blueprints.GetBlueprintByPathAsync(folderName + "\\Desktops\\Laptops")).BlueprintId);
