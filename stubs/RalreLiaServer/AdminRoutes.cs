@@ -126,8 +126,9 @@ namespace RalreLia.Stubs.Server
 
         /// <summary>
         /// The ProjectSettings the client reads: the stored settings with the server-wide global
-        /// settings, the cross-project shares, the blueprint tree, the dashboards the user can
-        /// open (his own and the shared or public ones, without their panels), the self-schedule
+        /// settings, the cross-project shares, the blueprint tree, the data-mining reports the user
+        /// sees (ReportRoutes.Visible), the dashboards the user can open (his own and the shared or
+        /// public ones, without their panels), the self-schedule
         /// settings last saved (table "SelfSchedule") over the seed's, and each module's settings
         /// completed from the project's own module settings (ModuleSettings), its Tabs
         /// (TabDictionary), its dropdown menus, the lists other routes keep (ModuleLists), its
@@ -148,6 +149,7 @@ namespace RalreLia.Stubs.Server
                 return listed;
             })));
             config["Dashboard"] = dashboard;
+            config["DataminingReports"] = Json.Array(ReportRoutes.Visible(store, projectId, user));
             var selfSchedule = Json.Obj(config["DeployUnitModuleConfigs"]);
             store.With(projectId, "SelfSchedule", t => t.Rows.ToList()).ForEach(x => selfSchedule[Json.Int(x, "ModuleId").ToString()] = Json.Obj(x));
             config["DeployUnitModuleConfigs"] = selfSchedule;
@@ -279,7 +281,8 @@ namespace RalreLia.Stubs.Server
                 Fields(projectId, module).FirstOrDefault(x => Same(Json.Str(x, "MsInternalName"), field)) is { } found ? Json.Send(found) : Results.NotFound()));
 
             // Cross-project shares (table "CrossProject" of project 0): the caller's other
-            // projects, the shares from this project and the modules shared into it.
+            // projects, the shares from this project and the modules shared into it. A share is
+            // stored as the client's DTO serializes it, its HasUpdates (last) false.
             api.MapGet("/Config/Project/Get/CrossProject", (int projectId, HttpContext c) =>
             {
                 var projects = Json.Objects(((JsonObject)c.Items["user"])["ProjectMembership"]).Where(x => Json.Int(x, "ProjectId") != projectId)
@@ -294,7 +297,12 @@ namespace RalreLia.Stubs.Server
             api.MapPost("/Config/Project/Update/CrossProject", async (HttpRequest r) =>
             {
                 var shares = Json.Objects(await Json.BodyAsync(r));
-                return store.With(0, "CrossProject", t => Json.Send(new JsonObject(SaveAll(t, "CrossProjectId", shares).Select(x => KeyValuePair.Create(Json.Int(x, "CrossProjectId").ToString(), (JsonNode)"Saved")))));
+                return store.With(0, "CrossProject", t =>
+                {
+                    var saved = SaveAll(t, "CrossProjectId", shares);
+                    saved.ForEach(x => x["HasUpdates"] = false);
+                    return Json.Send(new JsonObject(saved.Select(x => KeyValuePair.Create(Json.Int(x, "CrossProjectId").ToString(), (JsonNode)"Saved"))));
+                });
             });
 
             // The projects known here: those whose settings were made (table "Projects" of
