@@ -2,7 +2,7 @@
 // the client's calls (Modules/Shared/Blueprints.cs, Actions.cs, Misc.cs, Filters.cs, Update.cs and
 // Emails.cs): blueprints, UI buttons and scripts, text keywords, the grid filters on other tables,
 // moves, clones, cross-project sharing, survey imports and emails. No script host runs here: a
-// button or script answers that it ran; an email is queued in "EmailQueue".
+// button or script answers that it was not run; an email is queued in "EmailQueue".
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -216,8 +216,8 @@ namespace RalreLia.Stubs.Server
 
         /// <summary>
         /// Scripts: Script/Get, and Script/Execute (body ExecuteScriptCmd: the script by ScriptId).
-        /// With no script host here, a run answers that it ran on the items, and is recorded in
-        /// the registry's script runs (RegistryRoutes.RecordRun).
+        /// With no script host here, a run answers, as a schedule's does, that it was not run, and
+        /// is recorded as a failed run in the registry's script runs (RegistryRoutes.RecordRun).
         /// </summary>
         private static void MapScripts(RouteGroupBuilder g, Store store, string module)
         {
@@ -231,14 +231,14 @@ namespace RalreLia.Stubs.Server
                     return Json.Message("Script not found", 3, null, 400);
                 }
                 RegistryRoutes.RecordRun(store, projectId, Json.Int(script, "ScriptId"), Json.Str(script, "Name"), module, ModuleRoutes.UserName(c));
-                return Json.Send(new JsonArray(new JsonObject { ["Header"] = $"{Json.Str(script, "Name")} ran on {Json.Ids(cmd["Ids"]).Count} item(s)", ["Status"] = 1 }));
+                return Json.Send(new JsonArray(new JsonObject { ["Header"] = $"'{Json.Str(script, "Name")}' not run: this server has no script host", ["Status"] = 2 }));
             });
         }
 
         /// <summary>
         /// UI buttons (table "UiButtons": MsButton rows, answered with the buttons under them as
-        /// Items) and scripts. With no script host here, running a button answers that it ran on
-        /// the items; the run of its script (RunScriptId) is recorded as MapScripts records one.
+        /// Items) and scripts. With no script host here, running a button answers that it was not
+        /// run; the run of its script (RunScriptId) is recorded as MapScripts records one.
         /// </summary>
         private static void MapActions(RouteGroupBuilder g, Store store, string module)
         {
@@ -260,7 +260,7 @@ namespace RalreLia.Stubs.Server
                 {
                     RegistryRoutes.RecordRun(store, projectId, Json.Int(script, "ScriptId"), Json.Str(script, "Name"), $"{module} button '{Json.Str(button, "ButtonLabel")}'", ModuleRoutes.UserName(c));
                 }
-                return Json.Send(new JsonArray(new JsonObject { ["Header"] = $"{Json.Str(button, "ButtonLabel")} ran on {ids.Count} item(s)", ["Status"] = 1 }));
+                return Json.Send(new JsonArray(new JsonObject { ["Header"] = $"'{Json.Str(button, "ButtonLabel")}' not run: this server has no script host", ["Status"] = 2 }));
             });
 
             // Body: the text (a JSON string). Its [Field] keywords filled in from the item, and from
@@ -279,17 +279,18 @@ namespace RalreLia.Stubs.Server
 
         /// <summary>
         /// The grid filters that read other tables: Filter/{name}/{id}/{str} and Filter/Object
-        /// (PrimaryGridFilter) by Pick, AdvBlueprints and AdvCustomForm; paged as Filter/{name}/{value}.
+        /// (PrimaryGridFilter) by Pick, AdvBlueprints and AdvCustomForm, of the items the grid shows
+        /// (ModuleRoutes.Shown); paged as Filter/{name}/{value}.
         /// </summary>
         private static void MapFilters(RouteGroupBuilder g, Store store, string module, string key)
         {
-            IResult Picked(int projectId, Func<JsonObject, bool> pick, HttpRequest r) => store.With(projectId, module, t => ModuleRoutes.Page(module, t.Rows.Where(x => !Json.Flag(x, "IsDeleted") && pick(x)).ToList(), r.Query));
+            IResult Picked(int projectId, Func<JsonObject, bool> pick, HttpRequest r) => store.With(projectId, module, t => ModuleRoutes.Page(module, t.Rows.Where(ModuleRoutes.Shown(r)).Where(pick).ToList(), r.Query));
             IResult PickedIds(int projectId, HashSet<int> ids, HttpRequest r) => ids == null ? Results.NotFound() : Picked(projectId, x => ids.Contains(Json.Int(x, "Id")), r);
 
             g.MapGet("/Filter/{name}/{id:int}/{str}", (int projectId, string name, int id, string str, HttpRequest r) => PickedIds(projectId, Pick(store, projectId, module, name, id.ToString(), Uri.UnescapeDataString(str)), r));
 
             // searchdbbyid takes FilterIds, searchdbbyname* the items named in FilterNames, linktags
-            // the items with a link tagged (LinkTagIds) with one of FilterIds, any other name what
+            // the items with a link tagged (TagIds) with one of FilterIds, any other name what
             // Pick takes for FilterStr (else FilterId). SubFilterMode then joins them with the
             // SubFilterIds: Common keeps those in both, Exclude the SubFilterIds not picked, AddTo all.
             g.MapPost("/Filter/Object", async (int projectId, HttpRequest r) =>
@@ -301,7 +302,7 @@ namespace RalreLia.Stubs.Server
                 var picked = name switch
                 {
                     "searchdbbyid" => ids,
-                    "linktags" => store.With(projectId, "Links", t => t.Rows.Where(x => x[key] != null && Json.Ids(x["LinkTagIds"]).Any(ids.Contains)).Select(x => Json.Int(x, key)).ToHashSet()),
+                    "linktags" => store.With(projectId, "Links", t => t.Rows.Where(x => x[key] != null && Json.Ids(x["TagIds"]).Any(ids.Contains)).Select(x => Json.Int(x, key)).ToHashSet()),
                     _ when name.StartsWith("searchdbbyname") => store.With(projectId, module, t => t.Rows.Where(x => ModuleRoutes.Named(x, names)).Select(x => Json.Int(x, "Id")).ToHashSet()),
                     _ => Pick(store, projectId, module, name, Json.Str(filter, "FilterStr") is { Length: > 0 } s ? s : Json.Int(filter, "FilterId").ToString(), ""),
                 };
@@ -584,12 +585,15 @@ namespace RalreLia.Stubs.Server
                 return Sent(SendSignOffEmails(store, projectId, module, c, Json.Ids(options["Ids"]), emailType, options), Json.Ids(options["Ids"]).Count);
             });
 
-            // A self-scheduling email of a type about each item.
+            // A self-scheduling email of a type about each item: the {Type}EmailSubject and
+            // {Type}EmailContent of the module's saved self-schedule settings (table "SelfSchedule").
             g.MapPost("/Send/Email/SelfSchedule/{emailType}", async (int projectId, string emailType, HttpContext c) =>
             {
                 var options = Json.Obj(await Json.BodyAsync(c.Request));
                 var ids = Json.Ids(options["Ids"]);
-                return Sent(Queue(store, projectId, module, ids.Select(id => (id, Caller(c), (JsonObject)null)), $"Self-schedule {emailType}: [Title]", $"Please choose a date for {module} item [Id].", options, 0).Count, ids.Count);
+                var config = store.With(projectId, "SelfSchedule", t => t.Find("ModuleId", type));
+                return Sent(Queue(store, projectId, module, ids.Select(id => (id, Caller(c), (JsonObject)null)), Json.Str(config, emailType + "EmailSubject") ?? $"Self-schedule: {emailType}",
+                    Json.Str(config, emailType + "EmailContent"), options, 0).Count, ids.Count);
             });
 
             // Body: item ids; header templateId. Their unsent emails of that template are dropped.

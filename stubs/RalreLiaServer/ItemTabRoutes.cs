@@ -332,7 +332,8 @@ namespace RalreLia.Stubs.Server
 
         /// <summary>
         /// Tasks or defects linked to items (table "Item{Tasks|Defects}/{module}": rows { InstanceId,
-        /// TaskId | DefectId }), listed as the grid rows of those tasks or defects as stored now.
+        /// TaskId | DefectId }), and tasks made for them (NewTask LinkedModuleId and
+        /// LinkedInstanceIds), listed as the grid rows of those tasks or defects as stored now.
         /// AddExisting (and, for defects, RemoveExisting) take { TaskIds | DefectIds, InstanceIds }; Defects/Add
         /// creates a defect for the items and Defects/Update saves one.
         /// </summary>
@@ -363,7 +364,8 @@ namespace RalreLia.Stubs.Server
             g.MapGet($"/{other}/{{instanceId:int}}", (int projectId, int instanceId) =>
             {
                 var ids = store.With(projectId, $"Item{other}/{module}", t => t.Rows.Where(x => Json.Int(x, "InstanceId") == instanceId).Select(x => Json.Int(x, idName)).ToHashSet());
-                return store.With(projectId, other, t => Json.Send(Json.Array(t.Rows.Where(x => ids.Contains(Json.Int(x, "Id"))).Select(x => ModuleRoutes.GridRow(other, x)))));
+                return store.With(projectId, other, t => Json.Send(Json.Array(t.Rows.Where(x => ids.Contains(Json.Int(x, "Id"))
+                    || Json.Int(x, "LinkedModuleId") == ModuleRoutes.Modules[module].Type && Json.Ids(x["LinkedInstanceIds"]).Contains(instanceId)).Select(x => ModuleRoutes.GridRow(other, x)))));
             });
             foreach (var route in other == "Defects" ? new[] { "AddExisting", "RemoveExisting" } : new[] { "AddExisting" })
             {

@@ -56,6 +56,13 @@ namespace RalreLia.Stubs.Server
 
         public static string UserName(HttpContext c) => Json.Str((JsonObject)c.Items["user"], "UserName");
 
+        /// <summary>Which items a grid shows: archived ones only with its header gridViewExtensions' IncludeArchived, deleted ones only with IncludeDeleted.</summary>
+        public static Func<JsonObject, bool> Shown(HttpRequest r)
+        {
+            var extensions = r.Headers["gridViewExtensions"].ToString() is { Length: > 0 } e ? JsonNode.Parse(e) : null;
+            return x => (!Json.Flag(x, "IsArchived") || Json.Flag(extensions, "IncludeArchived")) && (!Json.Flag(x, "IsDeleted") || Json.Flag(extensions, "IncludeDeleted"));
+        }
+
         /// <summary>Whether an item's ItemName, Title or other *Name property is one of the names.</summary>
         public static bool Named(JsonObject item, ISet<string> names) => item.Any(p =>
             (p.Key.EndsWith("Name", StringComparison.OrdinalIgnoreCase) || p.Key.Equals("Title", StringComparison.OrdinalIgnoreCase)) && p.Value is JsonValue v && names.Contains(v.ToString()));
@@ -198,14 +205,14 @@ namespace RalreLia.Stubs.Server
 
                 // The grid filters all, my (made by the caller; so too any filter whose header
                 // gridViewExtensions has MyItemsOnly), process and subprocess (by id or name),
-                // deployunitid and deployunitname and those of ItemActionRoutes.Pick, without deleted
-                // items; query search, skip, take, idsOnly and count.
+                // deployunitid and deployunitname and those of ItemActionRoutes.Pick, of the items
+                // the grid shows (Shown); query search, skip, take, idsOnly and count.
                 g.MapGet("/Filter/{name}/{value}", (int projectId, string name, string value, HttpContext c) => With(projectId, t =>
                 {
                     value = Uri.UnescapeDataString(value);
                     var field = name.ToLowerInvariant() switch { "process" => "Process", "subprocess" => "SubProcess", _ => "DeployUnit" };
                     var extensions = c.Request.Headers["gridViewExtensions"].ToString();
-                    IEnumerable<JsonObject> rows = t.Rows.Where(x => !Json.Flag(x, "IsDeleted"));
+                    IEnumerable<JsonObject> rows = t.Rows.Where(Shown(c.Request));
                     if (name.Equals("my", StringComparison.OrdinalIgnoreCase) || extensions.Length > 0 && Json.Flag(JsonNode.Parse(extensions), "MyItemsOnly"))
                     {
                         rows = rows.Where(x => t.Owner.GetValueOrDefault(IdOf(x)) == UserName(c));

@@ -76,12 +76,14 @@ namespace RalreLia.Tests.Api
         {
             var api = await _server.LoginAsync();
             var ids = await NewApplicationsAsync(api, Unique("A"), Unique("B"), Unique("C"));
+            await api.ServiceLocator.Base(ModuleType.Applications).Update.ArchiveAsync(new List<int> { ids[0] }, true);
+            // The archived item shows only in SearchGridByWindow's other modes, which ask for archived and deleted rows.
             async Task<IEnumerable<int>> Search(SearchByMode mode) => (await api.Applications.Filters.FilterByObjectAsync(new PrimaryGridFilter(ModuleType.Applications, "searchdbbyid", 0)
             {
                 FilterIds = new List<int> { ids[0], ids[1] }, SubFilterIds = new List<int> { ids[1], ids[2] }, SubFilterMode = mode,
-            }, null)).Select(x => x.AppId);
+            }, mode == SearchByMode.Basic ? null : new GridViewExtensions { IncludeArchived = true, IncludeDeleted = true })).Select(x => x.AppId);
 
-            Assert.Equal(new[] { ids[0], ids[1] }, await Search(SearchByMode.Basic));
+            Assert.Equal(new[] { ids[1] }, await Search(SearchByMode.Basic));
             Assert.Equal(new[] { ids[1] }, await Search(SearchByMode.Common));
             Assert.Equal(new[] { ids[2] }, await Search(SearchByMode.Exclude));
             Assert.Equal(ids, await Search(SearchByMode.AddTo));
@@ -104,7 +106,7 @@ namespace RalreLia.Tests.Api
         }
 
         [Fact]
-        public async Task UiAndEmailButtons_RunOnTheRows_AndQueueTheButtonsEmail()
+        public async Task UiAndEmailButtons_AreNotRunWithoutAScriptHost_ButQueueTheButtonsEmail()
         {
             var api = await _server.LoginAsync();
             var name = Unique("Buttoned");
@@ -120,8 +122,9 @@ namespace RalreLia.Tests.Api
             var ran = await api.ServiceLocator.Base(ModuleType.Applications).Actions.ExecuteButtonAsync(buttonId, "", false, ids);
             var sent = await api.Emails.SendByButtonIdAsync(ModuleType.Applications, ids, buttonId, new EmailOptions(null, 0, false, 0));
 
-            Assert.Equal(MsMessageStatus.Success, Assert.Single(ran).Status);
-            Assert.Contains(await api.Project.Registry.GetScriptRunHistoryAsync(scriptId), x => x.Source.Contains(template));
+            // As a schedule's run: the script's run is recorded, failed, and the answer says so.
+            Assert.Equal(MsMessageStatus.Warning, Assert.Single(ran).Status);
+            Assert.Contains(await api.Project.Registry.GetScriptRunHistoryAsync(scriptId), x => x.Source.Contains(template) && !x.Success);
             Assert.Equal(MsMessageStatus.Success, sent.Status);
             var email = Assert.Single(await api.Common.GetEmailQueueAsync(DateTime.Now.AddHours(-1), DateTime.Now.AddHours(1)), x => x.InstanceId == ids[0]);
             Assert.Equal(("Repackage " + name, "alice@example.test"), (email.Subject, email.EmailTo));

@@ -90,8 +90,10 @@ namespace RalreLia.Tests.Api
 
             Assert.True(await item.Tasks.AddExistingTaskAsync(new AddExistingTasks(new List<int> { task }, new List<int> { id })));
             var defect = await item.Defects.AddAsync(new NewDefect { ShortDescription = "Crashes on start", InstanceIds = new List<int> { id } });
+            // The Tasks tab's new task (NewTaskTask): made for the item.
+            await api.Tasks.Crud.CreateAsync(new NewTask { Subject = "Test it", LinkedModuleId = (int)ModuleType.Applications, LinkedInstanceIds = { id } });
 
-            Assert.Equal("Package it", Assert.Single(await item.Tasks.GetTasksAsync(id)).Subject);
+            Assert.Equal(new[] { "Package it", "Test it" }, (await item.Tasks.GetTasksAsync(id)).Select(x => x.Subject));
             Assert.Equal(("Crashes on start", defect.DefectId), Assert.Single(await item.Defects.GetDefectsAsync(id)) is var d ? (d.ShortDescription, d.DefectId) : default);
             await item.Defects.RemoveAsync(id, defect.DefectId);
             Assert.Empty(await item.Defects.GetDefectsAsync(id));

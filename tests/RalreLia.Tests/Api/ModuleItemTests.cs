@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using RalreLia.Shared.Enum;
+using RalreLia.Shared.Modules;
 using RalreLia.Shared.Modules.Applications;
 using RalreLia.Shared.Modules.Devices;
 using RalreLia.Shared.Project;
@@ -74,8 +75,18 @@ namespace RalreLia.Tests.Api
             var item = await api.Applications.Crud.GetByIdAsync(ids[0]);
             Assert.True(item.IsLocked && item.IsArchived && !item.IsDeleted);
 
+            // The grid shows archived and (not really) deleted items only when asked for them.
+            var shown = new GridViewExtensions();
+            Assert.Empty(await api.Applications.Filters.AllAsync(shown, name));
+            shown.IncludeArchived = true;
+            Assert.Single(await api.Applications.Filters.AllAsync(shown, name));
+            await update.DeleteAsync(ids, true, false);
+            Assert.Empty(await api.Applications.Filters.AllAsync(shown, name));
+            shown.IncludeDeleted = true;
+            Assert.Single(await api.Applications.Filters.AllAsync(shown, name));
+
             await update.DeleteAsync(ids, true, true);
-            Assert.Empty(await api.Applications.Filters.AllAsync(null, name));
+            Assert.Empty(await api.Applications.Filters.AllAsync(shown, name));
         }
 
         [Fact]

@@ -16,6 +16,7 @@ using RalreLia.Shared.Project;
 using RalreLia.Shared.Project.Import;
 using RalreLia.Shared.Project.Links;
 using RalreLia.Shared.Project.MenuItems;
+using RalreLia.Shared.Project.Registry;
 using RalreLia.Shared.Settings.Modules.CoreSettings;
 using Xunit;
 using static RalreLia.Tests.Api.ServerFixture;
@@ -129,7 +130,12 @@ namespace RalreLia.Tests.Api
             var portal = await api.Project.Portal.GetSelfScheduleConfigAsync((int)ModuleType.Devices);
             portal.RelatedModule1Id = (int)ModuleType.Applications;
             portal.GlobalSlotConfig = new() { Rule(14, 1) };
+            portal.RequestEmailContent = "Pick a slot for [HostName]";
             await api.Project.Portal.UpdateSelfScheduleConfigAsync(portal);
+            // The schedule tab's Request email: the saved content, its keywords filled from the device.
+            await api.Emails.SendSelfScheduleEmailsByModuleAsync(ModuleType.Devices, rest.Take(1).ToList(), "Request", new EmailOptions(null, 0, false, 0));
+            var hostName = (await api.Devices.Crud.GetByIdAsync(rest[0])).HostName;
+            Assert.Contains(await api.Common.GetEmailQueueAsync(DateTime.Now.AddHours(-1), DateTime.Now.AddHours(1)), x => x.Body == "Pick a slot for " + hostName);
             var details = await du.Crud.GetByIdAsync(unit);
             details.UseGlobalSchedule = true;
             await du.Crud.UpdateAsync(details);
@@ -307,6 +313,8 @@ namespace RalreLia.Tests.Api
             Assert.Equal(new[] { "Pilot" }, Assert.Single(await api.Links.GetLinkTagsAsync(new List<int> { links[0].LinkId })).Tags);
             Assert.Equal(links[0].LinkId, Assert.Single(await api.Links.SearchLinksIdsOnlyAsync(new LinkSearcher { LimitToAppIds = { app }, LimitToLinkTags = { "Pilot" } })));
             Assert.Equal(links[1].LinkId, Assert.Single(await api.Links.SearchLinksIdsOnlyAsync(new LinkSearcher { LimitToAppIds = { app }, LimitToLinksWithoutTags = true })));
+            // The devices grid's "linktags" filter: the device whose link carries the tag.
+            Assert.Equal(links[0].DeviceId, Assert.Single(await api.Devices.Filters.FilterByObjectAsync(new PrimaryGridFilter(ModuleType.Devices, "linktags", 0) { FilterIds = { 4 } }, null)).DeviceId);
         }
     }
 }
