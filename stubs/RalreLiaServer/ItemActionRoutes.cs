@@ -149,6 +149,28 @@ namespace RalreLia.Stubs.Server
         }
 
         /// <summary>
+        /// Adds the items of a module to a blueprint (by id, else by path; with create, a path not in
+        /// the tree is added to it); with an ExclusivePath folder, first takes them out of the other
+        /// blueprints under it.
+        /// </summary>
+        public static IResult AddToBlueprint(Store store, int projectId, string module, IEnumerable<int> instanceIds, int? blueprintId, string path, string exclusivePath, bool create)
+        {
+            var blueprint = store.With(projectId, "Blueprints", t => blueprintId is { } id ? t.Find("ItemId", id) : BlueprintRoutes.AtPath(t, path, true, create));
+            if (blueprint == null || !Json.Flag(blueprint, "IsBlueprint"))
+            {
+                return Json.Message($"Blueprint {blueprintId?.ToString() ?? path} not found", 3, null, 400);
+            }
+            var exclusive = exclusivePath is { Length: > 0 } ? Under(store, projectId, Json.Int(store.With(projectId, "Blueprints", t => BlueprintRoutes.AtPath(t, exclusivePath, false, false)), "ItemId")) : new HashSet<int>();
+            var ids = instanceIds.Where(id => ItemTabRoutes.Item(store, projectId, module, id) != null).ToList();
+            return store.With(projectId, "ItemBlueprints/" + module, t =>
+            {
+                t.Rows.RemoveAll(x => ids.Contains(Json.Int(x, "InstanceId")) && exclusive.Contains(Json.Int(x, "BlueprintId")) || ids.Contains(Json.Int(x, "InstanceId")) && Json.Int(x, "BlueprintId") == Json.Int(blueprint, "ItemId"));
+                t.Rows.AddRange(ids.Select(id => new JsonObject { ["InstanceId"] = id, ["BlueprintId"] = Json.Int(blueprint, "ItemId") }));
+                return Json.Message($"{ids.Count} item(s) added to {Json.Str(blueprint, "ItemName")}", ids.Count > 0 ? 1 : 2);
+            });
+        }
+
+        /// <summary>
         /// Items in blueprints (table "ItemBlueprints/{module}": rows { InstanceId, BlueprintId }),
         /// blueprints of the tree (table "Blueprints") by id or by path. With the header
         /// createBlueprint a blueprint path not in the tree is added to it.
@@ -156,25 +178,6 @@ namespace RalreLia.Stubs.Server
         private static void MapBlueprints(RouteGroupBuilder g, Store store, string module)
         {
             var name = "ItemBlueprints/" + module;
-
-            // Adds the items to a blueprint; with an ExclusivePath folder, first takes them out of
-            // the other blueprints under it.
-            IResult Add(int projectId, IEnumerable<int> instanceIds, int? blueprintId, string path, string exclusivePath, bool create)
-            {
-                var blueprint = store.With(projectId, "Blueprints", t => blueprintId is { } id ? t.Find("ItemId", id) : BlueprintRoutes.AtPath(t, path, true, create));
-                if (blueprint == null || !Json.Flag(blueprint, "IsBlueprint"))
-                {
-                    return Json.Message($"Blueprint {blueprintId?.ToString() ?? path} not found", 3, null, 400);
-                }
-                var exclusive = exclusivePath is { Length: > 0 } ? Under(store, projectId, Json.Int(store.With(projectId, "Blueprints", t => BlueprintRoutes.AtPath(t, exclusivePath, false, false)), "ItemId")) : new HashSet<int>();
-                var ids = instanceIds.Where(id => ItemTabRoutes.Item(store, projectId, module, id) != null).ToList();
-                return store.With(projectId, name, t =>
-                {
-                    t.Rows.RemoveAll(x => ids.Contains(Json.Int(x, "InstanceId")) && exclusive.Contains(Json.Int(x, "BlueprintId")) || ids.Contains(Json.Int(x, "InstanceId")) && Json.Int(x, "BlueprintId") == Json.Int(blueprint, "ItemId"));
-                    t.Rows.AddRange(ids.Select(id => new JsonObject { ["InstanceId"] = id, ["BlueprintId"] = Json.Int(blueprint, "ItemId") }));
-                    return Json.Message($"{ids.Count} item(s) added to {Json.Str(blueprint, "ItemName")}", ids.Count > 0 ? 1 : 2);
-                });
-            }
 
             // The item's blueprints: id to path.
             g.MapGet("/Blueprints/{instanceId:int}", (int projectId, int instanceId) => Json.Send(new JsonObject(BlueprintPaths(store, projectId,
@@ -185,13 +188,13 @@ namespace RalreLia.Stubs.Server
             g.MapPost("/Blueprints/Add", async (int projectId, HttpRequest r) =>
             {
                 var dto = Json.Obj(await Json.BodyAsync(r));
-                return Add(projectId, Json.Ids(dto["InstanceIds"]), Json.Int(dto, "BlueprintId") is var id and > 0 ? id : null, Json.Str(dto, "BlueprintPath"), Json.Str(dto, "ExclusivePath"), Json.Header(r, "createBlueprint"));
+                return AddToBlueprint(store, projectId, module, Json.Ids(dto["InstanceIds"]), Json.Int(dto, "BlueprintId") is var id and > 0 ? id : null, Json.Str(dto, "BlueprintPath"), Json.Str(dto, "ExclusivePath"), Json.Header(r, "createBlueprint"));
             });
 
             // Body BlueprintsAddToMany rows: each path's items; the answer is the first refusal, if any.
             g.MapPost("/Blueprints/AddMany", async (int projectId, HttpRequest r) =>
             {
-                var results = Json.Objects(await Json.BodyAsync(r)).Select(x => Add(projectId, Json.Ids(x["InstanceIds"]), null, Json.Str(x, "BlueprintPath"), null, Json.Header(r, "createBlueprint"))).ToList();
+                var results = Json.Objects(await Json.BodyAsync(r)).Select(x => AddToBlueprint(store, projectId, module, Json.Ids(x["InstanceIds"]), null, Json.Str(x, "BlueprintPath"), null, Json.Header(r, "createBlueprint"))).ToList();
                 return results.FirstOrDefault(x => x is IStatusCodeHttpResult { StatusCode: 400 }) ?? Json.Message($"{results.Count} blueprint(s) updated");
             });
 
@@ -338,33 +341,43 @@ namespace RalreLia.Stubs.Server
         }
 
         /// <summary>
+        /// Moves items of a module: their ProcessId, Process, SubProcessId and SubProcess set to the
+        /// module's process (table "Processes") of the move's ProcessId (else Process) and its
+        /// subprocess of SubProcessId (else SubProcess; none if neither is given). The answer is the
+        /// process; null, with nothing moved, if there is no such process or subprocess.
+        /// </summary>
+        public static JsonObject Move(Store store, int projectId, string module, JsonObject move, IEnumerable<JsonObject> items, string user)
+        {
+            bool Named(JsonObject x, string id, string name) => Json.Int(move, id) is var i and > 0 ? Json.Int(x, id) == i : string.Equals(Json.Str(x, name), Json.Str(move, name.Replace("Name", "")), StringComparison.OrdinalIgnoreCase);
+            var process = store.With(projectId, "Processes", t => t.Rows.FirstOrDefault(x => Json.Int(x, "ModuleId") == ModuleRoutes.Modules[module].Type && Named(x, "ProcessId", "ProcessName")));
+            var sub = Json.Objects(process?["SubProcesses"]).FirstOrDefault(x => Named(x, "SubProcessId", "SubProcessName"));
+            if (process == null || sub == null && (Json.Int(move, "SubProcessId") > 0 || Json.Str(move, "SubProcess") is { Length: > 0 }))
+            {
+                return null;
+            }
+            foreach (var item in items)
+            {
+                foreach (var (field, value) in new[] { ("ProcessId", process["ProcessId"]), ("Process", process["ProcessName"]), ("SubProcessId", sub?["SubProcessId"]), ("SubProcess", sub?["SubProcessName"]) })
+                {
+                    ModuleRoutes.Set(store, projectId, module, item, field, value, user);
+                }
+            }
+            return process;
+        }
+
+        /// <summary>
         /// Changes to items as a whole: moves to a process, clones, sharing with another project,
         /// the import contract check and the import of survey or test sign-off answers.
         /// </summary>
         private static void MapUpdates(RouteGroupBuilder g, Store store, string module, string key, int type)
         {
-            // Body MoveToProcess: the items' ProcessId, Process, SubProcessId and SubProcess set to
-            // the module's process (table "Processes") of ProcessId (else Process) and its
-            // subprocess of SubProcessId (else SubProcess; none if neither is given).
+            // Body MoveToProcess: its Ids moved (Move).
             g.MapPost("/Move/Process", async (int projectId, HttpContext c) =>
             {
                 var move = Json.Obj(await Json.BodyAsync(c.Request));
-                bool Named(JsonObject x, string id, string name) => Json.Int(move, id) is var i and > 0 ? Json.Int(x, id) == i : string.Equals(Json.Str(x, name), Json.Str(move, name.Replace("Name", "")), StringComparison.OrdinalIgnoreCase);
-                var process = store.With(projectId, "Processes", t => t.Rows.FirstOrDefault(x => Json.Int(x, "ModuleId") == type && Named(x, "ProcessId", "ProcessName")));
-                var sub = Json.Objects(process?["SubProcesses"]).FirstOrDefault(x => Named(x, "SubProcessId", "SubProcessName"));
-                if (process == null || sub == null && (Json.Int(move, "SubProcessId") > 0 || Json.Str(move, "SubProcess") is { Length: > 0 }))
-                {
-                    return Json.Message("Process not found", 3, null, 400);
-                }
                 var items = Json.Ids(move["Ids"]).Select(id => ItemTabRoutes.Item(store, projectId, module, id)).Where(x => x != null).ToList();
-                foreach (var item in items)
-                {
-                    foreach (var (field, value) in new[] { ("ProcessId", process["ProcessId"]), ("Process", process["ProcessName"]), ("SubProcessId", sub?["SubProcessId"]), ("SubProcess", sub?["SubProcessName"]) })
-                    {
-                        ModuleRoutes.Set(store, projectId, module, item, field, value, ModuleRoutes.UserName(c));
-                    }
-                }
-                return Json.Message($"{items.Count} item(s) moved to {Json.Str(process, "ProcessName")}", items.Count > 0 ? 1 : 2);
+                return Move(store, projectId, module, move, items, ModuleRoutes.UserName(c)) is { } process
+                    ? Json.Message($"{items.Count} item(s) moved to {Json.Str(process, "ProcessName")}", items.Count > 0 ? 1 : 2) : Json.Message("Process not found", 3, null, 400);
             });
 
             // Body CloneNewItem: a new item with the details of InstanceId and, for each option

@@ -426,7 +426,13 @@ namespace RalreLia.Stubs.Server
         /// </summary>
         public static async Task<IResult> UpdateValuesAsync(Store store, int projectId, int type, HttpContext c, string idName, string valueName)
         {
-            var updates = Json.Objects(await Json.BodyAsync(c.Request));
+            var report = UpdateValues(store, projectId, type, Json.Objects(await Json.BodyAsync(c.Request)), name => Json.Header(c.Request, name), ModuleRoutes.UserName(c), idName, valueName);
+            return Json.Message(report.ReportAsString(), report.FieldNotFoundCount == 0 ? 1 : 2);
+        }
+
+        /// <summary>UpdateValuesAsync's updates, made by the user, with the headers it allows.</summary>
+        public static CustomFieldUpdaterReport UpdateValues(Store store, int projectId, int type, List<JsonObject> updates, Func<string, bool> allows, string user, string idName, string valueName)
+        {
             var fields = FormFields(store, projectId, type);
             var report = new CustomFieldUpdaterReport { UpdatesToMakeCount = updates.Count };
             foreach (var update in updates)
@@ -441,14 +447,14 @@ namespace RalreLia.Stubs.Server
                 }
                 var (fieldId, value) = (Json.Int(f.Field, "FieldId"), Json.Str(update, valueName));
                 var stored = Values(store, projectId, module, Json.Int(item, "Id")).GetValueOrDefault(fieldId);
-                value = Json.Header(c.Request, "append") && Json.Str(stored, "FieldValue") is { Length: > 0 } old ? old + "\n" + value : value;
-                if (Json.Str(stored, "FieldValue") == value || Json.Flag(f.Field, "IsReadOnly") && !Json.Header(c.Request, "updateReadOnly")
-                    || !Json.Flag(f.Field, "IsVisible") && !Json.Header(c.Request, "updateInvisible") || Json.Flag(item, "IsLocked") && !Json.Header(c.Request, "updateLocked"))
+                value = allows("append") && Json.Str(stored, "FieldValue") is { Length: > 0 } old ? old + "\n" + value : value;
+                if (Json.Str(stored, "FieldValue") == value || Json.Flag(f.Field, "IsReadOnly") && !allows("updateReadOnly")
+                    || !Json.Flag(f.Field, "IsVisible") && !allows("updateInvisible") || Json.Flag(item, "IsLocked") && !allows("updateLocked"))
                 {
                     report.UpdateNotRequiredCount++;
                     continue;
                 }
-                History(store, projectId, $"History/{module}/CustomForm", ModuleRoutes.UserName(c), new JsonObject
+                History(store, projectId, $"History/{module}/CustomForm", user, new JsonObject
                 {
                     ["Module"] = module, ["ModuleId"] = (int)f.Form.Module, ["InstanceId"] = Json.Int(item, "Id"), ["Title"] = CommonRoutes.TitleOf(item), ["CustomFormId"] = f.Form.Id,
                     ["FormName"] = f.Form.Name, ["SectionId"] = Json.Int(f.Section, "SectionId"), ["SectionName"] = Json.Str(f.Section, "SectionName"), ["FieldId"] = fieldId,
@@ -457,12 +463,12 @@ namespace RalreLia.Stubs.Server
                 store.With(projectId, "CustomFormValues/" + module, t =>
                 {
                     t.Rows.Remove(stored);
-                    t.Rows.Add(new JsonObject { ["InstanceId"] = Json.Int(item, "Id"), ["FieldId"] = fieldId, ["FieldValue"] = value, ["LastModifiedDate"] = DateTime.Now, ["LastModifiedBy"] = ModuleRoutes.UserName(c) });
+                    t.Rows.Add(new JsonObject { ["InstanceId"] = Json.Int(item, "Id"), ["FieldId"] = fieldId, ["FieldValue"] = value, ["LastModifiedDate"] = DateTime.Now, ["LastModifiedBy"] = user });
                     return 0;
                 });
                 report.UpdatesMadeCount++;
             }
-            return Json.Message(report.ReportAsString(), report.FieldNotFoundCount == 0 ? 1 : 2);
+            return report;
         }
 
         /// <summary>

@@ -13,6 +13,7 @@ using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
+using RalreLia.Shared.Enum;
 using RalreLia.Shared.Interfaces;
 using RalreLia.Shared.Modules.Applications;
 using RalreLia.Shared.Modules.Bespoke;
@@ -335,9 +336,14 @@ namespace RalreLia.Stubs.Server
                 // Multipart: the file and the ImportContract (ImportDataContract). Each row of the
                 // CSV file or the Excel file's WorkSheetName from StartDataRowIndex on becomes an item
                 // of its ImportDetailFields columns (blank cells left out unless ImportBlankFields),
-                // matched by the MatchOnKey names (MatchOn), then created (CreateIfNotFound) or
-                // merged (UpdateIfFound, locked ones only with AllowUpdateLocked). The answer is the
-                // ImportDataReport.
+                // matched by the MatchOnKey names (MatchOn), else by a MatchOnCustom column's
+                // custom-form value, then created (CreateIfNotFound) or merged (UpdateIfFound, locked
+                // ones only with AllowUpdateLocked). Each item created or merged takes its
+                // ImportCustomFields values (by field id) and the special fields IsArchived,
+                // AppStatus, BlueprintId or BlueprintPath, and CustomFieldId with CustomFieldValue;
+                // then all of them move to MoveToProcessId (MoveToSubProcessId) and go into
+                // AddToBlueprint1Id and AddToBlueprint2Id. Other special fields are logged as not
+                // imported. The answer is the ImportDataReport.
                 g.MapPost("/ImportData/File", async (int projectId, HttpContext c) =>
                 {
                     var form = await c.Request.ReadFormAsync();
@@ -353,6 +359,46 @@ namespace RalreLia.Stubs.Server
                     var rows = Json.DataRows(file, Json.Int(contract, "FileType"), Json.Str(contract, "WorkSheetName"), Json.Int(contract, "StartDataRowIndex")).ToList();
                     var keys = Json.Array(contract["MatchOnKey"] as JsonArray ?? new JsonArray()).Select(x => x.ToString()).ToList();
                     void Add(string name, int n = 1) => report[name] = Json.Int(report, name) + n;
+                    static string Cell(List<string> cells, JsonObject field) => cells.ElementAtOrDefault(Json.Int(field, "ColumnIndex")) ?? "";
+                    var specials = Json.Objects(contract["ImportSpecialFields"]);
+                    string Special(List<string> cells, string name) => specials.Where(x => Json.Str(x, "TargetField") == name).Select(x => Cell(cells, x)).FirstOrDefault(x => x.Length > 0);
+                    void Placed(IResult result, int count) => Add(result is IStatusCodeHttpResult { StatusCode: 400 } ? "BlueprintsSkippedCount" : "BlueprintsAddedCount", count);
+                    foreach (var name in specials.Select(x => Json.Str(x, "TargetField")).Except(new[] { "IsArchived", "AppStatus", "BlueprintId", "BlueprintPath", "CustomFieldId", "CustomFieldValue" }).Distinct())
+                    {
+                        report["InvalidDataLog"]!.AsArray().Add($"Special field {name} not imported: this server has no import for it");
+                    }
+                    var imported = new HashSet<JsonObject>();
+
+                    // The custom-form values and special fields of a row on the item created or merged.
+                    void Import(JsonObject item, List<string> cells)
+                    {
+                        imported.Add(item);
+                        var values = Json.Objects(contract["ImportCustomFields"]).Select(x => (Field: Json.Str(x, "TargetField"), Value: Cell(cells, x)))
+                            .Append((Field: Special(cells, "CustomFieldId"), Value: Special(cells, "CustomFieldValue") ?? "")).Where(x => x.Field != null).ToList();
+                        var blanks = Json.Flag(contract, "ImportBlankFields") ? 0 : values.RemoveAll(x => x.Value.Length == 0);
+                        var done = ItemTabRoutes.UpdateValues(store, projectId, type, values.Select(x => new JsonObject { ["Id"] = Json.Int(item, "Id"), ["FieldId"] = x.Field, ["DataValue"] = x.Value }).ToList(),
+                            header => header == "updateLocked" && Json.Flag(contract, "AllowUpdateLocked"), UserName(c), "Id", "DataValue");
+                        Add("CustomFieldsTotalDataCount", values.Count + blanks);
+                        Add("CustomFieldsSkippedBlanksCount", blanks);
+                        Add("CustomFieldsUpdatesMadeCount", done.UpdatesMadeCount);
+                        Add("CustomFieldsNotRequiredCount", done.UpdateNotRequiredCount);
+                        Add("CustomFieldsBadDataCount", done.FieldNotFoundCount);
+                        if (bool.TryParse(Special(cells, "IsArchived"), out var archived) && archived != Json.Flag(item, "IsArchived"))
+                        {
+                            Set(store, projectId, module, item, "IsArchived", archived, UserName(c));
+                            Add(archived ? "ArchivedCount" : "UnArchivedCount");
+                        }
+                        if (Enum.TryParse<AppStatus>(Special(cells, "AppStatus"), true, out var status))
+                        {
+                            Merge(store, projectId, module, item, new JsonObject { ["AppStatusId"] = (int)status, ["AppStatus"] = status.ToString() }, UserName(c));
+                        }
+                        var (blueprintId, path) = (Special(cells, "BlueprintId"), Special(cells, "BlueprintPath"));
+                        if (blueprintId != null || path != null)
+                        {
+                            Placed(ItemActionRoutes.AddToBlueprint(store, projectId, module, new[] { Json.Int(item, "Id") }, int.TryParse(blueprintId, out var id) ? id : null, path, null, false), 1);
+                        }
+                    }
+
                     return With(projectId, t =>
                     {
                         foreach (var (row, cells) in rows)
@@ -360,7 +406,7 @@ namespace RalreLia.Stubs.Server
                             var item = new JsonObject(Json.Options);
                             foreach (var field in Json.Objects(contract["ImportDetailFields"]))
                             {
-                                var value = cells.ElementAtOrDefault(Json.Int(field, "ColumnIndex")) ?? "";
+                                var value = Cell(cells, field);
                                 if (value.Length > 0 || Json.Flag(contract, "ImportBlankFields"))
                                 {
                                     item[Json.Str(field, "TargetField")] = value;
@@ -368,13 +414,15 @@ namespace RalreLia.Stubs.Server
                             }
                             Add("RowsCount");
                             Add("DetailsTotalDataCount", item.Count);
-                            var stored = MatchOn(t.Rows, item, keys);
+                            var custom = Json.Objects(contract["MatchOnCustom"]).Where(x => Cell(cells, x).Length > 0)
+                                .SelectMany(x => ItemActionRoutes.Pick(store, projectId, module, "customformfield", Json.Str(x, "TargetField"), Cell(cells, x))).ToHashSet();
+                            var stored = MatchOn(t.Rows, item, keys) ?? t.Rows.FirstOrDefault(x => custom.Contains(Json.Int(x, "Id")));
                             if (stored == null)
                             {
                                 Add("ToCreateCount");
                                 if (Json.Flag(contract, "CreateIfNotFound"))
                                 {
-                                    Create(t, module, item, UserName(c));
+                                    Import(Create(t, module, item, UserName(c)), cells);
                                     Add("CreatedCount");
                                 }
                                 continue;
@@ -391,7 +439,24 @@ namespace RalreLia.Stubs.Server
                                 Add("DetailsNotRequiredCount", item.Count - changed);
                                 Add("UpdatableItemsMadeCount", changed > 0 ? 1 : 0);
                                 Merge(store, projectId, module, stored, item, UserName(c));
+                                Import(stored, cells);
                             }
+                        }
+                        if (Json.Int(contract, "MoveToProcessId") > 0)
+                        {
+                            var move = new JsonObject { ["ProcessId"] = Json.Int(contract, "MoveToProcessId"), ["SubProcessId"] = Json.Int(contract, "MoveToSubProcessId") };
+                            if (ItemActionRoutes.Move(store, projectId, module, move, imported, UserName(c)) == null)
+                            {
+                                report["InvalidDataLog"]!.AsArray().Add($"Process {Json.Int(contract, "MoveToProcessId")} not found");
+                            }
+                            else
+                            {
+                                Add("ProcessMovedCount", imported.Count);
+                            }
+                        }
+                        foreach (var blueprint in new[] { "AddToBlueprint1Id", "AddToBlueprint2Id" }.Select(x => Json.Int(contract, x)).Where(x => x > 0))
+                        {
+                            Placed(ItemActionRoutes.AddToBlueprint(store, projectId, module, imported.Select(x => Json.Int(x, "Id")), blueprint, null, null, false), imported.Count);
                         }
                         report["IsSuccess"] = true;
                         report["EndTime"] = DateTime.Now;

@@ -8,6 +8,8 @@ using RalreLia.Shared.Modules;
 using RalreLia.Shared.Modules.Applications;
 using RalreLia.Shared.Modules.Devices;
 using RalreLia.Shared.Project;
+using RalreLia.Shared.Project.Blueprints;
+using RalreLia.Shared.Project.CustomForms;
 using RalreLia.Shared.Project.Import;
 using RalreLia.Shared.Project.Notes;
 using Xunit;
@@ -136,6 +138,9 @@ namespace RalreLia.Tests.Api
             var api = await _server.LoginAsync();
             var name = Unique("Imported");
             var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".csv");
+            var process = await api.Project.Processes.CreateAsync("Applications", Unique("Intake"), 1, "Queued", 1);
+            var blueprint = await api.Project.Blueprints.CreateBlueprintAsync(new NewBlueprintPath(0, Unique("Imports") + "\\Wave"));
+            var owner = (await ItemTabTests.CustomFormFieldAsync(api, CustomFormTypes.ApplicationCustomTab1.Id, "Owner", false)).ToString();
             var contract = new ImportDataContract
             {
                 TargetModule = (int)ModuleType.Applications, FileType = ImportDataContract.FileTypes.Csv, StartDataRowIndex = 1,
@@ -143,21 +148,28 @@ namespace RalreLia.Tests.Api
                 // ImportDataViewModel's match keys for applications, as checked at first.
                 MatchOnKey = new List<string> { "matchOnAppId", "matchOnCustomerId", "matchOnCurrentName" },
                 ImportDetailFields = new List<ImportContractField> { new(0, "AppName"), new(1, "AppVendor"), new(2, "CustomerId") },
+                // The page's other choices: a custom-form column (also matched on), special fields, a process and a blueprint.
+                MatchOnCustom = new List<ImportContractField> { new(3, owner) }, ImportCustomFields = new List<ImportContractField> { new(3, owner) },
+                ImportSpecialFields = new List<ImportContractField> { new(4, "IsArchived"), new(5, "NoteText") },
+                MoveToProcessId = process.ProcessId, MoveToSubProcessId = process.SubProcesses.Single().SubProcessId, AddToBlueprint1Id = blueprint.BlueprintId,
             };
             var update = api.ServiceLocator.Base(ModuleType.Applications).Update;
             try
             {
-                File.WriteAllText(file, $"Name,Vendor,Customer\n\"{name}\",\"Acme, Inc.\",C1\n");
+                File.WriteAllText(file, $"Name,Vendor,Customer,Owner,Archived,Note\n\"{name}\",\"Acme, Inc.\",C1,Team A,false,Hi\n");
                 var first = await update.ImportDataFromFileAsync(file, contract);
-                File.WriteAllText(file, $"Name,Vendor,Customer\n\"{name}\",\"Acme, Inc.\",C2\n");
+                // Renamed: found by its Owner value.
+                File.WriteAllText(file, $"Name,Vendor,Customer,Owner,Archived,Note\n\"{name} 2\",\"Acme, Inc.\",C2,Team A,true,Hi\n");
                 var second = await update.ImportDataFromFileAsync(file, contract);
 
                 Assert.True(first.IsSuccess, first.ErrorMessage);
-                Assert.Equal((1, 1), (first.RowsCount, first.CreatedCount));
-                Assert.Equal((1, 0, 1), (second.UpdatableItemsMadeCount, second.CreatedCount, second.DetailsUpdatesMadeCount));
+                Assert.Equal((1, 1, 1, 1, 1), (first.RowsCount, first.CreatedCount, first.CustomFieldsUpdatesMadeCount, first.ProcessMovedCount, first.BlueprintsAddedCount));
+                Assert.Contains(first.InvalidDataLog, x => x.Contains("NoteText"));
+                Assert.Equal((1, 0, 2, 1), (second.UpdatableItemsMadeCount, second.CreatedCount, second.DetailsUpdatesMadeCount, second.ArchivedCount));
                 Assert.Contains("Created: 1", first.GetReport(true, "Applications"));
-                var app = Assert.Single(await api.Applications.Filters.AllAsync(null, name));
-                Assert.Equal(("Acme, Inc.", "C2"), (app.AppVendor, app.CustomerId));
+                var app = Assert.Single(await api.Applications.Filters.AllAsync(new GridViewExtensions { IncludeArchived = true }, name));
+                Assert.Equal((name + " 2", "Acme, Inc.", "C2", process.ProcessName), (app.AppName, app.AppVendor, app.CustomerId, app.Process));
+                Assert.Equal(blueprint.BlueprintPath, (await api.ServiceLocator.Base(ModuleType.Applications).Blueprints.GetBlueprintPathsAsync(app.AppId))[blueprint.BlueprintId]);
             }
             finally
             {
