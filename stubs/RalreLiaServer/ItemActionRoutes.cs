@@ -2,7 +2,7 @@
 // the client's calls (Modules/Shared/Blueprints.cs, Actions.cs, Misc.cs, Filters.cs, Update.cs and
 // Emails.cs): blueprints, UI buttons and scripts, text keywords, the grid filters on other tables,
 // moves, clones, cross-project sharing, survey imports and emails. No script host runs here: a
-// button or script answers that it ran; an email is queued in "EmailQueue".
+// button or script answers that it was not run; an email is queued in "EmailQueue".
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -149,6 +149,28 @@ namespace RalreLia.Stubs.Server
         }
 
         /// <summary>
+        /// Adds the items of a module to a blueprint (by id, else by path; with create, a path not in
+        /// the tree is added to it); with an ExclusivePath folder, first takes them out of the other
+        /// blueprints under it.
+        /// </summary>
+        public static IResult AddToBlueprint(Store store, int projectId, string module, IEnumerable<int> instanceIds, int? blueprintId, string path, string exclusivePath, bool create)
+        {
+            var blueprint = store.With(projectId, "Blueprints", t => blueprintId is { } id ? t.Find("ItemId", id) : BlueprintRoutes.AtPath(t, path, true, create));
+            if (blueprint == null || !Json.Flag(blueprint, "IsBlueprint"))
+            {
+                return Json.Message($"Blueprint {blueprintId?.ToString() ?? path} not found", 3, null, 400);
+            }
+            var exclusive = exclusivePath is { Length: > 0 } ? Under(store, projectId, Json.Int(store.With(projectId, "Blueprints", t => BlueprintRoutes.AtPath(t, exclusivePath, false, false)), "ItemId")) : new HashSet<int>();
+            var ids = instanceIds.Where(id => ItemTabRoutes.Item(store, projectId, module, id) != null).ToList();
+            return store.With(projectId, "ItemBlueprints/" + module, t =>
+            {
+                t.Rows.RemoveAll(x => ids.Contains(Json.Int(x, "InstanceId")) && exclusive.Contains(Json.Int(x, "BlueprintId")) || ids.Contains(Json.Int(x, "InstanceId")) && Json.Int(x, "BlueprintId") == Json.Int(blueprint, "ItemId"));
+                t.Rows.AddRange(ids.Select(id => new JsonObject { ["InstanceId"] = id, ["BlueprintId"] = Json.Int(blueprint, "ItemId") }));
+                return Json.Message($"{ids.Count} item(s) added to {Json.Str(blueprint, "ItemName")}", ids.Count > 0 ? 1 : 2);
+            });
+        }
+
+        /// <summary>
         /// Items in blueprints (table "ItemBlueprints/{module}": rows { InstanceId, BlueprintId }),
         /// blueprints of the tree (table "Blueprints") by id or by path. With the header
         /// createBlueprint a blueprint path not in the tree is added to it.
@@ -156,25 +178,6 @@ namespace RalreLia.Stubs.Server
         private static void MapBlueprints(RouteGroupBuilder g, Store store, string module)
         {
             var name = "ItemBlueprints/" + module;
-
-            // Adds the items to a blueprint; with an ExclusivePath folder, first takes them out of
-            // the other blueprints under it.
-            IResult Add(int projectId, IEnumerable<int> instanceIds, int? blueprintId, string path, string exclusivePath, bool create)
-            {
-                var blueprint = store.With(projectId, "Blueprints", t => blueprintId is { } id ? t.Find("ItemId", id) : BlueprintRoutes.AtPath(t, path, true, create));
-                if (blueprint == null || !Json.Flag(blueprint, "IsBlueprint"))
-                {
-                    return Json.Message($"Blueprint {blueprintId?.ToString() ?? path} not found", 3, null, 400);
-                }
-                var exclusive = exclusivePath is { Length: > 0 } ? Under(store, projectId, Json.Int(store.With(projectId, "Blueprints", t => BlueprintRoutes.AtPath(t, exclusivePath, false, false)), "ItemId")) : new HashSet<int>();
-                var ids = instanceIds.Where(id => ItemTabRoutes.Item(store, projectId, module, id) != null).ToList();
-                return store.With(projectId, name, t =>
-                {
-                    t.Rows.RemoveAll(x => ids.Contains(Json.Int(x, "InstanceId")) && exclusive.Contains(Json.Int(x, "BlueprintId")) || ids.Contains(Json.Int(x, "InstanceId")) && Json.Int(x, "BlueprintId") == Json.Int(blueprint, "ItemId"));
-                    t.Rows.AddRange(ids.Select(id => new JsonObject { ["InstanceId"] = id, ["BlueprintId"] = Json.Int(blueprint, "ItemId") }));
-                    return Json.Message($"{ids.Count} item(s) added to {Json.Str(blueprint, "ItemName")}", ids.Count > 0 ? 1 : 2);
-                });
-            }
 
             // The item's blueprints: id to path.
             g.MapGet("/Blueprints/{instanceId:int}", (int projectId, int instanceId) => Json.Send(new JsonObject(BlueprintPaths(store, projectId,
@@ -185,13 +188,13 @@ namespace RalreLia.Stubs.Server
             g.MapPost("/Blueprints/Add", async (int projectId, HttpRequest r) =>
             {
                 var dto = Json.Obj(await Json.BodyAsync(r));
-                return Add(projectId, Json.Ids(dto["InstanceIds"]), Json.Int(dto, "BlueprintId") is var id and > 0 ? id : null, Json.Str(dto, "BlueprintPath"), Json.Str(dto, "ExclusivePath"), Json.Header(r, "createBlueprint"));
+                return AddToBlueprint(store, projectId, module, Json.Ids(dto["InstanceIds"]), Json.Int(dto, "BlueprintId") is var id and > 0 ? id : null, Json.Str(dto, "BlueprintPath"), Json.Str(dto, "ExclusivePath"), Json.Header(r, "createBlueprint"));
             });
 
             // Body BlueprintsAddToMany rows: each path's items; the answer is the first refusal, if any.
             g.MapPost("/Blueprints/AddMany", async (int projectId, HttpRequest r) =>
             {
-                var results = Json.Objects(await Json.BodyAsync(r)).Select(x => Add(projectId, Json.Ids(x["InstanceIds"]), null, Json.Str(x, "BlueprintPath"), null, Json.Header(r, "createBlueprint"))).ToList();
+                var results = Json.Objects(await Json.BodyAsync(r)).Select(x => AddToBlueprint(store, projectId, module, Json.Ids(x["InstanceIds"]), null, Json.Str(x, "BlueprintPath"), null, Json.Header(r, "createBlueprint"))).ToList();
                 return results.FirstOrDefault(x => x is IStatusCodeHttpResult { StatusCode: 400 }) ?? Json.Message($"{results.Count} blueprint(s) updated");
             });
 
@@ -216,8 +219,8 @@ namespace RalreLia.Stubs.Server
 
         /// <summary>
         /// Scripts: Script/Get, and Script/Execute (body ExecuteScriptCmd: the script by ScriptId).
-        /// With no script host here, a run answers that it ran on the items, and is recorded in
-        /// the registry's script runs (RegistryRoutes.RecordRun).
+        /// With no script host here, a run answers, as a schedule's does, that it was not run, and
+        /// is recorded as a failed run in the registry's script runs (RegistryRoutes.RecordRun).
         /// </summary>
         private static void MapScripts(RouteGroupBuilder g, Store store, string module)
         {
@@ -231,14 +234,14 @@ namespace RalreLia.Stubs.Server
                     return Json.Message("Script not found", 3, null, 400);
                 }
                 RegistryRoutes.RecordRun(store, projectId, Json.Int(script, "ScriptId"), Json.Str(script, "Name"), module, ModuleRoutes.UserName(c));
-                return Json.Send(new JsonArray(new JsonObject { ["Header"] = $"{Json.Str(script, "Name")} ran on {Json.Ids(cmd["Ids"]).Count} item(s)", ["Status"] = 1 }));
+                return Json.Send(new JsonArray(new JsonObject { ["Header"] = $"'{Json.Str(script, "Name")}' not run: this server has no script host", ["Status"] = 2 }));
             });
         }
 
         /// <summary>
         /// UI buttons (table "UiButtons": MsButton rows, answered with the buttons under them as
-        /// Items) and scripts. With no script host here, running a button answers that it ran on
-        /// the items; the run of its script (RunScriptId) is recorded as MapScripts records one.
+        /// Items) and scripts. With no script host here, running a button answers that it was not
+        /// run; the run of its script (RunScriptId) is recorded as MapScripts records one.
         /// </summary>
         private static void MapActions(RouteGroupBuilder g, Store store, string module)
         {
@@ -260,7 +263,7 @@ namespace RalreLia.Stubs.Server
                 {
                     RegistryRoutes.RecordRun(store, projectId, Json.Int(script, "ScriptId"), Json.Str(script, "Name"), $"{module} button '{Json.Str(button, "ButtonLabel")}'", ModuleRoutes.UserName(c));
                 }
-                return Json.Send(new JsonArray(new JsonObject { ["Header"] = $"{Json.Str(button, "ButtonLabel")} ran on {ids.Count} item(s)", ["Status"] = 1 }));
+                return Json.Send(new JsonArray(new JsonObject { ["Header"] = $"'{Json.Str(button, "ButtonLabel")}' not run: this server has no script host", ["Status"] = 2 }));
             });
 
             // Body: the text (a JSON string). Its [Field] keywords filled in from the item, and from
@@ -279,17 +282,18 @@ namespace RalreLia.Stubs.Server
 
         /// <summary>
         /// The grid filters that read other tables: Filter/{name}/{id}/{str} and Filter/Object
-        /// (PrimaryGridFilter) by Pick, AdvBlueprints and AdvCustomForm; paged as Filter/{name}/{value}.
+        /// (PrimaryGridFilter) by Pick, AdvBlueprints and AdvCustomForm, of the items the grid shows
+        /// (ModuleRoutes.Shown); paged as Filter/{name}/{value}.
         /// </summary>
         private static void MapFilters(RouteGroupBuilder g, Store store, string module, string key)
         {
-            IResult Picked(int projectId, Func<JsonObject, bool> pick, HttpRequest r) => store.With(projectId, module, t => ModuleRoutes.Page(module, t.Rows.Where(x => !Json.Flag(x, "IsDeleted") && pick(x)).ToList(), r.Query));
+            IResult Picked(int projectId, Func<JsonObject, bool> pick, HttpRequest r) => store.With(projectId, module, t => ModuleRoutes.Page(module, t.Rows.Where(ModuleRoutes.Shown(r)).Where(pick).ToList(), r.Query));
             IResult PickedIds(int projectId, HashSet<int> ids, HttpRequest r) => ids == null ? Results.NotFound() : Picked(projectId, x => ids.Contains(Json.Int(x, "Id")), r);
 
             g.MapGet("/Filter/{name}/{id:int}/{str}", (int projectId, string name, int id, string str, HttpRequest r) => PickedIds(projectId, Pick(store, projectId, module, name, id.ToString(), Uri.UnescapeDataString(str)), r));
 
             // searchdbbyid takes FilterIds, searchdbbyname* the items named in FilterNames, linktags
-            // the items with a link tagged (LinkTagIds) with one of FilterIds, any other name what
+            // the items with a link tagged (TagIds) with one of FilterIds, any other name what
             // Pick takes for FilterStr (else FilterId). SubFilterMode then joins them with the
             // SubFilterIds: Common keeps those in both, Exclude the SubFilterIds not picked, AddTo all.
             g.MapPost("/Filter/Object", async (int projectId, HttpRequest r) =>
@@ -301,7 +305,7 @@ namespace RalreLia.Stubs.Server
                 var picked = name switch
                 {
                     "searchdbbyid" => ids,
-                    "linktags" => store.With(projectId, "Links", t => t.Rows.Where(x => x[key] != null && Json.Ids(x["LinkTagIds"]).Any(ids.Contains)).Select(x => Json.Int(x, key)).ToHashSet()),
+                    "linktags" => store.With(projectId, "Links", t => t.Rows.Where(x => x[key] != null && Json.Ids(x["TagIds"]).Any(ids.Contains)).Select(x => Json.Int(x, key)).ToHashSet()),
                     _ when name.StartsWith("searchdbbyname") => store.With(projectId, module, t => t.Rows.Where(x => ModuleRoutes.Named(x, names)).Select(x => Json.Int(x, "Id")).ToHashSet()),
                     _ => Pick(store, projectId, module, name, Json.Str(filter, "FilterStr") is { Length: > 0 } s ? s : Json.Int(filter, "FilterId").ToString(), ""),
                 };
@@ -337,33 +341,43 @@ namespace RalreLia.Stubs.Server
         }
 
         /// <summary>
+        /// Moves items of a module: their ProcessId, Process, SubProcessId and SubProcess set to the
+        /// module's process (table "Processes") of the move's ProcessId (else Process) and its
+        /// subprocess of SubProcessId (else SubProcess; none if neither is given). The answer is the
+        /// process; null, with nothing moved, if there is no such process or subprocess.
+        /// </summary>
+        public static JsonObject Move(Store store, int projectId, string module, JsonObject move, IEnumerable<JsonObject> items, string user)
+        {
+            bool Named(JsonObject x, string id, string name) => Json.Int(move, id) is var i and > 0 ? Json.Int(x, id) == i : string.Equals(Json.Str(x, name), Json.Str(move, name.Replace("Name", "")), StringComparison.OrdinalIgnoreCase);
+            var process = store.With(projectId, "Processes", t => t.Rows.FirstOrDefault(x => Json.Int(x, "ModuleId") == ModuleRoutes.Modules[module].Type && Named(x, "ProcessId", "ProcessName")));
+            var sub = Json.Objects(process?["SubProcesses"]).FirstOrDefault(x => Named(x, "SubProcessId", "SubProcessName"));
+            if (process == null || sub == null && (Json.Int(move, "SubProcessId") > 0 || Json.Str(move, "SubProcess") is { Length: > 0 }))
+            {
+                return null;
+            }
+            foreach (var item in items)
+            {
+                foreach (var (field, value) in new[] { ("ProcessId", process["ProcessId"]), ("Process", process["ProcessName"]), ("SubProcessId", sub?["SubProcessId"]), ("SubProcess", sub?["SubProcessName"]) })
+                {
+                    ModuleRoutes.Set(store, projectId, module, item, field, value, user);
+                }
+            }
+            return process;
+        }
+
+        /// <summary>
         /// Changes to items as a whole: moves to a process, clones, sharing with another project,
         /// the import contract check and the import of survey or test sign-off answers.
         /// </summary>
         private static void MapUpdates(RouteGroupBuilder g, Store store, string module, string key, int type)
         {
-            // Body MoveToProcess: the items' ProcessId, Process, SubProcessId and SubProcess set to
-            // the module's process (table "Processes") of ProcessId (else Process) and its
-            // subprocess of SubProcessId (else SubProcess; none if neither is given).
+            // Body MoveToProcess: its Ids moved (Move).
             g.MapPost("/Move/Process", async (int projectId, HttpContext c) =>
             {
                 var move = Json.Obj(await Json.BodyAsync(c.Request));
-                bool Named(JsonObject x, string id, string name) => Json.Int(move, id) is var i and > 0 ? Json.Int(x, id) == i : string.Equals(Json.Str(x, name), Json.Str(move, name.Replace("Name", "")), StringComparison.OrdinalIgnoreCase);
-                var process = store.With(projectId, "Processes", t => t.Rows.FirstOrDefault(x => Json.Int(x, "ModuleId") == type && Named(x, "ProcessId", "ProcessName")));
-                var sub = Json.Objects(process?["SubProcesses"]).FirstOrDefault(x => Named(x, "SubProcessId", "SubProcessName"));
-                if (process == null || sub == null && (Json.Int(move, "SubProcessId") > 0 || Json.Str(move, "SubProcess") is { Length: > 0 }))
-                {
-                    return Json.Message("Process not found", 3, null, 400);
-                }
                 var items = Json.Ids(move["Ids"]).Select(id => ItemTabRoutes.Item(store, projectId, module, id)).Where(x => x != null).ToList();
-                foreach (var item in items)
-                {
-                    foreach (var (field, value) in new[] { ("ProcessId", process["ProcessId"]), ("Process", process["ProcessName"]), ("SubProcessId", sub?["SubProcessId"]), ("SubProcess", sub?["SubProcessName"]) })
-                    {
-                        ModuleRoutes.Set(store, projectId, module, item, field, value, ModuleRoutes.UserName(c));
-                    }
-                }
-                return Json.Message($"{items.Count} item(s) moved to {Json.Str(process, "ProcessName")}", items.Count > 0 ? 1 : 2);
+                return Move(store, projectId, module, move, items, ModuleRoutes.UserName(c)) is { } process
+                    ? Json.Message($"{items.Count} item(s) moved to {Json.Str(process, "ProcessName")}", items.Count > 0 ? 1 : 2) : Json.Message("Process not found", 3, null, 400);
             });
 
             // Body CloneNewItem: a new item with the details of InstanceId and, for each option
@@ -584,12 +598,15 @@ namespace RalreLia.Stubs.Server
                 return Sent(SendSignOffEmails(store, projectId, module, c, Json.Ids(options["Ids"]), emailType, options), Json.Ids(options["Ids"]).Count);
             });
 
-            // A self-scheduling email of a type about each item.
+            // A self-scheduling email of a type about each item: the {Type}EmailSubject and
+            // {Type}EmailContent of the module's saved self-schedule settings (table "SelfSchedule").
             g.MapPost("/Send/Email/SelfSchedule/{emailType}", async (int projectId, string emailType, HttpContext c) =>
             {
                 var options = Json.Obj(await Json.BodyAsync(c.Request));
                 var ids = Json.Ids(options["Ids"]);
-                return Sent(Queue(store, projectId, module, ids.Select(id => (id, Caller(c), (JsonObject)null)), $"Self-schedule {emailType}: [Title]", $"Please choose a date for {module} item [Id].", options, 0).Count, ids.Count);
+                var config = store.With(projectId, "SelfSchedule", t => t.Find("ModuleId", type));
+                return Sent(Queue(store, projectId, module, ids.Select(id => (id, Caller(c), (JsonObject)null)), Json.Str(config, emailType + "EmailSubject") ?? $"Self-schedule: {emailType}",
+                    Json.Str(config, emailType + "EmailContent"), options, 0).Count, ids.Count);
             });
 
             // Body: item ids; header templateId. Their unsent emails of that template are dropped.
