@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using RalreLia.Shared.Interfaces;
 using RalreLia.Shared.Project.Registry;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
@@ -30,6 +31,12 @@ namespace RalreLia.Wpf.View.Administration.Controls
             ((RadGridView)sender).CommitEdit();
         }
 
+        private void GridView_RowEditEnded(Object sender, GridViewRowEditEndedEventArgs e)
+        {
+            if (e.NewData is IHasUpdates i)
+                i.HasUpdates = true;
+        }
+
         private void AddSubButton_OnClick(Object sender, RoutedEventArgs e)
         {
             if (e.Source is RadButton button && button.CommandParameter is MsEmailTemplate mrRule)
@@ -46,7 +53,10 @@ namespace RalreLia.Wpf.View.Administration.Controls
             // template unchanged.
             _editorWindow.LoadContent(email.TemplateBodyText);
             if(_editorWindow.ShowDialog() == true)
+            {
                 email.TemplateBodyText = _editorWindow.GetContent();
+                email.HasUpdates = true;
+            }
         }
 
         /// <summary>

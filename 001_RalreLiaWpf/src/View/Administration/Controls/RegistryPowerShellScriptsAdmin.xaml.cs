@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using RalreLia.Shared.Interfaces;
 using RalreLia.Shared.Project.Registry;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
@@ -28,6 +29,12 @@ namespace RalreLia.Wpf.View.Administration.Controls
             ((GridViewDataControl)sender).CommitEdit();
         }
 
+        private void GridView_RowEditEnded(Object sender, GridViewRowEditEndedEventArgs e)
+        {
+            if (e.NewData is IHasUpdates i)
+                i.HasUpdates = true;
+        }
+
         private void EditPowerShellButton_OnClick(Object sender, RoutedEventArgs e)
         {
             var script = ((RadButton)sender).CommandParameter as MsScript;
@@ -38,7 +45,10 @@ namespace RalreLia.Wpf.View.Administration.Controls
             // edits.
             _powerShellEditorWindow.LoadContent(script.ScriptText);
             if(_powerShellEditorWindow.ShowDialog() == true)
+            {
                 script.ScriptText = _powerShellEditorWindow.GetContent();
+                script.HasUpdates = true;
+            }
         }
     }
 }

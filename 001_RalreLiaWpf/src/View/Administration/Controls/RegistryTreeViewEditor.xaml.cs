@@ -3,8 +3,10 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using RalreLia.Shared.Interfaces;
 using RalreLia.Shared.Project.Registry;
 using RalreLia.Wpf.Project.EmailBuilder;
+using RalreLia.Wpf.ViewModel.Administration;
 using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
@@ -38,6 +40,34 @@ namespace RalreLia.Wpf.View.Administration.Controls
                 gridView.CommitEdit();
         }
 
+        private void GridView_RowEditEnded(Object sender, GridViewRowEditEndedEventArgs e)
+        {
+            if (e.NewData is IHasUpdates i)
+                i.HasUpdates = true;
+            // A child grid shows its template's Items, which are saved with that template.
+            if (((FrameworkElement)sender).DataContext is IHasUpdates parent)
+                parent.HasUpdates = true;
+        }
+
+        private void ButtonGrid_RowEditEnded(Object sender, GridViewRowEditEndedEventArgs e)
+        {
+            if (e.NewData is MsButton button)
+                FlagButton(button);
+        }
+
+        /// <summary>
+        /// Flags the button and the top-level button carrying it, as only top-level buttons are
+        /// sent, each with its Items.
+        /// </summary>
+        private void FlagButton(MsButton button)
+        {
+            button.HasUpdates = true;
+            foreach (var parent in ((AdministrationViewModel)DataContext).RegistryButtons.Where(x => Carries(x, button)))
+                parent.HasUpdates = true;
+        }
+
+        private static bool Carries(MsButton parent, MsButton button) => parent.Items.Any(x => x == button || Carries(x, button));
+
         private void AddSubButton_OnClick(Object sender, RoutedEventArgs e)
         {
 
@@ -53,6 +83,7 @@ namespace RalreLia.Wpf.View.Administration.Controls
                     GrantRoleGroup3Id = msButton.GrantRoleGroup3Id
                 };
                 msButton.Items.Add(item);
+                FlagButton(msButton);
 
                 // The parent row is expanded so the new child is visible; ParentRowValid skips
                 // cells with no row.
@@ -91,7 +122,10 @@ namespace RalreLia.Wpf.View.Administration.Controls
 
             _editorWindow.LoadContent(email.TemplateBodyText);
             if (_editorWindow.ShowDialog() == true)
+            {
                 email.TemplateBodyText = _editorWindow.GetContent();
+                email.HasUpdates = true;
+            }
         }
 
         private void FlagToDelete_OnClick(Object sender, RadRoutedEventArgs e)
@@ -115,7 +149,10 @@ namespace RalreLia.Wpf.View.Administration.Controls
 
             _powerShellEditorWindow.LoadContent(script.ScriptText);
             if (_powerShellEditorWindow.ShowDialog() == true)
+            {
                 script.ScriptText = _powerShellEditorWindow.GetContent();
+                script.HasUpdates = true;
+            }
         }
 
         private void EmailGrid_OnRowLoaded(Object sender, RowLoadedEventArgs e)
