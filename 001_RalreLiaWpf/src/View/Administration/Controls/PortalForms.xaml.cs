@@ -522,12 +522,15 @@ public partial class PortalForms : UserControl
   private void UserControl_DataContextChanged(object sender,
     DependencyPropertyChangedEventArgs e)
   {
-    // Accepts either a config or an AdministrationViewModel. Any other DataContext leaves the
+    // Accepts either a config or an AdministrationViewModel; a null DataContext clears the config,
+    // so the editors are emptied before the next survey arrives. Any other DataContext leaves the
     // current config in place.
     if (DataContext is SurveySharedConfig surveyConfig)
       SurveySharedConfig = surveyConfig;
     else if (DataContext is AdministrationViewModel admin)
       SurveySharedConfig = admin.SurveyConfig;
+    else if (DataContext == null)
+      SurveySharedConfig = null;
   }
 
 
