@@ -150,6 +150,17 @@ public partial class DashboardConfigWidgetPanel : UserControl, IDisposable
 
   private void DashboardConfigWidgetPanel_OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
   {
+    // The tabs share this one view, so it starts empty: the previous panel's collection is
+    // unhooked and its widget views removed.
+    if (e.OldValue is DashboardConfigPanel oldPanel)
+      oldPanel.PanelWidgets.CollectionChanged -= PanelWidgets_CollectionChanged;
+    foreach (var view in WidgetGrid.Children.OfType<DashboardConfigWidget>().ToList())
+    {
+      view.Dispose();
+      WidgetGrid.Children.Remove(view);
+    }
+    SelectedWidgetId = null;
+
     if (DataContext is not DashboardConfigPanel panel)
       return;
     
