@@ -84,18 +84,20 @@ public partial class DetailsViewModelBase<TDetails>
     {
         // Set before loading because GetInstanceTask reads InstanceId.
         InstanceId = newInstanceId;
-        TaskUtilities.FireAndForgetAsync(GetInstanceTask(false), IsBusy["Details"], "Getting Details");
-        // The tab in focus loads its data for the new id here rather than on every instance load,
-        // because a tab that reloads the instance (the schedule config) would load itself again.
-        InFocusTabChangedBase();
+        TaskUtilities.FireAndForgetAsync(GetInstanceTask(false, true), IsBusy["Details"], "Getting Details");
     }
 
     public void ReloadInstance()
     {
-        TaskUtilities.FireAndForgetAsync(GetInstanceTask(true), IsBusy["Details"], "Reloading Details");
+        TaskUtilities.FireAndForgetAsync(GetInstanceTask(true, true), IsBusy["Details"], "Reloading Details");
     }
 
-    protected async Task GetInstanceTask(bool isReload)
+    /// <summary>
+    /// Loads the item; with loadInFocusTab the tab in focus then loads its data for it. Other
+    /// loads leave the tab alone, because a tab that reloads the instance (the schedule config)
+    /// would load itself again.
+    /// </summary>
+    protected async Task GetInstanceTask(bool isReload, bool loadInFocusTab = false)
     {
         // 0 means no item, the state of a grid's details panel before a row is picked.
         if (InstanceId == 0) return;
@@ -114,6 +116,8 @@ public partial class DetailsViewModelBase<TDetails>
 
         InstanceLoaded?.Invoke(this, EventArgs.Empty);
         (this as IInstanceLoaded)?.OnInstanceLoaded();
+        if (loadInFocusTab)
+            InFocusTabChangedBase();
 
         if (isReload)
             this.AlertUI(new MsMessage("Reloaded...", MsMessageStatus.Info) { AddToSideBar = false });
