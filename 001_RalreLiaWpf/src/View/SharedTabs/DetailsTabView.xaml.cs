@@ -186,9 +186,9 @@ public partial class DetailsTabView : UserControl
 					.OrderBy(cfg => cfg.DisplayOrder)
 					.ToList();
 
-		// Deployment units and defects never show the deployment unit buttons, and nothing in
-		// this view makes them visible again.
-		if (moduleConfig.ModuleType is ModuleType.DeploymentUnits or ModuleType.Defects) {
+		// Deployment units, defects and tasks never show the deployment unit buttons, and nothing
+		// in this view makes them visible again.
+		if (moduleConfig.ModuleType is ModuleType.DeploymentUnits or ModuleType.Defects or ModuleType.Tasks) {
 			AddDeploymentUnitButton.Visibility = Visibility.Collapsed;
 			RemoveDeploymentUnitButton.Visibility = Visibility.Collapsed;
 			OpenDeploymentUnitButton.Visibility = Visibility.Collapsed;
