@@ -328,6 +328,9 @@ namespace Telerik.Windows.Controls
             }
         }
 
+        /// <summary>Every item is listed already: the rows are listed again, with the item's children as they are now.</summary>
+        public new void ExpandHierarchyItem(object item) => OnSourceChanged(item, null);
+
         private void OnSourceChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
             if (ChildTableDefinitions.FirstOrDefault()?.ChildPath is { } path && _source != null)
