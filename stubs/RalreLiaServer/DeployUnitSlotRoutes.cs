@@ -177,18 +177,39 @@ namespace RalreLia.Stubs.Server
             return SpecificRoutes.Counted(items.Count, ids.Count, unit == null ? "item(s) removed from their deployment unit" : $"item(s) added to {Json.Str(unit, "DeployUnit")}");
         });
 
+        /// <summary>The module's items join the unit if that is its target module (Join).</summary>
+        public static IResult Add(Store store, int projectId, string module, List<int> ids, JsonObject unit, string user) => ModuleRoutes.Modules.TryGetValue(module, out var m) && m.Type == Json.Int(unit, "TargetModuleId")
+            ? Join(store, projectId, module, ids, unit, user) : Json.Message($"{Json.Str(unit, "DeployUnit")} does not take {module}", 3, null, 400);
+
+        /// <summary>
+        /// The unit's items of the ids booked in its slot that starts at the time (Book), a full one
+        /// only with overBooking; the report of the outcomes, null if no slot starts then.
+        /// </summary>
+        public static DeploymentUnitUpdateReport.Report BookAt(Store store, int projectId, JsonObject unit, DateTime? start, IEnumerable<int> ids, bool overwrite, bool overBooking, string user)
+        {
+            var slot = Slots(store, projectId, unit).Where(x => x.SlotsStartTime == start).ToList();
+            if (slot.Count == 0)
+            {
+                return null;
+            }
+            var members = Members(store, projectId, unit);
+            var report = new DeploymentUnitUpdateReport.Report();
+            foreach (var item in ids.Select(id => members.FirstOrDefault(x => Json.Int(x, "Id") == id)).Where(x => x != null))
+            {
+                Book(store, projectId, user, report, item, slot.Where(x => x.FreeSlots > 0 || overBooking), overwrite);
+            }
+            return report;
+        }
+
         public static void Map(RouteGroupBuilder api, Store store)
         {
             var g = api.MapGroup("/DeploymentUnits");
 
-            // Header duId; body: ids of the module's items, which join the unit if that is its
-            // target module.
+            // Header duId; body: ids of the module's items, which join the unit (Add).
             g.MapPost("/Add/{module}", async (int projectId, string module, HttpRequest r) =>
             {
                 var ids = await Json.IdsAsync(r);
-                return WithUnit(store, projectId, r.Headers["duId"], unit => ModuleRoutes.Modules.TryGetValue(module, out var m) && m.Type == Json.Int(unit, "TargetModuleId")
-                    ? Join(store, projectId, module, ids, unit, ModuleRoutes.UserName(r.HttpContext))
-                    : Json.Message($"{Json.Str(unit, "DeployUnit")} does not take {module}", 3, null, 400));
+                return WithUnit(store, projectId, r.Headers["duId"], unit => Add(store, projectId, module, ids, unit, ModuleRoutes.UserName(r.HttpContext)));
             });
 
             // Body: ids of the module's items, which leave their unit.
@@ -237,24 +258,17 @@ namespace RalreLia.Stubs.Server
             });
 
             // Headers duId, startTime, overwriteCurrentSlot and allowOverBooking; body: item ids.
-            // The unit's items are booked in its slot that starts at startTime, a full one only
-            // with allowOverBooking; the answer is the report's summary.
+            // The unit's items are booked in its slot that starts at startTime (BookAt); the answer
+            // is the report's summary.
             g.MapPost("/MigrationSlots/UpdateSpecific/", async (int projectId, HttpRequest r) =>
             {
                 var ids = await Json.IdsAsync(r);
-                var start = Accounts.ParseDate(r.Headers["startTime"]);
                 return WithUnit(store, projectId, r.Headers["duId"], unit =>
                 {
-                    var slot = Slots(store, projectId, unit).Where(x => x.SlotsStartTime == start).ToList();
-                    if (slot.Count == 0)
+                    var report = BookAt(store, projectId, unit, Accounts.ParseDate(r.Headers["startTime"]), ids, Json.Header(r, "overwriteCurrentSlot"), Json.Header(r, "allowOverBooking"), ModuleRoutes.UserName(r.HttpContext));
+                    if (report == null)
                     {
                         return Json.Message($"No slot starts at {r.Headers["startTime"]}", 3, null, 400);
-                    }
-                    var members = Members(store, projectId, unit);
-                    var report = new DeploymentUnitUpdateReport.Report();
-                    foreach (var item in ids.Select(id => members.FirstOrDefault(x => Json.Int(x, "Id") == id)).Where(x => x != null))
-                    {
-                        Book(store, projectId, ModuleRoutes.UserName(r.HttpContext), report, item, slot.Where(x => x.FreeSlots > 0 || Json.Header(r, "allowOverBooking")), Json.Header(r, "overwriteCurrentSlot"));
                     }
                     var message = new DeploymentUnitUpdateReport { Results = { report } }.GetApiClientResult();
                     return Json.Message(message.Header, (int)message.Status);

@@ -14,11 +14,38 @@ namespace RalreLia.Stubs.Server
     public static class ItemRoutes
     {
         /// <summary>
-        /// Notes of one module's items. A NewNote is stored once per instance (InstanceIds, else
+        /// NewNotes added to a module's items, each stored once per instance (InstanceIds, else
         /// InstanceId) as a NoteDto: NoteText becomes Note, NoteDate LastModifiedDate (now if not
         /// given), UserId AddedByUserId (the caller if not given), with a new NoteId and AddedBy
-        /// (the caller); null fields are left out.
+        /// (the user); null fields are left out. The answer is the new NoteIds.
         /// </summary>
+        public static JsonArray AddNotes(Store store, int projectId, string module, int type, IEnumerable<JsonObject> newNotes, HttpContext c, string user) => store.With(projectId, "Notes/" + module, t =>
+        {
+            var ids = new JsonArray();
+            foreach (var newNote in newNotes)
+            {
+                foreach (var instanceId in Json.Ids(newNote["InstanceIds"]) is { Count: > 0 } many ? many : new List<int> { Json.Int(newNote, "InstanceId") })
+                {
+                    var note = Json.Obj(newNote);
+                    foreach (var field in note.Where(p => p.Value == null).Select(p => p.Key).Concat(new[] { "InstanceIds", "NoteText", "NoteDate", "UserId" }).ToList())
+                    {
+                        note.Remove(field);
+                    }
+                    note["NoteId"] = t.NextId();
+                    note["InstanceId"] = instanceId;
+                    note["ModuleId"] = type;
+                    note["Note"] = newNote["NoteText"]?.DeepClone();
+                    note["LastModifiedDate"] = newNote["NoteDate"]?.DeepClone() ?? DateTime.Now;
+                    note["AddedByUserId"] = newNote["UserId"]?.DeepClone() ?? Json.Str((JsonObject)c.Items["user"], "UserId");
+                    note["AddedBy"] = user;
+                    t.Rows.Add(note);
+                    ids.Add(Json.Int(note, "NoteId"));
+                }
+            }
+            return ids;
+        });
+
+        /// <summary>Notes of one module's items, added by the caller (AddNotes).</summary>
         public static void MapNotes(RouteGroupBuilder g, Store store, string module, int type)
         {
             var name = "Notes/" + module;
@@ -30,32 +57,8 @@ namespace RalreLia.Stubs.Server
                 g.MapPost(route, async (int projectId, HttpContext c) =>
                 {
                     var body = await Json.BodyAsync(c.Request);
-                    var newNotes = route.EndsWith("Many") ? Json.Objects(body) : new List<JsonObject> { Json.Obj(body) };
-                    return store.With(projectId, name, t =>
-                    {
-                        var ids = new JsonArray();
-                        foreach (var newNote in newNotes)
-                        {
-                            foreach (var instanceId in Json.Ids(newNote["InstanceIds"]) is { Count: > 0 } many ? many : new List<int> { Json.Int(newNote, "InstanceId") })
-                            {
-                                var note = Json.Obj(newNote);
-                                foreach (var field in note.Where(p => p.Value == null).Select(p => p.Key).Concat(new[] { "InstanceIds", "NoteText", "NoteDate", "UserId" }).ToList())
-                                {
-                                    note.Remove(field);
-                                }
-                                note["NoteId"] = t.NextId();
-                                note["InstanceId"] = instanceId;
-                                note["ModuleId"] = type;
-                                note["Note"] = newNote["NoteText"]?.DeepClone();
-                                note["LastModifiedDate"] = newNote["NoteDate"]?.DeepClone() ?? DateTime.Now;
-                                note["AddedByUserId"] = newNote["UserId"]?.DeepClone() ?? Json.Str((JsonObject)c.Items["user"], "UserId");
-                                note["AddedBy"] = ModuleRoutes.UserName(c);
-                                t.Rows.Add(note);
-                                ids.Add(Json.Int(note, "NoteId"));
-                            }
-                        }
-                        return Json.Message($"{ids.Count} note(s) added", 1, ids);
-                    });
+                    var ids = AddNotes(store, projectId, module, type, route.EndsWith("Many") ? Json.Objects(body) : new List<JsonObject> { Json.Obj(body) }, c, ModuleRoutes.UserName(c));
+                    return Json.Message($"{ids.Count} note(s) added", 1, ids);
                 });
             }
 

@@ -191,6 +191,44 @@ namespace RalreLia.Stubs.Server
             }
         }
 
+        /// <summary>The file's name, type, size and content, and who sent it when (now if not given).</summary>
+        private static void Take(JsonObject row, IFormFile file, string user, DateTime? date)
+        {
+            using var content = new MemoryStream();
+            file.CopyTo(content);
+            row["FileNameOrig"] = Path.GetFileName(file.FileName);
+            row["FileExtension"] = Path.GetExtension(file.FileName);
+            row["ContentType"] = file.ContentType;
+            row["FileSizeKb"] = (file.Length + 1023) / 1024;
+            row["Content"] = Convert.ToBase64String(content.ToArray());
+            row["LastModifiedBy"] = user;
+            row["LastModifiedDate"] = date ?? DateTime.Now;
+        }
+
+        /// <summary>
+        /// Files attached to the item of a module (Config: the project), of the type (an entry of
+        /// the module's "Attachment" menu by id, else, where that is 0, by name), sent by the user
+        /// at the date (now if none). False, with nothing attached, if there is no such item.
+        /// </summary>
+        public static bool Attach(Store store, int projectId, string module, int type, JsonObject settings, int instanceId, IEnumerable<IFormFile> files, int typeId, string typeName, string user, DateTime? date)
+        {
+            if (ModuleRoutes.Modules.ContainsKey(module) && Item(store, projectId, module, instanceId) == null)
+            {
+                return false;
+            }
+            (typeId, typeName) = Menu(store, projectId, settings, type, "Attachment", typeId, typeName);
+            return store.With(projectId, "Attachments/" + module, t =>
+            {
+                foreach (var file in files)
+                {
+                    var row = new JsonObject { ["AttachmentId"] = 0, ["ProjectId"] = projectId, ["ModuleId"] = type, ["InstanceId"] = instanceId, ["AttachmentTypeId"] = typeId, ["AttachmentType"] = typeName };
+                    Take(row, file, user, date);
+                    row["Id"] = t.Save("AttachmentId", row);
+                }
+                return true;
+            });
+        }
+
         /// <summary>
         /// Files attached to items (table "Attachments/{module}": AttachmentListItem rows, the file
         /// in Content as base64, which only Download gives out); under Config (type 0), the
@@ -204,20 +242,6 @@ namespace RalreLia.Stubs.Server
                 var listed = Json.Obj(row);
                 listed.Remove("Content");
                 return listed;
-            }
-
-            // The file's name, type, size and content, and who sent it when.
-            static void Take(JsonObject row, IFormFile file, HttpContext c)
-            {
-                using var content = new MemoryStream();
-                file.CopyTo(content);
-                row["FileNameOrig"] = Path.GetFileName(file.FileName);
-                row["FileExtension"] = Path.GetExtension(file.FileName);
-                row["ContentType"] = file.ContentType;
-                row["FileSizeKb"] = (file.Length + 1023) / 1024;
-                row["Content"] = Convert.ToBase64String(content.ToArray());
-                row["LastModifiedBy"] = ModuleRoutes.UserName(c);
-                row["LastModifiedDate"] = DateTime.Now;
             }
 
             g.MapGet("/Attachments/{instanceId:int}", (int projectId, int instanceId) => store.With(projectId, name, t => Json.Send(Json.Array(t.Rows.Where(x => Json.Int(x, "InstanceId") == instanceId).Select(Listed)))));
@@ -243,27 +267,14 @@ namespace RalreLia.Stubs.Server
                 });
             });
 
-            // Multipart files for the item of header instanceId, of the type of header typeId (an
-            // entry of the module's "Attachment" menu) or, when that is 0, of header typeName.
+            // Multipart files for the item of header instanceId, of the type of header typeId or,
+            // when that is 0, of header typeName (Attach).
             g.MapPost("/Attachments/Add", async (int projectId, HttpContext c) =>
             {
                 var form = await c.Request.ReadFormAsync();
                 var instanceId = int.TryParse(c.Request.Headers["instanceId"], out var i) ? i : 0;
-                if (ModuleRoutes.Modules.ContainsKey(module) && Item(store, projectId, module, instanceId) == null)
-                {
-                    return Json.Message($"{module} item {instanceId} not found", 3, null, 404);
-                }
-                var (typeId, typeName) = Menu(store, projectId, settings, type, "Attachment", int.TryParse(c.Request.Headers["typeId"], out var id) ? id : 0, c.Request.Headers["typeName"].ToString());
-                return store.With(projectId, name, t =>
-                {
-                    foreach (var file in form.Files)
-                    {
-                        var row = new JsonObject { ["AttachmentId"] = 0, ["ProjectId"] = projectId, ["ModuleId"] = type, ["InstanceId"] = instanceId, ["AttachmentTypeId"] = typeId, ["AttachmentType"] = typeName };
-                        Take(row, file, c);
-                        row["Id"] = t.Save("AttachmentId", row);
-                    }
-                    return Json.Send(true);
-                });
+                return Attach(store, projectId, module, type, settings, instanceId, form.Files, int.TryParse(c.Request.Headers["typeId"], out var id) ? id : 0, c.Request.Headers["typeName"].ToString(), ModuleRoutes.UserName(c), null)
+                    ? Json.Send(true) : Json.Message($"{module} item {instanceId} not found", 3, null, 404);
             });
             g.MapPost("/Attachments/Replace", async (int projectId, HttpContext c) =>
             {
@@ -274,12 +285,26 @@ namespace RalreLia.Stubs.Server
                     {
                         return Results.NotFound();
                     }
-                    Take(row, form.Files[0], c);
+                    Take(row, form.Files[0], ModuleRoutes.UserName(c), null);
                     return Json.Send(true);
                 });
             });
             g.MapDelete("/Attachments/Remove/{instanceId:int}/{id:int}", (int projectId, int instanceId, int id) => store.With(projectId, name, t =>
                 t.Rows.RemoveAll(x => Json.Int(x, "AttachmentId") == id && Json.Int(x, "InstanceId") == instanceId) > 0 ? Json.Message("Attachment removed") : Results.NotFound()));
+        }
+
+        /// <summary>
+        /// A contact linked to a stored item of a module, of a type; a link of the same type already
+        /// there is kept. False if there is no such item or contact.
+        /// </summary>
+        public static bool AddContact(Store store, int projectId, string module, int instanceId, int contactId, (int Id, string Name) contactType)
+        {
+            if (Item(store, projectId, module, instanceId) == null || Item(store, projectId, "Contacts", contactId) == null)
+            {
+                return false;
+            }
+            return store.With(projectId, "ItemContacts/" + module, t => t.Rows.Any(x => Json.Int(x, "InstanceId") == instanceId && Json.Int(x, "ContactId") == contactId && Json.Int(x, "ContactTypeId") == contactType.Id)
+                || t.Save("Id", new JsonObject { ["Id"] = 0, ["InstanceId"] = instanceId, ["ContactId"] = contactId, ["ContactTypeId"] = contactType.Id, ["ContactType"] = contactType.Name }) > 0);
         }
 
         /// <summary>
@@ -290,23 +315,11 @@ namespace RalreLia.Stubs.Server
         private static void MapContacts(RouteGroupBuilder g, Store store, string module, int type, JsonObject settings)
         {
             var name = "ItemContacts/" + module;
-
-            // A contact linked to a stored item; a link of the same type already there is kept.
-            bool Link(int projectId, int instanceId, int contactId, (int Id, string Name) contactType)
-            {
-                if (Item(store, projectId, module, instanceId) == null || Item(store, projectId, "Contacts", contactId) == null)
-                {
-                    return false;
-                }
-                return store.With(projectId, name, t => t.Rows.Any(x => Json.Int(x, "InstanceId") == instanceId && Json.Int(x, "ContactId") == contactId && Json.Int(x, "ContactTypeId") == contactType.Id)
-                    || t.Save("Id", new JsonObject { ["Id"] = 0, ["InstanceId"] = instanceId, ["ContactId"] = contactId, ["ContactTypeId"] = contactType.Id, ["ContactType"] = contactType.Name }) > 0);
-            }
-
             (int, string) TypeOf(int projectId, int typeId, HttpRequest r) => Menu(store, projectId, settings, type, "ContactType", typeId, r.Headers["contactType"].ToString());
 
             g.MapGet("/Contacts/{instanceId:int}", (int projectId, int instanceId) => Json.Send(Json.Array(ContactsOf(store, projectId, module, instanceId))));
             g.MapPost("/Contacts/Add/{instanceId:int}/{contactId:int}/{typeId:int}", (int projectId, int instanceId, int contactId, int typeId, HttpRequest r) =>
-                Link(projectId, instanceId, contactId, TypeOf(projectId, typeId, r)) ? Json.Message("Contact added") : Json.Message("Item or contact not found", 3, null, 404));
+                AddContact(store, projectId, module, instanceId, contactId, TypeOf(projectId, typeId, r)) ? Json.Message("Contact added") : Json.Message("Item or contact not found", 3, null, 404));
 
             // The contact made from a user migration: the one made from it before, else a new one
             // of its names and email. The answer is the contact's id.
@@ -319,7 +332,7 @@ namespace RalreLia.Stubs.Server
                 }
                 var contactId = store.With(projectId, "Contacts", t => Json.Int(t.Rows.FirstOrDefault(x => Json.Int(x, "MigrationId") == migrationId)
                     ?? ModuleRoutes.Create(t, "Contacts", new JsonObject(new[] { "FirstName", "LastName", "Email" }.Select(f => KeyValuePair.Create(f, user[f]?.DeepClone())), Json.Options) { ["MigrationId"] = migrationId }, ModuleRoutes.UserName(c)), "Id"));
-                return Link(projectId, instanceId, contactId, TypeOf(projectId, typeId, c.Request)) ? Json.Send(contactId) : Json.Message($"{module} item {instanceId} not found", 3, null, 404);
+                return AddContact(store, projectId, module, instanceId, contactId, TypeOf(projectId, typeId, c.Request)) ? Json.Send(contactId) : Json.Message($"{module} item {instanceId} not found", 3, null, 404);
             });
 
             // Without a type segment, every link of the contact to the item goes.
@@ -331,6 +344,28 @@ namespace RalreLia.Stubs.Server
         }
 
         /// <summary>
+        /// Each pair of stored items linked (not twice) or unlinked: a task or defect (other, its id
+        /// idName) and an item of the module.
+        /// </summary>
+        public static IResult LinkItems(Store store, int projectId, string other, string idName, IEnumerable<(int Id, int InstanceId)> pairs, bool add, string module) => store.With(projectId, $"Item{other}/{module}", t =>
+        {
+            var changed = 0;
+            foreach (var (id, instanceId) in pairs)
+            {
+                var linked = t.Rows.FirstOrDefault(x => Json.Int(x, idName) == id && Json.Int(x, "InstanceId") == instanceId);
+                if (!add && t.Rows.Remove(linked) || add && linked == null && Item(store, projectId, other, id) != null && Item(store, projectId, module, instanceId) != null)
+                {
+                    changed++;
+                    if (add)
+                    {
+                        t.Rows.Add(new JsonObject { ["InstanceId"] = instanceId, [idName] = id });
+                    }
+                }
+            }
+            return changed > 0 ? Json.Message($"{changed} {other.ToLowerInvariant()} link(s) {(add ? "added" : "removed")}") : Json.Message($"No {other.ToLowerInvariant()} link changed", 3, null, 404);
+        });
+
+        /// <summary>
         /// Tasks or defects linked to items (table "Item{Tasks|Defects}/{module}": rows { InstanceId,
         /// TaskId | DefectId }), and tasks made for them (NewTask LinkedModuleId and
         /// LinkedInstanceIds), listed as the grid rows of those tasks or defects as stored now.
@@ -339,26 +374,8 @@ namespace RalreLia.Stubs.Server
         /// </summary>
         private static void MapLinked(RouteGroupBuilder g, Store store, string module, string other, string idName)
         {
-            // Each pair of stored items linked (not twice) or unlinked; the items are of this
-            // module, or of the one a DefectsToInstancesDto names (Defects/Defects/RemoveExisting
-            // takes the defects off items of any module).
-            IResult Link(int projectId, IEnumerable<(int Id, int InstanceId)> pairs, bool add, string module) => store.With(projectId, $"Item{other}/{module}", t =>
-            {
-                var changed = 0;
-                foreach (var (id, instanceId) in pairs)
-                {
-                    var linked = t.Rows.FirstOrDefault(x => Json.Int(x, idName) == id && Json.Int(x, "InstanceId") == instanceId);
-                    if (!add && t.Rows.Remove(linked) || add && linked == null && Item(store, projectId, other, id) != null && Item(store, projectId, module, instanceId) != null)
-                    {
-                        changed++;
-                        if (add)
-                        {
-                            t.Rows.Add(new JsonObject { ["InstanceId"] = instanceId, [idName] = id });
-                        }
-                    }
-                }
-                return changed > 0 ? Json.Message($"{changed} {other.ToLowerInvariant()} link(s) {(add ? "added" : "removed")}") : Json.Message($"No {other.ToLowerInvariant()} link changed", 3, null, 404);
-            });
+            // The items linked (LinkItems) are of this module, or of the one a DefectsToInstancesDto
+            // names (Defects/Defects/RemoveExisting takes the defects off items of any module).
             static IEnumerable<(int, int)> Pairs(JsonObject dto, string ids) => Json.Ids(dto[ids]).SelectMany(id => Json.Ids(dto["InstanceIds"]).Select(i => (id, i)));
 
             g.MapGet($"/{other}/{{instanceId:int}}", (int projectId, int instanceId) =>
@@ -372,10 +389,10 @@ namespace RalreLia.Stubs.Server
                 g.MapPost($"/{other}/{route}", async (int projectId, HttpRequest r) =>
                 {
                     var dto = Json.Obj(await Json.BodyAsync(r));
-                    return Link(projectId, Pairs(dto, idName + "s"), route == "AddExisting", ModuleRoutes.ModuleOf(Json.Int(dto, "ModuleId")) ?? module);
+                    return LinkItems(store, projectId, other, idName, Pairs(dto, idName + "s"), route == "AddExisting", ModuleRoutes.ModuleOf(Json.Int(dto, "ModuleId")) ?? module);
                 });
             }
-            g.MapDelete($"/{other}/Remove/{{instanceId:int}}/{{id:int}}", (int projectId, int instanceId, int id) => Link(projectId, new[] { (id, instanceId) }, false, module));
+            g.MapDelete($"/{other}/Remove/{{instanceId:int}}/{{id:int}}", (int projectId, int instanceId, int id) => LinkItems(store, projectId, other, idName, new[] { (id, instanceId) }, false, module));
             if (other != "Defects")
             {
                 return;
@@ -389,7 +406,7 @@ namespace RalreLia.Stubs.Server
                 var instanceIds = Json.Ids(defect["InstanceIds"]) is { Count: > 0 } many ? many : new List<int> { Json.Int(defect, "InstanceId") };
                 defect.Remove("InstanceIds");
                 store.With(projectId, other, t => ModuleRoutes.Create(t, other, defect, ModuleRoutes.UserName(c)));
-                Link(projectId, instanceIds.Select(i => (Json.Int(defect, "Id"), i)), true, module);
+                LinkItems(store, projectId, other, idName, instanceIds.Select(i => (Json.Int(defect, "Id"), i)), true, module);
                 return Json.Send(defect);
             });
 
@@ -418,9 +435,10 @@ namespace RalreLia.Stubs.Server
 
         /// <summary>
         /// Sets items' custom-form values, of the module's forms (type 0: of every module's, each
-        /// value on an item of its field's module); rows: the item (idName), the field by FieldId or
-        /// FieldPath, the value (valueName). A read-only or invisible field, or a locked item, is
-        /// only changed with the header updateReadOnly, updateInvisible or updateLocked; with append
+        /// value on an item of its field's module); rows: the item (idName), the field by FieldId,
+        /// LegacyId or FieldPath, the value (valueName), who set it when (LastModifiedBy and
+        /// LastModifiedDate; else the user, now). A read-only or invisible field, or a locked item,
+        /// is only changed with the header updateReadOnly, updateInvisible or updateLocked; with append
         /// the value goes on a new line after the stored one. Each change goes into
         /// "History/{module}/CustomForm". The answer's Header is the CustomFieldUpdaterReport.
         /// </summary>
@@ -437,7 +455,8 @@ namespace RalreLia.Stubs.Server
             var report = new CustomFieldUpdaterReport { UpdatesToMakeCount = updates.Count };
             foreach (var update in updates)
             {
-                var f = fields.FirstOrDefault(x => Json.Int(update, "FieldId") is var id and > 0 ? Json.Int(x.Field, "FieldId") == id : string.Equals(FieldPath(x), Json.Str(update, "FieldPath"), StringComparison.OrdinalIgnoreCase));
+                var f = fields.FirstOrDefault(x => Json.Int(update, "FieldId") is var id and > 0 ? Json.Int(x.Field, "FieldId") == id
+                    : Json.Int(update, "LegacyId") is var legacyId and > 0 ? Json.Int(x.Field, "LegacyId") == legacyId : string.Equals(FieldPath(x), Json.Str(update, "FieldPath"), StringComparison.OrdinalIgnoreCase));
                 var module = ModuleRoutes.ModuleOf((int?)f.Form?.Module ?? 0);
                 var item = module == null ? null : Item(store, projectId, module, Json.Int(update, idName));
                 if (f.Field == null || item == null)
@@ -463,7 +482,7 @@ namespace RalreLia.Stubs.Server
                 store.With(projectId, "CustomFormValues/" + module, t =>
                 {
                     t.Rows.Remove(stored);
-                    t.Rows.Add(new JsonObject { ["InstanceId"] = Json.Int(item, "Id"), ["FieldId"] = fieldId, ["FieldValue"] = value, ["LastModifiedDate"] = DateTime.Now, ["LastModifiedBy"] = user });
+                    t.Rows.Add(new JsonObject { ["InstanceId"] = Json.Int(item, "Id"), ["FieldId"] = fieldId, ["FieldValue"] = value, ["LastModifiedDate"] = update["LastModifiedDate"]?.DeepClone() ?? DateTime.Now, ["LastModifiedBy"] = Json.Str(update, "LastModifiedBy") ?? user });
                     return 0;
                 });
                 report.UpdatesMadeCount++;
@@ -597,6 +616,35 @@ namespace RalreLia.Stubs.Server
         }
 
         /// <summary>
+        /// Adds (or removes) the dependencies of a module's item on the stored items of the ids, of
+        /// module type dependModule and project dependProject, each once. The answer is how many
+        /// changed; null if there is no such item or module.
+        /// </summary>
+        public static int? Depend(Store store, int projectId, string module, int type, int instanceId, int dependModule, int dependProject, List<int> ids, bool add)
+        {
+            if (Item(store, projectId, module, instanceId) == null || ModuleRoutes.ModuleOf(dependModule) is not { } other)
+            {
+                return null;
+            }
+            return store.With(projectId, "Dependencies", t =>
+            {
+                var changed = 0;
+                foreach (var id in ids)
+                {
+                    bool Same(JsonObject x) => Json.Int(x, "ModuleId") == type && Json.Int(x, "InstanceId") == instanceId && Json.Int(x, "DependModuleId") == dependModule
+                        && Json.Int(x, "DependProjectId") == dependProject && Json.Int(x, "DependInstanceId") == id;
+                    if (add && !t.Rows.Any(Same) && Item(store, dependProject, other, id) != null)
+                    {
+                        t.Rows.Add(new JsonObject { ["ModuleId"] = type, ["InstanceId"] = instanceId, ["DependModuleId"] = dependModule, ["DependProjectId"] = dependProject, ["DependInstanceId"] = id });
+                        changed++;
+                    }
+                    changed += add ? 0 : t.Rows.RemoveAll(Same);
+                }
+                return changed;
+            });
+        }
+
+        /// <summary>
         /// Items depending on other items, of any module, also of another project (table
         /// "Dependencies" of the item's project: rows { ModuleId, InstanceId, DependModuleId,
         /// DependProjectId, DependInstanceId }). Headers instanceId, dependModule and
@@ -609,26 +657,8 @@ namespace RalreLia.Stubs.Server
                 var instanceId = int.TryParse(r.Headers["instanceId"], out var i) ? i : 0;
                 var dependModule = int.TryParse(r.Headers["dependModule"], out var m) && m > 0 ? m : type;
                 var dependProject = int.TryParse(r.Headers["dependProjectId"], out var p) && p > 0 ? p : projectId;
-                if (Item(store, projectId, module, instanceId) == null || ModuleRoutes.ModuleOf(dependModule) is not { } other)
-                {
-                    return Json.Message("Item not found", 3, null, 404);
-                }
-                return store.With(projectId, "Dependencies", t =>
-                {
-                    var changed = 0;
-                    foreach (var id in ids)
-                    {
-                        bool Same(JsonObject x) => Json.Int(x, "ModuleId") == type && Json.Int(x, "InstanceId") == instanceId && Json.Int(x, "DependModuleId") == dependModule
-                            && Json.Int(x, "DependProjectId") == dependProject && Json.Int(x, "DependInstanceId") == id;
-                        if (add && !t.Rows.Any(Same) && Item(store, dependProject, other, id) != null)
-                        {
-                            t.Rows.Add(new JsonObject { ["ModuleId"] = type, ["InstanceId"] = instanceId, ["DependModuleId"] = dependModule, ["DependProjectId"] = dependProject, ["DependInstanceId"] = id });
-                            changed++;
-                        }
-                        changed += add ? 0 : t.Rows.RemoveAll(Same);
-                    }
-                    return Json.Message($"{changed} of {ids.Count} dependency(ies) {(add ? "added" : "removed")}", changed == ids.Count ? 1 : 2);
-                });
+                return Depend(store, projectId, module, type, instanceId, dependModule, dependProject, ids, add) is { } changed
+                    ? Json.Message($"{changed} of {ids.Count} dependency(ies) {(add ? "added" : "removed")}", changed == ids.Count ? 1 : 2) : Json.Message("Item not found", 3, null, 404);
             }
             g.MapPost("/Dependencies/Add", async (int projectId, HttpRequest r) => Change(projectId, r, await Json.IdsAsync(r), true));
             g.MapDelete("/Dependencies/Remove", async (int projectId, HttpRequest r) => Change(projectId, r, await Json.IdsAsync(r), false));

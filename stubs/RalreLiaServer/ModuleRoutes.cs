@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
@@ -163,7 +164,25 @@ namespace RalreLia.Stubs.Server
             return bool.TryParse(query["idsOnly"], out var idsOnly) && idsOnly ? Json.Send(new JsonArray(rows.Select(x => (JsonNode)Json.Int(x, "Id")).ToArray())) : Json.Send(Json.Array(rows.Select(x => GridRow(module, x))));
         }
 
-        public static void Map(RouteGroupBuilder api, Store store)
+        /// <summary>
+        /// The import's contact special fields: ContactLinkId, a contact of the item, and
+        /// Contact{Name}Id, an item of the module that the item (a contact) is a contact of.
+        /// </summary>
+        private static readonly (string Field, string Module)[] ContactLinks =
+        {
+            ("ContactLinkId", null), ("ContactMigrationId", "UserMigrations"), ("ContactAppId", "Applications"), ("ContactDeviceId", "Devices"), ("ContactDeploymentUnitId", "DeploymentUnits"),
+            ("ContactDefectId", "Defects"), ("ContactTaskId", "Tasks"), ("ContactBespokeId", "Bespoke"), ("ContactMailboxId", "Mailboxes"),
+        };
+
+        /// <summary>The special fields (ImportContractSpecialFields) that the item import sets.</summary>
+        private static readonly string[] ImportedSpecialFields = new[]
+        {
+            "IsArchived", "AppStatus", "SupersededByAppId", "SupersededByLegacyId", "DefectLinkInstanceId", "DefectLinkLegacyInstanceId", "ContactLinkType", "DeployUnitName", "DeployUnitSlotTime",
+            "CustomFieldId", "CustomFieldValue", "CustomFieldLastUpdated", "CustomFieldUserName", "CustomFieldLegacyId", "NoteText", "NoteDate", "NoteProcess", "NoteUserName", "BlueprintId", "BlueprintPath",
+            "DependencyChildModule", "DependencyChildId", "DependencyChildLegacyId", "AttachmentFileName", "AttachmentType", "AttachmentAddedOn", "AttachmentAddedBy", "AttachmentSearchFolder",
+        }.Concat(ContactLinks.Select(x => x.Field)).ToArray();
+
+        public static void Map(RouteGroupBuilder api, Store store, JsonObject settings)
         {
             foreach (var (module, (key, type)) in Modules)
             {
@@ -339,11 +358,22 @@ namespace RalreLia.Stubs.Server
                 // matched by the MatchOnKey names (MatchOn), else by a MatchOnCustom column's
                 // custom-form value, then created (CreateIfNotFound) or merged (UpdateIfFound, locked
                 // ones only with AllowUpdateLocked). Each item created or merged takes its
-                // ImportCustomFields values (by field id) and the special fields IsArchived,
-                // AppStatus, BlueprintId or BlueprintPath, and CustomFieldId with CustomFieldValue;
-                // then all of them move to MoveToProcessId (MoveToSubProcessId) and go into
-                // AddToBlueprint1Id and AddToBlueprint2Id. Other special fields are logged as not
-                // imported. The answer is the ImportDataReport.
+                // ImportCustomFields values (by field id) and its row's special fields, each through
+                // the code of the route that does the same: IsArchived; AppStatus; SupersededByAppId
+                // or SupersededByLegacyId (Supersede); DefectLinkInstanceId or
+                // DefectLinkLegacyInstanceId (a linked defect); ContactLinkId and Contact{Name}Id
+                // (ContactLinks) of type ContactLinkType; DeployUnitName (the unit's Add) and
+                // DeployUnitSlotTime (BookAt in it); CustomFieldId or CustomFieldLegacyId with
+                // CustomFieldValue, CustomFieldLastUpdated and CustomFieldUserName; NoteText with
+                // NoteDate, NoteProcess (id or name) and NoteUserName; BlueprintId or BlueprintPath;
+                // DependencyChildId or DependencyChildLegacyId of DependencyChildModule (type or name;
+                // this module if none), a dependency; AttachmentFileName, the file of that name in or
+                // under AttachmentSearchFolder on this server's disk, of AttachmentType, added on
+                // AttachmentAddedOn by AttachmentAddedBy. An item of another module is found by its
+                // id, else by its LegacyId. Then all of them move to MoveToProcessId
+                // (MoveToSubProcessId) and go into AddToBlueprint1Id and AddToBlueprint2Id. What did
+                // not take is counted skipped or logged by row; other special fields (History*) are
+                // logged as not imported. The answer is the ImportDataReport.
                 g.MapPost("/ImportData/File", async (int projectId, HttpContext c) =>
                 {
                     var form = await c.Request.ReadFormAsync();
@@ -360,42 +390,137 @@ namespace RalreLia.Stubs.Server
                     var keys = Json.Array(contract["MatchOnKey"] as JsonArray ?? new JsonArray()).Select(x => x.ToString()).ToList();
                     void Add(string name, int n = 1) => report[name] = Json.Int(report, name) + n;
                     static string Cell(List<string> cells, JsonObject field) => cells.ElementAtOrDefault(Json.Int(field, "ColumnIndex")) ?? "";
+                    static DateTime? Date(string text) => DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.None, out var date) ? date : null;
                     var specials = Json.Objects(contract["ImportSpecialFields"]);
                     string Special(List<string> cells, string name) => specials.Where(x => Json.Str(x, "TargetField") == name).Select(x => Cell(cells, x)).FirstOrDefault(x => x.Length > 0);
                     void Placed(IResult result, int count) => Add(result is IStatusCodeHttpResult { StatusCode: 400 } ? "BlueprintsSkippedCount" : "BlueprintsAddedCount", count);
-                    foreach (var name in specials.Select(x => Json.Str(x, "TargetField")).Except(new[] { "IsArchived", "AppStatus", "BlueprintId", "BlueprintPath", "CustomFieldId", "CustomFieldValue" }).Distinct())
+                    foreach (var name in specials.Select(x => Json.Str(x, "TargetField")).Except(ImportedSpecialFields).Distinct())
                     {
                         report["InvalidDataLog"]!.AsArray().Add($"Special field {name} not imported: this server has no import for it");
                     }
                     var imported = new HashSet<JsonObject>();
 
+                    // An item of a module: the id given, else the one of the LegacyId given (0: none
+                    // found); null if neither is given.
+                    int? Legacy(string other, string id, string legacyId) => id == null && legacyId == null ? null : int.TryParse(id, out var i) ? i
+                        : other == null || legacyId == null ? 0 : Json.Int(store.With(projectId, other, items => items.Rows.FirstOrDefault(x => Json.Str(x, "LegacyId") == legacyId)), "Id");
+
                     // The custom-form values and special fields of a row on the item created or merged.
-                    void Import(JsonObject item, List<string> cells)
+                    void Import(JsonObject item, int row, List<string> cells)
                     {
                         imported.Add(item);
-                        var values = Json.Objects(contract["ImportCustomFields"]).Select(x => (Field: Json.Str(x, "TargetField"), Value: Cell(cells, x)))
-                            .Append((Field: Special(cells, "CustomFieldId"), Value: Special(cells, "CustomFieldValue") ?? "")).Where(x => x.Field != null).ToList();
-                        var blanks = Json.Flag(contract, "ImportBlankFields") ? 0 : values.RemoveAll(x => x.Value.Length == 0);
-                        var done = ItemTabRoutes.UpdateValues(store, projectId, type, values.Select(x => new JsonObject { ["Id"] = Json.Int(item, "Id"), ["FieldId"] = x.Field, ["DataValue"] = x.Value }).ToList(),
-                            header => header == "updateLocked" && Json.Flag(contract, "AllowUpdateLocked"), UserName(c), "Id", "DataValue");
+                        var (id, user) = (Json.Int(item, "Id"), UserName(c));
+                        string Get(string name) => Special(cells, name);
+                        void Log(string error) => report["InvalidDataLog"]!.AsArray().Add($"Row: {row} Error: {error}");
+                        var values = Json.Objects(contract["ImportCustomFields"]).Select(x => new JsonObject { ["Id"] = id, ["FieldId"] = Json.Str(x, "TargetField"), ["DataValue"] = Cell(cells, x) })
+                            .Append(new JsonObject
+                            {
+                                ["Id"] = id, ["FieldId"] = Get("CustomFieldId"), ["LegacyId"] = Get("CustomFieldLegacyId"), ["DataValue"] = Get("CustomFieldValue") ?? "",
+                                ["LastModifiedDate"] = Date(Get("CustomFieldLastUpdated")), ["LastModifiedBy"] = Get("CustomFieldUserName"),
+                            }).Where(x => x["FieldId"] != null || x["LegacyId"] != null || Json.Str(x, "DataValue").Length > 0).ToList();
+                        var blanks = Json.Flag(contract, "ImportBlankFields") ? 0 : values.RemoveAll(x => Json.Str(x, "DataValue").Length == 0);
+                        var done = ItemTabRoutes.UpdateValues(store, projectId, type, values, header => header == "updateLocked" && Json.Flag(contract, "AllowUpdateLocked"), user, "Id", "DataValue");
                         Add("CustomFieldsTotalDataCount", values.Count + blanks);
                         Add("CustomFieldsSkippedBlanksCount", blanks);
                         Add("CustomFieldsUpdatesMadeCount", done.UpdatesMadeCount);
                         Add("CustomFieldsNotRequiredCount", done.UpdateNotRequiredCount);
                         Add("CustomFieldsBadDataCount", done.FieldNotFoundCount);
-                        if (bool.TryParse(Special(cells, "IsArchived"), out var archived) && archived != Json.Flag(item, "IsArchived"))
+                        if (bool.TryParse(Get("IsArchived"), out var archived) && archived != Json.Flag(item, "IsArchived"))
                         {
-                            Set(store, projectId, module, item, "IsArchived", archived, UserName(c));
+                            Set(store, projectId, module, item, "IsArchived", archived, user);
                             Add(archived ? "ArchivedCount" : "UnArchivedCount");
                         }
-                        if (Enum.TryParse<AppStatus>(Special(cells, "AppStatus"), true, out var status))
+                        if (Enum.TryParse<AppStatus>(Get("AppStatus"), true, out var status))
                         {
-                            Merge(store, projectId, module, item, new JsonObject { ["AppStatusId"] = (int)status, ["AppStatus"] = status.ToString() }, UserName(c));
+                            Merge(store, projectId, module, item, new JsonObject { ["AppStatusId"] = (int)status, ["AppStatus"] = status.ToString() }, user);
                         }
-                        var (blueprintId, path) = (Special(cells, "BlueprintId"), Special(cells, "BlueprintPath"));
+                        var (blueprintId, path) = (Get("BlueprintId"), Get("BlueprintPath"));
                         if (blueprintId != null || path != null)
                         {
-                            Placed(ItemActionRoutes.AddToBlueprint(store, projectId, module, new[] { Json.Int(item, "Id") }, int.TryParse(blueprintId, out var id) ? id : null, path, null, false), 1);
+                            Placed(ItemActionRoutes.AddToBlueprint(store, projectId, module, new[] { id }, int.TryParse(blueprintId, out var blueprint) ? blueprint : null, path, null, false), 1);
+                        }
+                        if (Legacy("Applications", Get("SupersededByAppId"), Get("SupersededByLegacyId")) is { } by
+                            && store.With(projectId, "Applications", apps => SpecificRoutes.Supersede(store, projectId, user, apps, new[] { Json.Int(item, "AppId") }, by, false)) == 0)
+                        {
+                            Log($"Not superseded by application {Get("SupersededByAppId") ?? Get("SupersededByLegacyId")}");
+                        }
+                        if (Legacy("Defects", Get("DefectLinkInstanceId"), Get("DefectLinkLegacyInstanceId")) is { } defect)
+                        {
+                            Add(ItemTabRoutes.LinkItems(store, projectId, "Defects", "DefectId", new[] { (defect, id) }, true, module) is IStatusCodeHttpResult { StatusCode: 404 } ? "DefectSkippedCount" : "DefectsAddedCount");
+                        }
+                        foreach (var (field, other) in ContactLinks.Where(x => Get(x.Field) != null))
+                        {
+                            var linked = int.TryParse(Get(field), out var to) ? to : 0;
+                            var (on, instanceId, contactId) = other == null ? (module, id, linked) : (other, linked, module == "Contacts" ? id : 0);
+                            var contactType = ItemTabRoutes.Menu(store, projectId, settings, Modules[on].Type, "ContactType", int.TryParse(Get("ContactLinkType"), out var typeId) ? typeId : 0, Get("ContactLinkType"));
+                            Add(ItemTabRoutes.AddContact(store, projectId, on, instanceId, contactId, contactType) ? "ContactsAddedCount" : "ContactsSkippedCount");
+                        }
+                        if (Get("DeployUnitName") is var unitName && (unitName != null || Get("DeployUnitSlotTime") != null))
+                        {
+                            var unit = store.With(projectId, "DeploymentUnits", units => units.Rows.FirstOrDefault(x => unitName != null && string.Equals(Json.Str(x, "DeployUnit"), unitName, StringComparison.OrdinalIgnoreCase)));
+                            var joins = Json.Int(item, "DeployUnitId") != Json.Int(unit, "DeployUnitId");
+                            if (unit == null || DeployUnitSlotRoutes.Add(store, projectId, module, new List<int> { id }, unit, user) is IStatusCodeHttpResult { StatusCode: 400 })
+                            {
+                                Log($"Deployment unit {unitName} of {module} not found");
+                            }
+                            else
+                            {
+                                Add("DeployUnitsAddedCount", joins ? 1 : 0);
+                            }
+                            if (unit != null && Get("DeployUnitSlotTime") is { } time)
+                            {
+                                var booked = DeployUnitSlotRoutes.BookAt(store, projectId, unit, Date(time), new[] { id }, true, false, user)?.Updated.Count ?? 0;
+                                Add("DeployUnitsSlotsUpdatedCount", booked);
+                                if (booked == 0)
+                                {
+                                    Log($"Not booked in a slot of {unitName} at {time}");
+                                }
+                            }
+                        }
+                        if (Get("NoteText") is { } text)
+                        {
+                            // The note's process, by id or name (Move finds it; no item moves).
+                            var process = Get("NoteProcess") is { } p ? ItemActionRoutes.Move(store, projectId, module, new JsonObject { ["ProcessId"] = p, ["Process"] = p }, Array.Empty<JsonObject>(), user) : new JsonObject();
+                            if (process == null)
+                            {
+                                Log($"Note not added: process {Get("NoteProcess")} not found");
+                            }
+                            else
+                            {
+                                ItemRoutes.AddNotes(store, projectId, module, type, new[] { new JsonObject { ["InstanceId"] = id, ["NoteText"] = text, ["ProcessId"] = Json.Int(process, "ProcessId"), ["NoteDate"] = Date(Get("NoteDate")) } }, c, Get("NoteUserName") ?? user);
+                            }
+                            Add(process == null ? "NotesSkippedCount" : "NotesAddedCount");
+                        }
+                        var child = Get("DependencyChildModule");
+                        var childType = child == null ? type : int.TryParse(child, out var n) ? n : Modules.GetValueOrDefault(child).Type;
+                        if (Legacy(ModuleOf(childType), Get("DependencyChildId"), Get("DependencyChildLegacyId")) is { } dependOn)
+                        {
+                            var dependencies = ItemTabRoutes.Depend(store, projectId, module, type, id, childType, projectId, new List<int> { dependOn }, true) ?? 0;
+                            Add("DependenciesAddedCount", dependencies);
+                            if (dependencies == 0)
+                            {
+                                Log($"No dependency added on {child ?? module} {Get("DependencyChildId") ?? Get("DependencyChildLegacyId")}");
+                            }
+                        }
+                        if (Get("AttachmentFileName") is { } fileName)
+                        {
+                            var folder = Get("AttachmentSearchFolder") ?? "";
+                            var found = Directory.Exists(folder) ? Directory.EnumerateFiles(folder, fileName, SearchOption.AllDirectories).FirstOrDefault() : null;
+                            if (store.With(projectId, "Attachments/" + module, a => a.Rows.Any(x => Json.Int(x, "InstanceId") == id && Json.Str(x, "FileNameOrig") == fileName)))
+                            {
+                                Add("AttachmentsPresentCount");
+                            }
+                            else if (found == null)
+                            {
+                                Add("AttachmentsFileNotFoundCount");
+                            }
+                            else
+                            {
+                                using var stream = File.OpenRead(found);
+                                ItemTabRoutes.Attach(store, projectId, module, type, settings, id, new[] { new FormFile(stream, 0, stream.Length, "file", found) { Headers = new HeaderDictionary(), ContentType = "application/octet-stream" } },
+                                    int.TryParse(Get("AttachmentType"), out var attachmentType) ? attachmentType : 0, Get("AttachmentType"), Get("AttachmentAddedBy") ?? user, Date(Get("AttachmentAddedOn")));
+                                Add("AttachmentsAddedCount");
+                            }
                         }
                     }
 
@@ -422,7 +547,7 @@ namespace RalreLia.Stubs.Server
                                 Add("ToCreateCount");
                                 if (Json.Flag(contract, "CreateIfNotFound"))
                                 {
-                                    Import(Create(t, module, item, UserName(c)), cells);
+                                    Import(Create(t, module, item, UserName(c)), row, cells);
                                     Add("CreatedCount");
                                 }
                                 continue;
@@ -439,7 +564,7 @@ namespace RalreLia.Stubs.Server
                                 Add("DetailsNotRequiredCount", item.Count - changed);
                                 Add("UpdatableItemsMadeCount", changed > 0 ? 1 : 0);
                                 Merge(store, projectId, module, stored, item, UserName(c));
-                                Import(stored, cells);
+                                Import(stored, row, cells);
                             }
                         }
                         if (Json.Int(contract, "MoveToProcessId") > 0)

@@ -60,7 +60,7 @@ namespace RalreLia.Stubs.Server
         /// Rationalised when asked. No application is superseded to itself or to one not stored.
         /// The answer is how many were changed.
         /// </summary>
-        private static int Supersede(Store store, int projectId, string user, Table apps, IEnumerable<int> fromIds, int? toAppId, bool rationalise)
+        internal static int Supersede(Store store, int projectId, string user, Table apps, IEnumerable<int> fromIds, int? toAppId, bool rationalise)
         {
             var to = toAppId is { } id ? apps.Find("AppId", id) : null;
             if (toAppId != null && to == null)

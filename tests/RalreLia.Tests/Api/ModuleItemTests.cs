@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using RalreLia.Shared.Enum;
 using RalreLia.Shared.Modules;
 using RalreLia.Shared.Modules.Applications;
+using RalreLia.Shared.Modules.DeploymentUnits;
 using RalreLia.Shared.Modules.Devices;
 using RalreLia.Shared.Project;
 using RalreLia.Shared.Project.Blueprints;
@@ -141,6 +142,9 @@ namespace RalreLia.Tests.Api
             var process = await api.Project.Processes.CreateAsync("Applications", Unique("Intake"), 1, "Queued", 1);
             var blueprint = await api.Project.Blueprints.CreateBlueprintAsync(new NewBlueprintPath(0, Unique("Imports") + "\\Wave"));
             var owner = (await ItemTabTests.CustomFormFieldAsync(api, CustomFormTypes.ApplicationCustomTab1.Id, "Owner", false)).ToString();
+            var legacyId = Random.Shared.Next(1, int.MaxValue);
+            var runtime = (await api.Applications.Crud.CreateAsync(new NewApplication(Unique("Runtime")) { LegacyId = legacyId })).AppId;
+            var unit = (await api.DeploymentUnits.Crud.CreateAsync(new NewDeploymentUnit(Unique("Wave"), (int)ModuleType.Applications))).DeployUnit;
             var contract = new ImportDataContract
             {
                 TargetModule = (int)ModuleType.Applications, FileType = ImportDataContract.FileTypes.Csv, StartDataRowIndex = 1,
@@ -148,27 +152,31 @@ namespace RalreLia.Tests.Api
                 // ImportDataViewModel's match keys for applications, as checked at first.
                 MatchOnKey = new List<string> { "matchOnAppId", "matchOnCustomerId", "matchOnCurrentName" },
                 ImportDetailFields = new List<ImportContractField> { new(0, "AppName"), new(1, "AppVendor"), new(2, "CustomerId") },
-                // The page's other choices: a custom-form column (also matched on), special fields, a process and a blueprint.
+                // The page's other choices: a custom-form column (also matched on), special fields (a
+                // note, a dependency on an item by its legacy id, a deployment unit), a process and a blueprint.
                 MatchOnCustom = new List<ImportContractField> { new(3, owner) }, ImportCustomFields = new List<ImportContractField> { new(3, owner) },
-                ImportSpecialFields = new List<ImportContractField> { new(4, "IsArchived"), new(5, "NoteText") },
+                ImportSpecialFields = new List<ImportContractField> { new(4, "IsArchived"), new(5, "NoteText"), new(6, "DependencyChildLegacyId"), new(7, "DeployUnitName") },
                 MoveToProcessId = process.ProcessId, MoveToSubProcessId = process.SubProcesses.Single().SubProcessId, AddToBlueprint1Id = blueprint.BlueprintId,
             };
             var update = api.ServiceLocator.Base(ModuleType.Applications).Update;
             try
             {
-                File.WriteAllText(file, $"Name,Vendor,Customer,Owner,Archived,Note\n\"{name}\",\"Acme, Inc.\",C1,Team A,false,Hi\n");
+                File.WriteAllText(file, $"Name,Vendor,Customer,Owner,Archived,Note,Needs,Unit\n\"{name}\",\"Acme, Inc.\",C1,Team A,false,Hi,{legacyId},{unit}\n");
                 var first = await update.ImportDataFromFileAsync(file, contract);
                 // Renamed: found by its Owner value.
-                File.WriteAllText(file, $"Name,Vendor,Customer,Owner,Archived,Note\n\"{name} 2\",\"Acme, Inc.\",C2,Team A,true,Hi\n");
+                File.WriteAllText(file, $"Name,Vendor,Customer,Owner,Archived,Note,Needs,Unit\n\"{name} 2\",\"Acme, Inc.\",C2,Team A,true,,,\n");
                 var second = await update.ImportDataFromFileAsync(file, contract);
 
                 Assert.True(first.IsSuccess, first.ErrorMessage);
                 Assert.Equal((1, 1, 1, 1, 1), (first.RowsCount, first.CreatedCount, first.CustomFieldsUpdatesMadeCount, first.ProcessMovedCount, first.BlueprintsAddedCount));
-                Assert.Contains(first.InvalidDataLog, x => x.Contains("NoteText"));
+                Assert.Equal((1, 1, 1), (first.NotesAddedCount, first.DependenciesAddedCount, first.DeployUnitsAddedCount));
+                Assert.Empty(first.InvalidDataLog);
                 Assert.Equal((1, 0, 2, 1), (second.UpdatableItemsMadeCount, second.CreatedCount, second.DetailsUpdatesMadeCount, second.ArchivedCount));
                 Assert.Contains("Created: 1", first.GetReport(true, "Applications"));
                 var app = Assert.Single(await api.Applications.Filters.AllAsync(new GridViewExtensions { IncludeArchived = true }, name));
-                Assert.Equal((name + " 2", "Acme, Inc.", "C2", process.ProcessName), (app.AppName, app.AppVendor, app.CustomerId, app.Process));
+                Assert.Equal((name + " 2", "Acme, Inc.", "C2", process.ProcessName, unit), (app.AppName, app.AppVendor, app.CustomerId, app.Process, app.DeployUnit));
+                Assert.Equal("Hi", Assert.Single(await api.Applications.Notes.GetNotesAsync(app.AppId)).Note);
+                Assert.Equal(runtime, Assert.Single((await api.ServiceLocator.Base(ModuleType.Applications).Dependencies.GetDependenciesAsync(app.AppId, false, false, false, 1)).Items).InstanceId);
                 Assert.Equal(blueprint.BlueprintPath, (await api.ServiceLocator.Base(ModuleType.Applications).Blueprints.GetBlueprintPathsAsync(app.AppId))[blueprint.BlueprintId]);
             }
             finally
