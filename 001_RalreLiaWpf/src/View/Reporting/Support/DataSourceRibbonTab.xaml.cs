@@ -211,7 +211,7 @@ public partial class DataSourceRibbonTab : RadRibbonTab
             return;
         }
 
-        // CommandParameter is a string set in XAML ("1", "2", "4" …), one bit per button. A
+        // CommandParameter is a string set in XAML ("2", "4", "8" …), one flag bit per button. A
         // missing or non-numeric parameter leaves the flags untouched. A parameter of 0 also
         // changes nothing, since HasFlag(0) is always true.
         var result = int.TryParse(radButton.CommandParameter?.ToString(), out int val);
@@ -226,7 +226,7 @@ public partial class DataSourceRibbonTab : RadRibbonTab
         if (!viewModel.AppStatusDataSource.HasFlag(flag))
         {
             // OR is idempotent, so the guard only skips writing a value that would not change. For
-            // example, a value of 1 with "2" checked becomes 3.
+            // example, a value of 2 with "4" checked becomes 6.
             viewModel.AppStatusDataSource |= flag;
         }
     }
@@ -277,7 +277,7 @@ public partial class DataSourceRibbonTab : RadRibbonTab
         }
 
         // The XAML parameters must match bits defined on ProcessStatusFlags. This group also
-        // offers 16, which the App Status group does not.
+        // offers 32, which the App Status group does not.
         var flag = (ProcessStatusFlags)val;
         if (!viewModel.ProcessStatusDataSource.HasFlag(flag))
         {
