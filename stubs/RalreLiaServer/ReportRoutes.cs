@@ -34,10 +34,11 @@ namespace RalreLia.Stubs.Server
         /// <summary>
         /// The items of a module that a report's data source picks: all of them (AllIds), else those
         /// of its explicit ids, processes and sub-processes, blueprints and the blueprints below its
-        /// blueprint folders, and deployment units (or, for each of these lists it excludes, those
-        /// not in it); then those of its AppStatusFlags (or not, with ExcludeAppStatus), with a link
-        /// tagged with one of its MustIncludeLinkTags and none of its MustExcludeLinkTags, archived
-        /// and deleted ones only when it includes them.
+        /// blueprint folders, deployment units, and processes or sub-processes of its
+        /// ProcessStatusFlags (or, for each of these it excludes, those not in it); then those of
+        /// its AppStatusFlags (or not, with ExcludeAppStatus; with CrossApplyAppStatus, those with
+        /// a linked application of them), with a link tagged with one of its MustIncludeLinkTags and
+        /// none of its MustExcludeLinkTags, archived and deleted ones only when it includes them.
         /// </summary>
         public static List<JsonObject> Items(Store store, int projectId, int moduleId, ReportDataSource source)
         {
@@ -51,10 +52,13 @@ namespace RalreLia.Stubs.Server
             var tree = store.With(projectId, "Blueprints", t => t.Rows.Select(Json.Obj).ToList());
             var placed = Placed(store, projectId, table, BlueprintRoutes.Below(tree, source.BlueprintFolderIds, true).Select(x => Json.Int(x, "ItemId")).Concat(source.BlueprintIds));
             var (tagged, untagged) = (Tagged(store, projectId, key, source.MustIncludeLinkTags), Tagged(store, projectId, key, source.MustExcludeLinkTags));
+            var (statusProcesses, statusSubProcesses) = OfStatus(store, projectId, source.ProcessStatusFlags);
+            var apps = source.CrossApplyAppStatus ? Linked(store, projectId, moduleId, (int)ModuleType.Applications) : null;
             return store.With(projectId, table, t => t.Rows.Where(x => (source.AllIds || source.ExplicitIds.Contains(Id(x)) || placed.Contains(Id(x)) != source.ExcludeBlueprints
                     || (source.ProcessIds.Contains(Json.Int(x, "ProcessId")) || source.SubProcessIds.Contains(Json.Int(x, "SubProcessId"))) != source.ExcludeProcesses
-                    || source.DeployUnitIds.Contains(Json.Int(x, "DeployUnitId")) != source.ExcludeDeployUnits)
-                && (source.AppStatusFlags == 0 || source.AppStatusFlags.HasFlag((AppStatusFlags)(1 << Json.Int(x, "AppStatusId"))) != source.ExcludeAppStatus)
+                    || source.DeployUnitIds.Contains(Json.Int(x, "DeployUnitId")) != source.ExcludeDeployUnits
+                    || (statusProcesses.Contains(Json.Int(x, "ProcessId")) || statusSubProcesses.Contains(Json.Int(x, "SubProcessId"))) != source.ExcludeProcessStatus)
+                && (source.AppStatusFlags == 0 || (apps?[Id(x)] ?? new[] { x }).Any(a => source.AppStatusFlags.HasFlag((AppStatusFlags)(1 << Json.Int(a, "AppStatusId")))) != source.ExcludeAppStatus)
                 && (tagged == null || tagged.Contains(Id(x))) && untagged?.Contains(Id(x)) != true
                 && (source.IncludeArchived || !Json.Flag(x, "IsArchived")) && (source.IncludeDeleted || !Json.Flag(x, "IsDeleted"))).Select(Json.Obj).ToList());
         }
@@ -77,13 +81,43 @@ namespace RalreLia.Stubs.Server
             return store.With(projectId, "ItemBlueprints/" + table, t => t.Rows.Where(x => ids.Contains(Json.Int(x, "BlueprintId"))).Select(x => Json.Int(x, "InstanceId")).ToHashSet());
         }
 
-        /// <summary>The (not archived or deleted) items of one module linked (by links not rejected) to each item of another, by the other's id.</summary>
-        private static ILookup<int, JsonObject> Linked(Store store, int projectId, int fromModuleId, int toModuleId)
+        /// <summary>The ids of the processes and of the sub-processes (table "Processes") whose StatusId, a ProcessStatus, is among the flags.</summary>
+        private static (List<int>, List<int>) OfStatus(Store store, int projectId, ProcessStatusFlags flags) => store.With(projectId, "Processes", t =>
+            (t.Rows.Where(x => flags.HasFlag((ProcessStatusFlags)(1 << Json.Int(x, "StatusId")))).Select(x => Json.Int(x, "ProcessId")).ToList(),
+             t.Rows.SelectMany(x => Json.Objects(x["SubProcesses"])).Where(x => flags.HasFlag((ProcessStatusFlags)(1 << Json.Int(x, "StatusId")))).Select(x => Json.Int(x, "SubProcessId")).ToList()));
+
+        /// <summary>
+        /// The (not archived or deleted) items of one module linked (by links not rejected) to each
+        /// item of another, by the other's id; of the same module, each item itself. Under a
+        /// readiness tier: by links with one of its IncludeLinkTagIds (if any) and none of its
+        /// ExcludeLinkTagIds; archived and deleted items with IncludeArchivedOrDeleted, pending
+        /// applications only with IncludePendingApplications, core ones not with
+        /// ExcludeCoreApplications; with IncludeDependencies also the items of the module that these
+        /// depend on ("Dependencies" of this project), with CrossModuleDependencies also those that
+        /// the other's item depends on. With UseStatusForReadiness, the tier's ready and out of scope
+        /// processes and sub-processes are those of the Ready and Out of Scope status.
+        /// </summary>
+        private static ILookup<int, JsonObject> Linked(Store store, int projectId, int fromModuleId, int toModuleId, ReadinessTier tier = null)
         {
+            if (tier?.UseStatusForReadiness == true)
+            {
+                (tier.ReadyProcessIds, tier.ReadySubProcessIds) = OfStatus(store, projectId, ProcessStatusFlags.Ready);
+                (tier.OutOfScopeProcessIds, tier.OutOfScopeSubProcessIds) = OfStatus(store, projectId, ProcessStatusFlags.OutOfScope);
+            }
             var (from, to) = (ModuleOf(fromModuleId).Key ?? "", ModuleOf(toModuleId).Key ?? "");
-            var items = Items(store, projectId, toModuleId, null).ToDictionary(Id);
-            return store.With(projectId, "Links", t => t.Rows.Where(x => x[from] != null && !Json.Flag(x, "IsRejected") && items.ContainsKey(Json.Int(x, to)))
-                .ToLookup(x => Json.Int(x, from), x => items[Json.Int(x, to)]));
+            var items = Items(store, projectId, toModuleId, new ReportDataSource
+            {
+                IncludeArchived = tier?.IncludeArchivedOrDeleted == true, IncludeDeleted = tier?.IncludeArchivedOrDeleted == true,
+                AppStatusFlags = tier?.IncludePendingApplications == false ? AppStatusFlags.Pending : 0, ExcludeAppStatus = true,
+            }).Where(x => tier?.ExcludeCoreApplications != true || !Json.Flag(x, "IsCoreApp")).ToDictionary(Id);
+            var pairs = fromModuleId == toModuleId ? items.Keys.Select(x => (Parent: x, Child: x)).ToList() : store.With(projectId, "Links", t => t.Rows.Where(x => x[from] != null && !Json.Flag(x, "IsRejected")
+                && (tier == null || (tier.IncludeLinkTagIds.Count == 0 || Json.Ids(x["TagIds"]).Intersect(tier.IncludeLinkTagIds).Any()) && !Json.Ids(x["TagIds"]).Intersect(tier.ExcludeLinkTagIds).Any()))
+                .Select(x => (Parent: Json.Int(x, from), Child: Json.Int(x, to))).ToList());
+            var depends = store.With(projectId, "Dependencies", t => t.Rows.Where(x => tier?.IncludeDependencies == true && Json.Int(x, "DependModuleId") == toModuleId && Json.Int(x, "DependProjectId") == projectId)
+                .ToLookup(x => (Json.Int(x, "ModuleId"), Json.Int(x, "InstanceId")), x => Json.Int(x, "DependInstanceId")));
+            return pairs.SelectMany(x => depends[(toModuleId, x.Child)].Select(c => (x.Parent, Child: c)).Prepend(x))
+                .Concat(depends.Where(x => tier?.CrossModuleDependencies == true && x.Key.Item1 == fromModuleId).SelectMany(x => x.Select(c => (Parent: x.Key.Item2, Child: c))))
+                .Where(x => items.ContainsKey(x.Child)).Distinct().ToLookup(x => x.Parent, x => items[x.Child]);
         }
 
         private static bool InScope(ReadinessTier tier, JsonObject item)
@@ -272,7 +306,7 @@ namespace RalreLia.Stubs.Server
                 }
                 foreach (var tier in dmr.ReadinessTiers)
                 {
-                    var children = tier.ModuleId == dmr.TopTier.ModuleId ? items.ToLookup(Id) : Linked(store, projectId, dmr.TopTier.ModuleId, tier.ModuleId);
+                    var children = Linked(store, projectId, dmr.TopTier.ModuleId, tier.ModuleId, tier);
                     rows = rows.Select(row =>
                     {
                         var (_, ready, links, readyCount) = Readiness(new List<JsonObject> { row[0] }, children, tier);
@@ -297,8 +331,9 @@ namespace RalreLia.Stubs.Server
             // the folders and blueprints one level (Sub1Level) or every level (SubAllLevels) below the
             // ticked folders. Its items are the module's items placed in it (in a folder: in any
             // blueprint below it) and their sub-items the items of the readiness tier's module linked
-            // to them, counted by Readiness under DefaultReadiness, with the What-If counts under
-            // ReadinessTier beside them (CalcWhatIfSideBySide), else under ReadinessTier alone.
+            // to them as each tier follows them, counted by Readiness under DefaultReadiness, with the
+            // What-If counts under ReadinessTier beside them (CalcWhatIfSideBySide), else under
+            // ReadinessTier alone.
             r.MapPost("/BlueprintReadiness/Run", async (int projectId, HttpRequest q) =>
             {
                 var report = await BodyAsync<BlueprintReadinessReportRequest>(q);
@@ -308,7 +343,7 @@ namespace RalreLia.Stubs.Server
                     .Concat(exact ? new List<JsonObject>() : BlueprintRoutes.Below(tree, report.FolderIds, report.ReportType == BlueprintReadinessReportType.SubAllLevels));
                 var (main, whatIf) = report.CalcWhatIfSideBySide ? (report.DefaultReadiness ?? new ReadinessTier(), report.ReadinessTier) : (report.ReadinessTier, null);
                 var parents = Items(store, projectId, report.ModuleId, null);
-                var children = Linked(store, projectId, report.ModuleId, report.ReadinessTier.ModuleId);
+                var (children, whatIfChildren) = (Linked(store, projectId, report.ModuleId, report.ReadinessTier.ModuleId, main), whatIf == null ? null : Linked(store, projectId, report.ModuleId, whatIf.ModuleId, whatIf));
                 var result = new BlueprintReadinessReportResult();
                 foreach (var row in rows)
                 {
@@ -320,7 +355,7 @@ namespace RalreLia.Stubs.Server
                     var item = new BlueprintReadinessReportItem(id, Json.Str(row, "ItemName"), isBlueprint, total, ready, subTotal, subReady);
                     if (whatIf != null)
                     {
-                        (item.WhatIfModuleTotal, item.WhatIfModuleReady, item.WhatIfSubModuleTotal, item.WhatIfSubModuleReady) = Readiness(items, children, whatIf);
+                        (item.WhatIfModuleTotal, item.WhatIfModuleReady, item.WhatIfSubModuleTotal, item.WhatIfSubModuleReady) = Readiness(items, whatIfChildren, whatIf);
                     }
                     result.Results.Add(item);
                 }
@@ -336,7 +371,7 @@ namespace RalreLia.Stubs.Server
             {
                 var report = await BodyAsync<ProjectionReport>(q);
                 var result = report.PreviousResult ?? new ProjectionReportResult();
-                var children = Linked(store, projectId, report.ModuleId, report.ReadinessTier.ModuleId);
+                var children = Linked(store, projectId, report.ModuleId, report.ReadinessTier.ModuleId, report.ReadinessTier);
                 var parents = Items(store, projectId, report.ModuleId, report.DataSource);
                 var start = result.DataPoints.Select(x => x.Index + 1).DefaultIfEmpty().Max();
                 for (var week = 0; week < report.LookAheadWeeks; week++)

@@ -12,6 +12,7 @@ using RalreLia.Shared.Project;
 using RalreLia.Shared.Project.Blueprints;
 using RalreLia.Shared.Project.Common;
 using RalreLia.Shared.Project.Links;
+using RalreLia.Shared.Project.Processes;
 using RalreLia.Shared.Project.Reporting;
 using RalreLia.Shared.Project.Reporting.Support;
 using Xunit;
@@ -68,10 +69,17 @@ namespace RalreLia.Tests.Api
             Assert.Equal(new[] { ids[1], ids[0] }, result.Data.Rows.Cast<DataRow>().Select(x => (int)x["Applications_AppId"]));
             Assert.Equal("Applications_AppId", result.Columns[0].PrefixedName);
 
-            // The data source's status filter: here, the applications not rejected.
+            // The data source's status filters: here, the applications not rejected; then those
+            // not in a process on hold.
             await api.Applications.Crud.RejectAsync(new List<int> { ids[0] });
             dmr.DataSource.AppStatusFlags = AppStatusFlags.Rejected;
             dmr.DataSource.ExcludeAppStatus = true;
+            Assert.Equal(new[] { ids[1] }, (await api.Reporting.RunDataminingReportAsync(dmr, "PrefixedName")).Data.Rows.Cast<DataRow>().Select(x => (int)x["Applications_AppId"]));
+            var held = await api.Project.Processes.CreateAsync("Applications", Unique("Held"), 1);
+            held.StatusId = (int)ProcessStatus.OnHold;
+            await api.Project.Processes.UpdateAsync((int)ModuleType.Applications, new List<ProcessItem> { held });
+            await api.Applications.Update.MoveToProcessAsync(new MoveToProcess(ids.Take(1).ToList(), held.ProcessId));
+            dmr.DataSource = new ReportDataSource(new List<int>()) { ProcessStatusFlags = ProcessStatusFlags.OnHold, ExcludeProcessStatus = true, FilterExpression = $"Applications_AppId IN ({ids[0]}, {ids[1]})" };
             Assert.Equal(new[] { ids[1] }, (await api.Reporting.RunDataminingReportAsync(dmr, "PrefixedName")).Data.Rows.Cast<DataRow>().Select(x => (int)x["Applications_AppId"]));
 
             var saved = await api.Reporting.SaveDataminingReportSchemaAsync(dmr, dmr.ReportDescription.IsPublic);
@@ -119,6 +127,10 @@ namespace RalreLia.Tests.Api
             dmr.DataSource = new ReportDataSource(devices) { MustIncludeLinkTags = "Pilot" };
             var tagged = Assert.Single((await api.Reporting.RunDataminingReportAsync(dmr, "PrefixedName")).Data.Rows.Cast<DataRow>());
             Assert.Equal((devices[0], apps[0]), ((int)tagged["Devices_DeviceId"], (int)tagged["Applications_AppId"]));
+            // App status cross applied: the devices with a rejected application linked.
+            await api.Applications.Crud.RejectAsync(new List<int> { apps[0] });
+            dmr.DataSource = new ReportDataSource(devices) { AppStatusFlags = AppStatusFlags.Rejected, CrossApplyAppStatus = true };
+            Assert.Equal(devices[0], (int)Assert.Single((await api.Reporting.RunDataminingReportAsync(dmr, "PrefixedName")).Data.Rows.Cast<DataRow>())["Devices_DeviceId"]);
         }
 
         [Fact]
@@ -223,6 +235,38 @@ namespace RalreLia.Tests.Api
             var folder = Assert.Single(exact.Results);
             Assert.Equal((folderId, 2, 1, 2, 1), (folder.Id, folder.ModuleTotal, folder.ModuleReady, folder.SubModuleTotal, folder.SubModuleReady));
             Assert.Equal(new[] { ("Desktops", false, 1, 1), ("Laptop", true, 1, 0) }, below.Results.Select(x => (x.Name, x.IsBlueprint, x.ModuleTotal, x.ModuleReady)).OrderBy(x => x.Name));
+
+            // The tier's options: the links it follows by tag, the applications' dependencies (and
+            // the devices', cross module), readiness by process status, and which applications count.
+            async Task<(int, int, int, int)> Folder(Action<ReadinessTier> options)
+            {
+                var request = Request(BlueprintReadinessReportType.Exact);
+                options(request.ReadinessTier);
+                var result = Assert.Single((await api.Reporting.RunBlueprintReadinessReportAsync(request)).Results);
+                return (result.ModuleTotal, result.ModuleReady, result.SubModuleTotal, result.SubModuleReady);
+            }
+            await api.Links.AddLinkTagsAsync(new UpdateLinkTagsDto(Assert.Single(await api.Links.SearchLinksIdsOnlyAsync(new LinkSearcher { LimitToDeviceIds = { devices[0] } })), 7));
+            Assert.Equal((2, 2, 1, 1), await Folder(x => x.IncludeLinkTagIds.Add(7)));
+            Assert.Equal((2, 1, 1, 0), await Folder(x => x.ExcludeLinkTagIds.Add(7)));
+            await api.Applications.Dependencies.AddAsync(apps[0], null, null, apps.Skip(1).ToList());
+            await api.Devices.Dependencies.AddAsync(devices[1], (int)ModuleType.Applications, null, apps.Take(1).ToList());
+            Assert.Equal((2, 0, 2, 1), await Folder(x => x.IncludeDependencies = true));
+            Assert.Equal((2, 0, 2, 1), await Folder(x => (x.IncludeDependencies, x.CrossModuleDependencies, x.ReadyItemIds) = (true, true, apps.Skip(1).ToList())));
+            var done = await api.Project.Processes.CreateAsync("Applications", Unique("Done"), 1);
+            done.StatusId = (int)ProcessStatus.Ready;
+            await api.Project.Processes.UpdateAsync((int)ModuleType.Applications, new List<ProcessItem> { done });
+            await api.Applications.Update.MoveToProcessAsync(new MoveToProcess(apps.Skip(1).ToList(), done.ProcessId));
+            Assert.Equal((2, 2, 2, 2), await Folder(x => x.UseStatusForReadiness = true));
+            // A pending, a core and an archived application more on the laptop: the core one counts unless excluded, the others only when included.
+            var more = await NewApplicationsAsync(api, Unique("Pending"), Unique("Core"), Unique("Archived"));
+            await api.Devices.Links.AddLinksAsync(new List<int> { devices[1] }, (int)ModuleType.Applications, more);
+            await api.Applications.Crud.PendingAsync(more.Take(1).ToList());
+            var core = await api.Applications.Crud.GetByIdAsync(more[1]);
+            core.IsCoreApp = true;
+            await api.Applications.Crud.UpdateAsync(core);
+            await api.Applications.Update.ArchiveAsync(more.Skip(2).ToList(), true);
+            Assert.Equal((2, 1, 3, 1), await Folder(x => { }));
+            Assert.Equal((2, 1, 4, 1), await Folder(x => (x.IncludePendingApplications, x.ExcludeCoreApplications, x.IncludeArchivedOrDeleted) = (true, true, true)));
         }
 
         [Fact]
