@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using RalreLia.Shared.Project.Reporting;
 using RalreLia.Shared.Settings.Menus;
 using static RalreLia.Wpf.ViewModel.Reporting.Support.DataMiningUIConfig;
 
@@ -81,5 +82,15 @@ public class ReadinessTierPanel : ITierPanel
     public List<string> GetTickedFields()
     {
         return _tickedFields.ToList();
+    }
+
+    /// <summary>
+    /// The panel's "Readiness" box: ticks all the tier's readiness columns (ReadinessReportMode:
+    /// Links, IsReady, ReadyCount) or none. It shows ticked when the tier has any ticked field.
+    /// </summary>
+    public bool ShowReadinessColumns
+    {
+        get => _tickedFields.Any();
+        set => _tickedFields = value ? Enum.GetNames<ReadinessReportMode>().ToList() : new List<string>();
     }
 }
