@@ -341,17 +341,27 @@ namespace RalreLia.Stubs.Server
         }
 
         /// <summary>
-        /// Moves items of a module: their ProcessId, Process, SubProcessId and SubProcess set to the
-        /// module's process (table "Processes") of the move's ProcessId (else Process) and its
-        /// subprocess of SubProcessId (else SubProcess; none if neither is given). The answer is the
-        /// process; null, with nothing moved, if there is no such process or subprocess.
+        /// The module's process (table "Processes") of the move's ProcessId (else Process) and its
+        /// subprocess of SubProcessId (else SubProcess; none if neither is given); a null process if
+        /// there is no such process or subprocess.
         /// </summary>
-        public static JsonObject Move(Store store, int projectId, string module, JsonObject move, IEnumerable<JsonObject> items, string user)
+        public static (JsonObject Process, JsonObject Sub) Process(Store store, int projectId, string module, JsonObject move)
         {
             bool Named(JsonObject x, string id, string name) => Json.Int(move, id) is var i and > 0 ? Json.Int(x, id) == i : string.Equals(Json.Str(x, name), Json.Str(move, name.Replace("Name", "")), StringComparison.OrdinalIgnoreCase);
             var process = store.With(projectId, "Processes", t => t.Rows.FirstOrDefault(x => Json.Int(x, "ModuleId") == ModuleRoutes.Modules[module].Type && Named(x, "ProcessId", "ProcessName")));
             var sub = Json.Objects(process?["SubProcesses"]).FirstOrDefault(x => Named(x, "SubProcessId", "SubProcessName"));
-            if (process == null || sub == null && (Json.Int(move, "SubProcessId") > 0 || Json.Str(move, "SubProcess") is { Length: > 0 }))
+            return process == null || sub == null && (Json.Int(move, "SubProcessId") > 0 || Json.Str(move, "SubProcess") is { Length: > 0 }) ? (null, null) : (process, sub);
+        }
+
+        /// <summary>
+        /// Moves items of a module: their ProcessId, Process, SubProcessId and SubProcess set to the
+        /// move's process and subprocess (Process). The answer is the process; null, with nothing
+        /// moved, if there is no such process or subprocess.
+        /// </summary>
+        public static JsonObject Move(Store store, int projectId, string module, JsonObject move, IEnumerable<JsonObject> items, string user)
+        {
+            var (process, sub) = Process(store, projectId, module, move);
+            if (process == null)
             {
                 return null;
             }

@@ -479,8 +479,8 @@ namespace RalreLia.Stubs.Server
                         }
                         if (Get("NoteText") is { } text)
                         {
-                            // The note's process, by id or name (Move finds it; no item moves).
-                            var process = Get("NoteProcess") is { } p ? ItemActionRoutes.Move(store, projectId, module, new JsonObject { ["ProcessId"] = p, ["Process"] = p }, Array.Empty<JsonObject>(), user) : new JsonObject();
+                            // The note's process, by id or name.
+                            var process = Get("NoteProcess") is { } p ? ItemActionRoutes.Process(store, projectId, module, new JsonObject { ["ProcessId"] = p, ["Process"] = p }).Process : new JsonObject();
                             if (process == null)
                             {
                                 Log($"Note not added: process {Get("NoteProcess")} not found");
