@@ -71,6 +71,11 @@ namespace RalreLia.Stubs.Server
         }
 
         public JsonObject FindId(string userId) => Users.FirstOrDefault(x => string.Equals(Json.Str(x, "UserId"), userId, StringComparison.OrdinalIgnoreCase));
+        /// <summary>The account's first and last name, else its user name.</summary>
+        public static string DisplayName(JsonObject account) => $"{Json.Str(account, "FirstName")} {Json.Str(account, "LastName")}".Trim() is { Length: > 0 } name ? name : Json.Str(account, "UserName");
+
+        /// <summary>The DisplayName of the account of that user name; null where there is none.</summary>
+        public string DisplayNameOf(string userName) => Users.FirstOrDefault(x => string.Equals(Json.Str(x, "UserName"), userName, StringComparison.OrdinalIgnoreCase)) is { } account ? DisplayName(account) : null;
         public static bool Enabled(JsonObject user) => Json.Str(user, "IsEnabled") != "false";
         public static bool IsMember(JsonObject user, int projectId) => Json.Objects(user["ProjectMembership"]).Any(x => Json.Int(x, "ProjectId") == projectId);
 

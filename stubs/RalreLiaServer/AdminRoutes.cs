@@ -154,7 +154,6 @@ namespace RalreLia.Stubs.Server
             store.With(projectId, "SelfSchedule", t => t.Rows.ToList()).ForEach(x => selfSchedule[Json.Int(x, "ModuleId").ToString()] = Json.Obj(x));
             config["DeployUnitModuleConfigs"] = selfSchedule;
             var users = accounts.Users.Where(x => Accounts.IsMember(x, projectId) && Accounts.Enabled(x)).ToList();
-            static string Name(JsonObject account) => $"{Json.Str(account, "FirstName")} {Json.Str(account, "LastName")}".Trim() is { Length: > 0 } name ? name : Json.Str(account, "UserName");
             var project = config["Project"].AsObject();
             project["ProjectId"] = projectId;
             project["GlobalSettings"] = Json.Obj(store.With(0, "GlobalSettings", t => t.Rows.FirstOrDefault()) ?? project["GlobalSettings"]);
@@ -187,7 +186,7 @@ namespace RalreLia.Stubs.Server
                 module["CustomFormDictionary"] = Group(store.With(projectId, "CustomForms", t => t.Rows.Where(x => (int)CustomFormTypes.GetModuleType(Json.Int(x, "CustomFormId")) == id).OrderBy(x => Json.Int(x, "DisplayOrder")).ToList()), "CustomFormId");
                 var owner = SecurityRoles.GetModuleConfigRoleName((ModuleType)id).Replace("-Configuration", "-Owner");
                 module["RawOwnerMenuLists"] = new JsonObject(users.SelectMany(u => accounts.Roles(u, projectId).Where(r => r.StartsWith(owner)).Select(r => (Field: r[owner.Length..], User: u))).GroupBy(x => x.Field)
-                    .Select(g => KeyValuePair.Create(g.Key, (JsonNode)new JsonObject(g.Select(x => KeyValuePair.Create(Json.Str(x.User, "UserName"), (JsonNode)Name(x.User)))))));
+                    .Select(g => KeyValuePair.Create(g.Key, (JsonNode)new JsonObject(g.Select(x => KeyValuePair.Create(Json.Str(x.User, "UserName"), (JsonNode)Accounts.DisplayName(x.User)))))));
             }
             config["BlueprintTree"] = store.With(projectId, "Blueprints", t => BlueprintRoutes.SubItems(t, 0));
             return config;
