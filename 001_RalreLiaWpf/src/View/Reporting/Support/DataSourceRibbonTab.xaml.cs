@@ -1,8 +1,13 @@
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using CommunityToolkit.Mvvm.DependencyInjection;
 using RalreLia.Shared.Enum;
+using RalreLia.Shared.Project.MenuItems;
+using RalreLia.Wpf.Assets.Controls;
 using RalreLia.Wpf.Assets.Helper;
+using RalreLia.Wpf.ViewModel;
 using RalreLia.Wpf.ViewModel.Reporting.Support;
 using Telerik.Windows.Controls;
 
@@ -195,6 +200,32 @@ public partial class DataSourceRibbonTab : RadRibbonTab
         {
             command.Execute(null);
         }
+    }
+
+    /// <summary>
+    /// Picks from the project's link tags, as the grids' link tag filter offers them; the names,
+    /// comma separated, become the must-include or must-exclude tags (the button's Tag says which).
+    /// </summary>
+    private void PickLinkTags_OnClick(object sender, RoutedEventArgs e)
+    {
+        if (DataContext is not ReportDataSourceManager viewModel || sender is not FrameworkElement button)
+        {
+            return;
+        }
+
+        var window = new ItemSelectorWindow();
+        window.SetupDialog("Link Tags", "Select Link Tag(s)", Ioc.Default.GetService<MainViewModel>().ProjectConfig.Project.CombinedLinkTagsVisible,
+            "ItemValue", true, "Select", false);
+        if (window.ShowDialog() != true)
+        {
+            return;
+        }
+
+        var tags = string.Join(", ", window.SelectedItems<MenuItemViewDto>().Select(x => x.ItemValue));
+        if (Equals(button.Tag, "Include"))
+            viewModel.MustIncludeLinkTags = tags;
+        else
+            viewModel.MustExcludeLinkTags = tags;
     }
 
     private void AppStatusDataSource_OnChecked(object sender, RoutedEventArgs e)
