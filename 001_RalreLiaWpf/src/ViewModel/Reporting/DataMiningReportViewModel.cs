@@ -2753,6 +2753,7 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
         if (dmr.TimeInProcessTier != null)
         {
             TimeInProcessViewModel = new TimeInProcessViewModel();
+            TimeInProcessViewModel.OnClosePanel += TimeInProcessViewModel_OnClosePanel;
             TimeInProcessViewModel.SetTier(dmr.TimeInProcessTier);
             AddTimeInProcessTier();
         }
