@@ -31,6 +31,8 @@ public partial class ModuleGridView : UserControl
         GridContextMenu.InitialiseMenu();
         RibbonSegments.ModuleTypeId = (int)module;
         RibbonReports.ModuleTypeId = (int)module;
+        // Only applications have a pending queue.
+        AppPendingQueueOptions.Visibility = module == ModuleType.Applications ? Visibility.Visible : Visibility.Collapsed;
 
         detailsPanelView.SetBinding(DataContextProperty, new Binding("DetailsViewModel"));
         DetailsPanel.Content = detailsPanelView;
