@@ -10,6 +10,7 @@ using RalreLia.Shared.Enum;
 using RalreLia.Shared.Extensions;
 using RalreLia.Shared.Interfaces;
 using RalreLia.Shared.Modules.Defects;
+using RalreLia.Shared.Modules.DeploymentUnits;
 using RalreLia.Shared.Project;
 using RalreLia.Shared.Project.Account;
 using RalreLia.Shared.Project.Blueprints;
@@ -45,6 +46,8 @@ public partial class DetailsViewModelBase<TDetails>
     public RelayCommand<string> ArchiveInstanceCommand { get; private set; }
     public RelayCommand<string> DeleteInstanceCommand { get; private set; }
     public RelayCommand<object> AddToBlueprintCommand { get; private set; }
+    public RelayCommand AddToDeploymentUnitCommand { get; private set; }
+    public RelayCommand RemoveFromDeploymentUnitCommand { get; private set; }
 
     public bool ShowDeploymentUnitToolbar
     {
@@ -64,6 +67,8 @@ public partial class DetailsViewModelBase<TDetails>
         ArchiveInstanceCommand = new RelayCommand<string>(LockArchiveDeleteInstance, CanArchiveRecord);
         DeleteInstanceCommand = new RelayCommand<string>(LockArchiveDeleteInstance, CanDeleteRecord);
         AddToBlueprintCommand = new RelayCommand<object>(AddToBlueprint, _ => Api.User.CanWrite(Module) && IsNotLad());
+        AddToDeploymentUnitCommand = new RelayCommand(AddToDeploymentUnit, () => Api.User.IsInRole("DeploymentUnit-PopulateDeploymentUnits"));
+        RemoveFromDeploymentUnitCommand = new RelayCommand(RemoveFromDeploymentUnit, () => Api.User.IsInRole("DeploymentUnit-PopulateDeploymentUnits"));
     }
 
     private void CanExecuteChangedDetailsCommands()
@@ -266,6 +271,57 @@ public partial class DetailsViewModelBase<TDetails>
         MsMessage msg = await Api.ServiceLocator.Base(Module).Blueprints.AddToBlueprintIdAsync([InstanceId], blueprintId);
         this.AlertUI(msg);
         await RefreshTabCountsTask();
+    }
+
+    private void AddToDeploymentUnit()
+    {
+        TaskUtilities.FireAndForgetAsync(AddToDeploymentUnitTask(), IsBusy["Details"], "Adding to Deployment Unit");
+    }
+
+    /// <summary>
+    /// Adds the item to the deployment unit picked from the units of its module and, for a user
+    /// who may set slots, sets its slot from the slot window as the grid's menu does. Cancelling
+    /// either window changes nothing.
+    /// </summary>
+    private async Task AddToDeploymentUnitTask()
+    {
+        string unitName = ProjectConfig.DeploymentUnit.Settings.ModuleSettings.SingularName;
+        _duSelectorWindow ??= new ItemSelectorWindow();
+        List<DeploymentUnitsList> units = await Api.DeploymentUnits.Filters.ByTargetModuleAsync((int)Module);
+        _duSelectorWindow.SetupDialog($"Select {unitName}", $"Add to {unitName}", units, false, $"Add To {unitName}", true);
+        if (_duSelectorWindow.ShowDialog() != true) return;
+
+        bool setSlot = Api.User.IsInRole("DeploymentUnit-CustomiseSchedulingSlots");
+        if (setSlot)
+        {
+            _duUpdateSlotWindow ??= new DeploymentUnitUpdateSlotWindow();
+            _duUpdateSlotWindow.LoadForm(ModuleConfig);
+            if (_duUpdateSlotWindow.ShowDialog() != true) return;
+        }
+
+        int duId = _duSelectorWindow.SelectedItem<DeploymentUnitsList>().Id;
+        this.AlertUI(await Api.DeploymentUnits.AddItemsAsync(duId, [InstanceId], (int)Module));
+        if (setSlot)
+        {
+            this.AlertUI(await Api.DeploymentUnits.UpdateManyMigrationSlotsAsync(duId, [_duUpdateSlotWindow.GetUpdate(InstanceId)]));
+        }
+        await GetInstanceTask(false);
+    }
+
+    private void RemoveFromDeploymentUnit()
+    {
+        if (!ConfirmWindow.ShowDelete("Confirm Remove", $"Remove '{InstanceDetails.GetTitle(ProjectConfig.Project)}' from its {ProjectConfig.DeploymentUnit.Settings.ModuleSettings.SingularName}? Note, this will clear the Migration Slot if present.", "Remove"))
+        {
+            return;
+        }
+
+        TaskUtilities.FireAndForgetAsync(RemoveFromDeploymentUnitTask(), IsBusy["Details"], "Removing from Deployment Unit");
+    }
+
+    private async Task RemoveFromDeploymentUnitTask()
+    {
+        this.AlertUI(await Api.DeploymentUnits.RemoveItemsAsync([InstanceId], (int)Module));
+        await GetInstanceTask(false);
     }
 
     /// <summary>
