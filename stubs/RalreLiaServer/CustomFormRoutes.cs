@@ -71,7 +71,7 @@ namespace RalreLia.Stubs.Server
 
         // Paths as the program writes them (CustomFormTypes.GetPathToNameToIdList): Code\[Section]\[Field].
         private static string SectionPath(JsonObject section) => $"{FormOf(section)?.Code}\\[{Json.Str(section, "InternalName")}]";
-        private static string FieldPath(JsonObject section, JsonObject field) => $"{SectionPath(section)}\\[{Json.Str(field, "InternalName")}]";
+        public static string FieldPath(JsonObject section, JsonObject field) => $"{SectionPath(section)}\\[{Json.Str(field, "InternalName")}]";
 
         private static void Merge(JsonObject stored, JsonObject sent)
         {

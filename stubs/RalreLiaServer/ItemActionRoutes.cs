@@ -310,13 +310,7 @@ namespace RalreLia.Stubs.Server
                     _ => Pick(store, projectId, module, name, Json.Str(filter, "FilterStr") is { Length: > 0 } s ? s : Json.Int(filter, "FilterId").ToString(), ""),
                 };
                 var sub = Json.Ids(filter["SubFilterIds"]);
-                return PickedIds(projectId, picked == null ? null : (Enum.TryParse<SearchByMode>(Json.Str(filter, "SubFilterMode"), true, out var mode) ? mode : SearchByMode.Basic) switch
-                {
-                    SearchByMode.Common => sub.Where(picked.Contains).ToHashSet(),
-                    SearchByMode.Exclude => sub.Where(x => !picked.Contains(x)).ToHashSet(),
-                    SearchByMode.AddTo => sub.Concat(picked).ToHashSet(),
-                    _ => picked,
-                }, r);
+                return PickedIds(projectId, picked == null ? null : Joined(sub, picked, Enum.TryParse<SearchByMode>(Json.Str(filter, "SubFilterMode"), true, out var mode) ? mode : SearchByMode.Basic), r);
             });
 
             // Body BlueprintAdvFilter: items in every MustBeInBlueprintIds blueprint and in some
@@ -339,6 +333,15 @@ namespace RalreLia.Stubs.Server
                 return Picked(projectId, x => Passes(filter, values.GetValueOrDefault(Json.Int(x, "Id"))), r);
             });
         }
+
+        /// <summary>The picked ids joined with the sub ids by a SubFilterMode: Common keeps those in both, Exclude the sub ids not picked, AddTo all, Basic the picked.</summary>
+        public static HashSet<int> Joined(IEnumerable<int> sub, HashSet<int> picked, SearchByMode mode) => mode switch
+        {
+            SearchByMode.Common => sub.Where(picked.Contains).ToHashSet(),
+            SearchByMode.Exclude => sub.Where(x => !picked.Contains(x)).ToHashSet(),
+            SearchByMode.AddTo => sub.Concat(picked).ToHashSet(),
+            _ => picked,
+        };
 
         /// <summary>
         /// The module's process (table "Processes") of the move's ProcessId (else Process) and its

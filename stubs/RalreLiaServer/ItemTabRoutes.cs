@@ -430,7 +430,7 @@ namespace RalreLia.Stubs.Server
         }
 
         /// <summary>An item's custom-form values (rows of table "CustomFormValues/{module}") by FieldId.</summary>
-        private static Dictionary<int, JsonObject> Values(Store store, int projectId, string module, int instanceId) =>
+        public static Dictionary<int, JsonObject> Values(Store store, int projectId, string module, int instanceId) =>
             store.With(projectId, "CustomFormValues/" + module, t => t.Rows.Where(x => Json.Int(x, "InstanceId") == instanceId).ToDictionary(x => Json.Int(x, "FieldId")));
 
         /// <summary>

@@ -21,7 +21,7 @@ using RalreLia.Shared.Project.Reporting.Support;
 
 namespace RalreLia.Stubs.Server
 {
-    public static class ReportRoutes
+    public static partial class ReportRoutes
     {
         /// <summary>A module's table (its route name) and its items' key, by ModuleType number; nulls for other modules.</summary>
         public static (string Table, string Key) ModuleOf(int moduleId)
@@ -287,17 +287,19 @@ namespace RalreLia.Stubs.Server
             // are none) and to its readiness under each readiness tier: Links and ReadyCount, its
             // linked items of the tier's module in scope and those ready, and IsReady, all of them
             // ready, counted by Readiness (for a tier of its own module, the item itself). Each tier's
-            // FieldList are columns named {ModuleType}_{field}; then the data source's FilterExpression
-            // and SortExpression as a DataView row filter and sort (an expression it cannot run fails
-            // the report). Data starts with the row of sample values (AddJsonDataTypesRow) that the
-            // client takes off again; Columns are keyed by ordinal.
+            // FieldList are columns named {ModuleType}_{field}, with the columns Computed adds; then
+            // the report-level steps (Shaped), the data source's FilterExpression and SortExpression
+            // as a DataView row filter and sort among them (an expression it cannot run fails the
+            // report). The report's SubFilterBy narrows the items (SubFiltered). Data starts with the
+            // row of sample values (AddJsonDataTypesRow) that the client takes off again; Columns
+            // are keyed by ordinal.
             r.MapPost("/Datamining/Run", async (int projectId, HttpRequest q) =>
             {
                 var dmr = await BodyAsync<DataMiningReport>(q);
                 var tiers = new[] { dmr.TopTier }.Concat(dmr.AdditionalTiers).Select(t => (t.ModuleId, t.FieldList)).Concat(dmr.ReadinessTiers.Select(t => (t.ModuleId, t.FieldList))).ToList();
                 var fields = tiers.SelectMany((t, i) => t.FieldList.Select(f => (Tier: i, Column: new DataminingReportResult.ColumnInfo
                     { ModuleId = t.ModuleId, InternalName = f, DisplayName = f, PrefixedName = $"{(ModuleType)t.ModuleId}_{f}" }))).DistinctBy(x => x.Column.PrefixedName).ToList();
-                var items = Items(store, projectId, dmr.TopTier.ModuleId, dmr.DataSource);
+                var items = SubFiltered(store, projectId, dmr.SubFilterBy, dmr.TopTier.ModuleId, Items(store, projectId, dmr.TopTier.ModuleId, dmr.DataSource));
                 var rows = items.Select(x => new List<JsonObject> { x });
                 foreach (var tier in dmr.AdditionalTiers)
                 {
@@ -313,11 +315,12 @@ namespace RalreLia.Stubs.Server
                         return row.Append(new JsonObject { ["Links"] = links, ["ReadyCount"] = readyCount, ["IsReady"] = ready == 1 }).ToList();
                     }).ToList();
                 }
+                fields = fields.Concat(Computed(store, projectId, accounts, dmr, rows)).DistinctBy(x => x.Column.PrefixedName).ToList();
                 var table = ToTable(fields.Select(x => x.Column.PrefixedName).ToList(), rows.Select(row => fields.Select(x => row[x.Tier]?[x.Column.InternalName]).ToList()).ToList());
                 var result = new DataminingReportResult { ColumnLayouts = dmr.ColumnLayouts, Columns = fields.Select((x, i) => (x.Column, i)).ToDictionary(x => x.i, x => x.Column) };
                 try
                 {
-                    result.Data = new DataView(table, dmr.DataSource?.FilterExpression, dmr.DataSource?.SortExpression, DataViewRowState.CurrentRows).ToTable();
+                    result.Data = Shaped(dmr, table, result.Columns);
                     result.Data.AddJsonDataTypesRow();
                 }
                 catch (Exception e) when (e is DataException or IndexOutOfRangeException)

@@ -11,6 +11,7 @@ using RalreLia.Shared.Modules.Devices;
 using RalreLia.Shared.Project;
 using RalreLia.Shared.Project.Blueprints;
 using RalreLia.Shared.Project.Common;
+using RalreLia.Shared.Project.CustomForms;
 using RalreLia.Shared.Project.Links;
 using RalreLia.Shared.Project.Processes;
 using RalreLia.Shared.Project.Reporting;
@@ -78,9 +79,28 @@ namespace RalreLia.Tests.Api
             var held = await api.Project.Processes.CreateAsync("Applications", Unique("Held"), 1);
             held.StatusId = (int)ProcessStatus.OnHold;
             await api.Project.Processes.UpdateAsync((int)ModuleType.Applications, new List<ProcessItem> { held });
+            var moved = DateTime.Now;
             await api.Applications.Update.MoveToProcessAsync(new MoveToProcess(ids.Take(1).ToList(), held.ProcessId));
             dmr.DataSource = new ReportDataSource(new List<int>()) { ProcessStatusFlags = ProcessStatusFlags.OnHold, ExcludeProcessStatus = true, FilterExpression = $"Applications_AppId IN ({ids[0]}, {ids[1]})" };
             Assert.Equal(new[] { ids[1] }, (await api.Reporting.RunDataminingReportAsync(dmr, "PrefixedName")).Data.Rows.Cast<DataRow>().Select(x => (int)x["Applications_AppId"]));
+
+            // A custom field, the minutes in each process (ids[0] in Held since its move, ids[1]
+            // never moved) and an expression column over them.
+            var fieldId = await ItemTabTests.CustomFormFieldAsync(api, CustomFormTypes.ApplicationCustomTab1.Id, "Owner", false);
+            await api.ServiceLocator.Base(ModuleType.Applications).CustomForms.UpdateManyAsync(new List<CustomFieldUpdater> { new(ids[0], fieldId, "Team A") });
+            var timed = Report(ModuleType.Applications, ids, "AppId");
+            timed.DataSource.SortExpression = "Applications_AppId ASC";
+            timed.TopTier.CustomFieldIdsList.Add(fieldId);
+            timed.TimeInProcessTier = new TimeInProcessTier { DisplayMode = TimeInProcessTier.DisplayModes.Process, UnitMode = TimeInProcessTier.UnitModes.Minutes };
+            timed.ExpressionColumns.Add(new ExpressionColumn { ColumnName = "Held", Expression = $"Applications_TimeInProcess_{held.ProcessId} > 0" });
+            var timedResult = await api.Reporting.RunDataminingReportAsync(timed, "PrefixedName");
+            var minutes = (DateTime.Now - moved).TotalMinutes;
+            var rows = timedResult.Data.Rows.Cast<DataRow>().ToList();
+            Assert.Equal("Owner", timedResult.Data.Columns[$"Applications_CustomField_{fieldId}"].Caption);
+            Assert.Equal(new object[] { "Team A", DBNull.Value }, rows.Select(x => x[$"Applications_CustomField_{fieldId}"]));
+            Assert.InRange((double)rows[0][$"Applications_TimeInProcess_{held.ProcessId}"], double.Epsilon, minutes);
+            Assert.Equal(0d, rows[1][$"Applications_TimeInProcess_{held.ProcessId}"]);
+            Assert.Equal(new object[] { true, false }, rows.Select(x => x["Held"]));
 
             var saved = await api.Reporting.SaveDataminingReportSchemaAsync(dmr, dmr.ReportDescription.IsPublic);
             Assert.True(saved.IsSuccess());
