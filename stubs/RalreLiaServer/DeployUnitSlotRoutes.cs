@@ -23,7 +23,7 @@ namespace RalreLia.Stubs.Server
         /// <summary>An item's slot: its start and end (null: none).</summary>
         private static JsonObject Slot(DateTime? start, DateTime? end) => new() { ["DeployUnitSlotStart"] = start, ["DeployUnitSlotEnd"] = end };
 
-        private static bool IsLocked(JsonObject item) => Json.Flag(item, "IsLocked") || Json.Flag(item, "SelfScheduleIsLocked");
+        public static bool IsLocked(JsonObject item) => Json.Flag(item, "IsLocked") || Json.Flag(item, "SelfScheduleIsLocked");
 
         private static IResult WithUnit(Store store, int projectId, string duId, Func<JsonObject, IResult> work) => store.With(projectId, "DeploymentUnits", t =>
             int.TryParse(duId, out var id) && t.Find("DeployUnitId", id) is { } unit ? work(unit) : Json.Message($"Deployment unit {duId} not found", 3, null, 400));

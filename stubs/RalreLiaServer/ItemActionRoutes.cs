@@ -139,7 +139,7 @@ namespace RalreLia.Stubs.Server
                 var g = api.MapGroup("/" + module);
                 MapBlueprints(g, store, module);
                 MapActions(g, store, module);
-                MapFilters(g, store, module, key);
+                MapFilters(g, store, accounts, settings, module, key);
                 MapUpdates(g, store, module, key, type);
                 MapEmails(g, store, module, type, accounts);
             }
@@ -285,9 +285,9 @@ namespace RalreLia.Stubs.Server
         /// (PrimaryGridFilter) by Pick, AdvBlueprints and AdvCustomForm, of the items the grid shows
         /// (ModuleRoutes.Shown); paged as Filter/{name}/{value}.
         /// </summary>
-        private static void MapFilters(RouteGroupBuilder g, Store store, string module, string key)
+        private static void MapFilters(RouteGroupBuilder g, Store store, Accounts accounts, JsonObject settings, string module, string key)
         {
-            IResult Picked(int projectId, Func<JsonObject, bool> pick, HttpRequest r) => store.With(projectId, module, t => ModuleRoutes.Page(module, t.Rows.Where(ModuleRoutes.Shown(r)).Where(pick).ToList(), r.Query));
+            IResult Picked(int projectId, Func<JsonObject, bool> pick, HttpRequest r) => store.With(projectId, module, t => ModuleRoutes.Page(ModuleRoutes.GridRows(store, accounts, settings, projectId, module, r), t.Rows.Where(ModuleRoutes.Shown(r)).Where(pick).ToList(), r.Query));
             IResult PickedIds(int projectId, HashSet<int> ids, HttpRequest r) => ids == null ? Results.NotFound() : Picked(projectId, x => ids.Contains(Json.Int(x, "Id")), r);
 
             g.MapGet("/Filter/{name}/{id:int}/{str}", (int projectId, string name, int id, string str, HttpRequest r) => PickedIds(projectId, Pick(store, projectId, module, name, id.ToString(), Uri.UnescapeDataString(str)), r));

@@ -107,7 +107,8 @@ namespace RalreLia.Stubs.Server
 
         /// <summary>
         /// A link row with the columns of each item it joins, read from that item as it is stored
-        /// now; a column whose field the item has not stored is left out.
+        /// now, and its ProcessStatus (ItemTabRoutes.ProcessStatusOf); a column whose field the
+        /// item has not stored is left out.
         /// </summary>
         public static JsonObject WithLinkedItems(Store store, int projectId, JsonObject link)
         {
@@ -116,12 +117,16 @@ namespace RalreLia.Stubs.Server
             {
                 var module = ModuleRoutes.Modules.First(m => m.Value.Key == key).Key;
                 var item = store.With(projectId, module, t => t.Rows.FirstOrDefault(x => Json.Int(x, key) == Json.Int(link, key)));
-                foreach (var (column, field) in fields.Concat(new[] { "Process", "SubProcess", "ProcessStatus" }.Select(f => (prefix + f, f))))
+                foreach (var (column, field) in fields.Concat(new[] { "Process", "SubProcess" }.Select(f => (prefix + f, f))))
                 {
                     if (item?[field] != null)
                     {
                         row[column] = item[field].DeepClone();
                     }
+                }
+                if (item != null && ItemTabRoutes.ProcessStatusOf(store, projectId, module, item) is { } status)
+                {
+                    row[prefix + "ProcessStatus"] = status;
                 }
             }
             return row;

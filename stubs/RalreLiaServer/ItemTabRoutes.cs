@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
+using RalreLia.Shared.Enum;
 using RalreLia.Shared.Project.CustomForms;
 
 namespace RalreLia.Stubs.Server
@@ -37,6 +38,24 @@ namespace RalreLia.Stubs.Server
 
         /// <summary>A module's stored item, null if there is none of that id.</summary>
         public static JsonObject Item(Store store, int projectId, string module, int id) => store.With(projectId, module, t => t.Find("Id", id));
+
+        /// <summary>The name of the ProcessStatus of a module's item: its sub-process's, else its process's (ItemActionRoutes.Process); null if it is in none.</summary>
+        public static string ProcessStatusOf(Store store, int projectId, string module, JsonObject item) =>
+            ItemActionRoutes.Process(store, projectId, module, item) is ({ } process, var sub) ? ((ProcessStatus)Json.Int(sub ?? process, "StatusId")).ToString() : null;
+
+        /// <summary>A page of the project's public site: its PublicUrl (CoreSettings), the project and the path.</summary>
+        public static string PublicLink(Store store, int projectId, JsonObject settings, string path) => $"{Json.Str(AdminRoutes.Settings(store, projectId, settings)["Project"], "PublicUrl")}/{projectId}/{path}";
+
+        /// <summary>
+        /// The rows of other (Tasks or Defects) linked to an item of a module (table
+        /// "Item{other}/{module}") or, for tasks, made for it (LinkedModuleId, LinkedInstanceIds).
+        /// </summary>
+        public static List<JsonObject> LinkedTo(Store store, int projectId, string module, string other, int instanceId)
+        {
+            var ids = store.With(projectId, $"Item{other}/{module}", t => t.Rows.Where(x => Json.Int(x, "InstanceId") == instanceId).Select(x => Json.Int(x, ModuleRoutes.Modules[other].Key)).ToHashSet());
+            return store.With(projectId, other, t => t.Rows.Where(x => ids.Contains(Json.Int(x, "Id"))
+                || Json.Int(x, "LinkedModuleId") == ModuleRoutes.Modules[module].Type && Json.Ids(x["LinkedInstanceIds"]).Contains(instanceId)).ToList());
+        }
 
         /// <summary>A module's stored item's title (CommonRoutes.TitleOf), null if there is no such item.</summary>
         public static string TitleOf(Store store, int projectId, string module, int id) => Item(store, projectId, module, id) is { } item ? CommonRoutes.TitleOf(item) : null;
@@ -157,7 +176,7 @@ namespace RalreLia.Stubs.Server
 
         /// <summary>
         /// A new test sign-off of a module, made by the caller, unlocked and unarchived unless the
-        /// row says otherwise; the answer is its TestResultId (also its Id).
+        /// row says otherwise, with a new RandomKey; the answer is its TestResultId (also its Id).
         /// </summary>
         public static int AddSignOff(Table t, int projectId, int type, JsonObject signOff, HttpContext c)
         {
@@ -168,6 +187,7 @@ namespace RalreLia.Stubs.Server
             signOff["IsLocked"] ??= false;
             signOff["IsArchived"] ??= false;
             signOff["DataValues"] ??= new JsonObject();
+            signOff["RandomKey"] = ModuleRoutes.NewKey();
             return (int)(signOff["Id"] = t.Save("TestResultId", signOff));
         }
 
@@ -187,7 +207,7 @@ namespace RalreLia.Stubs.Server
                 MapSurveys(g, store, module, type);
                 MapHistory(g, store, module, key);
                 MapDependencies(g, store, module, type);
-                MapTestSignOffs(g, store, module, type, key);
+                MapTestSignOffs(g, store, module, type, key, settings);
             }
         }
 
@@ -378,12 +398,7 @@ namespace RalreLia.Stubs.Server
             // names (Defects/Defects/RemoveExisting takes the defects off items of any module).
             static IEnumerable<(int, int)> Pairs(JsonObject dto, string ids) => Json.Ids(dto[ids]).SelectMany(id => Json.Ids(dto["InstanceIds"]).Select(i => (id, i)));
 
-            g.MapGet($"/{other}/{{instanceId:int}}", (int projectId, int instanceId) =>
-            {
-                var ids = store.With(projectId, $"Item{other}/{module}", t => t.Rows.Where(x => Json.Int(x, "InstanceId") == instanceId).Select(x => Json.Int(x, idName)).ToHashSet());
-                return store.With(projectId, other, t => Json.Send(Json.Array(t.Rows.Where(x => ids.Contains(Json.Int(x, "Id"))
-                    || Json.Int(x, "LinkedModuleId") == ModuleRoutes.Modules[module].Type && Json.Ids(x["LinkedInstanceIds"]).Contains(instanceId)).Select(x => ModuleRoutes.GridRow(other, x)))));
-            });
+            g.MapGet($"/{other}/{{instanceId:int}}", (int projectId, int instanceId) => Json.Send(Json.Array(LinkedTo(store, projectId, module, other, instanceId).Select(x => ModuleRoutes.GridRow(other, x)))));
             foreach (var route in other == "Defects" ? new[] { "AddExisting", "RemoveExisting" } : new[] { "AddExisting" })
             {
                 g.MapPost($"/{other}/{route}", async (int projectId, HttpRequest r) =>
@@ -713,13 +728,18 @@ namespace RalreLia.Stubs.Server
         /// <summary>
         /// Items' test sign-offs (table "TestSignOffs/{module}": SignOff rows, TestResultId their
         /// id), each of a test type of the module (table "TestTypes") and one tester. Changes to a
-        /// sign-off go into "History/{module}/TestSignOff"; a locked one is not changed.
+        /// sign-off go into "History/{module}/TestSignOff"; a locked one is not changed. Each is
+        /// listed with its TestSignOffUrl: the project's public site and its RandomKey.
         /// </summary>
-        private static void MapTestSignOffs(RouteGroupBuilder g, Store store, string module, int type, string key)
+        private static void MapTestSignOffs(RouteGroupBuilder g, Store store, string module, int type, string key, JsonObject settings)
         {
             var name = "TestSignOffs/" + module;
             IResult SignOffs(int projectId, HttpRequest r, Func<JsonObject, bool> pick) => store.With(projectId, name, t =>
-                Json.Send(Json.Array(t.Rows.Where(x => pick(x) && (Json.Header(r, "includeArchiveTestSignOffs") || !Json.Flag(x, "IsArchived"))).Select(x => SignOff(store, projectId, module, x)))));
+                Json.Send(Json.Array(t.Rows.Where(x => pick(x) && (Json.Header(r, "includeArchiveTestSignOffs") || !Json.Flag(x, "IsArchived"))).Select(x =>
+                {
+                    x["TestSignOffUrl"] = PublicLink(store, projectId, settings, $"p/test/{type}/{Json.Str(x, "RandomKey")}");
+                    return SignOff(store, projectId, module, x);
+                }))));
             g.MapGet("/TestSignOffs/Results/Item/{id:int}", (int projectId, int id, HttpRequest r) => SignOffs(projectId, r, x => Json.Int(x, "InstanceId") == id));
             g.MapGet("/TestSignOffs/Results/Contact/{id:int}", (int projectId, int id, HttpRequest r) => SignOffs(projectId, r, x => Json.Int(x, "ContactId") == id));
             g.MapGet("/TestSignOffs/Results/Type", (int projectId, HttpRequest r) => SignOffs(projectId, r, x => Json.Str(SignOff(store, projectId, module, x), "TestType") == r.Headers["typeName"].ToString()));

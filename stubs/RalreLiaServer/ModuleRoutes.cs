@@ -9,6 +9,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Security.Cryptography;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
@@ -56,13 +57,70 @@ namespace RalreLia.Stubs.Server
             return new JsonObject(item.Select(p => KeyValuePair.Create(GridNames[module].GetValueOrDefault(p.Key, p.Key), p.Value?.DeepClone())));
         }
 
+        /// <summary>The user fields of an item whose account's DisplayName its grid row carries as {Field}DisplayName.</summary>
+        private static readonly string[] UserFields = { "CreatedBy", "AssignedTo", "DelegateTo1", "DelegateTo2", "OwnedBy", "PackagedBy" };
+
+        /// <summary>The counts of gridViewExtensions' LinkCounts: its flag, the grid row's count and the module counted.</summary>
+        private static readonly (string Flag, string Count, string Module)[] LinkCounts =
+        {
+            ("AppCount", "AppCount", "Applications"), ("UserCount", "UserCount", "UserMigrations"), ("DeviceCount", "DeviceCount", "Devices"), ("MailCount", "MailboxCount", "Mailboxes"),
+            ("BespokeCount", "BespokeCount", "Bespoke"), ("TaskCount", "TaskCount", "Tasks"), ("DefectCount", "DefectCount", "Defects"),
+        };
+
+        /// <summary>The header gridViewExtensions (GridViewExtensions) of a grid's call; null where it is none or null.</summary>
+        private static JsonNode Extensions(HttpRequest r) => r.Headers["gridViewExtensions"].ToString() is { Length: > 0 } e ? JsonNode.Parse(e) : null;
+
+        /// <summary>
+        /// A module's stored items as grid rows (GridRow) for a grid's call: each with its user
+        /// fields' account names ({Field}DisplayName), each count the header gridViewExtensions'
+        /// LinkCounts asks for (its links to that module that are not rejected, else its tasks or
+        /// defects, ItemTabRoutes.LinkedTo) and, for an item in a deployment unit, with SelfSchedule's
+        /// IncSelfScheduleLink its self-schedule page (the project's public site and the item's
+        /// RandomKey), with IncSlotStatus whether its slot is Locked, Booked or Not booked.
+        /// </summary>
+        public static Func<JsonObject, JsonObject> GridRows(Store store, Accounts accounts, JsonObject settings, int projectId, string module, HttpRequest r)
+        {
+            var (extensions, key) = (Extensions(r), Modules[module].Key);
+            var counts = LinkCounts.Where(x => Json.Flag(extensions?["LinkCounts"], x.Flag)).ToList();
+            return item =>
+            {
+                var row = Json.Obj(item);
+                foreach (var field in UserFields.Where(f => Json.Str(item, f) != null))
+                {
+                    row[field + "DisplayName"] = accounts.DisplayNameOf(Json.Str(item, field));
+                }
+                foreach (var (_, count, other) in counts)
+                {
+                    row[count] = other is "Tasks" or "Defects" ? ItemTabRoutes.LinkedTo(store, projectId, module, other, Json.Int(item, "Id")).Count
+                        : store.With(projectId, "Links", t => t.Rows.Count(x => Json.Int(x, key) == Json.Int(item, key) && x[Modules[other].Key] != null && !Json.Flag(x, "IsRejected")));
+                }
+                if (item["DeployUnitId"] != null && Json.Flag(extensions?["SelfSchedule"], "IncSelfScheduleLink"))
+                {
+                    row["ExtSelfScheduleLink"] = ItemTabRoutes.PublicLink(store, projectId, settings, $"p/schedule/{Modules[module].Type}/{Json.Str(item, "RandomKey")}");
+                }
+                if (item["DeployUnitId"] != null && Json.Flag(extensions?["SelfSchedule"], "IncSlotStatus"))
+                {
+                    row["ExtSelfScheduleStatus"] = DeployUnitSlotRoutes.IsLocked(item) ? "Locked" : item["DeployUnitSlotStart"] != null ? "Booked" : "Not booked";
+                }
+                return GridRow(module, row);
+            };
+        }
+
         public static string UserName(HttpContext c) => Json.Str((JsonObject)c.Items["user"], "UserName");
 
-        /// <summary>Which items a grid shows: archived ones only with its header gridViewExtensions' IncludeArchived, deleted ones only with IncludeDeleted.</summary>
-        public static Func<JsonObject, bool> Shown(HttpRequest r)
+        /// <summary>
+        /// Which items a grid shows: archived ones only with its header gridViewExtensions'
+        /// IncludeArchived (or in the archived segment), deleted ones only with IncludeDeleted (or
+        /// in the deleted segment), and, where its AppPendingQueue flags any Show{Status},
+        /// applications only of those statuses (an application of no status is in the main queue, Accepted).
+        /// </summary>
+        public static Func<JsonObject, bool> Shown(HttpRequest r, string segment = "")
         {
-            var extensions = r.Headers["gridViewExtensions"].ToString() is { Length: > 0 } e ? JsonNode.Parse(e) : null;
-            return x => (!Json.Flag(x, "IsArchived") || Json.Flag(extensions, "IncludeArchived")) && (!Json.Flag(x, "IsDeleted") || Json.Flag(extensions, "IncludeDeleted"));
+            var extensions = Extensions(r);
+            bool Include(string flag) => Json.Flag(extensions, "Include" + flag) || segment.Equals(flag, StringComparison.OrdinalIgnoreCase);
+            var statuses = Enum.GetValues<AppStatus>().Where(s => Json.Flag(extensions?["AppPendingQueue"], "Show" + s)).ToList();
+            return x => (!Json.Flag(x, "IsArchived") || Include("Archived")) && (!Json.Flag(x, "IsDeleted") || Include("Deleted"))
+                && (statuses.Count == 0 || Json.Int(x, "ModuleId") != Modules["Applications"].Type || statuses.Contains(Json.Int(x, "AppStatusId") is var s and > 0 ? (AppStatus)s : AppStatus.Accepted));
         }
 
         /// <summary>Whether an item's ItemName, Title or other *Name property is one of the names.</summary>
@@ -72,13 +130,22 @@ namespace RalreLia.Stubs.Server
         /// <summary>A module's route name by its ModuleType number (null if none).</summary>
         public static string ModuleOf(int type) => Modules.FirstOrDefault(m => m.Value.Type == type).Key;
 
-        /// <summary>A new item of a module, made by the user: the next id as Id and as the module's key.</summary>
+        /// <summary>A new key for a link to a public page (an item's or a sign-off's RandomKey).</summary>
+        public static string NewKey() => Convert.ToHexString(RandomNumberGenerator.GetBytes(5));
+
+        /// <summary>
+        /// A new item of a module, made by the user now (CreatedBy, CreatedOn): the next id as Id
+        /// and as the module's key, and a new RandomKey.
+        /// </summary>
         public static JsonObject Create(Table t, string module, JsonObject item, string user)
         {
             var id = t.NextId();
             item["Id"] = id;
             item[Modules[module].Key] = id;
             item["ModuleId"] = Modules[module].Type;
+            item["CreatedBy"] = user;
+            item["CreatedOn"] = DateTime.Now;
+            item["RandomKey"] = NewKey();
             t.Rows.Add(item);
             t.Owner[id] = user;
             return item;
@@ -147,10 +214,10 @@ namespace RalreLia.Stubs.Server
         }
 
         /// <summary>
-        /// A module's items as grid rows, those with the query's search text in any value, then
-        /// counted (count) or paged (skip, take) and sent as rows or as their ids (idsOnly).
+        /// A module's items as grid rows (gridRow), those with the query's search text in any value,
+        /// then counted (count) or paged (skip, take) and sent as rows or as their ids (idsOnly).
         /// </summary>
-        public static IResult Page(string module, IEnumerable<JsonObject> rows, IQueryCollection query)
+        public static IResult Page(Func<JsonObject, JsonObject> gridRow, IEnumerable<JsonObject> rows, IQueryCollection query)
         {
             if (query["search"].ToString() is { Length: > 0 } search)
             {
@@ -161,7 +228,7 @@ namespace RalreLia.Stubs.Server
                 return Json.Send(rows.Count());
             }
             rows = rows.Skip(int.TryParse(query["skip"], out var skip) ? skip : 0).Take(int.TryParse(query["take"], out var take) && take > 0 ? take : int.MaxValue);
-            return bool.TryParse(query["idsOnly"], out var idsOnly) && idsOnly ? Json.Send(new JsonArray(rows.Select(x => (JsonNode)Json.Int(x, "Id")).ToArray())) : Json.Send(Json.Array(rows.Select(x => GridRow(module, x))));
+            return bool.TryParse(query["idsOnly"], out var idsOnly) && idsOnly ? Json.Send(new JsonArray(rows.Select(x => (JsonNode)Json.Int(x, "Id")).ToArray())) : Json.Send(Json.Array(rows.Select(gridRow)));
         }
 
         /// <summary>
@@ -182,7 +249,7 @@ namespace RalreLia.Stubs.Server
             "DependencyChildModule", "DependencyChildId", "DependencyChildLegacyId", "AttachmentFileName", "AttachmentType", "AttachmentAddedOn", "AttachmentAddedBy", "AttachmentSearchFolder",
         }.Concat(ContactLinks.Select(x => x.Field)).ToArray();
 
-        public static void Map(RouteGroupBuilder api, Store store, JsonObject settings)
+        public static void Map(RouteGroupBuilder api, Store store, Accounts accounts, JsonObject settings)
         {
             foreach (var (module, (key, type)) in Modules)
             {
@@ -210,29 +277,49 @@ namespace RalreLia.Stubs.Server
                     return Json.Message($"{items.Count} of {ids.Count} item(s) {(remove ? "removed" : $"{flag} = {value}")}", items.Count == ids.Count ? 1 : 2);
                 });
 
-                IResult ByIds(int projectId, List<int> ids, bool grid) => With(projectId, t => Json.Send(Json.Array(ids.Select(id => Find(t, id)).Where(x => x != null).Select(x => grid ? GridRow(module, x) : x))));
+                IResult ByIds(int projectId, List<int> ids, Func<JsonObject, JsonObject> row) => With(projectId, t => Json.Send(Json.Array(ids.Select(id => Find(t, id)).Where(x => x != null).Select(row))));
+                Func<JsonObject, JsonObject> Rows(int projectId, HttpRequest r) => GridRows(store, accounts, settings, projectId, module, r);
+
+                // A list field (one with a dropdown menu of its name, ItemTabRoutes.Menu) set to the
+                // option of that id, else of that name: the field to its text and {Field}Id to its id.
+                // False, with nothing set, where the menu has no such option.
+                bool SetOption(int projectId, JsonObject item, string field, int id, string name, string user)
+                {
+                    var (optionId, text) = ItemTabRoutes.Menu(store, projectId, settings, type, field, id, name);
+                    if (optionId == 0 || text == null)
+                    {
+                        return false;
+                    }
+                    Set(store, projectId, module, item, field, text, user);
+                    Set(store, projectId, module, item, field + "Id", optionId, user);
+                    return true;
+                }
 
                 g.MapGet("/{id:int}", (int projectId, int id) => With(projectId, t => Find(t, id) is { } item ? Json.Send(item) : Results.NotFound()));
-                g.MapPost("/ByIds", async (int projectId, HttpRequest r) => ByIds(projectId, await Json.IdsAsync(r), false));
-                g.MapPost("/Filter/ByIds", async (int projectId, HttpRequest r) => ByIds(projectId, await Json.IdsAsync(r), true));
+                g.MapPost("/ByIds", async (int projectId, HttpRequest r) => ByIds(projectId, await Json.IdsAsync(r), x => x));
+                g.MapPost("/Filter/ByIds", async (int projectId, HttpRequest r) => ByIds(projectId, await Json.IdsAsync(r), Rows(projectId, r)));
 
                 // Items whose ItemName, Title or other *Name property is one of the names sent.
                 g.MapPost("/Filter/ByNames", async (int projectId, HttpRequest r) =>
                 {
                     var names = Json.Array(await Json.BodyAsync(r) as JsonArray ?? new JsonArray()).Select(x => x?.ToString()).ToHashSet(StringComparer.OrdinalIgnoreCase);
-                    return With(projectId, t => Json.Send(Json.Array(t.Rows.Where(x => Named(x, names)).Select(x => GridRow(module, x)))));
+                    return With(projectId, t => Json.Send(Json.Array(t.Rows.Where(x => Named(x, names)).Select(Rows(projectId, r)))));
                 });
 
                 // The grid filters all, my (made by the caller; so too any filter whose header
                 // gridViewExtensions has MyItemsOnly), process and subprocess (by id or name),
-                // deployunitid and deployunitname and those of ItemActionRoutes.Pick, of the items
-                // the grid shows (Shown); query search, skip, take, idsOnly and count.
+                // deployunitid and deployunitname, those of ItemActionRoutes.Pick, the segments
+                // archived, deleted, locked, hasdependency (items depending on an item) and
+                // isdependency (items an item of the project depends on), and any other name, as
+                // the team and dropdown filters send theirs, the items whose field of that name holds
+                // the value ("<any>": any value), of the items the grid shows (Shown); query search,
+                // skip, take, idsOnly and count.
                 g.MapGet("/Filter/{name}/{value}", (int projectId, string name, string value, HttpContext c) => With(projectId, t =>
                 {
                     value = Uri.UnescapeDataString(value);
                     var field = name.ToLowerInvariant() switch { "process" => "Process", "subprocess" => "SubProcess", _ => "DeployUnit" };
                     var extensions = c.Request.Headers["gridViewExtensions"].ToString();
-                    IEnumerable<JsonObject> rows = t.Rows.Where(Shown(c.Request));
+                    IEnumerable<JsonObject> rows = t.Rows.Where(Shown(c.Request, name));
                     if (name.Equals("my", StringComparison.OrdinalIgnoreCase) || extensions.Length > 0 && Json.Flag(JsonNode.Parse(extensions), "MyItemsOnly"))
                     {
                         rows = rows.Where(x => t.Owner.GetValueOrDefault(IdOf(x)) == UserName(c));
@@ -244,22 +331,33 @@ namespace RalreLia.Stubs.Server
                         case "process" or "subprocess" or "deployunitid" or "deployunitname":
                             rows = rows.Where(x => int.TryParse(value, out var id) && !name.EndsWith("name", StringComparison.OrdinalIgnoreCase) ? Json.Int(x, field + "Id") == id : string.Equals(Json.Str(x, field), value, StringComparison.OrdinalIgnoreCase));
                             break;
+                        case "archived" or "deleted" or "locked":
+                            rows = rows.Where(x => Json.Flag(x, "Is" + char.ToUpperInvariant(name[0]) + name[1..].ToLowerInvariant()));
+                            break;
+                        case "hasdependency" or "isdependency":
+                            var has = name.StartsWith("has", StringComparison.OrdinalIgnoreCase);
+                            var dependent = store.With(projectId, "Dependencies", d => d.Rows.Where(x => has || Json.Int(x, "DependProjectId") == projectId)
+                                .Select(x => has ? (Json.Int(x, "ModuleId"), Json.Int(x, "InstanceId")) : (Json.Int(x, "DependModuleId"), Json.Int(x, "DependInstanceId"))).ToHashSet());
+                            rows = rows.Where(x => dependent.Contains((type, IdOf(x))));
+                            break;
                         default:
                             var ids = ItemActionRoutes.Pick(store, projectId, module, name, value, "");
-                            if (ids == null)
-                            {
-                                return Results.NotFound();
-                            }
-                            rows = rows.Where(x => ids.Contains(IdOf(x)));
+                            rows = rows.Where(x => ids?.Contains(IdOf(x)) ?? (value == "<any>" ? Json.Str(x, name) is { Length: > 0 } : string.Equals(Json.Str(x, name), value, StringComparison.OrdinalIgnoreCase)));
                             break;
                     }
-                    return Page(module, rows, c.Request.Query);
+                    return Page(Rows(projectId, c.Request), rows, c.Request.Query);
                 }));
 
                 g.MapPost("/Create", async (int projectId, HttpContext c) =>
                 {
                     var item = Json.Obj(await Json.BodyAsync(c.Request));
-                    return With(projectId, t => Json.Send(Create(t, module, item, UserName(c))));
+                    return With(projectId, t =>
+                    {
+                        // Process and SubProcess come as names: the new item goes into them as Move puts items.
+                        var created = Create(t, module, item, UserName(c));
+                        ItemActionRoutes.Move(store, projectId, module, created, new[] { created }, UserName(c));
+                        return Json.Send(created);
+                    });
                 });
 
                 // Each item is created unless one stored matches it (or lookupOnly); the answer is
@@ -292,7 +390,9 @@ namespace RalreLia.Stubs.Server
                     });
                 });
 
-                // Partial items merged into those they match; UpdateManyLookup may create them.
+                // Partial items merged into those they match; UpdateManyLookup may create them and,
+                // with parseProcessAndDropdownsByName, takes Process and SubProcess by name (Move) and
+                // each list field by its option's name (SetOption).
                 foreach (var route in new[] { "/UpdateMany", "/UpdateManyLookup" })
                 {
                     g.MapPost(route, async (int projectId, HttpContext c) =>
@@ -311,9 +411,14 @@ namespace RalreLia.Stubs.Server
                                 }
                                 else if (create)
                                 {
-                                    Create(t, module, item, UserName(c));
+                                    stored = Create(t, module, item, UserName(c));
                                 }
                                 done += stored != null || create ? 1 : 0;
+                                if (stored != null && Json.Header(c.Request, "parseProcessAndDropdownsByName"))
+                                {
+                                    ItemActionRoutes.Move(store, projectId, module, item, new[] { stored }, UserName(c));
+                                    item.ToList().ForEach(p => SetOption(projectId, stored, p.Key, 0, Json.Str(item, p.Key), UserName(c)));
+                                }
                             }
                             return Json.Message($"{done} of {items.Count} item(s) updated", done == items.Count ? 1 : 2);
                         });
@@ -321,7 +426,8 @@ namespace RalreLia.Stubs.Server
                 }
 
                 // Body UpdateSingleProperty { Ids, PropertyName, Value }: the property set on each
-                // item, as a number or true/false where the stored value is one.
+                // item, as a number or true/false where the stored value is one; a list field takes
+                // the option of the id sent (SetOption), "" clearing it and its {Field}Id.
                 g.MapPost("/Update/Property", async (int projectId, HttpContext c) =>
                 {
                     var update = Json.Obj(await Json.BodyAsync(c.Request));
@@ -336,6 +442,14 @@ namespace RalreLia.Stubs.Server
                         var items = ids.Select(id => Find(t, id)).Where(x => x != null).ToList();
                         foreach (var item in items)
                         {
+                            if (int.TryParse(value, out var option) && SetOption(projectId, item, name, option, null, UserName(c)))
+                            {
+                                continue;
+                            }
+                            if (value == "" && item[name + "Id"] != null)
+                            {
+                                Set(store, projectId, module, item, name + "Id", null, UserName(c));
+                            }
                             Set(store, projectId, module, item, name, item[name]?.GetValueKind() switch
                             {
                                 JsonValueKind.Number when decimal.TryParse(value, CultureInfo.InvariantCulture, out var number) => number,

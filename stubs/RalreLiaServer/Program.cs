@@ -68,7 +68,7 @@ namespace RalreLia.Stubs.Server
             var api = app.MapGroup("/{projectId:int}/api");
             MapSignIn(api, accounts);
             MapLicence(api);
-            ModuleRoutes.Map(api, store, settings);
+            ModuleRoutes.Map(api, store, accounts, settings);
             ProjectRoutes.Map(api, store, accounts);
             CommonRoutes.Map(api, store, accounts, settings);
             ItemTabRoutes.Map(api, store, accounts, settings);

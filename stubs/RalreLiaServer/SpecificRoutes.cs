@@ -308,7 +308,7 @@ namespace RalreLia.Stubs.Server
                     {
                         ["ProjectId"] = projectId, ["TaskId"] = taskId, ["TaskTitle"] = Json.Str(task, "Subject"), ["ModuleName"] = m.Key, ["ModuleId"] = m.Value.Type,
                         ["InstanceId"] = Json.Int(x, "Id"), ["InstanceTitle"] = CommonRoutes.TitleOf(x), ["InstanceName"] = Json.Str(x, "ItemName") ?? CommonRoutes.TitleOf(x),
-                        ["ProcessName"] = Json.Str(x, "Process"), ["SubProcessName"] = Json.Str(x, "SubProcess"), ["ProcessStatus"] = Json.Str(x, "ProcessStatus"),
+                        ["ProcessName"] = Json.Str(x, "Process"), ["SubProcessName"] = Json.Str(x, "SubProcess"), ["ProcessStatus"] = ItemTabRoutes.ProcessStatusOf(store, projectId, m.Key, x),
                     }).ToList());
                 }).ToArray()));
             });

@@ -157,6 +157,9 @@ namespace RalreLia.Tests.Api
             await api.Project.Surveys.UpdateTestTypeConfigAsync(testType);
             var contact = await api.Contacts.Crud.CreateAsync("Erin", "Lee", "erin@example.test", "");
             var signOffs = api.ServiceLocator.Base(ModuleType.Applications).TestSignOffs;
+            var config = await api.Project.GetProjectConfigAsync();
+            config.Project.PublicUrl = "https://" + Unique("tests").Replace(' ', '-') + ".test";
+            await api.Project.Admin.UpdateCoreAsync(config.Project);
 
             var types = await signOffs.GetListOfTestTypesAsync(true);
             var scaffold = await signOffs.GetNewTestScaffoldAsync(testType.SurveyId, id);
@@ -171,6 +174,9 @@ namespace RalreLia.Tests.Api
 
             Assert.Equal(testType.SurveyName, types[testType.SurveyId]);
             Assert.Equal((testType.SurveyName, "Erin", contact.ContactId), (created.TestType, created.FirstName, existing.TestSignOffObj.ContactId));
+            // The link the Test Sign-Offs tab copies: on the project's public site, by the sign-off's key.
+            Assert.StartsWith(config.Project.PublicUrl + "/", created.TestSignOffUrl);
+            Assert.EndsWith("/" + created.RandomKey, created.TestSignOffUrl);
             Assert.Equal("PC-42", Assert.Single(await signOffs.GetResultsForInstanceAsync(id, false)).ManualDeviceName);
             Assert.Contains(await api.Common.GetEmailQueueAsync(DateTime.Now.AddHours(-1), DateTime.Now.AddHours(1)), x => x.EmailTo == "erin@example.test");
         }

@@ -13,6 +13,7 @@ using RalreLia.Shared.Project.Blueprints;
 using RalreLia.Shared.Project.CustomForms;
 using RalreLia.Shared.Project.Import;
 using RalreLia.Shared.Project.Notes;
+using RalreLia.Shared.Project.Processes;
 using Xunit;
 using static RalreLia.Tests.Api.ServerFixture;
 
@@ -47,20 +48,26 @@ namespace RalreLia.Tests.Api
             Assert.Equal(2, all.Count);
             Assert.Equal(mine.AppId, Assert.Single(my).AppId);
             Assert.Equal(tag + " mine", my[0].AppName);
+            // Each row names its creator's account and when it was made.
+            Assert.Equal(new[] { "Alice", "bob" }, all.OrderBy(x => x.AppId).Select(x => x.CreatedByDisplayName));
+            Assert.All(all, x => Assert.NotNull(x.CreatedOn));
         }
 
         [Fact]
         public async Task CreateOpenAndSave_AnApplication()
         {
             var api = await _server.LoginAsync();
+            var process = await api.Project.Processes.CreateAsync("Applications", Unique("Intake"), 1, "Queued", 1);
 
-            var created = await api.Applications.Crud.CreateAsync(new NewApplication { AppName = "Editor", AppVendor = "Acme", AppVersion = "2.0" });
+            // NewItemWindow sends the process and sub-process picked by name.
+            var created = await api.Applications.Crud.CreateAsync(new NewApplication { AppName = "Editor", AppVendor = "Acme", AppVersion = "2.0", Process = process.ProcessName, SubProcess = "Queued" });
             var details = await api.Applications.Crud.GetByIdAsync(created.AppId);
             details.AppVersion = "2.1";
             var saved = await api.Applications.Crud.UpdateAsync(details);
 
             Assert.True(created.AppId > 0);
             Assert.Equal(("Acme", "Editor"), (details.AppVendor, details.AppName));
+            Assert.Equal((process.ProcessId, process.SubProcesses.Single().SubProcessId), (details.ProcessId, details.SubProcessId));
             Assert.Equal("2.1", saved.AppVersion);
             Assert.Equal("2.1", (await api.Applications.Crud.GetByIdAsync(created.AppId)).AppVersion);
         }
@@ -117,8 +124,11 @@ namespace RalreLia.Tests.Api
         {
             var api = await _server.LoginAsync();
             var (appName, hostName) = (Unique("Linked"), Unique("PC"));
+            var imaging = await api.Project.Processes.CreateAsync("Devices", Unique("Imaging"), 1);
+            imaging.StatusId = (int)ProcessStatus.Ready;
+            await api.Project.Processes.UpdateAsync((int)ModuleType.Devices, new List<ProcessItem> { imaging });
             var app = (await api.Applications.Crud.CreateAsync(new NewApplication(appName))).AppId;
-            var device = (await api.Devices.Crud.CreateAsync(new NewDevice { HostName = hostName })).DeviceId;
+            var device = (await api.Devices.Crud.CreateAsync(new NewDevice { HostName = hostName, Process = imaging.ProcessName })).DeviceId;
 
             var added = await api.Applications.Links.AddLinksAsync(new List<int> { app }, (int)ModuleType.Devices, new List<int> { device });
             var fromApp = await api.Applications.Links.GetLinksAsync(app, true, true, true, true, true, true, true, true, false, false, false, false);
@@ -128,9 +138,12 @@ namespace RalreLia.Tests.Api
             var link = Assert.Single(fromApp.Item1);
             Assert.Equal((app, device, false), (link.AppId, link.DeviceId, link.IsRejected));
             Assert.Equal(link.LinkId, Assert.Single(fromDevice.Item1).LinkId);
-            // The links grid shows each linked item by its stored names.
-            Assert.Equal((appName, hostName), (link.AppName, link.HostName));
+            // The links grid shows each linked item by its stored names and its process's status.
+            Assert.Equal((appName, hostName, "Ready"), (link.AppName, link.HostName, link.DeviceProcessStatus));
             Assert.Equal(appName, fromDevice.Item1[0].AppName);
+            // The grid's device count is the application's links to devices.
+            var counted = new GridViewExtensions { LinkCounts = { DeviceCount = true } };
+            Assert.Equal(1, Assert.Single(await api.Applications.Filters.AllAsync(counted, appName)).DeviceCount);
         }
 
         [Fact]

@@ -13,6 +13,7 @@ using RalreLia.Shared.Modules.Devices;
 using RalreLia.Shared.Modules.Tasks;
 using RalreLia.Shared.Modules.UserMigrations;
 using RalreLia.Shared.Project;
+using RalreLia.Shared.Project.Common;
 using RalreLia.Shared.Project.Import;
 using RalreLia.Shared.Project.Links;
 using RalreLia.Shared.Project.MenuItems;
@@ -53,6 +54,9 @@ namespace RalreLia.Tests.Api
             var superseded = await crud.GetByIdAsync(old);
             Assert.Equal((newest, "Rationalised", $"Acme {name} 2.0"), (superseded.SupersededBy, superseded.AppStatus, superseded.SupersededTo));
             Assert.Equal((int)AppStatus.Rejected, (await crud.GetByIdAsync(other)).AppStatusId);
+            // The supersede picker's grid: accepted and pending applications only.
+            var picker = new GridViewExtensions { AppPendingQueue = { ShowAccepted = true, ShowPending = true } };
+            Assert.Equal(newest, Assert.Single(await api.Applications.Filters.AllAsync(picker, name)).AppId);
             // The history tab shows what the supersede changed.
             var history = await api.ServiceLocator.Base(ModuleType.Applications).History.GetDetailsHistoryAsync(old, null, null, false);
             Assert.Equal(newest.ToString(), Assert.Single(history, x => x.PropertyLabel == "SupersededBy").NewValue);
@@ -118,6 +122,11 @@ namespace RalreLia.Tests.Api
             Assert.Equal(MsMessageStatus.Warning, (await du.UpdateSpecificMigrationSlotsAsync(unit, rest.Skip(1).ToList(), slot.SlotsStartTime, true, false)).Status);
             Assert.Equal(0, Assert.Single(await du.GetMigrationSlotsAsync(unit)).FreeSlots);
             Assert.Equal(day.AddHours(10), (await api.Devices.Crud.GetByIdAsync(rest[0])).DeployUnitSlotEnd);
+            // The unit's schedule grid: each item's self-schedule link (by its key) and slot status.
+            var schedule = await api.Devices.Filters.ByDeployUnitIdAsync(unit, new GridViewExtensions { SelfSchedule = { IncSelfScheduleLink = true, IncSlotStatus = true } });
+            var picked = schedule.Single(x => x.DeviceId == rest[0]);
+            Assert.EndsWith("/" + picked.RandomKey, picked.ExtSelfScheduleLink);
+            Assert.Equal(("Booked", "Not booked"), (picked.ExtSelfScheduleStatus, schedule.Single(x => x.DeviceId == rest[1]).ExtSelfScheduleStatus));
 
             // Clearing a slot and removing a device from the unit.
             Assert.Single((await du.ClearMigrationSlotsByInstanceIdsAsync((int)ModuleType.Devices, rest.Take(1).ToList())).GetUpdatedIds());
@@ -163,6 +172,16 @@ namespace RalreLia.Tests.Api
             Assert.Equal(new[] { "7,9", "" }, cards.Select(x => x.TagIdList ?? ""));
             Assert.Equal("Urgent,Later", cards[0].TagList);
             Assert.Equal(new[] { 7, 9 }, (await api.Tasks.Crud.GetByIdAsync(first)).TagIds);
+
+            // The board's update-field menu sets a list field to an option of its menu, by id; the
+            // grid's dropdown filter then finds the task by the option's text.
+            var blocked = new MenuItemViewDto("Tasks", "Category", Unique("Blocked")) { HasUpdates = true };
+            await api.Project.MenuItems.UpdateAsync(new List<MenuItemViewDto> { blocked }, true);
+            var option = (await api.Project.GetProjectConfigAsync()).Core[(int)ModuleType.Tasks].DropdownMenus["Category"].Single(x => x.ItemValue == blocked.ItemValue).MenuItemId;
+            await api.Tasks.Update.UpdatePropertyAsync(new UpdateSingleProperty(new List<int> { first }, "Category", option.ToString()));
+            var categorised = await api.Tasks.Crud.GetByIdAsync(first);
+            Assert.Equal((blocked.ItemValue, option), (categorised.Category, categorised.CategoryId));
+            Assert.Equal(first, Assert.Single(await api.Tasks.Filters.FilterAsync("Category", blocked.ItemValue, board)).TaskId);
 
             // "My tasks only": another user's task is left off the board.
             await (await _server.LoginAsync("bob", "pw", 2)).Tasks.Crud.CreateAsync(new NewTask(subject + " bob's"));
