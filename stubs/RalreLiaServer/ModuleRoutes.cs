@@ -431,7 +431,7 @@ namespace RalreLia.Stubs.Server
                 g.MapPost("/Update/Property", async (int projectId, HttpContext c) =>
                 {
                     var update = Json.Obj(await Json.BodyAsync(c.Request));
-                    var (name, value) = (Json.Str(update, "PropertyName"), Json.Str(update, "Value"));
+                    var name = Json.Str(update, "PropertyName");
                     if (string.IsNullOrEmpty(name))
                     {
                         return Json.Message("No PropertyName", 3, null, 400);
@@ -442,6 +442,8 @@ namespace RalreLia.Stubs.Server
                         var items = ids.Select(id => Find(t, id)).Where(x => x != null).ToList();
                         foreach (var item in items)
                         {
+                            // The team menu's Clear sends -1 for a user field.
+                            var value = Json.Str(update, "Value") is "-1" && item[name]?.GetValueKind() is not JsonValueKind.Number ? "" : Json.Str(update, "Value");
                             if (int.TryParse(value, out var option) && SetOption(projectId, item, name, option, null, UserName(c)))
                             {
                                 continue;
@@ -457,7 +459,7 @@ namespace RalreLia.Stubs.Server
                                 _ => (JsonNode)value,
                             }, UserName(c));
                         }
-                        return Json.Message($"{items.Count} of {ids.Count} item(s): {name} = {value}", items.Count == ids.Count ? 1 : 2);
+                        return Json.Message($"{items.Count} of {ids.Count} item(s): {name} = {Json.Str(update, "Value")}", items.Count == ids.Count ? 1 : 2);
                     });
                 });
 

@@ -182,6 +182,11 @@ namespace RalreLia.Tests.Api
             var categorised = await api.Tasks.Crud.GetByIdAsync(first);
             Assert.Equal((blocked.ItemValue, option), (categorised.Category, categorised.CategoryId));
             Assert.Equal(first, Assert.Single(await api.Tasks.Filters.FilterAsync("Category", blocked.ItemValue, board)).TaskId);
+            // The team menu assigns a user; its Clear (-1) takes him off again.
+            await api.Tasks.Update.UpdatePropertyAsync(new UpdateSingleProperty(new List<int> { first }, "AssignedTo", "alice"));
+            Assert.Equal("alice", (await api.Tasks.Crud.GetByIdAsync(first)).AssignedTo);
+            await api.Tasks.Update.UpdatePropertyAsync(new UpdateSingleProperty(new List<int> { first }, "AssignedTo", "-1"));
+            Assert.True(string.IsNullOrEmpty((await api.Tasks.Crud.GetByIdAsync(first)).AssignedTo));
 
             // "My tasks only": another user's task is left off the board.
             await (await _server.LoginAsync("bob", "pw", 2)).Tasks.Crud.CreateAsync(new NewTask(subject + " bob's"));
