@@ -21,6 +21,16 @@ public class BlueprintColumnUI
     public int TrimToFolderDepth { get; set; }
     public ObservableCollection<BlueprintSimpleItem> BlueprintColumnItemList { get; set; } = new();
 
+    /// <summary>
+    /// ModuleType as the int key of DataMiningUIConfig.BlueprintColumnModuleTypes, which the
+    /// panel's module picker sets (a binding does not turn an int into the enum).
+    /// </summary>
+    public int ModuleId
+    {
+        get => (int)ModuleType;
+        set => ModuleType = (ModuleType)value;
+    }
+
     public BlueprintColumnUI(ModuleType moduleType)
     {
         ModuleType = moduleType;
