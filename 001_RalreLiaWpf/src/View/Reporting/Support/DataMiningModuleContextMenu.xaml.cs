@@ -1491,6 +1491,11 @@ public partial class DataMiningModuleContextMenu : RadMenuItem, IDisposable
     /// </summary>
     private void BuildBlueprintMenuItems()
     {
+        // Both submenus list the project's blueprint tree, as the module grid's do. Their items
+        // are made only when a submenu opens, so after the templates below are built.
+        AddToBlueprintItem.ItemsSource = ProjectConfig.BlueprintTree;
+        RemoveFromBlueprintItem.ItemsSource = ProjectConfig.BlueprintTree;
+
         if (_blueprintMenuBuilt)
             return;
 
