@@ -54,8 +54,13 @@ public partial class BlueprintReadinessReportWindow
 
         _dataContext.Init(module);
 
-        // Update the main grid's headers to show the chosen modules
-        SetColumnGroupHeaders();
+        // Update the main grid's header to show the chosen module
+        BlueprintGrid.ColumnGroups[1].Header = _dataContext.ModuleColumnGroupHeader;
+
+        // Update the grid's header to show the chosen module
+        BlueprintGrid.ColumnGroups[2].Header = _dataContext.SubModuleColumnGroupHeader;
+        BlueprintGrid.ColumnGroups[3].Header = _dataContext.WhatIfModuleColumnGroupHeader;
+        BlueprintGrid.ColumnGroups[4].Header = _dataContext.WhatIfSubModuleColumnGroupHeader;
     }
 
     private void BlueprintGrid_OnSelectedCellsChanged(object sender, GridViewSelectedCellsChangedEventArgs e)
@@ -291,29 +296,22 @@ public partial class BlueprintReadinessReportWindow
     #endregion
 
     /// <summary>
-    /// Keeps the group headers in step with the chosen module.
+    /// Keeps the Module and SubModule group headers in step with the chosen module; the column
+    /// groups are reached by position, Module at 1 and SubModule at 2, so reordering the XAML
+    /// groups changes which header is set.
+    /// The What-If groups follow at 3 and 4.
     /// </summary>
     private void VersusModuleComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
         try
         {
-            SetColumnGroupHeaders();
+            BlueprintGrid.ColumnGroups[1].Header = _dataContext.ModuleColumnGroupHeader;
+            BlueprintGrid.ColumnGroups[2].Header = _dataContext.SubModuleColumnGroupHeader;
+            BlueprintGrid.ColumnGroups[3].Header = _dataContext.WhatIfModuleColumnGroupHeader;
+            BlueprintGrid.ColumnGroups[4].Header = _dataContext.WhatIfSubModuleColumnGroupHeader;
         }
         catch (Exception)
         {
         }
-    }
-
-    /// <summary>
-    /// The column groups are reached by position (Module 1, SubModule 2, WhatIfModule 3,
-    /// WhatIfSubModule 4), so reordering the XAML groups changes which header is set. A group's
-    /// header is no binding target, unlike the columns' headers, which the XAML binds.
-    /// </summary>
-    private void SetColumnGroupHeaders()
-    {
-        BlueprintGrid.ColumnGroups[1].Header = _dataContext.ModuleColumnGroupHeader;
-        BlueprintGrid.ColumnGroups[2].Header = _dataContext.SubModuleColumnGroupHeader;
-        BlueprintGrid.ColumnGroups[3].Header = _dataContext.WhatIfModuleColumnGroupHeader;
-        BlueprintGrid.ColumnGroups[4].Header = _dataContext.WhatIfSubModuleColumnGroupHeader;
     }
 }
