@@ -59,6 +59,8 @@ public partial class BlueprintReadinessReportWindow
 
         // Update the grid's header to show the chosen module
         BlueprintGrid.ColumnGroups[2].Header = _dataContext.SubModuleColumnGroupHeader;
+        BlueprintGrid.ColumnGroups[3].Header = _dataContext.WhatIfModuleColumnGroupHeader;
+        BlueprintGrid.ColumnGroups[4].Header = _dataContext.WhatIfSubModuleColumnGroupHeader;
     }
 
     private void BlueprintGrid_OnSelectedCellsChanged(object sender, GridViewSelectedCellsChangedEventArgs e)
@@ -297,6 +299,7 @@ public partial class BlueprintReadinessReportWindow
     /// Keeps the Module and SubModule group headers in step with the chosen module; the column
     /// groups are reached by position, Module at 1 and SubModule at 2, so reordering the XAML
     /// groups changes which header is set.
+    /// The What-If groups follow at 3 and 4.
     /// </summary>
     private void VersusModuleComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
@@ -304,6 +307,8 @@ public partial class BlueprintReadinessReportWindow
         {
             BlueprintGrid.ColumnGroups[1].Header = _dataContext.ModuleColumnGroupHeader;
             BlueprintGrid.ColumnGroups[2].Header = _dataContext.SubModuleColumnGroupHeader;
+            BlueprintGrid.ColumnGroups[3].Header = _dataContext.WhatIfModuleColumnGroupHeader;
+            BlueprintGrid.ColumnGroups[4].Header = _dataContext.WhatIfSubModuleColumnGroupHeader;
         }
         catch (Exception)
         {
