@@ -167,12 +167,8 @@ namespace RalreLia.Stubs.Server
                     if (type is AccountAction.SendUserMessage or AccountAction.SendUserMessageAndEmail)
                     {
                         // A message for those users (Account/CheckMessages), from the caller.
-                        store.With(projectId, "Messages", t =>
-                        {
-                            var message = new JsonObject { ["Header"] = $"Message from {ModuleRoutes.UserName(c)}", ["Content"] = text, ["Status"] = 0, ["ProjectId"] = projectId };
-                            t.Rows.Add(new JsonObject { ["Id"] = t.NextId(), ["Sent"] = DateTime.Now, ["Message"] = message, ["To"] = new JsonArray(users.Select(x => (JsonNode)Json.Str(x, "UserName")).ToArray()) });
-                            return t;
-                        });
+                        var message = new JsonObject { ["Header"] = $"Message from {ModuleRoutes.UserName(c)}", ["Content"] = text, ["Status"] = 0, ["ProjectId"] = projectId };
+                        ProjectRoutes.Send(store, projectId, message, users.Select(x => Json.Str(x, "UserName")));
                     }
                     foreach (var user in users)
                     {

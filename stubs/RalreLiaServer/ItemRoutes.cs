@@ -17,7 +17,8 @@ namespace RalreLia.Stubs.Server
         /// NewNotes added to a module's items, each stored once per instance (InstanceIds, else
         /// InstanceId) as a NoteDto: NoteText becomes Note, NoteDate LastModifiedDate (now if not
         /// given), UserId AddedByUserId (the caller if not given), with a new NoteId and AddedBy
-        /// (the user); null fields are left out. The answer is the new NoteIds.
+        /// (the user); null fields are left out. The users it alerts get a message (Alert). The
+        /// answer is the new NoteIds.
         /// </summary>
         public static JsonArray AddNotes(Store store, int projectId, string module, int type, IEnumerable<JsonObject> newNotes, HttpContext c, string user) => store.With(projectId, "Notes/" + module, t =>
         {
@@ -39,11 +40,26 @@ namespace RalreLia.Stubs.Server
                     note["AddedByUserId"] = newNote["UserId"]?.DeepClone() ?? Json.Str((JsonObject)c.Items["user"], "UserId");
                     note["AddedBy"] = user;
                     t.Rows.Add(note);
+                    Alert(store, projectId, module, note, user);
                     ids.Add(Json.Int(note, "NoteId"));
                 }
             }
             return ids;
         });
+
+        /// <summary>A message (ProjectRoutes.Send) about the note to each user its AlertUserNames (comma separated) names.</summary>
+        private static void Alert(Store store, int projectId, string module, JsonObject note, string user)
+        {
+            var names = (Json.Str(note, "AlertUserNames") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            if (names.Length > 0)
+            {
+                ProjectRoutes.Send(store, projectId, new JsonObject
+                {
+                    ["Header"] = $"{user}: a note on {ItemTabRoutes.TitleOf(store, projectId, module, Json.Int(note, "InstanceId"))}", ["Content"] = Json.Str(note, "Note"), ["Status"] = 0,
+                    ["ProjectId"] = projectId, ["ModuleId"] = Json.Int(note, "ModuleId"), ["InstanceId"] = Json.Int(note, "InstanceId"),
+                }, names);
+            }
+        }
 
         /// <summary>Notes of one module's items, added by the caller (AddNotes).</summary>
         public static void MapNotes(RouteGroupBuilder g, Store store, string module, int type)
@@ -63,7 +79,7 @@ namespace RalreLia.Stubs.Server
             }
 
             // Body NoteDto, as the note's edit window sends it: its text, ProcessId, SubProcessId,
-            // IsPublic and AlertUserNames are stored.
+            // IsPublic and AlertUserNames are stored, and those users alerted.
             g.MapPost("/Notes/Update", async (int projectId, HttpRequest r) =>
             {
                 var note = Json.Obj(await Json.BodyAsync(r));
@@ -79,6 +95,7 @@ namespace RalreLia.Stubs.Server
                         stored[field] = note[field]?.DeepClone();
                     }
                     stored["LastModifiedDate"] = DateTime.Now;
+                    Alert(store, projectId, module, stored, ModuleRoutes.UserName(r.HttpContext));
                     return Json.Message("Note updated", 1, Json.Int(stored, "NoteId"));
                 });
             });

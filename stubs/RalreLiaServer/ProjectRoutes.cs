@@ -19,6 +19,13 @@ namespace RalreLia.Stubs.Server
             [1] = "Apps", [2] = "Users", [3] = "Devices", [4] = "Mail", [5] = "Bespoke", [6] = "DeployUnit", [8] = "Defects", [14] = "Tasks",
         };
 
+        /// <summary>A message (table "Messages") to the users of those names, or to every user of the project (to null).</summary>
+        public static void Send(Store store, int projectId, JsonNode message, IEnumerable<string> to) => store.With(projectId, "Messages", t =>
+        {
+            t.Rows.Add(new JsonObject { ["Id"] = t.NextId(), ["Sent"] = DateTime.Now, ["Message"] = message, ["To"] = to == null ? null : new JsonArray(to.Select(x => (JsonNode)x).ToArray()) });
+            return t;
+        });
+
         public static void Map(RouteGroupBuilder api, Store store, Accounts accounts)
         {
             static string UserId(HttpContext c) => Json.Str((JsonObject)c.Items["user"], "UserId");
@@ -128,20 +135,18 @@ namespace RalreLia.Stubs.Server
             }));
 
             // A message goes to every user of the project. CheckMessages answers those sent since
-            // sinceDateTime that the caller has not had yet (all of them with includeDelivered).
+            // sinceDateTime that the caller has not had yet (all of them with includeDelivered),
+            // of those sent to some users only the caller's.
             api.MapPost("/Account/SendMessages", async (int projectId, HttpRequest r) =>
             {
-                var message = await Json.BodyAsync(r);
-                return store.With(projectId, "Messages", t =>
-                {
-                    t.Rows.Add(new JsonObject { ["Id"] = t.NextId(), ["Sent"] = DateTime.Now, ["Message"] = message });
-                    return Results.Ok();
-                });
+                Send(store, projectId, await Json.BodyAsync(r), null);
+                return Results.Ok();
             });
             api.MapGet("/Account/CheckMessages", (int projectId, HttpContext c) => store.With(projectId, "Messages", t =>
             {
                 var since = Accounts.ParseDate(c.Request.Headers["sinceDateTime"].ToString()) ?? DateTime.MinValue;
-                var rows = t.Rows.Where(x => (DateTime)x["Sent"]! >= since && (Json.Header(c.Request, "includeDelivered") || !t.Seen.Contains($"{x["Id"]}:{ModuleRoutes.UserName(c)}"))).ToList();
+                var rows = t.Rows.Where(x => (DateTime)x["Sent"]! >= since && (Json.Header(c.Request, "includeDelivered") || !t.Seen.Contains($"{x["Id"]}:{ModuleRoutes.UserName(c)}"))
+                    && (x["To"] is not JsonArray to || to.Any(n => string.Equals(n?.ToString(), ModuleRoutes.UserName(c), StringComparison.OrdinalIgnoreCase)))).ToList();
                 rows.ForEach(x => t.Seen.Add($"{x["Id"]}:{ModuleRoutes.UserName(c)}"));
                 return Json.Send(Json.Array(rows.Select(x => x["Message"])));
             }));

@@ -140,6 +140,11 @@ namespace RalreLia.Tests.Api
             Assert.Equal((carol.UserName, rule.BlueprintRuleId), (account.UserName, Assert.Single(account.BlueprintRules).BlueprintRuleId));
             var session = await _server.LoginAsync(carol.UserName, password);
             Assert.True(session.User.IsInRole("Application-Edit"));
+            // SendUserMessage: only the chosen account gets the message.
+            var text = Unique("Welcome aboard");
+            await api.Project.Accounts.UpdateActionAsync(new UserAccountUpdateHelper([carol.UserId]) { ActionType = AccountAction.SendUserMessage, StringValue = text });
+            Assert.Single(await session.Project.Accounts.CheckMessagesAsync(false, DateTime.Now.AddDays(-7)), x => x.Content == text);
+            Assert.DoesNotContain(await api.Project.Accounts.CheckMessagesAsync(true, DateTime.Now.AddDays(-7)), x => x.Content == text);
             // A login token made for the new user opens a session of his own.
             var token = new Session();
             Assert.True((await token.LoginViaTokenAsync(_server.Url, 1, await api.Project.Accounts.CreateLoginTokenAsync(carol.UserName, password, null))).Succeeded);

@@ -98,10 +98,12 @@ namespace RalreLia.Tests.Api
             var api = await _server.LoginAsync();
             var id = (await api.Applications.Crud.CreateAsync(new NewApplication(Unique("Noted")))).AppId;
 
-            var added = await api.Applications.Notes.AddAsync(new NewNote(id, "Needs a licence key", 0, null, null, null));
+            var added = await api.Applications.Notes.AddAsync(new NewNote(id, "Needs a licence key", 0, null, null, null) { AlertUserNames = "alice, " });
             var notes = await api.Applications.Notes.GetNotesAsync(id);
 
             Assert.Equal(MsMessageStatus.Success, added.Status);
+            // The user AddNoteWindow alerts gets a message about the note.
+            Assert.Equal("Needs a licence key", Assert.Single(await api.Project.Accounts.CheckMessagesAsync(false, DateTime.Now.AddDays(-7)), x => x.InstanceId == id && x.ModuleId == 1).Content);
             var note = Assert.Single(notes);
             Assert.Equal(("Needs a licence key", "alice", api.User.UserId), (note.Note, note.AddedBy, note.AddedByUserId));
 
