@@ -8,6 +8,7 @@ using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Routing;
+using RalreLia.Shared.Enum;
 
 namespace RalreLia.Stubs.Server
 {
@@ -166,18 +167,54 @@ namespace RalreLia.Stubs.Server
         }
 
         /// <summary>
+        /// The part of a link a partial change is to: where the link joins other items besides
+        /// the one of key and those of others, those of others leave it for a link of their own
+        /// with key's item, which is answered; else the link itself.
+        /// </summary>
+        public static JsonObject Part(Table links, JsonObject link, string key, IList<string> others)
+        {
+            if (!ModuleRoutes.Modules.Values.Any(m => m.Key != key && !others.Contains(m.Key) && link[m.Key] != null))
+            {
+                return link;
+            }
+            var part = new JsonObject { ["LinkId"] = links.NextId(), [key] = Json.Int(link, key), ["IsRejected"] = Json.Flag(link, "IsRejected") };
+            foreach (var other in others)
+            {
+                part[other] = Json.Int(link, other);
+                link.Remove(other);
+            }
+            links.Rows.Add(part);
+            return part;
+        }
+
+        /// <summary>
         /// Links of a project, one table for every module: a row holds the key of each item it
         /// joins (AppId, MigrationId, DeviceId...), a LinkId and IsRejected.
         /// </summary>
         public static void MapLinks(RouteGroupBuilder g, Store store, string key)
         {
             // The links of one item, to the modules whose include header is not False, each with
-            // the columns of the items it joins.
+            // the columns of the items it joins. Links to archived or deleted items come only with
+            // includeArchiveDeleted, to pending applications only with includePendingQueue; without
+            // appPreRationalisation a superseded application's links are those of the one that
+            // superseded it.
             g.MapGet("/Links/{instanceId:int}", (int projectId, int instanceId, HttpRequest r) => store.With(projectId, "Links", t =>
             {
                 bool Off(string header) => r.Headers[header].ToString().Equals("False", StringComparison.OrdinalIgnoreCase);
-                return Json.Send(Json.Array(t.Rows.Where(x => Json.Int(x, key) == instanceId && !(Off("includeRejectedLinks") && Json.Flag(x, "IsRejected"))
-                    && Includes.Where(i => i.Key != key && x[i.Key] != null).ToList() is var others && (others.Count == 0 || others.Any(i => !Off(i.Header))))
+                JsonObject Current(JsonObject link)
+                {
+                    var row = Json.Obj(link);
+                    if (!Json.Header(r, "appPreRationalisation") && link["AppId"] != null && Json.Int(ItemTabRoutes.Item(store, projectId, "Applications", Json.Int(link, "AppId")), "SupersededBy") is var by and > 0)
+                    {
+                        row["AppId"] = by;
+                    }
+                    return row;
+                }
+                bool Shown(JsonObject item) => (Json.Header(r, "includeArchiveDeleted") || !Json.Flag(item, "IsArchived") && !Json.Flag(item, "IsDeleted"))
+                    && (Json.Header(r, "includePendingQueue") || Json.Int(item, "AppStatusId") != (int)AppStatus.Pending);
+                return Json.Send(Json.Array(t.Rows.Select(Current).Where(x => Json.Int(x, key) == instanceId && !(Off("includeRejectedLinks") && Json.Flag(x, "IsRejected"))
+                    && Includes.Where(i => i.Key != key && x[i.Key] != null).ToList() is var others && (others.Count == 0 || others.Any(i => !Off(i.Header)))
+                    && others.All(i => Shown(ItemTabRoutes.Item(store, projectId, ModuleRoutes.Modules.First(m => m.Value.Key == i.Key).Key, Json.Int(x, i.Key)))))
                     .Select(x => WithLinkedItems(store, projectId, x))));
             }));
 
@@ -221,7 +258,7 @@ namespace RalreLia.Stubs.Server
             // Reject, UnReject, Delete or LastUsedDate the links chosen by: Direct, body = link ids;
             // Items, headers fromId and *ModuleType, body = that module's item ids; Module, body =
             // this module's item ids, all their links to *ModuleType; Module/*Specific, body =
-            // { fromId: [item ids] }. A link is changed whole (whatever *WholeLink says).
+            // { fromId: [item ids] }. A link is changed whole unless *WholeLink is False (Part).
             g.MapPost("/Links/{scope}/{action}", async (int projectId, string scope, string action, HttpRequest r) =>
             {
                 var body = await Json.BodyAsync(r);
@@ -229,6 +266,7 @@ namespace RalreLia.Stubs.Server
                 var other = typeHeader != null && int.TryParse(r.Headers[typeHeader], out var type) ? KeyOf(type) : null;
                 var fromId = int.TryParse(r.Headers["fromId"], out var f) ? f : 0;
                 var change = action.ToLowerInvariant().Replace("specific", "");
+                var partial = r.Headers.Keys.FirstOrDefault(h => h.EndsWith("WholeLink", StringComparison.OrdinalIgnoreCase)) is { } whole && !Json.Header(r, whole);
                 Func<JsonObject, bool> pick = (scope.ToLowerInvariant(), action.EndsWith("Specific", StringComparison.OrdinalIgnoreCase), other != null) switch
                 {
                     ("direct", false, _) => x => Json.Ids(body).Contains(Json.Int(x, "LinkId")),
@@ -244,7 +282,7 @@ namespace RalreLia.Stubs.Server
                 return store.With(projectId, "Links", t =>
                 {
                     var rows = t.Rows.Where(pick).ToList();
-                    foreach (var row in rows)
+                    foreach (var row in rows.Select(x => partial ? Part(t, x, key, new[] { other }) : x))
                     {
                         if (change == "delete")
                         {

@@ -54,9 +54,10 @@ namespace RalreLia.Stubs.Server
         /// (ModuleRoutes.Create) when its module's create flag is set (an application as Pending
         /// with pending), else the row is invalid, as it is for an archived or deleted item. A row
         /// of two items or more then creates their link unless there is one of exactly them
-        /// (Create), or rejects or deletes the links that join them all, each change in the links'
-        /// history; the tags and LastUsedDate go on each link created or found. A preview changes
-        /// nothing; the answer is the LinkImportLog.
+        /// (Create), or rejects or deletes the links that join them all (DeletePartial: only their
+        /// part of a link that joins more), each change in the links' history; the tags and
+        /// LastUsedDate go on each link created or found. A preview changes nothing; the answer is
+        /// the LinkImportLog.
         /// </summary>
         private static LinkImportLog Import(Store store, int projectId, string user, List<(Dictionary<string, string>[] Fields, int LinkId, DateTime? LastUsed, string Text)> rows,
             ImportLinkActions action, bool[] create, bool pending, List<(int, string)> tags, bool preview)
@@ -155,8 +156,10 @@ namespace RalreLia.Stubs.Server
                     }
                     else
                     {
+                        // DeletePartial takes the row's other items out of a link that joins more,
+                        // its first item keeping the link with the rest (ItemRoutes.Part).
                         log.LinksDeleted += found.Count;
-                        found.Where(x => !preview).ToList().ForEach(x =>
+                        found.Where(x => !preview).Select(x => action == ImportLinkActions.DeletePartial && row.LinkId == 0 ? ItemRoutes.Part(links, x, keys.First().Key, keys.Skip(1).Select(k => k.Key).ToList()) : x).ToList().ForEach(x =>
                         {
                             links.Rows.Remove(x);
                             ItemRoutes.LinkHistory(store, projectId, x, "Delete", user);

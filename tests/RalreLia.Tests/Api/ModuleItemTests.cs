@@ -8,6 +8,7 @@ using RalreLia.Shared.Modules;
 using RalreLia.Shared.Modules.Applications;
 using RalreLia.Shared.Modules.DeploymentUnits;
 using RalreLia.Shared.Modules.Devices;
+using RalreLia.Shared.Modules.UserMigrations;
 using RalreLia.Shared.Project;
 using RalreLia.Shared.Project.Blueprints;
 using RalreLia.Shared.Project.CustomForms;
@@ -133,6 +134,23 @@ namespace RalreLia.Tests.Api
             // The links grid shows each linked item by its stored names.
             Assert.Equal((appName, hostName), (link.AppName, link.HostName));
             Assert.Equal(appName, fromDevice.Item1[0].AppName);
+
+            // The tab's toggles: links to an archived item only with includeArchiveDeleted; a superseded
+            // application's links show against its successor unless asked for as before rationalisation.
+            await api.ServiceLocator.Base(ModuleType.Devices).Update.ArchiveAsync(new List<int> { device }, true);
+            Assert.Empty((await api.Applications.Links.GetLinksAsync(app, true, true, true, true, true, true, true, true, false, false, false, false)).Item1);
+            Assert.Single((await api.Applications.Links.GetLinksAsync(app, true, true, true, true, true, true, true, true, true, false, false, false)).Item1);
+            var successor = (await api.Applications.Crud.CreateAsync(new NewApplication(Unique("Successor")))).AppId;
+            await api.Applications.Crud.SupersedeAsync(new List<int> { app }, successor, false);
+            Assert.Equal(successor, Assert.Single((await api.Devices.Links.GetLinksAsync(device, true, true, true, true, true, true, true, true, false, false, false, false)).Item1).AppId);
+            Assert.Equal(app, Assert.Single((await api.Devices.Links.GetLinksAsync(device, true, true, true, true, true, true, true, true, false, false, false, true)).Item1).AppId);
+
+            // A user linked to both in one link: taking his applications' part out of it keeps his link with the device.
+            var user = (await api.UserMigrations.Crud.CreateAsync(new NewUserMigration { SamAccount = Unique("u") })).MigrationId;
+            await api.Devices.Links.AddLinksAsync(new List<int> { device }, (int)ModuleType.Applications, new List<int> { app }, (int)ModuleType.UserMigrations, new List<int> { user });
+            await api.UserMigrations.Links.DeleteFromIdsToAllModuleTypeAsync(new List<int> { user }, (int)ModuleType.Applications, false);
+            var kept = Assert.Single((await api.UserMigrations.Links.GetLinksAsync(user, true, true, true, true, true, true, true, true, true, false, false, true)).Item1);
+            Assert.Equal((device, null), (kept.DeviceId, kept.AppId));
         }
 
         [Fact]

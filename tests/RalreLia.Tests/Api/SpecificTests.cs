@@ -288,6 +288,12 @@ namespace RalreLia.Tests.Api
                 contract.ImportLinkAction = ImportLinkActions.DeleteWhole;
                 Assert.Equal(1, (await api.Links.ImportFromFileAsync(file, contract, false)).LinksDeleted);
                 Assert.Empty(await api.Links.SearchLinksIdsOnlyAsync(new LinkSearcher { LimitToAppIds = { appId }, IncludeRejectedLinks = true }));
+                // Made again, DeletePartial takes only the user out: the application keeps its link with the device.
+                await api.Links.ImportUserAppDeviceLinksAsync(rows);
+                contract.ImportLinkAction = ImportLinkActions.DeletePartial;
+                Assert.Equal(1, (await api.Links.ImportFromFileAsync(file, contract, false)).LinksDeleted);
+                var kept = Assert.Single(await api.Links.SearchFullLinksAsync(new LinkSearcher { LimitToAppIds = { appId } }));
+                Assert.Equal((null, host), (kept.MigrationId, kept.HostName));
             }
             finally
             {
