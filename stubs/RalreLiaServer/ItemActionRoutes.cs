@@ -32,14 +32,32 @@ namespace RalreLia.Stubs.Server
         /// <summary>
         /// The ids of a module's items that a grid filter picks, by name: blueprintId,
         /// blueprintfolderId, blueprint and blueprintfolder (by path), TargetModule, surveyid and
-        /// testsignoffid (items with a result of it), customformfield (items whose value of the field
-        /// is str, any value where str is blank), defect and task (items linked to it). Null for
+        /// testsignoffid (items with a result of it; of its outcome where str is pass, fail or
+        /// untested), customformfield (items whose value of the field is str, any value where str
+        /// is blank), defect and task (items linked to it; to one in the process or sub-process of
+        /// that id where str is process or subprocess). Where str is any or none, surveyid,
+        /// testsignoffid, defect and task pick the items with some or with none of those. Null for
         /// a filter it does not know.
         /// </summary>
         public static HashSet<int> Pick(Store store, int projectId, string module, string name, string value, string str)
         {
             var id = int.TryParse(value, out var i) ? i : 0;
+            var part = (str ?? "").ToLowerInvariant();
             HashSet<int> From(string table, string field, Func<JsonObject, bool> pick) => store.With(projectId, table, t => t.Rows.Where(pick).Select(x => Json.Int(x, field)).ToHashSet());
+            HashSet<int> With(string table, Func<JsonObject, bool> pick)
+            {
+                var ids = From(table, "InstanceId", x => part is "any" or "none" || pick(x));
+                return part == "none" ? From(module, "Id", x => !ids.Contains(Json.Int(x, "Id"))) : ids;
+            }
+            // A result's outcome is its CompleteResult answer: 1 or pass, 0 or fail, else untested.
+            bool Of(JsonObject result) => part is not ("pass" or "fail" or "untested") || part == Json.Str(result["DataValues"], "CompleteResult")?.ToLowerInvariant() switch
+            {
+                "1" or "pass" or "true" => "pass",
+                "0" or "fail" or "false" => "fail",
+                _ => "untested",
+            };
+            bool Linked(string other, int otherId) => part is "process" or "subprocess"
+                ? Json.Int(ItemTabRoutes.Item(store, projectId, other, otherId), part == "process" ? "ProcessId" : "SubProcessId") == id : otherId == id;
             HashSet<int> InBlueprints(HashSet<int> ids) => From("ItemBlueprints/" + module, "InstanceId", x => ids.Contains(Json.Int(x, "BlueprintId")));
             int AtPath(bool isBlueprint) => Json.Int(store.With(projectId, "Blueprints", t => BlueprintRoutes.AtPath(t, value, isBlueprint, false)), "ItemId");
             return name.ToLowerInvariant() switch
@@ -49,11 +67,11 @@ namespace RalreLia.Stubs.Server
                 "blueprint" => InBlueprints(new HashSet<int> { AtPath(true) }),
                 "blueprintfolder" => InBlueprints(Under(store, projectId, AtPath(false))),
                 "targetmodule" => From(module, "Id", x => Json.Int(x, "TargetModuleId") == id),
-                "surveyid" => From("SurveyResults/" + module, "InstanceId", x => Json.Int(x, "SurveyId") == id),
-                "testsignoffid" => From("TestSignOffs/" + module, "InstanceId", x => Json.Int(x, "TestTypeId") == id),
+                "surveyid" => With("SurveyResults/" + module, x => Json.Int(x, "SurveyId") == id && Of(x)),
+                "testsignoffid" => With("TestSignOffs/" + module, x => Json.Int(x, "TestTypeId") == id && Of(x)),
                 "customformfield" => From("CustomFormValues/" + module, "InstanceId", x => Json.Int(x, "FieldId") == id && (string.IsNullOrEmpty(str) ? !string.IsNullOrEmpty(Json.Str(x, "FieldValue")) : Json.Str(x, "FieldValue") == str)),
-                "defect" => From("ItemDefects/" + module, "InstanceId", x => Json.Int(x, "DefectId") == id),
-                "task" => From("ItemTasks/" + module, "InstanceId", x => Json.Int(x, "TaskId") == id),
+                "defect" => With("ItemDefects/" + module, x => Linked("Defects", Json.Int(x, "DefectId"))),
+                "task" => With("ItemTasks/" + module, x => Linked("Tasks", Json.Int(x, "TaskId"))),
                 _ => null,
             };
         }
@@ -281,6 +299,19 @@ namespace RalreLia.Stubs.Server
         }
 
         /// <summary>
+        /// The fields each module's name search matches, as the grid's ribbon labels it
+        /// (GridViewRibbonSegments): custom id; SAM account, UPN / email, employee id; host name,
+        /// email; mailbox, bespoke and deployment unit name.
+        /// </summary>
+        private static readonly Dictionary<string, string[]> NameSearches = new(StringComparer.OrdinalIgnoreCase)
+        {
+            ["Applications/searchdbbyname"] = new[] { "CustomerId" }, ["UserMigrations/searchdbbyname"] = new[] { "SamAccount" },
+            ["UserMigrations/searchdbbyname2"] = new[] { "UserPrincipalName", "Email" }, ["UserMigrations/searchdbbyname3"] = new[] { "EmployeeId" },
+            ["Devices/searchdbbyname"] = new[] { "HostName" }, ["Devices/searchdbbyname2"] = new[] { "Email" }, ["Mailboxes/searchdbbyname"] = new[] { "MailName1" },
+            ["Bespoke/searchdbbyname"] = new[] { "BespokeName1" }, ["DeploymentUnits/searchdbbyname"] = new[] { "DeployUnit" },
+        };
+
+        /// <summary>
         /// The grid filters that read other tables: Filter/{name}/{id}/{str} and Filter/Object
         /// (PrimaryGridFilter) by Pick, AdvBlueprints and AdvCustomForm, of the items the grid shows
         /// (ModuleRoutes.Shown); paged as Filter/{name}/{value}.
@@ -292,10 +323,11 @@ namespace RalreLia.Stubs.Server
 
             g.MapGet("/Filter/{name}/{id:int}/{str}", (int projectId, string name, int id, string str, HttpRequest r) => PickedIds(projectId, Pick(store, projectId, module, name, id.ToString(), Uri.UnescapeDataString(str)), r));
 
-            // searchdbbyid takes FilterIds, searchdbbyname* the items named in FilterNames, linktags
-            // the items with a link tagged (TagIds) with one of FilterIds, any other name what
-            // Pick takes for FilterStr (else FilterId). SubFilterMode then joins them with the
-            // SubFilterIds: Common keeps those in both, Exclude the SubFilterIds not picked, AddTo all.
+            // searchdbbyid takes FilterIds, searchdbbyname* the items whose field of that search
+            // (NameSearches) is one of FilterNames, linktags the items with a link tagged (TagIds)
+            // with one of FilterIds, any other name what Pick takes for FilterStr (else
+            // FilterId). SubFilterMode then joins them with the SubFilterIds: Common keeps those in
+            // both, Exclude the SubFilterIds not picked, AddTo all.
             g.MapPost("/Filter/Object", async (int projectId, HttpRequest r) =>
             {
                 var filter = Json.Obj(await Json.BodyAsync(r));
@@ -306,7 +338,7 @@ namespace RalreLia.Stubs.Server
                 {
                     "searchdbbyid" => ids,
                     "linktags" => store.With(projectId, "Links", t => t.Rows.Where(x => x[key] != null && Json.Ids(x["TagIds"]).Any(ids.Contains)).Select(x => Json.Int(x, key)).ToHashSet()),
-                    _ when name.StartsWith("searchdbbyname") => store.With(projectId, module, t => t.Rows.Where(x => ModuleRoutes.Named(x, names)).Select(x => Json.Int(x, "Id")).ToHashSet()),
+                    _ when NameSearches.TryGetValue($"{module}/{name}", out var fields) => store.With(projectId, module, t => t.Rows.Where(x => fields.Any(f => names.Contains(Json.Str(x, f) ?? ""))).Select(x => Json.Int(x, "Id")).ToHashSet()),
                     _ => Pick(store, projectId, module, name, Json.Str(filter, "FilterStr") is { Length: > 0 } s ? s : Json.Int(filter, "FilterId").ToString(), ""),
                 };
                 var sub = Json.Ids(filter["SubFilterIds"]);

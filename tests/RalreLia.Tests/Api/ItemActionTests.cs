@@ -87,6 +87,12 @@ namespace RalreLia.Tests.Api
             Assert.Equal(new[] { ids[1] }, await Search(SearchByMode.Common));
             Assert.Equal(new[] { ids[2] }, await Search(SearchByMode.Exclude));
             Assert.Equal(ids, await Search(SearchByMode.AddTo));
+            // The applications' name search is "By Custom Id": an application named as the id is not found.
+            var customId = Unique("Sys_");
+            var custom = (await api.Applications.Crud.CreateAsync(new NewApplication(Unique("D")) { CustomerId = customId })).AppId;
+            await NewApplicationsAsync(api, customId);
+            var byName = new PrimaryGridFilter(ModuleType.Applications, "searchdbbyname", 0) { FilterNames = { customId } };
+            Assert.Equal(custom, Assert.Single(await api.Applications.Filters.FilterByObjectAsync(byName, null)).AppId);
         }
 
         [Fact]

@@ -165,7 +165,7 @@ namespace RalreLia.Tests.Api
             var id = await NewApplicationAsync(api, "Surveyed");
             var survey = await api.Project.Surveys.CreateNewSurveyAsync("Readiness " + id, (int)ModuleType.Applications);
             var surveys = api.ServiceLocator.Base(ModuleType.Applications).Surveys;
-            var answer = new SurveyResult { InstanceId = id, SurveyId = survey.SurveyId, DataValues = { ["Ready"] = "Yes" } };
+            var answer = new SurveyResult { InstanceId = id, SurveyId = survey.SurveyId, DataValues = { ["Ready"] = "Yes", ["CompleteResult"] = "Pass" } };
 
             await surveys.UpdateSurveyResultsAsync(new List<SurveyResult> { answer }, false);
             await surveys.LockSurveyInstancesAsync(survey.SurveyId, new List<int> { id });
@@ -174,6 +174,9 @@ namespace RalreLia.Tests.Api
 
             var result = Assert.Single(await surveys.GetSurveyResultsByInstanceAsync(id), x => x.SurveyId == survey.SurveyId);
             Assert.Equal(("Yes", true), (result.DataValues["Ready"], result.IsLocked));
+            // The grid's survey filter: the item under the survey's Pass, not its Fail.
+            Assert.Equal(id, Assert.Single(await api.Applications.Filters.FilterAsync("surveyid", survey.SurveyId, "pass", null)).AppId);
+            Assert.Empty(await api.Applications.Filters.FilterAsync("surveyid", survey.SurveyId, "fail", null));
         }
 
         /// <summary>
