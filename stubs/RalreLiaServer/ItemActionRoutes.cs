@@ -156,7 +156,7 @@ namespace RalreLia.Stubs.Server
             {
                 var g = api.MapGroup("/" + module);
                 MapBlueprints(g, store, module);
-                MapActions(g, store, module);
+                MapActions(g, store, module, settings);
                 MapFilters(g, store, module, key);
                 MapUpdates(g, store, module, key, type);
                 MapEmails(g, store, module, type, accounts);
@@ -261,7 +261,7 @@ namespace RalreLia.Stubs.Server
         /// Items) and scripts. With no script host here, running a button answers that it was not
         /// run; the run of its script (RunScriptId) is recorded as MapScripts records one.
         /// </summary>
-        private static void MapActions(RouteGroupBuilder g, Store store, string module)
+        private static void MapActions(RouteGroupBuilder g, Store store, string module, JsonObject settings)
         {
             JsonObject Button(int projectId, HttpRequest r) => store.With(projectId, "UiButtons", t => t.Find("ButtonId", int.TryParse(r.Headers["buttonId"], out var id) ? id : 0) is { } row ? RegistryRoutes.Node(t, "ButtonId", row) : null);
             g.MapPost("/Button/Get", (int projectId, HttpRequest r) => Button(projectId, r) is { } button ? Json.Send(button) : Results.NotFound());
@@ -285,11 +285,15 @@ namespace RalreLia.Stubs.Server
             });
 
             // Body: the text (a JSON string). Its [Field] keywords filled in from the item, and from
-            // the test sign-off of header TestSignOff-Id.
+            // the test sign-off of header TestSignOff-Id; an email's link keyword
+            // ([{Module}-Url-Email-{id}], RegistryRoutes) becomes the email's web link for the item
+            // (and the sign-off): {PublicUrl}/{projectId}/p/email/{id}/{instanceId}[/{sign-off id}].
             g.MapPost("/ParseText/{useMarkdown:bool}/{instanceId:int}", async (int projectId, int instanceId, HttpRequest r) =>
             {
                 var text = JsonNode.Parse(await new StreamReader(r.Body).ReadToEndAsync())?.ToString();
                 var signOff = int.TryParse(r.Headers["TestSignOff-Id"], out var id) ? store.With(projectId, "TestSignOffs/" + module, t => t.Find("TestResultId", id)) : null;
+                var url = $"{Json.Str(AdminRoutes.Settings(store, projectId, settings)["Project"], "PublicUrl")}/{projectId}/p/email/";
+                text = Regex.Replace(text ?? "", @"\[\w+-Url-Email-(\d+)\]", m => $"{url}{m.Groups[1].Value}/{instanceId}{(signOff != null ? $"/{id}" : "")}");
                 return Json.Send(ItemTabRoutes.Item(store, projectId, module, instanceId) is { } item ? Parse(text, item, signOff) : $"Error: {module} item {instanceId} not found");
             });
 

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
 using RalreLia.Shared.Enum;
+using RalreLia.Shared.Modules.Mailboxes;
 using RalreLia.Shared.Project.CustomForms;
 using RalreLia.Shared.Project.EmailBuilder.EmailElements;
 using RalreLia.Shared.Project.Extensions;
@@ -143,6 +144,10 @@ namespace RalreLia.Tests.Api
             var response = await registry.UpdateEmailTemplateAsync(template);
 
             Assert.Contains(keywords.SelectMany(x => x.Keywords), x => x.Keyword == $"[Mailboxes-CF-{fieldId}]");
+            // The registry's email preview: the template's link keyword becomes its web link for a mailbox.
+            var mailbox = (await api.Mailboxes.Crud.CreateAsync(new NewMailbox(Unique("Sales")))).MailId;
+            var link = await api.ServiceLocator.Base(ModuleType.Mailboxes).Misc.ParseTextBlockAsync(mailbox, keywords.Single(x => x.DisplayName == "This email's link").Keyword, false);
+            Assert.Equal($"{(await api.Project.GetProjectConfigAsync()).Project.PublicUrl}/1/p/email/{id}/{mailbox}", link);
             Assert.Equal(MsMessageStatus.Success, response.Status);
             Assert.Equal(template.TemplateBodyText, (await registry.GetEmailTemplateAsync(id)).TemplateBodyText);
         }
