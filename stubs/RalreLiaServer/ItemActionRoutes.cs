@@ -428,8 +428,10 @@ namespace RalreLia.Stubs.Server
 
             // Body CloneNewItem: a new item with the details of InstanceId and, for each option
             // (CloneData), its rows of that tab: notes, blueprints, links, dependencies (on, of),
-            // contacts, tasks, defects, attachments, a custom form's values (by tab name), a
-            // defect's parent items. The answer's Tag is the new id.
+            // contacts, tasks and defects (those not in a Ready or Out of Scope process or
+            // sub-process), attachments, a custom form's values (by tab name), a defect's parent
+            // items, a deployment unit's schedule config, a contact's related items. The answer's
+            // Tag is the new id.
             g.MapPost("/Clone", async (int projectId, HttpContext c) =>
             {
                 var clone = Json.Obj(await Json.BodyAsync(c.Request));
@@ -440,6 +442,8 @@ namespace RalreLia.Stubs.Server
                     return Json.Message($"{module} item {from} not found", 3, null, 400);
                 }
                 var to = Json.Int(copy, "Id");
+                var (closed, closedSubs) = ReportRoutes.OfStatus(store, projectId, ProcessStatusFlags.Ready | ProcessStatusFlags.OutOfScope);
+                bool Open(string other, int id) => ItemTabRoutes.Item(store, projectId, other, id) is { } x && !closed.Contains(Json.Int(x, "ProcessId")) && !closedSubs.Contains(Json.Int(x, "SubProcessId"));
                 static (string Table, string Field, string IdName, Func<JsonObject, bool> Pick)[] Rows(string table, string field, string idName = null, Func<JsonObject, bool> pick = null) => new[] { (table, field, idName, pick) };
                 var tabs = new Dictionary<string, (string Table, string Field, string IdName, Func<JsonObject, bool> Pick)[]>(StringComparer.OrdinalIgnoreCase)
                 {
@@ -449,10 +453,12 @@ namespace RalreLia.Stubs.Server
                     ["Dependency_On"] = Rows("Dependencies", "InstanceId", null, x => Json.Int(x, "ModuleId") == type),
                     ["Dependency_Of"] = Rows("Dependencies", "DependInstanceId", null, x => Json.Int(x, "DependModuleId") == type && Json.Int(x, "DependProjectId") == projectId),
                     ["Contacts"] = Rows("ItemContacts/" + module, "InstanceId", "Id"),
-                    ["Tasks"] = Rows("ItemTasks/" + module, "InstanceId"),
-                    ["Defects"] = Rows("ItemDefects/" + module, "InstanceId"),
+                    ["Tasks"] = Rows("ItemTasks/" + module, "InstanceId", null, x => Open("Tasks", Json.Int(x, "TaskId"))),
+                    ["Defects"] = Rows("ItemDefects/" + module, "InstanceId", null, x => Open("Defects", Json.Int(x, "DefectId"))),
                     ["Attachments"] = Rows("Attachments/" + module, "InstanceId", "AttachmentId"),
                     ["Defect_Parent"] = ModuleRoutes.Modules.Keys.SelectMany(m => Rows("ItemDefects/" + m, "DefectId")).ToArray(),
+                    ["ScheduleConfig"] = Rows("DeployUnitSchedules", "DeployUnitId"),
+                    ["Related"] = ModuleRoutes.Modules.Keys.SelectMany(m => Rows("ItemContacts/" + m, "ContactId", "Id")).ToArray(),
                 };
                 foreach (var form in CustomFormTypes.GetCustomFormsByModule((ModuleType)type))
                 {

@@ -82,7 +82,7 @@ namespace RalreLia.Stubs.Server
         }
 
         /// <summary>The ids of the processes and of the sub-processes (table "Processes") whose StatusId, a ProcessStatus, is among the flags.</summary>
-        private static (List<int>, List<int>) OfStatus(Store store, int projectId, ProcessStatusFlags flags) => store.With(projectId, "Processes", t =>
+        internal static (List<int>, List<int>) OfStatus(Store store, int projectId, ProcessStatusFlags flags) => store.With(projectId, "Processes", t =>
             (t.Rows.Where(x => flags.HasFlag((ProcessStatusFlags)(1 << Json.Int(x, "StatusId")))).Select(x => Json.Int(x, "ProcessId")).ToList(),
              t.Rows.SelectMany(x => Json.Objects(x["SubProcesses"])).Where(x => flags.HasFlag((ProcessStatusFlags)(1 << Json.Int(x, "StatusId")))).Select(x => Json.Int(x, "SubProcessId")).ToList()));
 

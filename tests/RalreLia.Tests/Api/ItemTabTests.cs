@@ -10,7 +10,9 @@ using RalreLia.Shared.Modules.Contacts;
 using RalreLia.Shared.Modules.Defects;
 using RalreLia.Shared.Modules.Tasks;
 using RalreLia.Shared.Modules.UserMigrations;
+using RalreLia.Shared.Project.Common;
 using RalreLia.Shared.Project.CustomForms;
+using RalreLia.Shared.Project.Processes;
 using RalreLia.Shared.Project.Surveys;
 using Xunit;
 using static RalreLia.Tests.Api.ServerFixture;
@@ -102,6 +104,19 @@ namespace RalreLia.Tests.Api
             await item.Defects.AddExistingDefectAsync(new DefectsToInstancesDto((int)ModuleType.Applications, new List<int> { defect.DefectId }, new List<int> { id }));
             Assert.True(await api.Defects.Crud.RemoveMultipleDefectsAsync(new DefectsToInstancesDto((int)ModuleType.Applications, new List<int> { defect.DefectId }, new List<int> { id })));
             Assert.Empty(await item.Defects.GetDefectsAsync(id));
+
+            // With the first task in a Ready process, the grid's task filter finds the item by that
+            // process, and a clone takes only the open task ("Tasks - Only Open").
+            var open = (await api.Tasks.Crud.CreateAsync(new NewTask { Subject = "Sign it off" })).TaskId;
+            await item.Tasks.AddExistingTaskAsync(new AddExistingTasks(new List<int> { open }, new List<int> { id }));
+            var done = await api.Project.Processes.CreateAsync("Tasks", Unique("Done"), 1);
+            done.StatusId = (int)ProcessStatus.Ready;
+            await api.Project.Processes.UpdateAsync((int)ModuleType.Tasks, new List<ProcessItem> { done });
+            await api.ServiceLocator.Base(ModuleType.Tasks).Update.MoveToProcessAsync(new MoveToProcess(new List<int> { task }, done.ProcessId));
+            Assert.Equal(id, Assert.Single(await api.Applications.Filters.FilterAsync("task", done.ProcessId, "process", null)).AppId);
+            Assert.DoesNotContain(id, (await api.Applications.Filters.FilterAsync("task", 0, "none", null)).Select(x => x.AppId));
+            var clone = Convert.ToInt32((await item.Update.CloneAsync(new CloneNewItem { InstanceId = id, Options = { new CloneItemOption("Tasks - Only Open", "Tasks", true) } })).Tag);
+            Assert.Equal(open, Assert.Single(await item.Tasks.GetTasksAsync(clone)).TaskId);
         }
 
         [Fact]
