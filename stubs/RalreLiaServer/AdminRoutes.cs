@@ -318,10 +318,11 @@ namespace RalreLia.Stubs.Server
                 });
             });
 
-            // A new project (header projectName) gets the next id, --project's settings if the
-            // options ask for the basic configuration (else none), and the caller as a member;
-            // the reply's Tag is its id.
-            api.MapPost("/Config/Project/Create", async (HttpRequest r) =>
+            // A new project (header projectName) gets the next id, a copy of each part of this
+            // project's configuration that the NewProjectOptions tick (BasicConfig: its settings;
+            // Processes, MenuItems, CustomForms, Surveys (and test types), Roles: role groups),
+            // and the caller as a member; the reply's Tag is its id.
+            api.MapPost("/Config/Project/Create", async (int projectId, HttpRequest r) =>
             {
                 var name = r.Headers["projectName"].ToString().Trim();
                 var options = Json.Obj(await Json.BodyAsync(r));
@@ -332,11 +333,19 @@ namespace RalreLia.Stubs.Server
                         return Json.Message(name.Length == 0 ? "A project needs a name." : $"A project named {name} already exists.", 3, null, 400);
                     }
                     var id = Projects().Max(x => x.Id) + 1;
-                    var seed = Json.Flag(options, "BasicConfig") ? Json.Obj(settings) : new JsonObject();
+                    var seed = Json.Flag(options, "BasicConfig") ? Json.Obj(Stored(projectId)) : new JsonObject();
                     var project = Json.Obj(seed["Project"]);
                     project["ProjectName"] = name;
                     seed["Project"] = project;
                     Settings(store, id, seed);
+                    foreach (var (_, table) in new[] { ("Processes", "Processes"), ("MenuItems", "MenuItems"), ("CustomForms", "CustomForms"), ("Surveys", "Surveys"), ("Surveys", "TestTypes"), ("Roles", "RoleGroups") }.Where(x => Json.Flag(options, x.Item1)))
+                    {
+                        store.With(projectId, table, from => store.With(id, table, t =>
+                        {
+                            t.CopyFrom(from);
+                            return t;
+                        }));
+                    }
                     Accounts.Join((JsonObject)r.HttpContext.Items["user"], id, name);
                     return Json.Message($"Project {name} created", 1, id);
                 });

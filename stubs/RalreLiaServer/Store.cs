@@ -48,6 +48,13 @@ namespace RalreLia.Stubs.Server
         }
 
         public bool Remove(string idName, int id) => Rows.RemoveAll(x => Json.Int(x, idName) == id) > 0;
+
+        /// <summary>Adds a copy of each row of another table, ids kept, and counts on from its last id.</summary>
+        public void CopyFrom(Table other)
+        {
+            Rows.AddRange(other.Rows.Select(Json.Obj));
+            _lastId = Math.Max(_lastId, other._lastId);
+        }
     }
 
     /// <summary>The tables of every project, keyed "projectId/name", under one lock.</summary>

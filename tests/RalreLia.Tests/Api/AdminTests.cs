@@ -224,12 +224,18 @@ namespace RalreLia.Tests.Api
         {
             var api = await _server.LoginAsync();
             var name = Unique("Project ");
+            // "Copy this Project's configuration" ticks its processes but not its surveys.
+            var process = await api.Project.Processes.CreateAsync("Applications", Unique("Packaging"), 1);
+            var survey = await api.Project.Surveys.CreateNewSurveyAsync(Unique("Readiness"), 1);
 
             var created = await api.Project.Admin.CreateProjectAsync(name, new NewProjectOptions(NewProjectOptions.ConfigType.Internal));
             var projectId = Convert.ToInt32(created.Tag);
             Assert.Equal(projectId, (await api.Project.Admin.ExistsAsync(name)).ProjectId);
             var other = await _server.LoginAsync(projectId: projectId);
-            Assert.Equal(name, (await other.Project.GetProjectConfigAsync()).Project.ProjectName);
+            var copied = await other.Project.GetProjectConfigAsync();
+            Assert.Equal(name, copied.Project.ProjectName);
+            Assert.Contains(copied.Core[1].RawProcessList, x => (x.ProcessId, x.ProcessName) == (process.ProcessId, process.ProcessName));
+            Assert.DoesNotContain(copied.Core[1].SurveyList, x => x.SurveyName == survey.SurveyName);
 
             // Upkeep and self-update: plain answers, each in the server's log; nothing is run.
             Assert.Equal(MsMessageStatus.Warning, (await other.Project.Admin.RunHouseKeepingJobAsync("Purge_Old_Logs")).Status);
