@@ -32,14 +32,32 @@ namespace RalreLia.Stubs.Server
         /// <summary>
         /// The ids of a module's items that a grid filter picks, by name: blueprintId,
         /// blueprintfolderId, blueprint and blueprintfolder (by path), TargetModule, surveyid and
-        /// testsignoffid (items with a result of it), customformfield (items whose value of the field
-        /// is str, any value where str is blank), defect and task (items linked to it). Null for
+        /// testsignoffid (items with a result of it; of its outcome where str is pass, fail or
+        /// untested), customformfield (items whose value of the field is str, any value where str
+        /// is blank), defect and task (items linked to it; to one in the process or sub-process of
+        /// that id where str is process or subprocess). Where str is any or none, surveyid,
+        /// testsignoffid, defect and task pick the items with some or with none of those. Null for
         /// a filter it does not know.
         /// </summary>
         public static HashSet<int> Pick(Store store, int projectId, string module, string name, string value, string str)
         {
             var id = int.TryParse(value, out var i) ? i : 0;
+            var part = (str ?? "").ToLowerInvariant();
             HashSet<int> From(string table, string field, Func<JsonObject, bool> pick) => store.With(projectId, table, t => t.Rows.Where(pick).Select(x => Json.Int(x, field)).ToHashSet());
+            HashSet<int> With(string table, Func<JsonObject, bool> pick)
+            {
+                var ids = From(table, "InstanceId", x => part is "any" or "none" || pick(x));
+                return part == "none" ? From(module, "Id", x => !ids.Contains(Json.Int(x, "Id"))) : ids;
+            }
+            // A result's outcome is its CompleteResult answer: 1 or pass, 0 or fail, else untested.
+            bool Of(JsonObject result) => part is not ("pass" or "fail" or "untested") || part == Json.Str(result["DataValues"], "CompleteResult")?.ToLowerInvariant() switch
+            {
+                "1" or "pass" or "true" => "pass",
+                "0" or "fail" or "false" => "fail",
+                _ => "untested",
+            };
+            bool Linked(string other, int otherId) => part is "process" or "subprocess"
+                ? Json.Int(ItemTabRoutes.Item(store, projectId, other, otherId), part == "process" ? "ProcessId" : "SubProcessId") == id : otherId == id;
             HashSet<int> InBlueprints(HashSet<int> ids) => From("ItemBlueprints/" + module, "InstanceId", x => ids.Contains(Json.Int(x, "BlueprintId")));
             int AtPath(bool isBlueprint) => Json.Int(store.With(projectId, "Blueprints", t => BlueprintRoutes.AtPath(t, value, isBlueprint, false)), "ItemId");
             return name.ToLowerInvariant() switch
@@ -49,11 +67,11 @@ namespace RalreLia.Stubs.Server
                 "blueprint" => InBlueprints(new HashSet<int> { AtPath(true) }),
                 "blueprintfolder" => InBlueprints(Under(store, projectId, AtPath(false))),
                 "targetmodule" => From(module, "Id", x => Json.Int(x, "TargetModuleId") == id),
-                "surveyid" => From("SurveyResults/" + module, "InstanceId", x => Json.Int(x, "SurveyId") == id),
-                "testsignoffid" => From("TestSignOffs/" + module, "InstanceId", x => Json.Int(x, "TestTypeId") == id),
+                "surveyid" => With("SurveyResults/" + module, x => Json.Int(x, "SurveyId") == id && Of(x)),
+                "testsignoffid" => With("TestSignOffs/" + module, x => Json.Int(x, "TestTypeId") == id && Of(x)),
                 "customformfield" => From("CustomFormValues/" + module, "InstanceId", x => Json.Int(x, "FieldId") == id && (string.IsNullOrEmpty(str) ? !string.IsNullOrEmpty(Json.Str(x, "FieldValue")) : Json.Str(x, "FieldValue") == str)),
-                "defect" => From("ItemDefects/" + module, "InstanceId", x => Json.Int(x, "DefectId") == id),
-                "task" => From("ItemTasks/" + module, "InstanceId", x => Json.Int(x, "TaskId") == id),
+                "defect" => With("ItemDefects/" + module, x => Linked("Defects", Json.Int(x, "DefectId"))),
+                "task" => With("ItemTasks/" + module, x => Linked("Tasks", Json.Int(x, "TaskId"))),
                 _ => null,
             };
         }
@@ -138,7 +156,7 @@ namespace RalreLia.Stubs.Server
             {
                 var g = api.MapGroup("/" + module);
                 MapBlueprints(g, store, module);
-                MapActions(g, store, module);
+                MapActions(g, store, module, settings);
                 MapFilters(g, store, accounts, settings, module, key);
                 MapUpdates(g, store, module, key, type);
                 MapEmails(g, store, module, type, accounts);
@@ -243,7 +261,7 @@ namespace RalreLia.Stubs.Server
         /// Items) and scripts. With no script host here, running a button answers that it was not
         /// run; the run of its script (RunScriptId) is recorded as MapScripts records one.
         /// </summary>
-        private static void MapActions(RouteGroupBuilder g, Store store, string module)
+        private static void MapActions(RouteGroupBuilder g, Store store, string module, JsonObject settings)
         {
             JsonObject Button(int projectId, HttpRequest r) => store.With(projectId, "UiButtons", t => t.Find("ButtonId", int.TryParse(r.Headers["buttonId"], out var id) ? id : 0) is { } row ? RegistryRoutes.Node(t, "ButtonId", row) : null);
             g.MapPost("/Button/Get", (int projectId, HttpRequest r) => Button(projectId, r) is { } button ? Json.Send(button) : Results.NotFound());
@@ -267,11 +285,15 @@ namespace RalreLia.Stubs.Server
             });
 
             // Body: the text (a JSON string). Its [Field] keywords filled in from the item, and from
-            // the test sign-off of header TestSignOff-Id.
+            // the test sign-off of header TestSignOff-Id; an email's link keyword
+            // ([{Module}-Url-Email-{id}], RegistryRoutes) becomes the email's web link for the item
+            // (and the sign-off): {PublicUrl}/{projectId}/p/email/{id}/{instanceId}[/{sign-off id}].
             g.MapPost("/ParseText/{useMarkdown:bool}/{instanceId:int}", async (int projectId, int instanceId, HttpRequest r) =>
             {
                 var text = JsonNode.Parse(await new StreamReader(r.Body).ReadToEndAsync())?.ToString();
                 var signOff = int.TryParse(r.Headers["TestSignOff-Id"], out var id) ? store.With(projectId, "TestSignOffs/" + module, t => t.Find("TestResultId", id)) : null;
+                var url = $"{Json.Str(AdminRoutes.Settings(store, projectId, settings)["Project"], "PublicUrl")}/{projectId}/p/email/";
+                text = Regex.Replace(text ?? "", @"\[\w+-Url-Email-(\d+)\]", m => $"{url}{m.Groups[1].Value}/{instanceId}{(signOff != null ? $"/{id}" : "")}");
                 return Json.Send(ItemTabRoutes.Item(store, projectId, module, instanceId) is { } item ? Parse(text, item, signOff) : $"Error: {module} item {instanceId} not found");
             });
 
@@ -279,6 +301,19 @@ namespace RalreLia.Stubs.Server
             g.MapPost("/ParseTextBulk", async (int projectId, HttpRequest r) => Json.Send(new JsonObject(Json.Objects(await Json.BodyAsync(r)).Select(x => KeyValuePair.Create(Json.Int(x, "InstanceId").ToString(),
                 (JsonNode)(ItemTabRoutes.Item(store, projectId, module, Json.Int(x, "InstanceId")) is { } item ? Parse(Json.Str(x, "Text"), item) : $"Error: {module} item {Json.Int(x, "InstanceId")} not found"))))));
         }
+
+        /// <summary>
+        /// The fields each module's name search matches, as the grid's ribbon labels it
+        /// (GridViewRibbonSegments): custom id; SAM account, UPN / email, employee id; host name,
+        /// email; mailbox, bespoke and deployment unit name.
+        /// </summary>
+        private static readonly Dictionary<string, string[]> NameSearches = new(StringComparer.OrdinalIgnoreCase)
+        {
+            ["Applications/searchdbbyname"] = new[] { "CustomerId" }, ["UserMigrations/searchdbbyname"] = new[] { "SamAccount" },
+            ["UserMigrations/searchdbbyname2"] = new[] { "UserPrincipalName", "Email" }, ["UserMigrations/searchdbbyname3"] = new[] { "EmployeeId" },
+            ["Devices/searchdbbyname"] = new[] { "HostName" }, ["Devices/searchdbbyname2"] = new[] { "Email" }, ["Mailboxes/searchdbbyname"] = new[] { "MailName1" },
+            ["Bespoke/searchdbbyname"] = new[] { "BespokeName1" }, ["DeploymentUnits/searchdbbyname"] = new[] { "DeployUnit" },
+        };
 
         /// <summary>
         /// The grid filters that read other tables: Filter/{name}/{id}/{str} and Filter/Object
@@ -292,10 +327,11 @@ namespace RalreLia.Stubs.Server
 
             g.MapGet("/Filter/{name}/{id:int}/{str}", (int projectId, string name, int id, string str, HttpRequest r) => PickedIds(projectId, Pick(store, projectId, module, name, id.ToString(), Uri.UnescapeDataString(str)), r));
 
-            // searchdbbyid takes FilterIds, searchdbbyname* the items named in FilterNames, linktags
-            // the items with a link tagged (TagIds) with one of FilterIds, any other name what
-            // Pick takes for FilterStr (else FilterId). SubFilterMode then joins them with the
-            // SubFilterIds: Common keeps those in both, Exclude the SubFilterIds not picked, AddTo all.
+            // searchdbbyid takes FilterIds, searchdbbyname* the items whose field of that search
+            // (NameSearches) is one of FilterNames, linktags the items with a link tagged (TagIds)
+            // with one of FilterIds, any other name what Pick takes for FilterStr (else
+            // FilterId). SubFilterMode then joins them with the SubFilterIds: Common keeps those in
+            // both, Exclude the SubFilterIds not picked, AddTo all.
             g.MapPost("/Filter/Object", async (int projectId, HttpRequest r) =>
             {
                 var filter = Json.Obj(await Json.BodyAsync(r));
@@ -306,7 +342,7 @@ namespace RalreLia.Stubs.Server
                 {
                     "searchdbbyid" => ids,
                     "linktags" => store.With(projectId, "Links", t => t.Rows.Where(x => x[key] != null && Json.Ids(x["TagIds"]).Any(ids.Contains)).Select(x => Json.Int(x, key)).ToHashSet()),
-                    _ when name.StartsWith("searchdbbyname") => store.With(projectId, module, t => t.Rows.Where(x => ModuleRoutes.Named(x, names)).Select(x => Json.Int(x, "Id")).ToHashSet()),
+                    _ when NameSearches.TryGetValue($"{module}/{name}", out var fields) => store.With(projectId, module, t => t.Rows.Where(x => fields.Any(f => names.Contains(Json.Str(x, f) ?? ""))).Select(x => Json.Int(x, "Id")).ToHashSet()),
                     _ => Pick(store, projectId, module, name, Json.Str(filter, "FilterStr") is { Length: > 0 } s ? s : Json.Int(filter, "FilterId").ToString(), ""),
                 };
                 var sub = Json.Ids(filter["SubFilterIds"]);
@@ -395,8 +431,10 @@ namespace RalreLia.Stubs.Server
 
             // Body CloneNewItem: a new item with the details of InstanceId and, for each option
             // (CloneData), its rows of that tab: notes, blueprints, links, dependencies (on, of),
-            // contacts, tasks, defects, attachments, a custom form's values (by tab name), a
-            // defect's parent items. The answer's Tag is the new id.
+            // contacts, tasks and defects (those not in a Ready or Out of Scope process or
+            // sub-process), attachments, a custom form's values (by tab name), a defect's parent
+            // items, a deployment unit's schedule config, a contact's related items. The answer's
+            // Tag is the new id.
             g.MapPost("/Clone", async (int projectId, HttpContext c) =>
             {
                 var clone = Json.Obj(await Json.BodyAsync(c.Request));
@@ -407,6 +445,8 @@ namespace RalreLia.Stubs.Server
                     return Json.Message($"{module} item {from} not found", 3, null, 400);
                 }
                 var to = Json.Int(copy, "Id");
+                var (closed, closedSubs) = ReportRoutes.OfStatus(store, projectId, ProcessStatusFlags.Ready | ProcessStatusFlags.OutOfScope);
+                bool Open(string other, int id) => ItemTabRoutes.Item(store, projectId, other, id) is { } x && !closed.Contains(Json.Int(x, "ProcessId")) && !closedSubs.Contains(Json.Int(x, "SubProcessId"));
                 static (string Table, string Field, string IdName, Func<JsonObject, bool> Pick)[] Rows(string table, string field, string idName = null, Func<JsonObject, bool> pick = null) => new[] { (table, field, idName, pick) };
                 var tabs = new Dictionary<string, (string Table, string Field, string IdName, Func<JsonObject, bool> Pick)[]>(StringComparer.OrdinalIgnoreCase)
                 {
@@ -416,10 +456,12 @@ namespace RalreLia.Stubs.Server
                     ["Dependency_On"] = Rows("Dependencies", "InstanceId", null, x => Json.Int(x, "ModuleId") == type),
                     ["Dependency_Of"] = Rows("Dependencies", "DependInstanceId", null, x => Json.Int(x, "DependModuleId") == type && Json.Int(x, "DependProjectId") == projectId),
                     ["Contacts"] = Rows("ItemContacts/" + module, "InstanceId", "Id"),
-                    ["Tasks"] = Rows("ItemTasks/" + module, "InstanceId"),
-                    ["Defects"] = Rows("ItemDefects/" + module, "InstanceId"),
+                    ["Tasks"] = Rows("ItemTasks/" + module, "InstanceId", null, x => Open("Tasks", Json.Int(x, "TaskId"))),
+                    ["Defects"] = Rows("ItemDefects/" + module, "InstanceId", null, x => Open("Defects", Json.Int(x, "DefectId"))),
                     ["Attachments"] = Rows("Attachments/" + module, "InstanceId", "AttachmentId"),
                     ["Defect_Parent"] = ModuleRoutes.Modules.Keys.SelectMany(m => Rows("ItemDefects/" + m, "DefectId")).ToArray(),
+                    ["ScheduleConfig"] = Rows("DeployUnitSchedules", "DeployUnitId"),
+                    ["Related"] = ModuleRoutes.Modules.Keys.SelectMany(m => Rows("ItemContacts/" + m, "ContactId", "Id")).ToArray(),
                 };
                 foreach (var form in CustomFormTypes.GetCustomFormsByModule((ModuleType)type))
                 {

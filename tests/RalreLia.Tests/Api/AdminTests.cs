@@ -140,6 +140,11 @@ namespace RalreLia.Tests.Api
             Assert.Equal((carol.UserName, rule.BlueprintRuleId), (account.UserName, Assert.Single(account.BlueprintRules).BlueprintRuleId));
             var session = await _server.LoginAsync(carol.UserName, password);
             Assert.True(session.User.IsInRole("Application-Edit"));
+            // SendUserMessage: only the chosen account gets the message.
+            var text = Unique("Welcome aboard");
+            await api.Project.Accounts.UpdateActionAsync(new UserAccountUpdateHelper([carol.UserId]) { ActionType = AccountAction.SendUserMessage, StringValue = text });
+            Assert.Single(await session.Project.Accounts.CheckMessagesAsync(false, DateTime.Now.AddDays(-7)), x => x.Content == text);
+            Assert.DoesNotContain(await api.Project.Accounts.CheckMessagesAsync(true, DateTime.Now.AddDays(-7)), x => x.Content == text);
             // A login token made for the new user opens a session of his own.
             var token = new Session();
             Assert.True((await token.LoginViaTokenAsync(_server.Url, 1, await api.Project.Accounts.CreateLoginTokenAsync(carol.UserName, password, null))).Succeeded);
@@ -219,12 +224,18 @@ namespace RalreLia.Tests.Api
         {
             var api = await _server.LoginAsync();
             var name = Unique("Project ");
+            // "Copy this Project's configuration" ticks its processes but not its surveys.
+            var process = await api.Project.Processes.CreateAsync("Applications", Unique("Packaging"), 1);
+            var survey = await api.Project.Surveys.CreateNewSurveyAsync(Unique("Readiness"), 1);
 
             var created = await api.Project.Admin.CreateProjectAsync(name, new NewProjectOptions(NewProjectOptions.ConfigType.Internal));
             var projectId = Convert.ToInt32(created.Tag);
             Assert.Equal(projectId, (await api.Project.Admin.ExistsAsync(name)).ProjectId);
             var other = await _server.LoginAsync(projectId: projectId);
-            Assert.Equal(name, (await other.Project.GetProjectConfigAsync()).Project.ProjectName);
+            var copied = await other.Project.GetProjectConfigAsync();
+            Assert.Equal(name, copied.Project.ProjectName);
+            Assert.Contains(copied.Core[1].RawProcessList, x => (x.ProcessId, x.ProcessName) == (process.ProcessId, process.ProcessName));
+            Assert.DoesNotContain(copied.Core[1].SurveyList, x => x.SurveyName == survey.SurveyName);
 
             // Upkeep and self-update: plain answers, each in the server's log; nothing is run.
             Assert.Equal(MsMessageStatus.Warning, (await other.Project.Admin.RunHouseKeepingJobAsync("Purge_Old_Logs")).Status);

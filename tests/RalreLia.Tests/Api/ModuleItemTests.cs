@@ -8,6 +8,7 @@ using RalreLia.Shared.Modules;
 using RalreLia.Shared.Modules.Applications;
 using RalreLia.Shared.Modules.DeploymentUnits;
 using RalreLia.Shared.Modules.Devices;
+using RalreLia.Shared.Modules.UserMigrations;
 using RalreLia.Shared.Project;
 using RalreLia.Shared.Project.Blueprints;
 using RalreLia.Shared.Project.CustomForms;
@@ -105,10 +106,12 @@ namespace RalreLia.Tests.Api
             var api = await _server.LoginAsync();
             var id = (await api.Applications.Crud.CreateAsync(new NewApplication(Unique("Noted")))).AppId;
 
-            var added = await api.Applications.Notes.AddAsync(new NewNote(id, "Needs a licence key", 0, null, null, null));
+            var added = await api.Applications.Notes.AddAsync(new NewNote(id, "Needs a licence key", 0, null, null, null) { AlertUserNames = "alice, " });
             var notes = await api.Applications.Notes.GetNotesAsync(id);
 
             Assert.Equal(MsMessageStatus.Success, added.Status);
+            // The user AddNoteWindow alerts gets a message about the note.
+            Assert.Equal("Needs a licence key", Assert.Single(await api.Project.Accounts.CheckMessagesAsync(false, DateTime.Now.AddDays(-7)), x => x.InstanceId == id && x.ModuleId == 1).Content);
             var note = Assert.Single(notes);
             Assert.Equal(("Needs a licence key", "alice", api.User.UserId), (note.Note, note.AddedBy, note.AddedByUserId));
 
@@ -144,6 +147,23 @@ namespace RalreLia.Tests.Api
             // The grid's device count is the application's links to devices.
             var counted = new GridViewExtensions { LinkCounts = { DeviceCount = true } };
             Assert.Equal(1, Assert.Single(await api.Applications.Filters.AllAsync(counted, appName)).DeviceCount);
+
+            // The tab's toggles: links to an archived item only with includeArchiveDeleted; a superseded
+            // application's links show against its successor unless asked for as before rationalisation.
+            await api.ServiceLocator.Base(ModuleType.Devices).Update.ArchiveAsync(new List<int> { device }, true);
+            Assert.Empty((await api.Applications.Links.GetLinksAsync(app, true, true, true, true, true, true, true, true, false, false, false, false)).Item1);
+            Assert.Single((await api.Applications.Links.GetLinksAsync(app, true, true, true, true, true, true, true, true, true, false, false, false)).Item1);
+            var successor = (await api.Applications.Crud.CreateAsync(new NewApplication(Unique("Successor")))).AppId;
+            await api.Applications.Crud.SupersedeAsync(new List<int> { app }, successor, false);
+            Assert.Equal(successor, Assert.Single((await api.Devices.Links.GetLinksAsync(device, true, true, true, true, true, true, true, true, false, false, false, false)).Item1).AppId);
+            Assert.Equal(app, Assert.Single((await api.Devices.Links.GetLinksAsync(device, true, true, true, true, true, true, true, true, false, false, false, true)).Item1).AppId);
+
+            // A user linked to both in one link: taking his applications' part out of it keeps his link with the device.
+            var user = (await api.UserMigrations.Crud.CreateAsync(new NewUserMigration { SamAccount = Unique("u") })).MigrationId;
+            await api.Devices.Links.AddLinksAsync(new List<int> { device }, (int)ModuleType.Applications, new List<int> { app }, (int)ModuleType.UserMigrations, new List<int> { user });
+            await api.UserMigrations.Links.DeleteFromIdsToAllModuleTypeAsync(new List<int> { user }, (int)ModuleType.Applications, false);
+            var kept = Assert.Single((await api.UserMigrations.Links.GetLinksAsync(user, true, true, true, true, true, true, true, true, true, false, false, true)).Item1);
+            Assert.Equal((device, null), (kept.DeviceId, kept.AppId));
         }
 
         [Fact]
