@@ -65,7 +65,7 @@ namespace RalreLia.Stubs.Server
             own["SuspendedDays"] = Json.Array(Json.Objects(suspended).Where(x => !Json.Flag(x, "DeleteThis")));
         }
 
-        private static void Use(DeploymentUnitSlotUtilisation slot, int used)
+        internal static void Use(DeploymentUnitSlotUtilisation slot, int used)
         {
             slot.UsedSlots += used;
             slot.FreeSlots = Math.Max(0, slot.TotalSlots - slot.UsedSlots - slot.BlockedSlots);
@@ -78,7 +78,7 @@ namespace RalreLia.Stubs.Server
         /// that day, gives NumOfSlots slots from its StartTime to its EndTime. Each of the unit's
         /// items booked at that start uses one, each block another.
         /// </summary>
-        private static List<DeploymentUnitSlotUtilisation> Slots(Store store, int projectId, JsonObject unit)
+        internal static List<DeploymentUnitSlotUtilisation> Slots(Store store, int projectId, JsonObject unit)
         {
             var (rules, suspended) = Rules(store, projectId, unit, Json.Flag(unit, "UseGlobalSchedule"));
             var booked = Members(store, projectId, unit).Select(x => SpecificRoutes.Date(x, "DeployUnitSlotStart")).ToList();

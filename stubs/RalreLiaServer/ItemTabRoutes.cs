@@ -73,7 +73,7 @@ namespace RalreLia.Stubs.Server
         /// designer's sections (table "CustomForms", CustomClientSection rows) whose form type is of
         /// the module.
         /// </summary>
-        private static List<(CustomFormType Form, JsonObject Section, JsonObject Field)> FormFields(Store store, int projectId, int type)
+        internal static List<(CustomFormType Form, JsonObject Section, JsonObject Field)> FormFields(Store store, int projectId, int type)
         {
             return store.With(projectId, "CustomForms", t => t.Rows.Where(s => type == 0 || (int)CustomFormTypes.GetModuleType(Json.Int(s, "CustomFormId")) == type).ToList())
                 .SelectMany(s => Json.Objects(s["CustomFormFields"]).Select(f => (CustomFormTypes.TryGetCustomFormType(Json.Int(s, "CustomFormId"), out var form) ? form : null, s, f))).ToList();
@@ -663,51 +663,56 @@ namespace RalreLia.Stubs.Server
             g.MapPost("/Dependencies/Add", async (int projectId, HttpRequest r) => Change(projectId, r, await Json.IdsAsync(r), true));
             g.MapDelete("/Dependencies/Remove", async (int projectId, HttpRequest r) => Change(projectId, r, await Json.IdsAsync(r), false));
 
-            // The DependencyReport of the items sent: what each depends on (IsDependency) and, with
-            // includeDependencyOf, what depends on it, depth first to maxDepth levels (0: all),
-            // the items themselves at depth 0 with includeRoot. Without asTree an item is listed
-            // once.
-            g.MapPost("/Dependencies", async (int projectId, HttpRequest r) =>
+            // The DependencyReport of the items sent (DependencyItems) by the headers maxDepth,
+            // includeDependencyOf, includeRoot and asTree.
+            g.MapPost("/Dependencies", async (int projectId, HttpRequest r) => Json.Send(new JsonObject { ["Items"] = DependencyItems(store, projectId, type, await Json.IdsAsync(r),
+                int.TryParse(r.Headers["maxDepth"], out var d) ? d : 0, Json.Header(r, "includeDependencyOf"), Json.Header(r, "includeRoot"), Json.Header(r, "asTree")) }));
+        }
+
+        /// <summary>
+        /// The DependencyReport items of a module's items: what each depends on (IsDependency) and,
+        /// with dependencyOf, what depends on it, depth first to maxDepth levels (0: all), the items
+        /// themselves at depth 0 with includeRoot. Without asTree an item is listed once.
+        /// </summary>
+        public static JsonArray DependencyItems(Store store, int projectId, int type, List<int> ids, int maxDepth, bool dependencyOf, bool includeRoot, bool asTree)
+        {
+            maxDepth = maxDepth > 0 ? maxDepth : int.MaxValue;
+            var rows = store.With(projectId, "Dependencies", t => t.Rows.ToList());
+            var items = new JsonArray();
+            var seen = new HashSet<(bool, int, int, int)>();
+            void Add(int project, int moduleId, int instanceId, int depth, bool isDependency, HashSet<(int, int)> path)
             {
-                var ids = await Json.IdsAsync(r);
-                var maxDepth = int.TryParse(r.Headers["maxDepth"], out var d) && d > 0 ? d : int.MaxValue;
-                var rows = store.With(projectId, "Dependencies", t => t.Rows.ToList());
-                var items = new JsonArray();
-                var seen = new HashSet<(bool, int, int, int)>();
-                void Add(int project, int moduleId, int instanceId, int depth, bool isDependency, HashSet<(int, int)> path)
+                var item = Item(store, project, ModuleRoutes.ModuleOf(moduleId), instanceId);
+                if (item == null || !seen.Add((isDependency, project, moduleId, instanceId)) && !asTree)
                 {
-                    var item = Item(store, project, ModuleRoutes.ModuleOf(moduleId), instanceId);
-                    if (item == null || !seen.Add((isDependency, project, moduleId, instanceId)) && !Json.Header(r, "asTree"))
+                    return;
+                }
+                items.Add(new JsonObject
+                {
+                    ["Module"] = ModuleRoutes.ModuleOf(moduleId), ["ModuleId"] = moduleId, ["ProjectId"] = project, ["InstanceId"] = instanceId, ["ItemName"] = CommonRoutes.TitleOf(item),
+                    ["Process"] = Json.Str(item, "Process"), ["Depth"] = depth, ["IsTopLevel"] = depth <= 1, ["IsDependency"] = isDependency, ["TierDepth"] = depth.ToString(),
+                });
+                var next = isDependency
+                    ? rows.Where(x => project == projectId && Json.Int(x, "ModuleId") == moduleId && Json.Int(x, "InstanceId") == instanceId).Select(x => (Json.Int(x, "DependProjectId"), Json.Int(x, "DependModuleId"), Json.Int(x, "DependInstanceId")))
+                    : rows.Where(x => Json.Int(x, "DependProjectId") == project && Json.Int(x, "DependModuleId") == moduleId && Json.Int(x, "DependInstanceId") == instanceId).Select(x => (projectId, Json.Int(x, "ModuleId"), Json.Int(x, "InstanceId")));
+                foreach (var (p, m, i) in next.Where(x => depth < maxDepth && !path.Contains((x.Item2, x.Item3))).ToList())
+                {
+                    Add(p, m, i, depth + 1, isDependency, new HashSet<(int, int)>(path) { (m, i) });
+                }
+            }
+            foreach (var id in ids)
+            {
+                foreach (var isDependency in dependencyOf ? new[] { true, false } : new[] { true })
+                {
+                    var count = items.Count;
+                    Add(projectId, type, id, 0, isDependency, new HashSet<(int, int)> { (type, id) });
+                    if (!includeRoot && items.Count > count)
                     {
-                        return;
-                    }
-                    items.Add(new JsonObject
-                    {
-                        ["Module"] = ModuleRoutes.ModuleOf(moduleId), ["ModuleId"] = moduleId, ["ProjectId"] = project, ["InstanceId"] = instanceId, ["ItemName"] = CommonRoutes.TitleOf(item),
-                        ["Process"] = Json.Str(item, "Process"), ["Depth"] = depth, ["IsTopLevel"] = depth <= 1, ["IsDependency"] = isDependency, ["TierDepth"] = depth.ToString(),
-                    });
-                    var next = isDependency
-                        ? rows.Where(x => project == projectId && Json.Int(x, "ModuleId") == moduleId && Json.Int(x, "InstanceId") == instanceId).Select(x => (Json.Int(x, "DependProjectId"), Json.Int(x, "DependModuleId"), Json.Int(x, "DependInstanceId")))
-                        : rows.Where(x => Json.Int(x, "DependProjectId") == project && Json.Int(x, "DependModuleId") == moduleId && Json.Int(x, "DependInstanceId") == instanceId).Select(x => (projectId, Json.Int(x, "ModuleId"), Json.Int(x, "InstanceId")));
-                    foreach (var (p, m, i) in next.Where(x => depth < maxDepth && !path.Contains((x.Item2, x.Item3))).ToList())
-                    {
-                        Add(p, m, i, depth + 1, isDependency, new HashSet<(int, int)>(path) { (m, i) });
+                        items.RemoveAt(count);
                     }
                 }
-                foreach (var id in ids)
-                {
-                    foreach (var isDependency in Json.Header(r, "includeDependencyOf") ? new[] { true, false } : new[] { true })
-                    {
-                        var count = items.Count;
-                        Add(projectId, type, id, 0, isDependency, new HashSet<(int, int)> { (type, id) });
-                        if (!Json.Header(r, "includeRoot") && items.Count > count)
-                        {
-                            items.RemoveAt(count);
-                        }
-                    }
-                }
-                return Json.Send(new JsonObject { ["Items"] = items });
-            });
+            }
+            return items;
         }
 
         /// <summary>

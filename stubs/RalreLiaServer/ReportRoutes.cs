@@ -21,7 +21,7 @@ using RalreLia.Shared.Project.Reporting.Support;
 
 namespace RalreLia.Stubs.Server
 {
-    public static class ReportRoutes
+    public static partial class ReportRoutes
     {
         /// <summary>A module's table (its route name) and its items' key, by ModuleType number; nulls for other modules.</summary>
         public static (string Table, string Key) ModuleOf(int moduleId)
@@ -87,22 +87,38 @@ namespace RalreLia.Stubs.Server
              t.Rows.SelectMany(x => Json.Objects(x["SubProcesses"])).Where(x => flags.HasFlag((ProcessStatusFlags)(1 << Json.Int(x, "StatusId")))).Select(x => Json.Int(x, "SubProcessId")).ToList()));
 
         /// <summary>
-        /// The (not archived or deleted) items of one module linked (by links not rejected) to each
-        /// item of another, by the other's id; of the same module, each item itself. Under a
-        /// readiness tier: by links with one of its IncludeLinkTagIds (if any) and none of its
-        /// ExcludeLinkTagIds; archived and deleted items with IncludeArchivedOrDeleted, pending
-        /// applications only with IncludePendingApplications, core ones not with
-        /// ExcludeCoreApplications; with IncludeDependencies also the items of the module that these
-        /// depend on ("Dependencies" of this project), with CrossModuleDependencies also those that
-        /// the other's item depends on. With UseStatusForReadiness, the tier's ready and out of scope
-        /// processes and sub-processes are those of the Ready and Out of Scope status.
+        /// The (not archived or deleted) items of one module joined (Joined) to each item of another,
+        /// by the other's id, each once.
         /// </summary>
-        private static ILookup<int, JsonObject> Linked(Store store, int projectId, int fromModuleId, int toModuleId, ReadinessTier tier = null)
+        private static ILookup<int, JsonObject> Linked(Store store, int projectId, int fromModuleId, int toModuleId, ReadinessTier tier = null) =>
+            Joined(store, projectId, fromModuleId, toModuleId, tier).DistinctBy(x => (x.Parent, Id(x.Item))).ToLookup(x => x.Parent, x => x.Item);
+
+        /// <summary>
+        /// The (not archived or deleted) items of one module joined to each item of another, by the
+        /// other's id, each with the row that joins them (none for a dependency): by links not
+        /// rejected, or as Related joins them; of the same module, each item itself; of
+        /// Dependencies, the items each depends on. Under a readiness tier: by links with one of its
+        /// IncludeLinkTagIds (if any) and none of its ExcludeLinkTagIds; archived and deleted items
+        /// with IncludeArchivedOrDeleted, pending applications only with IncludePendingApplications,
+        /// core ones not with ExcludeCoreApplications; with IncludeDependencies also the items of the
+        /// module that these depend on ("Dependencies" of this project), with CrossModuleDependencies
+        /// also those that the other's item depends on. With UseStatusForReadiness, the tier's ready
+        /// and out of scope processes and sub-processes are those of the Ready and Out of Scope
+        /// status. With a data-mining tier's options: rejected links too with Link_StatusInfo; a link
+        /// to a superseded application joins the one that superseded it unless
+        /// Link_PreRationalisation; dependencies of every level unless Dependencies_FirstLevel.
+        /// </summary>
+        private static List<(int Parent, JsonObject Item, JsonObject Link)> Joined(Store store, int projectId, int fromModuleId, int toModuleId, ReadinessTier tier = null, ICollection<string> options = null)
         {
             if (tier?.UseStatusForReadiness == true)
             {
                 (tier.ReadyProcessIds, tier.ReadySubProcessIds) = OfStatus(store, projectId, ProcessStatusFlags.Ready);
                 (tier.OutOfScopeProcessIds, tier.OutOfScopeSubProcessIds) = OfStatus(store, projectId, ProcessStatusFlags.OutOfScope);
+            }
+            if (toModuleId == (int)ModuleType.Dependencies)
+            {
+                return store.With(projectId, "Dependencies", t => t.Rows.Where(x => Json.Int(x, "ModuleId") == fromModuleId).ToList()).Select(x => (Json.Int(x, "InstanceId"),
+                    ItemTabRoutes.Item(store, Json.Int(x, "DependProjectId"), ModuleRoutes.ModuleOf(Json.Int(x, "DependModuleId")), Json.Int(x, "DependInstanceId")), (JsonObject)null)).Where(x => x.Item2 != null).ToList();
             }
             var (from, to) = (ModuleOf(fromModuleId).Key ?? "", ModuleOf(toModuleId).Key ?? "");
             var items = Items(store, projectId, toModuleId, new ReportDataSource
@@ -110,14 +126,20 @@ namespace RalreLia.Stubs.Server
                 IncludeArchived = tier?.IncludeArchivedOrDeleted == true, IncludeDeleted = tier?.IncludeArchivedOrDeleted == true,
                 AppStatusFlags = tier?.IncludePendingApplications == false ? AppStatusFlags.Pending : 0, ExcludeAppStatus = true,
             }).Where(x => tier?.ExcludeCoreApplications != true || !Json.Flag(x, "IsCoreApp")).ToDictionary(Id);
-            var pairs = fromModuleId == toModuleId ? items.Keys.Select(x => (Parent: x, Child: x)).ToList() : store.With(projectId, "Links", t => t.Rows.Where(x => x[from] != null && !Json.Flag(x, "IsRejected")
+            var by = options?.Contains("Link_PreRationalisation") == false ? SupersededBy(store, projectId) : new Dictionary<int, int>();
+            int Side(int moduleId, int id) => moduleId == (int)ModuleType.Applications ? Supersedence(by, id).DefaultIfEmpty(id).Last() : id;
+            var pairs = fromModuleId == toModuleId ? items.Keys.Select(x => (Parent: x, Child: x, Link: (JsonObject)null)).ToList() : store.With(projectId, "Links", t => t.Rows.Where(x => x[from] != null
+                && (options?.Contains("Link_StatusInfo") == true || !Json.Flag(x, "IsRejected"))
                 && (tier == null || (tier.IncludeLinkTagIds.Count == 0 || Json.Ids(x["TagIds"]).Intersect(tier.IncludeLinkTagIds).Any()) && !Json.Ids(x["TagIds"]).Intersect(tier.ExcludeLinkTagIds).Any()))
-                .Select(x => (Parent: Json.Int(x, from), Child: Json.Int(x, to))).ToList());
+                .Select(x => (Parent: Side(fromModuleId, Json.Int(x, from)), Child: Side(toModuleId, Json.Int(x, to)), Link: x)).ToList()).Concat(Related(store, projectId, fromModuleId, toModuleId)).ToList();
             var depends = store.With(projectId, "Dependencies", t => t.Rows.Where(x => tier?.IncludeDependencies == true && Json.Int(x, "DependModuleId") == toModuleId && Json.Int(x, "DependProjectId") == projectId)
                 .ToLookup(x => (Json.Int(x, "ModuleId"), Json.Int(x, "InstanceId")), x => Json.Int(x, "DependInstanceId")));
-            return pairs.SelectMany(x => depends[(toModuleId, x.Child)].Select(c => (x.Parent, Child: c)).Prepend(x))
-                .Concat(depends.Where(x => tier?.CrossModuleDependencies == true && x.Key.Item1 == fromModuleId).SelectMany(x => x.Select(c => (Parent: x.Key.Item2, Child: c))))
-                .Where(x => items.ContainsKey(x.Child)).Distinct().ToLookup(x => x.Parent, x => items[x.Child]);
+            IEnumerable<int> DependsOn(int id) => tier?.IncludeDependencies != true ? Enumerable.Empty<int>()
+                : Json.Objects(ItemTabRoutes.DependencyItems(store, projectId, toModuleId, new List<int> { id }, options?.Contains("Dependencies_FirstLevel") == false ? 0 : 1, false, false, false))
+                    .Where(x => Json.Int(x, "ModuleId") == toModuleId && Json.Int(x, "ProjectId") == projectId).Select(x => Json.Int(x, "InstanceId"));
+            return pairs.SelectMany(x => DependsOn(x.Child).Select(c => (x.Parent, Child: c, Link: (JsonObject)null)).Prepend(x))
+                .Concat(depends.Where(x => tier?.CrossModuleDependencies == true && x.Key.Item1 == fromModuleId).SelectMany(x => x.Select(c => (Parent: x.Key.Item2, Child: c, Link: (JsonObject)null))))
+                .Where(x => items.ContainsKey(x.Child)).Select(x => (x.Parent, items[x.Child], x.Link)).ToList();
         }
 
         private static bool InScope(ReadinessTier tier, JsonObject item)
@@ -282,27 +304,30 @@ namespace RalreLia.Stubs.Server
                 return Json.Send(ForCaller(store, projectId, found, User(c)));
             }));
 
-            // The rows of the top tier's items that the data source picks, each joined to the items
-            // of every additional tier linked to it (a row per combination, empty cells where there
-            // are none) and to its readiness under each readiness tier: Links and ReadyCount, its
+            // The rows of the top tier's items that the data source picks (TopItems), each joined to
+            // the rows of every additional tier (TierRows; a row per combination, empty cells where
+            // there are none) and to its readiness under each readiness tier: Links and ReadyCount, its
             // linked items of the tier's module in scope and those ready, and IsReady, all of them
             // ready, counted by Readiness (for a tier of its own module, the item itself). Each tier's
-            // FieldList are columns named {ModuleType}_{field}; then the data source's FilterExpression
+            // FieldList, with the fields and columns its options add (AddOptionFields, OptionColumns),
+            // are columns named {ModuleType}_{field} (Prefixed); then the data source's FilterExpression
             // and SortExpression as a DataView row filter and sort (an expression it cannot run fails
             // the report). Data starts with the row of sample values (AddJsonDataTypesRow) that the
             // client takes off again; Columns are keyed by ordinal.
             r.MapPost("/Datamining/Run", async (int projectId, HttpRequest q) =>
             {
                 var dmr = await BodyAsync<DataMiningReport>(q);
-                var tiers = new[] { dmr.TopTier }.Concat(dmr.AdditionalTiers).Select(t => (t.ModuleId, t.FieldList)).Concat(dmr.ReadinessTiers.Select(t => (t.ModuleId, t.FieldList))).ToList();
-                var fields = tiers.SelectMany((t, i) => t.FieldList.Select(f => (Tier: i, Column: new DataminingReportResult.ColumnInfo
-                    { ModuleId = t.ModuleId, InternalName = f, DisplayName = f, PrefixedName = $"{(ModuleType)t.ModuleId}_{f}" }))).DistinctBy(x => x.Column.PrefixedName).ToList();
-                var items = Items(store, projectId, dmr.TopTier.ModuleId, dmr.DataSource);
+                dmr.AdditionalTiers.Prepend(dmr.TopTier).ToList().ForEach(t => AddOptionFields(store, projectId, settings, t));
+                var tiers = new[] { dmr.TopTier }.Concat(dmr.AdditionalTiers).Select(t => (t.ModuleId, FieldList: t.FieldList.Concat(OptionColumns(dmr, t)).ToList())).Concat(dmr.ReadinessTiers.Select(t => (t.ModuleId, t.FieldList))).ToList();
+                var used = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+                var fields = tiers.SelectMany((t, i) => t.FieldList.Distinct().Select(f => (Tier: i, Column: new DataminingReportResult.ColumnInfo
+                    { ModuleId = t.ModuleId, InternalName = f, DisplayName = f, PrefixedName = Prefixed(used, t.ModuleId, f) }))).ToList();
+                var items = TopItems(store, projectId, dmr, Items(store, projectId, dmr.TopTier.ModuleId, dmr.DataSource));
                 var rows = items.Select(x => new List<JsonObject> { x });
                 foreach (var tier in dmr.AdditionalTiers)
                 {
-                    var linked = Linked(store, projectId, dmr.TopTier.ModuleId, tier.ModuleId);
-                    rows = rows.SelectMany(row => linked[Id(row[0])].DefaultIfEmpty().Select(x => row.Append(x).ToList())).ToList();
+                    var joined = TierRows(store, projectId, dmr, tier, items);
+                    rows = rows.SelectMany(row => joined(row).DefaultIfEmpty().Select(x => row.Append(x).ToList())).ToList();
                 }
                 foreach (var tier in dmr.ReadinessTiers)
                 {
