@@ -95,18 +95,19 @@ namespace RalreLia.Stubs.Server
 
         /// <summary>
         /// The (not archived or deleted) items of one module joined to each item of another, by the
-        /// other's id, each with the row that joins them (none for a dependency): by links not
-        /// rejected, or as Related joins them; of the same module, each item itself; of
-        /// Dependencies, the items each depends on. Under a readiness tier: by links with one of its
-        /// IncludeLinkTagIds (if any) and none of its ExcludeLinkTagIds; archived and deleted items
-        /// with IncludeArchivedOrDeleted, pending applications only with IncludePendingApplications,
-        /// core ones not with ExcludeCoreApplications; with IncludeDependencies also the items of the
-        /// module that these depend on ("Dependencies" of this project), with CrossModuleDependencies
-        /// also those that the other's item depends on. With UseStatusForReadiness, the tier's ready
-        /// and out of scope processes and sub-processes are those of the Ready and Out of Scope
-        /// status. With a data-mining tier's options: rejected links too with Link_StatusInfo; a link
-        /// to a superseded application joins the one that superseded it unless
-        /// Link_PreRationalisation; dependencies of every level unless Dependencies_FirstLevel.
+        /// other's id, each with the row that joins them (a link, or a row of Related's; none for a
+        /// dependency): by links not rejected, or as Related joins them; of the same module, each
+        /// item itself; of Dependencies, the items each depends on. Under a readiness tier: by links
+        /// with one of its IncludeLinkTagIds (if any) and none of its ExcludeLinkTagIds; archived and
+        /// deleted items with IncludeArchivedOrDeleted, pending applications only with
+        /// IncludePendingApplications, core ones not with ExcludeCoreApplications; with
+        /// IncludeDependencies also the items of the module that these depend on ("Dependencies" of
+        /// this project), with CrossModuleDependencies also those that the other's item depends on.
+        /// With UseStatusForReadiness, the tier's ready and out of scope processes and sub-processes
+        /// are those of the Ready and Out of Scope status. With a data-mining tier's options:
+        /// rejected links too with Link_StatusInfo; a link to a superseded application joins the one
+        /// that superseded it unless Link_PreRationalisation; dependencies of every level unless
+        /// Dependencies_FirstLevel.
         /// </summary>
         private static List<(int Parent, JsonObject Item, JsonObject Link)> Joined(Store store, int projectId, int fromModuleId, int toModuleId, ReadinessTier tier = null, ICollection<string> options = null)
         {
@@ -181,7 +182,7 @@ namespace RalreLia.Stubs.Server
             }
             foreach (var row in rows)
             {
-                table.Rows.Add(row.Select((x, i) => x == null ? DBNull.Value : Convert.ChangeType(x is JsonValue ? x.ToString() : x.ToJsonString(), table.Columns[i].DataType, CultureInfo.InvariantCulture)).ToArray());
+                table.Rows.Add(row.Select((x, i) => x == null ? DBNull.Value : Convert.ChangeType(x.GetValueKind() == JsonValueKind.String ? x.Deserialize<string>() : x is JsonValue ? x.ToString() : x.ToJsonString(), table.Columns[i].DataType, CultureInfo.InvariantCulture)).ToArray());
             }
             return table;
         }

@@ -7,7 +7,9 @@ using System.Threading.Tasks;
 using RalreLia.Shared.Enum;
 using RalreLia.Shared.Modules.Applications;
 using RalreLia.Shared.Modules.Dashboard;
+using RalreLia.Shared.Modules.Defects;
 using RalreLia.Shared.Modules.Devices;
+using RalreLia.Shared.Modules.Tasks;
 using RalreLia.Shared.Project;
 using RalreLia.Shared.Project.Blueprints;
 using RalreLia.Shared.Project.Common;
@@ -131,6 +133,21 @@ namespace RalreLia.Tests.Api
             await api.Applications.Crud.RejectAsync(new List<int> { apps[0] });
             dmr.DataSource = new ReportDataSource(devices) { AppStatusFlags = AppStatusFlags.Rejected, CrossApplyAppStatus = true };
             Assert.Equal(devices[0], (int)Assert.Single((await api.Reporting.RunDataminingReportAsync(dmr, "PrefixedName")).Data.Rows.Cast<DataRow>())["Devices_DeviceId"]);
+
+            // Tiers that links do not join: device 0's defect (with its last note, an option), the
+            // task made for device 1 (a readiness tier) and the devices' dependency (a Dependencies
+            // tier, from each side).
+            var defect = await api.Devices.Defects.AddAsync(new NewDefect { InstanceId = devices[0], ShortDescription = "Blue screen" });
+            await api.Defects.Notes.AddAsync(defect.DefectId, "Driver updated", 0, null);
+            await api.Tasks.Crud.CreateAsync(new NewTask { Subject = "Image", LinkedModuleId = (int)ModuleType.Devices, LinkedInstanceIds = { devices[1] } });
+            await api.Devices.Dependencies.AddAsync(devices[0], null, null, devices.Skip(1).ToList());
+            var joins = Report(ModuleType.Devices, devices, "DeviceId");
+            joins.AdditionalTiers.Add(new DataMiningTier { ModuleId = (int)ModuleType.Defects, FieldList = { "ShortDescription" }, OptionsList = { "Notes_Add_1" } });
+            joins.AdditionalTiers.Add(new DataMiningTier { ModuleId = (int)ModuleType.Dependencies, FieldList = { "InstanceId", "IsDependency" } });
+            joins.ReadinessTiers.Add(new ReadinessTier { ModuleId = (int)ModuleType.Tasks, FieldList = { "Links", "IsReady" } });
+            var joined = (await api.Reporting.RunDataminingReportAsync(joins, "PrefixedName")).Data.Rows.Cast<DataRow>().Select(x => ((int)x["Devices_DeviceId"], x["Defects_ShortDescription"],
+                x["Defects_Note_1"], (int)x["Dependencies_InstanceId"], (bool)x["Dependencies_IsDependency"], (int)x["Tasks_Links"], (bool)x["Tasks_IsReady"]));
+            Assert.Equal(new[] { (devices[0], (object)"Blue screen", (object)"Driver updated", devices[1], true, 0, true), (devices[1], DBNull.Value, DBNull.Value, devices[0], false, 1, false) }, joined);
         }
 
         [Fact]
