@@ -607,6 +607,7 @@ namespace RalreLia.Wpf.ViewModel.Import
             // The match key defaults differ by module. A module not listed here gets an empty
             // list, and no match keys are sent.
             MatchOnFields = new ObservableCollection<MatchOn>();
+            MatchOnCustom = new ObservableCollection<ImportContractField>();
             switch (_targetModule)
             {
                 case ModuleType.Applications: // 1
