@@ -1,5 +1,6 @@
 using System;
 using System.Windows.Controls;
+using RalreLia.Wpf.ViewModel.Dashboard;
 
 namespace RalreLia.Wpf.View.Dashboard.Support;
 
@@ -23,6 +24,14 @@ public partial class PaletteMappingEditorView : UserControl
         var window = Parent as Telerik.Windows.Controls.RadWindow;
         window.DialogResult = false;
         window.Close();
+    }
+
+    private void Category_SelectionChanged(object sender, SelectionChangedEventArgs e)
+    {
+        // The picked category becomes the entry's key. Picking one rebuilds the list without it,
+        // which clears the pick again, so a cleared pick is not taken.
+        if (sender is ComboBox { SelectedItem: string key, DataContext: PaletteMappingEntryViewModel entry })
+            entry.Key = key;
     }
 
     private void Apply_Click(object sender, EventArgs e)
