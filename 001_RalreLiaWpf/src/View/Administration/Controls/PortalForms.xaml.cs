@@ -469,6 +469,9 @@ public partial class PortalForms : UserControl
     SelectionChangeEventArgs e)
   {
     ((RadGridView)sender).ScrollToSelectedItem();
+    // The details panel shows the layout's view of the row picked.
+    SelectedSurveyField = (DragDropDisplayFields?.SourceCollection as IList<SurveyFieldTemplateViewModel>)?
+      .FirstOrDefault(f => f.Field == ((RadGridView)sender).SelectedItem);
   }
 
   private void AddField_OnClick(object sender, EventArgs e)

@@ -32,7 +32,13 @@ public class SurveyFieldTemplateViewModel : ObservableObject
     public SurveyControlArgsViewModel SpecialFieldArgs
     {
         get => _specialFieldArgs;
-        set => SetProperty(ref _specialFieldArgs, value);
+        set
+        {
+            SetProperty(ref _specialFieldArgs, value);
+            // An edited arg is written back to the field's args text, which is what is saved.
+            foreach (var arg in value?.Args ?? [])
+                arg.PropertyChanged += (s, e) => Field.SpecialControlArgs = value.Serialize();
+        }
     }
 
     public Field SelectedFieldSelector
