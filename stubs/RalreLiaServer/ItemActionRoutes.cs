@@ -292,7 +292,7 @@ namespace RalreLia.Stubs.Server
             {
                 var text = JsonNode.Parse(await new StreamReader(r.Body).ReadToEndAsync())?.ToString();
                 var signOff = int.TryParse(r.Headers["TestSignOff-Id"], out var id) ? store.With(projectId, "TestSignOffs/" + module, t => t.Find("TestResultId", id)) : null;
-                var url = $"{Json.Str(AdminRoutes.Settings(store, projectId, settings)["Project"], "PublicUrl")}/{projectId}/p/email/";
+                var url = ItemTabRoutes.PublicLink(store, projectId, settings, "p/email/");
                 text = Regex.Replace(text ?? "", @"\[\w+-Url-Email-(\d+)\]", m => $"{url}{m.Groups[1].Value}/{instanceId}{(signOff != null ? $"/{id}" : "")}");
                 return Json.Send(ItemTabRoutes.Item(store, projectId, module, instanceId) is { } item ? Parse(text, item, signOff) : $"Error: {module} item {instanceId} not found");
             });

@@ -206,12 +206,13 @@ namespace RalreLia.Stubs.Server
             g.MapGet("/Links/{instanceId:int}", (int projectId, int instanceId, HttpRequest r) => store.With(projectId, "Links", t =>
             {
                 bool Off(string header) => r.Headers[header].ToString().Equals("False", StringComparison.OrdinalIgnoreCase);
+                var by = Json.Header(r, "appPreRationalisation") ? new Dictionary<int, int>() : ReportRoutes.SupersededBy(store, projectId);
                 JsonObject Current(JsonObject link)
                 {
                     var row = Json.Obj(link);
-                    if (!Json.Header(r, "appPreRationalisation") && link["AppId"] != null && Json.Int(ItemTabRoutes.Item(store, projectId, "Applications", Json.Int(link, "AppId")), "SupersededBy") is var by and > 0)
+                    if (link["AppId"] != null)
                     {
-                        row["AppId"] = by;
+                        row["AppId"] = ReportRoutes.Supersedence(by, Json.Int(link, "AppId")).DefaultIfEmpty(Json.Int(link, "AppId")).Last();
                     }
                     return row;
                 }

@@ -137,11 +137,11 @@ namespace RalreLia.Stubs.Server
         }
 
         /// <summary>Each superseded application's id and the id of the one it was superseded to (SupersededBy).</summary>
-        private static Dictionary<int, int> SupersededBy(Store store, int projectId) =>
+        internal static Dictionary<int, int> SupersededBy(Store store, int projectId) =>
             store.With(projectId, "Applications", t => t.Rows.Where(x => Json.Int(x, "SupersededBy") > 0).ToDictionary(Id, x => Json.Int(x, "SupersededBy")));
 
         /// <summary>The applications an application was superseded to, one after the other (round a loop once at most).</summary>
-        private static IEnumerable<int> Supersedence(Dictionary<int, int> by, int id)
+        internal static IEnumerable<int> Supersedence(Dictionary<int, int> by, int id)
         {
             for (var i = 0; i < by.Count && by.TryGetValue(id, out id); i++)
             {
