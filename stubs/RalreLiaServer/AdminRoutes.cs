@@ -10,6 +10,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.Json;
 using System.Text.Json.Nodes;
 using ClosedXML.Excel;
 using Microsoft.AspNetCore.Builder;
@@ -18,6 +19,9 @@ using Microsoft.AspNetCore.Routing;
 using RalreLia.Shared.Enum;
 using RalreLia.Shared.Modules.Dashboard;
 using RalreLia.Shared.Project.CustomForms;
+using RalreLia.Shared.Project.Processes;
+using RalreLia.Shared.Project.Surveys;
+using RalreLia.Shared.Settings.ModuleParts;
 
 namespace RalreLia.Stubs.Server
 {
@@ -131,8 +135,10 @@ namespace RalreLia.Stubs.Server
         /// public ones, without their panels), the self-schedule
         /// settings last saved (table "SelfSchedule") over the seed's, and each module's settings
         /// completed from the project's own module settings (ModuleSettings), its Tabs
-        /// (TabDictionary), its dropdown menus, the lists other routes keep (ModuleLists), its
-        /// custom forms (the designer's sections by form id) and its team lists (RawOwnerMenuLists:
+        /// (TabDictionary), its dropdown menus, the lists other routes keep (ModuleLists; its test
+        /// types as test sign-off forms), its side-panel lists (SettingsCollection's builders: of
+        /// its processes, those of the deployment-unit, defect and task modules, its surveys and
+        /// its test sign-off forms), its custom forms (the designer's sections by form id) and its team lists (RawOwnerMenuLists:
         /// for each ownership role "{Module}-Owner{Field}" the project's users hold, the field's
         /// users by user name, with their names); its tabs, grid columns and detail fields carry
         /// its ModuleId.
@@ -162,6 +168,7 @@ namespace RalreLia.Stubs.Server
             project["CrossProjectSettings"] = Json.Array(shares.Where(x => Json.Int(x, "FromProjectId") == projectId));
             project["IsCrossProjectModuleChild"] = new JsonArray(shares.Where(x => Json.Int(x, "ToProjectId") == projectId).Select(x => (JsonNode)Json.Int(x, "ShareModuleId")).ToArray());
             var mainModules = project.Select(x => x.Value).OfType<JsonObject>().Where(x => x["ModuleId"] != null).ToList();
+            var processes = store.With(projectId, "Processes", t => t.Rows.Select(x => x.Deserialize<ProcessItem>(SpecificRoutes.Dto)).ToList());
             foreach (var (key, node) in config["Core"].AsObject())
             {
                 var (module, id) = (node.AsObject(), int.Parse(key));
@@ -179,6 +186,16 @@ namespace RalreLia.Stubs.Server
                     module[part] = store.With(projectId, table, t => Json.Array(t.Rows.Where(x => Json.Int(x, "ModuleId") == id && (treeId == null || Json.Int(x, "ParentId") == 0))
                         .Select(x => treeId == null ? x : RegistryRoutes.Node(t, treeId, x))));
                 }
+                // The test types are the module's test sign-off forms.
+                module["TestSignOffList"].AsArray().ToList().ForEach(x => x["IsTestingExtSurvey"] = true);
+                JsonNode Processes(ModuleType type, string target) => JsonSerializer.SerializeToNode(SettingsCollection.ConvertToSidePanelProcessList(processes.Where(x => x.ModuleId == (int)type).ToList(), target));
+                JsonNode Surveys(string list, string target) => JsonSerializer.SerializeToNode(SettingsCollection.ConvertToSidePanelSurveyList(module[list].Deserialize<List<SurveySharedConfig>>(SpecificRoutes.Dto), target));
+                module["ProcessSidePanelList"] = Processes((ModuleType)id, "Process");
+                module["DeploymentUnitSidePanelList"] = Processes(ModuleType.DeploymentUnits, "DeploymentUnit");
+                module["DefectsSidePanelList"] = Processes(ModuleType.Defects, "Defects");
+                module["TasksSidePanelList"] = Processes(ModuleType.Tasks, "Tasks");
+                module["SurveysSidePanelList"] = Surveys("SurveyList", "Survey");
+                module["TestSignOffsSidePanelList"] = Surveys("TestSignOffList", "TestSignOff");
                 var menus = store.With(projectId, "MenuItems", t => t.Rows.Where(x => ModuleId(Json.Str(x, "Module")) == id && Json.Str(x, "MenuName") != null).OrderBy(x => Json.Int(x, "DisplayOrder")).ToList());
                 JsonObject Group(IEnumerable<JsonObject> items, string key) => new(items.GroupBy(x => Json.Str(x, key)).Select(g => KeyValuePair.Create(g.Key, (JsonNode)Json.Array(g))));
                 module["DropdownMenus"] = Group(menus, "MenuName");

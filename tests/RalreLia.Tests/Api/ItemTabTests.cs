@@ -192,6 +192,10 @@ namespace RalreLia.Tests.Api
             // The grid's survey filter: the item under the survey's Pass, not its Fail.
             Assert.Equal(id, Assert.Single(await api.Applications.Filters.FilterAsync("surveyid", survey.SurveyId, "pass", null)).AppId);
             Assert.Empty(await api.Applications.Filters.FilterAsync("surveyid", survey.SurveyId, "fail", null));
+            // The grid's side panel lists the survey; its Pass row runs that filter.
+            var listed = Assert.Single((await api.Project.GetProjectConfigAsync()).Core[(int)ModuleType.Applications].SurveysSidePanelList, x => (x.Id, x.StatusLabel) == (survey.SurveyId, "Readiness " + id));
+            var pass = listed.SecondLevel.Single(x => x.FilterString == "pass");
+            Assert.Equal(id, Assert.Single(await api.Applications.Filters.FilterAsync(pass.FilterType.ToLower(), pass.FilterInt, pass.FilterString, null)).AppId);
         }
 
         /// <summary>
