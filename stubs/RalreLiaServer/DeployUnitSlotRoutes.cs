@@ -108,6 +108,32 @@ namespace RalreLia.Stubs.Server
         }
 
         /// <summary>
+        /// A unit's slots (Slots) grouped by slot (start), day, week (from Sunday) or, by any other
+        /// value, all together (the names in any case): each group one slot from its first start
+        /// to its last end, its counts summed.
+        /// </summary>
+        internal static List<DeploymentUnitSlotUtilisation> Grouped(Store store, int projectId, JsonObject unit, string by)
+        {
+            Func<DeploymentUnitSlotUtilisation, DateTime> group = by?.ToLowerInvariant() switch
+            {
+                "slot" => x => x.SlotsStartTime,
+                "day" => x => x.SlotsStartTime.Date,
+                "week" => x => x.SlotsStartTime.Date.AddDays(-(int)x.SlotsStartTime.DayOfWeek),
+                _ => x => DateTime.MinValue,
+            };
+            return Slots(store, projectId, unit).GroupBy(group).Select(g =>
+            {
+                var slot = new DeploymentUnitSlotUtilisation
+                {
+                    ProjectId = projectId, DeployUnitId = Json.Int(unit, "DeployUnitId"), DeployUnit = Json.Str(unit, "DeployUnit"), TargetModuleId = Json.Int(unit, "TargetModuleId"), SlotsStartTime = g.Min(x => x.SlotsStartTime),
+                    SlotsEndTime = g.Max(x => x.SlotsEndTime), TotalSlots = g.Sum(x => x.TotalSlots), BlockedSlots = g.Sum(x => x.BlockedSlots),
+                };
+                Use(slot, g.Sum(x => x.UsedSlots));
+                return slot;
+            }).ToList();
+        }
+
+        /// <summary>
         /// Books an item in the first of the slots (with room) unless it is locked (IsLocked or
         /// SelfScheduleIsLocked) or is booked already and not to be moved; its id goes in the
         /// report's list of that outcome.
@@ -337,15 +363,15 @@ namespace RalreLia.Stubs.Server
                 });
             }
 
-            // Headers duId and groupSlotBy (the client groups by "slot" only): the unit's
-            // DeployUnitScheduleConfig, its rules and suspended days and its slots.
+            // Headers duId and groupSlotBy: the unit's DeployUnitScheduleConfig, its rules and
+            // suspended days and its slots grouped by that (Grouped).
             g.MapGet("/MigrationSlots/Config/", (int projectId, HttpRequest r) => WithUnit(store, projectId, r.Headers["duId"], unit =>
             {
                 var (rules, suspended) = Rules(store, projectId, unit, Json.Flag(unit, "UseGlobalSchedule"));
                 return Json.Send(new JsonObject
                 {
                     ["DeployUnitId"] = Json.Int(unit, "DeployUnitId"), ["UseGlobalSchedule"] = Json.Flag(unit, "UseGlobalSchedule"), ["SlotConfig"] = Json.Array(rules),
-                    ["SuspendedDays"] = Json.Array(suspended), ["SlotUtilisation"] = JsonSerializer.SerializeToNode(Slots(store, projectId, unit)),
+                    ["SuspendedDays"] = Json.Array(suspended), ["SlotUtilisation"] = JsonSerializer.SerializeToNode(Grouped(store, projectId, unit, r.Headers["groupSlotBy"])),
                 });
             }));
 

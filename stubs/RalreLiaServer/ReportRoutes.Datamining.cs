@@ -237,23 +237,8 @@ namespace RalreLia.Stubs.Server
                     own.ForEach(x => x.Item2["InstanceId"] = x.Item1);
                     return own;
                 case ModuleType.SlotSchedule:
-                    Func<DeploymentUnitSlotUtilisation, DateTime> group = Option("GroupSlotBy") switch
-                    {
-                        "Slot" => x => x.SlotsStartTime,
-                        "Day" => x => x.SlotsStartTime.Date,
-                        "Week" => x => x.SlotsStartTime.Date.AddDays(-(int)x.SlotsStartTime.DayOfWeek),
-                        _ => x => DateTime.MinValue,
-                    };
-                    return items.Where(_ => topModuleId == (int)ModuleType.DeploymentUnits).SelectMany(u => DeployUnitSlotRoutes.Slots(store, projectId, u).GroupBy(group).Select(g =>
-                    {
-                        var slot = new DeploymentUnitSlotUtilisation
-                        {
-                            ProjectId = projectId, DeployUnitId = Id(u), DeployUnit = Json.Str(u, "DeployUnit"), TargetModuleId = Json.Int(u, "TargetModuleId"), SlotsStartTime = g.Min(x => x.SlotsStartTime),
-                            SlotsEndTime = g.Max(x => x.SlotsEndTime), TotalSlots = g.Sum(x => x.TotalSlots), BlockedSlots = g.Sum(x => x.BlockedSlots),
-                        };
-                        DeployUnitSlotRoutes.Use(slot, g.Sum(x => x.UsedSlots));
-                        return (Id(u), JsonSerializer.SerializeToNode(slot)!.AsObject());
-                    })).ToList();
+                    return items.Where(_ => topModuleId == (int)ModuleType.DeploymentUnits).SelectMany(u => DeployUnitSlotRoutes.Grouped(store, projectId, u, Option("GroupSlotBy"))
+                        .Select(slot => (Id(u), JsonSerializer.SerializeToNode(slot)!.AsObject()))).ToList();
                 default:
                     return null;
             }

@@ -149,6 +149,12 @@ namespace RalreLia.Tests.Api
             details.UseGlobalSchedule = true;
             await du.Crud.UpdateAsync(details);
             Assert.Equal(day.AddHours(14), Assert.Single(await du.GetMigrationSlotsAsync(unit)).SlotsStartTime);
+            // The schedule config grouped by day: the day's slots of a second global rule and the
+            // first make one, from the first start to the last end, their slots summed.
+            portal.GlobalSlotConfig.Add(Rule(16, 2));
+            await api.Project.Portal.UpdateSelfScheduleConfigAsync(portal);
+            var grouped = Assert.Single((await du.GetScheduleConfigAsync(unit, "day")).SlotUtilisation);
+            Assert.Equal((day.AddHours(14), day.AddHours(17), 3), (grouped.SlotsStartTime, grouped.SlotsEndTime, grouped.TotalSlots));
             var app = (await api.Applications.Crud.CreateAsync(new NewApplication(Unique("Related")))).AppId;
             await api.Devices.Links.AddLinksAsync(new List<int> { rest[0] }, (int)ModuleType.Applications, new List<int> { app });
             Assert.Equal(app, ((ApplicationsList)Assert.Single(await du.GetRelatedItemsAsync(unit, 1, (int)ModuleType.Applications))).AppId);
