@@ -438,6 +438,24 @@ public partial class PortalForms : UserControl
       isNew = true;
     }
 
+    // What the layout shows is what is saved: a field dragged in from the palette joins the
+    // survey's fields, each field's place gives its DisplayOrder (in AddField_OnClick's steps of 5),
+    // and a field starts a new line where the one before it wraps. Walked from the end, since a
+    // changed OnNewLine resets the Wraps beside it from the OnNewLines already set.
+    if (sender == DisplayFieldItems && data is not null && SurveySharedConfig is { } survey)
+    {
+      if (!survey.DisplayFields.Contains(data.Field))
+        survey.DisplayFields.Add(data.Field);
+
+      var fields = itemsList.OfType<SurveyFieldTemplateViewModel>().ToList();
+      for (var i = fields.Count - 1; i >= 0; i--)
+      {
+        fields[i].Field.DisplayOrder = (i + 1) * 5;
+        if (i > 0)
+          fields[i].Field.OnNewLine = fields[i - 1].Wrap;
+      }
+    }
+
     // Refresh the sources
     collView?.Refresh();
     DisplayFields?.Refresh();
