@@ -198,7 +198,7 @@ public class DashboardDesignerViewModel : ObservableObject
             // HeatMapSlice or both. It is also true when the flag is 0, so a widget with no chart
             // type is handled like a heat map and loses the Custom palette.
             if (ActiveWidget is not null &&
-                (ChartTypeFlags.HeatMapArea | ChartTypeFlags.HeatMapSlice).HasFlag((ChartTypeFlags)ActiveWidget.ChartTypeFlag))
+                (ChartTypeFlags.HeatMapArea | ChartTypeFlags.HeatMapSlice).HasFlag(ActiveWidget.SelectedChartTypeFlag))
             {
                 var p = AvailablePalettes.FirstOrDefault(x => x.Name.Equals("Custom"));
                 if (p is not null)
@@ -245,7 +245,7 @@ public class DashboardDesignerViewModel : ObservableObject
 
         // Same heat map rule as the ActiveWidget setter, repeated here so that changing the chart
         // type on the selected widget adds or removes the Custom palette straight away.
-        if (ActiveWidget is not null && (ChartTypeFlags.HeatMapArea | ChartTypeFlags.HeatMapSlice).HasFlag((ChartTypeFlags)ActiveWidget.ChartTypeFlag))
+        if (ActiveWidget is not null && (ChartTypeFlags.HeatMapArea | ChartTypeFlags.HeatMapSlice).HasFlag(ActiveWidget.SelectedChartTypeFlag))
         {
             var p = AvailablePalettes.FirstOrDefault(x => x.Name.Equals("Custom"));
             if (p is not null)
@@ -544,7 +544,7 @@ public class DashboardDesignerViewModel : ObservableObject
         IEnumerable<string> titles = [];
         var disable = false;
 
-        if (!(ChartTypeFlags.HeatMapArea | ChartTypeFlags.HeatMapSlice).HasFlag((ChartTypeFlags)ActiveWidget.ChartTypeFlag))
+        if (!(ChartTypeFlags.HeatMapArea | ChartTypeFlags.HeatMapSlice).HasFlag(ActiveWidget.SelectedChartTypeFlag))
         {
             // "Status" is also a substring of "StatusOnly", so a StatusOnly variant sets both
             // includeStatusValues and onlyStatusValues.
@@ -801,8 +801,13 @@ public class DashboardDesignerViewModel : ObservableObject
         }
         else
         {
+            // Emptying the list clears the palette picker's choice, which writes null into the
+            // widget's Palette (and saving then fails), so the widget's palette is put back.
+            var palette = ActiveWidget?.Palette;
             AvailablePalettes.Clear();
             AvailablePalettes.AddRange(palettes);
+            if (ActiveWidget is not null)
+                ActiveWidget.Palette = palette;
         }
     }
 

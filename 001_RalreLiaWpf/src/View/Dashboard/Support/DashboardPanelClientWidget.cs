@@ -71,6 +71,9 @@ namespace RalreLia.Wpf.View.Dashboard.Support
             {
                 _selectedChartTypeFlag = value;
                 OnPropertyChanged(nameof(SelectedChartTypeFlag));
+                // WidgetInfo is re-read, which raises OnWidgetChanged, so the designer's heat map palette
+                // rule follows the new type.
+                OnPropertyChanged(nameof(WidgetInfo));
             }
         }
 
