@@ -43,6 +43,11 @@ public class PaletteMappingEditorViewModel : ObservableObject
         AvailableCategories =
             new ObservableCollection<string>(_allCategories.Except(Mappings.Select(m => m.Key)));
 
+        // Entries loaded from the palette follow their key as added ones do.
+        if (_allCategories.Any())
+            foreach (var mapping in Mappings)
+                mapping.PropertyChanged += Mapping_PropertyChanged;
+
         SetupCommands();
     }
 
@@ -91,23 +96,8 @@ public class PaletteMappingEditorViewModel : ObservableObject
             var mapping = new PaletteMappingEntryViewModel(entry, System.Windows.Media.Colors.Transparent);
 
 
-            // Only in category mode: when the user switches an entry to a category still listed as
-            // available, the available list is rebuilt and sorted so the chosen category
-            // disappears from it.
             if (_allCategories.Any())
-                mapping.PropertyChanged += (s, e) =>
-                {
-                    if (!e.PropertyName.Equals("key", StringComparison.OrdinalIgnoreCase)) return;
-
-                    var property = (s as PaletteMappingEntryViewModel)?.Key;
-
-                    if (string.IsNullOrWhiteSpace(property)) return;
-                    if (!AvailableCategories.Contains(property)) return;
-
-                    AvailableCategories.Clear();
-
-                    AvailableCategories.AddRange(_allCategories.Except(Mappings.Select(m => m.Key)).Order());
-                };
+                mapping.PropertyChanged += Mapping_PropertyChanged;
 
             Mappings.Add(mapping);
             // Removing a null entry is a no-op when no category was free.
@@ -138,6 +128,25 @@ public class PaletteMappingEditorViewModel : ObservableObject
             // Drops categories already mapped, in case the list was edited after construction.
             AvailableCategories.RemoveAll(a => Mappings.Select(m => m.Key).ToList().Contains(a as string));
         });
+    }
+
+    /// <summary>
+    /// Only in category mode: when the user switches an entry to a category still listed as
+    /// available, the available list is rebuilt and sorted so the chosen category disappears from
+    /// it.
+    /// </summary>
+    private void Mapping_PropertyChanged(object? s, System.ComponentModel.PropertyChangedEventArgs e)
+    {
+        if (!e.PropertyName.Equals("key", StringComparison.OrdinalIgnoreCase)) return;
+
+        var property = (s as PaletteMappingEntryViewModel)?.Key;
+
+        if (string.IsNullOrWhiteSpace(property)) return;
+        if (!AvailableCategories.Contains(property)) return;
+
+        AvailableCategories.Clear();
+
+        AvailableCategories.AddRange(_allCategories.Except(Mappings.Select(m => m.Key)).Order());
     }
 }
 
