@@ -44,11 +44,8 @@ namespace RalreLia.Stubs.Server
             var id = int.TryParse(value, out var i) ? i : 0;
             var part = (str ?? "").ToLowerInvariant();
             HashSet<int> From(string table, string field, Func<JsonObject, bool> pick) => store.With(projectId, table, t => t.Rows.Where(pick).Select(x => Json.Int(x, field)).ToHashSet());
-            HashSet<int> With(string table, Func<JsonObject, bool> pick)
-            {
-                var ids = From(table, "InstanceId", x => part is "any" or "none" || pick(x));
-                return part == "none" ? From(module, "Id", x => !ids.Contains(Json.Int(x, "Id"))) : ids;
-            }
+            HashSet<int> With(string table, Func<JsonObject, bool> pick) => Unless(From(table, "InstanceId", x => part is "any" or "none" || pick(x)));
+            HashSet<int> Unless(HashSet<int> ids) => part == "none" ? From(module, "Id", x => !ids.Contains(Json.Int(x, "Id"))) : ids;
             // A result's outcome is its CompleteResult answer: 1 or pass, 0 or fail, else untested.
             bool Of(JsonObject result) => part is not ("pass" or "fail" or "untested") || part == Json.Str(result["DataValues"], "CompleteResult")?.ToLowerInvariant() switch
             {
@@ -71,7 +68,8 @@ namespace RalreLia.Stubs.Server
                 "testsignoffid" => With("TestSignOffs/" + module, x => Json.Int(x, "TestTypeId") == id && Of(x)),
                 "customformfield" => From("CustomFormValues/" + module, "InstanceId", x => Json.Int(x, "FieldId") == id && (string.IsNullOrEmpty(str) ? !string.IsNullOrEmpty(Json.Str(x, "FieldValue")) : Json.Str(x, "FieldValue") == str)),
                 "defect" => With("ItemDefects/" + module, x => Linked("Defects", Json.Int(x, "DefectId"))),
-                "task" => With("ItemTasks/" + module, x => Linked("Tasks", Json.Int(x, "TaskId"))),
+                // An item's tasks are those linked to it and those made for it, as its Tasks tab lists them.
+                "task" => Unless(From(module, "Id", x => ItemTabRoutes.LinkedTo(store, projectId, module, "Tasks", Json.Int(x, "Id")).Any(t => part is "any" or "none" || Linked("Tasks", Json.Int(t, "Id"))))),
                 _ => null,
             };
         }
@@ -456,7 +454,6 @@ namespace RalreLia.Stubs.Server
                     ["Dependency_On"] = Rows("Dependencies", "InstanceId", null, x => Json.Int(x, "ModuleId") == type),
                     ["Dependency_Of"] = Rows("Dependencies", "DependInstanceId", null, x => Json.Int(x, "DependModuleId") == type && Json.Int(x, "DependProjectId") == projectId),
                     ["Contacts"] = Rows("ItemContacts/" + module, "InstanceId", "Id"),
-                    ["Tasks"] = Rows("ItemTasks/" + module, "InstanceId", null, x => Open("Tasks", Json.Int(x, "TaskId"))),
                     ["Defects"] = Rows("ItemDefects/" + module, "InstanceId", null, x => Open("Defects", Json.Int(x, "DefectId"))),
                     ["Attachments"] = Rows("Attachments/" + module, "InstanceId", "AttachmentId"),
                     ["Defect_Parent"] = ModuleRoutes.Modules.Keys.SelectMany(m => Rows("ItemDefects/" + m, "DefectId")).ToArray(),
@@ -489,6 +486,11 @@ namespace RalreLia.Stubs.Server
                         }
                         return 0;
                     });
+                }
+                if (Json.Objects(clone["Options"]).Any(x => Json.Flag(x, "IsChecked") && string.Equals(Json.Str(x, "CloneData"), "Tasks", StringComparison.OrdinalIgnoreCase)))
+                {
+                    // The source's open tasks, linked or made for it as its Tasks tab lists them, are linked to the copy.
+                    ItemTabRoutes.LinkItems(store, projectId, "Tasks", "TaskId", ItemTabRoutes.LinkedTo(store, projectId, module, "Tasks", from).Where(x => Open("Tasks", Json.Int(x, "Id"))).Select(x => (Json.Int(x, "Id"), to)), true, module);
                 }
                 return Json.Message($"{module} item {from} cloned as {to}", 1, to);
             });

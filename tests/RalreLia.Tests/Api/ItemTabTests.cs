@@ -93,7 +93,7 @@ namespace RalreLia.Tests.Api
             Assert.True(await item.Tasks.AddExistingTaskAsync(new AddExistingTasks(new List<int> { task }, new List<int> { id })));
             var defect = await item.Defects.AddAsync(new NewDefect { ShortDescription = "Crashes on start", InstanceIds = new List<int> { id } });
             // The Tasks tab's new task (NewTaskTask): made for the item.
-            await api.Tasks.Crud.CreateAsync(new NewTask { Subject = "Test it", LinkedModuleId = (int)ModuleType.Applications, LinkedInstanceIds = { id } });
+            var madeFor = (await api.Tasks.Crud.CreateAsync(new NewTask { Subject = "Test it", LinkedModuleId = (int)ModuleType.Applications, LinkedInstanceIds = { id } })).TaskId;
 
             Assert.Equal(new[] { "Package it", "Test it" }, (await item.Tasks.GetTasksAsync(id)).Select(x => x.Subject));
             Assert.Equal(("Crashes on start", defect.DefectId), Assert.Single(await item.Defects.GetDefectsAsync(id)) is var d ? (d.ShortDescription, d.DefectId) : default);
@@ -105,18 +105,21 @@ namespace RalreLia.Tests.Api
             Assert.True(await api.Defects.Crud.RemoveMultipleDefectsAsync(new DefectsToInstancesDto((int)ModuleType.Applications, new List<int> { defect.DefectId }, new List<int> { id })));
             Assert.Empty(await item.Defects.GetDefectsAsync(id));
 
-            // With the first task in a Ready process, the grid's task filter finds the item by that
-            // process, and a clone takes only the open task ("Tasks - Only Open").
+            // With the first task, and the one made for another item, in a Ready process, the grid's
+            // task filter finds both items by that process, and a clone takes only the open tasks
+            // ("Tasks - Only Open"), the one made for the item too.
             var open = (await api.Tasks.Crud.CreateAsync(new NewTask { Subject = "Sign it off" })).TaskId;
             await item.Tasks.AddExistingTaskAsync(new AddExistingTasks(new List<int> { open }, new List<int> { id }));
+            var planned = await NewApplicationAsync(api, "Planned");
+            var plan = (await api.Tasks.Crud.CreateAsync(new NewTask { Subject = "Plan it", LinkedModuleId = (int)ModuleType.Applications, LinkedInstanceIds = { planned } })).TaskId;
             var done = await api.Project.Processes.CreateAsync("Tasks", Unique("Done"), 1);
             done.StatusId = (int)ProcessStatus.Ready;
             await api.Project.Processes.UpdateAsync((int)ModuleType.Tasks, new List<ProcessItem> { done });
-            await api.ServiceLocator.Base(ModuleType.Tasks).Update.MoveToProcessAsync(new MoveToProcess(new List<int> { task }, done.ProcessId));
-            Assert.Equal(id, Assert.Single(await api.Applications.Filters.FilterAsync("task", done.ProcessId, "process", null)).AppId);
-            Assert.DoesNotContain(id, (await api.Applications.Filters.FilterAsync("task", 0, "none", null)).Select(x => x.AppId));
+            await api.ServiceLocator.Base(ModuleType.Tasks).Update.MoveToProcessAsync(new MoveToProcess(new List<int> { task, plan }, done.ProcessId));
+            Assert.Equal(new[] { id, planned }, (await api.Applications.Filters.FilterAsync("task", done.ProcessId, "process", null)).Select(x => x.AppId));
+            Assert.Empty((await api.Applications.Filters.FilterAsync("task", 0, "none", null)).Select(x => x.AppId).Intersect(new[] { id, planned }));
             var clone = Convert.ToInt32((await item.Update.CloneAsync(new CloneNewItem { InstanceId = id, Options = { new CloneItemOption("Tasks - Only Open", "Tasks", true) } })).Tag);
-            Assert.Equal(open, Assert.Single(await item.Tasks.GetTasksAsync(clone)).TaskId);
+            Assert.Equal(new[] { madeFor, open }, (await item.Tasks.GetTasksAsync(clone)).Select(x => x.TaskId));
         }
 
         [Fact]
