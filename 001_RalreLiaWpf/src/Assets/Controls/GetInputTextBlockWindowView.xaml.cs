@@ -26,6 +26,7 @@ public partial class GetInputTextBlockWindowView
         DialogResult = false;
 
         AltInputButton.Visibility = Visibility.Collapsed;
+        Cancel.Visibility = Visibility.Visible;
         // A blank or whitespace label falls back to OK. The alternative button is shown only for
         // non-blank text.
         ConfirmButton.LabelPt1 = !string.IsNullOrWhiteSpace(confirmButtonText) ? confirmButtonText : "OK";

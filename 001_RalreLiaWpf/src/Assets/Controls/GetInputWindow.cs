@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using CommunityToolkit.Mvvm.Messaging;
@@ -95,7 +96,7 @@ public static class GetInputWindow
                 // A fixed invariant-style pattern keeps the stored text independent of how the
                 // picker displays the value. For example, 5 March 2024 14:07 becomes "2024-03-05
                 // 14:07:00".
-                userInput = GetInputWindowView.DateTimePicker.SelectedValue.Value.ToString("yyyy-MM-dd HH:mm:ss");
+                userInput = GetInputWindowView.DateTimePicker.SelectedValue.Value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                 break;
             case (UserInputTypes)UserInputTypes.Date:
                 if (GetInputWindowView.DatePicker.SelectedValue == null)
@@ -104,14 +105,14 @@ public static class GetInputWindow
                 }
                 // Date-only answers use the full date-time pattern, so the time part comes out as
                 // the picker's value, usually "00:00:00".
-                userInput = GetInputWindowView.DatePicker.SelectedValue.Value.ToString("yyyy-MM-dd HH:mm:ss");
+                userInput = GetInputWindowView.DatePicker.SelectedValue.Value.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
                 break;
             case (UserInputTypes)UserInputTypes.Time:
                 if (GetInputWindowView.TimePicker.SelectedValue == null)
                 {
                     return false;
                 }
-                userInput = GetInputWindowView.TimePicker.SelectedValue.Value.ToString("HH:mm:ss");
+                userInput = GetInputWindowView.TimePicker.SelectedValue.Value.ToString("HH:mm:ss", CultureInfo.InvariantCulture);
                 break;
             case (UserInputTypes)UserInputTypes.Bool:
                 // An unset checkbox counts as false. The result is always "TRUE" or "FALSE".
@@ -210,16 +211,15 @@ public static class GetInputWindow
 
             if (options.Contains("HideCancel", StringComparer.OrdinalIgnoreCase))
             {
-                // Hidden rather than Collapsed, so the button row keeps its layout. This is set
-                // only when the flag is present, so a Cancel hidden by an earlier call stays
-                // hidden on the reused window.
+                // Hidden rather than Collapsed, so the button row keeps its layout. The window is
+                // reused, and InitialiseWindowAndInputControl shows Cancel again.
                 GetInputTextBlockWindowView.Cancel.Visibility = Visibility.Hidden;
 
             }
             if (options.Contains("WrapText", StringComparer.OrdinalIgnoreCase))
             {
-                // As with Cancel, wrapping and the font are only ever switched on here and carry
-                // over to later prompts on the same window.
+                // Wrapping is reset by InitialiseWindowAndInputControl, but the font is only ever
+                // switched on here and carries over to later prompts on the same window.
                 GetInputTextBlockWindowView.TextBox.TextWrapping = TextWrapping.Wrap;
 
             }
