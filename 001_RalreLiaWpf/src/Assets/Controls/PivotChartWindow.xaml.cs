@@ -119,11 +119,21 @@ namespace RalreLia.Wpf.Assets.Controls
             var chartGridBackgroundBrush = ChartGrid.Background;
             ChartGrid.Background = new SolidColorBrush(Colors.White);
             // FileMode.Create replaces any existing file with the chosen name.
-            using (var stream = System.IO.File.Open(sfd.FileName, System.IO.FileMode.Create))
+            try
             {
-                ChartGrid.ExportToImage(stream, new PngBitmapEncoder());
+                using (var stream = System.IO.File.Open(sfd.FileName, System.IO.FileMode.Create))
+                {
+                    ChartGrid.ExportToImage(stream, new PngBitmapEncoder());
+                }
             }
-            ChartGrid.Background = chartGridBackgroundBrush;
+            catch (Exception ex) when (ex is System.IO.IOException || ex is UnauthorizedAccessException)
+            {
+                System.Windows.MessageBox.Show(ex.Message);
+            }
+            finally
+            {
+                ChartGrid.Background = chartGridBackgroundBrush;
+            }
         }
     }
 
