@@ -48,7 +48,10 @@ public class ProjectWindowBase :
 
         RadWindowInteropHelper.SetShowInTaskbar(this, true);
         // The taskbar entry takes its title from this binding.
-        BindingOperations.SetBinding(this, RadWindowInteropHelper.TitleProperty, titleBinding);
+        if (titleBinding != null)
+        {
+            BindingOperations.SetBinding(this, RadWindowInteropHelper.TitleProperty, titleBinding);
+        }
         StyleManager.SetTheme(this, new VisualStudio2013Theme());
 
         // When MainViewModel or its command is unavailable, the window opens without the Ctrl+P
