@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
@@ -13,6 +14,8 @@ public class SelectedItemsBehavior
     public static readonly DependencyProperty SelectedItemsProperty =
         DependencyProperty.RegisterAttached("SelectedItems", typeof(INotifyCollectionChanged), typeof(SelectedItemsBehavior),
             new PropertyMetadata(OnSelectedItemsPropertyChanged));
+
+    private static readonly ConditionalWeakTable<RadMultiColumnComboBox, SelectedItemsBehavior> Behaviors = new();
 
     private readonly RadMultiColumnComboBox comboBox;
     private readonly INotifyCollectionChanged selectedItems;
@@ -35,12 +38,22 @@ public class SelectedItemsBehavior
 
     private static void OnSelectedItemsPropertyChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
     {
-        if (dependencyObject is RadMultiColumnComboBox combo && e.NewValue is INotifyCollectionChanged selectedItems)
+        if (dependencyObject is RadMultiColumnComboBox combo)
         {
-            // A new behaviour is built on every assignment, and earlier instances stay subscribed
-            // to their own collections.
-            var behavior = new SelectedItemsBehavior(combo, selectedItems);
-            behavior.Attach();
+            if (Behaviors.TryGetValue(combo, out var oldBehavior))
+            {
+                oldBehavior.UnsubscribeFromEvents();
+                Behaviors.Remove(combo);
+            }
+
+            if (e.NewValue is INotifyCollectionChanged selectedItems)
+            {
+                // A new behaviour is built on every assignment, and the earlier instance for the
+                // combo is detached first.
+                var behavior = new SelectedItemsBehavior(combo, selectedItems);
+                behavior.Attach();
+                Behaviors.Add(combo, behavior);
+            }
         }
     }
 
