@@ -428,9 +428,9 @@ namespace RalreLia.Wpf.Project.CustomForms
                         IsInteger = false,
                         IsReadOnly = readOnly,
                         HorizontalContentAlignment = HorizontalAlignment.Left,
-                        Minimum = field.GetIntOption("MinValue") ?? double.MinValue,
-                        Maximum = field.GetIntOption("MaxValue") ?? double.MaxValue,
-                        Value = field.GetIntOption("Default"),
+                        Minimum = GetDoubleOption(field, "MinValue") ?? double.MinValue,
+                        Maximum = GetDoubleOption(field, "MaxValue") ?? double.MaxValue,
+                        Value = GetDoubleOption(field, "Default"),
                         ShowButtons = !readOnly,
                         Style = _fieldControlStyle,
                         NumberDecimalDigits = 2
@@ -691,6 +691,10 @@ namespace RalreLia.Wpf.Project.CustomForms
             Grid.SetRow(ctrl, rowIndex);
             Grid.SetColumnSpan(ctrl, 2);
             return ctrl;
+        }
+        private static double? GetDoubleOption(CustomFieldClientConfig field, string name)
+        {
+            return double.TryParse(field.GetStringOption(name), out double value) ? value : (double?)null;
         }
         private TextBlock AddLabelToGrid(CustomFieldClientConfig field)
         {
