@@ -396,9 +396,8 @@ namespace RalreLia.Wpf.Project.CustomForms
                 }
             }
 
-            // SaveCommand is executed without a null check, so a save with no bound command
-            // throws.
-            this.SaveCommand.Execute(customFormUpdater);
+            // A save with no bound command does nothing.
+            this.SaveCommand?.Execute(customFormUpdater);
         }
 
         internal void Reload()
