@@ -174,7 +174,8 @@ namespace RalreLia.Wpf.Project.EmailBuilder.Controls {
             var contextMenu = RalreLia.Wpf.Project.EmailBuilder.Support.UIHelper.FindAncestor<System.Windows.Controls.ContextMenu>(picker);
             if (contextMenu?.PlacementTarget is not System.Windows.Controls.TextBox textBox || string.IsNullOrEmpty(textBox.SelectedText)) return;
 
-            string hex = picker.SelectedColor.ToString(); // e.g. #FF00FF00
+            var color = picker.SelectedColor;
+            string hex = $"#{color.R:X2}{color.G:X2}{color.B:X2}"; // e.g. #00FF00
             textBox.SelectedText = $"<span style='color:{hex}'>{textBox.SelectedText}</span>";
         }
 
@@ -185,7 +186,8 @@ namespace RalreLia.Wpf.Project.EmailBuilder.Controls {
             var contextMenu = RalreLia.Wpf.Project.EmailBuilder.Support.UIHelper.FindAncestor<System.Windows.Controls.ContextMenu>(picker);
             if (contextMenu?.PlacementTarget is not System.Windows.Controls.TextBox textBox || string.IsNullOrEmpty(textBox.SelectedText)) return;
 
-            string hex = picker.SelectedColor.ToString(); // e.g. #FFAABBCC
+            var color = picker.SelectedColor;
+            string hex = $"#{color.R:X2}{color.G:X2}{color.B:X2}"; // e.g. #AABBCC
             textBox.SelectedText = $"<span style='background-color:{hex}'>{textBox.SelectedText}</span>";
         }
         [System.Diagnostics.DebuggerNonUserCodeAttribute()]
