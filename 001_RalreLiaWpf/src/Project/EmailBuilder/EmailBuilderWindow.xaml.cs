@@ -450,12 +450,12 @@ public partial class EmailBuilderWindow : ProjectWindowBase
                 }
 
                 // Wrapper content never moves between cells in either direction.
-                if (source2.Content.WidgetType == WidgetFactory.WidgetTypes.Wrapper || target.Content.WidgetType == WidgetFactory.WidgetTypes.Wrapper)
+                if (source2.Content.WidgetType == WidgetFactory.WidgetTypes.Wrapper || target.Content?.WidgetType == WidgetFactory.WidgetTypes.Wrapper)
                 {
                     return; // save guard not allowed to mingle wrappers
                 }
 
-                if (target.Content.WidgetType == WidgetFactory.WidgetTypes.Empty)
+                if (target.Content is null || target.Content.WidgetType == WidgetFactory.WidgetTypes.Empty)
                 {
                     // Moving into an empty cell builds a new widget from the source's content, and
                     // the source is left empty instead of swapping.
