@@ -28,12 +28,13 @@ public class DataContextTypedBindingProperty : FrameworkElement
                     return;
 
                 IDisposable? subscription = null;
+                (fe.GetValue(PollingSubscriptionProperty) as IDisposable)?.Dispose();
                 if (e.NewValue is StyleViewModelBase)
                     fe.DataContext = e.NewValue;
 
                 // A derived type does not count as a match. When the type differs, the current
                 // value is checked every 100 ms until it matches.
-                if(expectedType != e.NewValue.GetType())
+                if(expectedType != e.NewValue?.GetType())
                     subscription = Observable.Interval(TimeSpan.FromMilliseconds(100))
                         .Subscribe(_ =>
                         {
@@ -45,7 +46,7 @@ public class DataContextTypedBindingProperty : FrameworkElement
                                 var newValue = sender.GetValue(TypedDataContextProperty);
                                 if (newValue is StyleViewModelBase)
                                     fe.DataContext = newValue;
-                                if(expectedType == newValue.GetType())
+                                if(expectedType == newValue?.GetType())
                                 {
                                     fe.DataContext = newValue;
                                     // Stops the polling once the expected type has arrived.
@@ -58,6 +59,7 @@ public class DataContextTypedBindingProperty : FrameworkElement
                     // Exact type match, so the value is assigned directly without polling.
                     fe.DataContext = e.NewValue;
                 }
+                fe.SetValue(PollingSubscriptionProperty, subscription);
             })
         )
     );
@@ -65,6 +67,13 @@ public class DataContextTypedBindingProperty : FrameworkElement
     public static DependencyProperty ExpectedTypeProperty = DependencyProperty.RegisterAttached(
         "ExpectedType",
         typeof(Type),
+        typeof(DataContextTypedBindingProperty),
+        new PropertyMetadata(null)
+    );
+
+    private static readonly DependencyProperty PollingSubscriptionProperty = DependencyProperty.RegisterAttached(
+        "PollingSubscription",
+        typeof(IDisposable),
         typeof(DataContextTypedBindingProperty),
         new PropertyMetadata(null)
     );
