@@ -26,8 +26,9 @@ public class ColorStyleViewModel : StyleViewModel<ColorStyle>
     }
 
     /// <summary>
-    /// Strips every '#', then truncates or right-pads with '0' to six digits and adds one '#'. For
-    /// example "abc" becomes "#abc000" and "1234567" becomes "#123456". Empty or whitespace-only
+    /// Strips every '#', doubles each digit of a three-digit value, then truncates or right-pads with
+    /// '0' to six digits and adds one '#'. For example "abc" becomes "#aabbcc", "abcd" becomes
+    /// "#abcd00" and "1234567" becomes "#123456". Empty or whitespace-only
     /// input comes back without a '#'. A null value throws on Replace.
     /// </summary>
     private string CheckColorHexValue(string colorHex)
@@ -37,6 +38,9 @@ public class ColorStyleViewModel : StyleViewModel<ColorStyle>
         if (string.IsNullOrWhiteSpace(trimmedHex))
             return trimmedHex;
         
+        if (trimmedHex.Length == 3)
+            trimmedHex = string.Concat(trimmedHex.Select(c => new string(c, 2)));
+
         if (trimmedHex.Length != 6)
         {
             trimmedHex = trimmedHex.Length > 6 
@@ -69,9 +73,8 @@ public class ColorStyleViewModel : StyleViewModel<ColorStyle>
 
     public ColorStyleViewModel(System.Drawing.Color color, bool isBackground): this(isBackground)
     {
-        // ToHtml can return a name such as "Red"; the setter pads that to "#Red000", which
-        // FromHtml then rejects, so GetModel falls through to the name lookup.
-        ColorHex = System.Drawing.ColorTranslator.ToHtml(color);
+        // The components are written as "#RRGGBB" so that named colours keep their value.
+        ColorHex = $"#{color.R:X2}{color.G:X2}{color.B:X2}";
     }
 
     /// <summary>
