@@ -102,8 +102,9 @@ public class ThicknessStyleViewModel : StyleViewModel<UniformIntPxStyle>
     
     public ThicknessStyleViewModel(UniformIntPxStyle pxStyle, string cssProperty) : this(cssProperty)
     {
-        // Value is not updated here and stays "0" until a side is set.
+        // Value is rebuilt here from the loaded sides.
         Thickness = new Thickness(pxStyle.Left, pxStyle.Top, pxStyle.Right, pxStyle.Bottom);
+        UpdateMainValue();
     }
     
     /// <summary>
