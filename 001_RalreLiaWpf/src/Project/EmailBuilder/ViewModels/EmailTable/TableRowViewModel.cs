@@ -357,9 +357,9 @@ public class TableRowViewModel : ElementViewModelBase<TableRow>
         // IndexOf(null) is -1, so without an excluded cell the starting candidate is the first
         // cell.
         var i = Cells.IndexOf(excludeCell);
-        // The neighbour to the right of the excluded cell takes up the slack; for the last cell,
-        // Math.Min keeps the index in range and the cell itself is chosen.
-        var nextCell = Cells[Math.Min(Cells.Count - 1, i + 1)];
+        // The neighbour to the right of the excluded cell takes up the slack; for the last visible
+        // cell, the neighbour to its left.
+        var nextCell = Cells[i + 1 < NumOfVisibleCells ? i + 1 : Math.Max(i - 1, 0)];
         
         if (excludeCell == null)
         {
@@ -389,7 +389,9 @@ public class TableRowViewModel : ElementViewModelBase<TableRow>
     private void AutoDecreaseCellWidth(TableCellViewModel excludeCell)
     {
         var i = Cells.IndexOf(excludeCell);
-        var nextCell = Cells[Math.Min(Cells.Count - 1, i + 1)];
+        var nextCell = Cells[i + 1 < NumOfVisibleCells ? i + 1 : Math.Max(i - 1, 0)];
+        if (nextCell.CellStyle.Width <= 1)
+            nextCell = Cells.LastOrDefault(c => c != excludeCell && c.CellStyle.Width > 1) ?? nextCell;
 
         if (excludeCell == null)
         {
@@ -414,6 +416,7 @@ public class TableRowViewModel : ElementViewModelBase<TableRow>
         {
             if (count <= NumOfVisibleCells)
                 sum += cell.CellStyle.Width;
+            count++;
         }
 
         return sum;
