@@ -37,21 +37,23 @@ public class ImageWidgetViewModel : WidgetViewModel
 
         // Forwards style changes under the widget's property names so bindings on ImgUrl, AltText
         // and ActionUrl update.
-        Style.PropertyChanged += (s, e) =>
+        Style.PropertyChanged += OnStylePropertyChanged;
+    }
+
+    private void OnStylePropertyChanged(object? s, System.ComponentModel.PropertyChangedEventArgs e)
+    {
+        switch (e.PropertyName)
         {
-            switch (e.PropertyName)
-            {
-                case nameof(ImageWidgetStyleViewModel.ImageUrl):
-                    OnPropertyChanged(nameof(ImgUrl));
-                    break;
-                case nameof(ImageWidgetStyleViewModel.AltText):
-                    OnPropertyChanged(nameof(AltText));
-                    break;
-                case nameof(ImageWidgetStyleViewModel.OpenUrl):
-                    OnPropertyChanged(nameof(ActionUrl));
-                    break;
-            }
-        };
+            case nameof(ImageWidgetStyleViewModel.ImageUrl):
+                OnPropertyChanged(nameof(ImgUrl));
+                break;
+            case nameof(ImageWidgetStyleViewModel.AltText):
+                OnPropertyChanged(nameof(AltText));
+                break;
+            case nameof(ImageWidgetStyleViewModel.OpenUrl):
+                OnPropertyChanged(nameof(ActionUrl));
+                break;
+        }
     }
 
     /// <summary>
@@ -61,6 +63,7 @@ public class ImageWidgetViewModel : WidgetViewModel
     public ImageWidgetViewModel(Image widget) : this()
     {
         _style = new ImageWidgetStyleViewModel(widget.Style);
+        _style.PropertyChanged += OnStylePropertyChanged;
 
         ImgUrl = widget.ImgUrl;
         AltText = widget.AltText;
