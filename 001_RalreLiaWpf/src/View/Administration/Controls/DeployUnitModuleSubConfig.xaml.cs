@@ -26,6 +26,8 @@ public partial class DeployUnitModuleSubConfig : UserControl
             typeof(DeployUnitModuleSubConfig), new PropertyMetadata(default(DeployUnitModuleConfig),
                 DeployUnitModuleConfigChangedCallback));
 
+    private bool _clearingEditors;
+
     /// <summary>
     /// Every editor is emptied before the null check, so a null config leaves all eight editors
     /// blank instead of showing the previous config's text.
@@ -33,6 +35,7 @@ public partial class DeployUnitModuleSubConfig : UserControl
     private static void DeployUnitModuleConfigChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
         var control = (DeployUnitModuleSubConfig)d;
+        control._clearingEditors = true;
         control.RequestEmailEditor.Document.Delete(control.RequestEmailEditor.Document.CurrentSnapshot.Span);
         control.ReminderEmailEditor.Document.Delete(control.ReminderEmailEditor.Document.CurrentSnapshot.Span);
         control.CompleteEmailEditor.Document.Delete(control.CompleteEmailEditor.Document.CurrentSnapshot.Span);
@@ -41,6 +44,7 @@ public partial class DeployUnitModuleSubConfig : UserControl
         control.OnSubmitScriptEditor.Document.Delete(control.OnSubmitScriptEditor.Document.CurrentSnapshot.Span);
         control.CustomJsEditor.Document.Delete(control.CustomJsEditor.Document.CurrentSnapshot.Span);
         control.CustomCssEditor.Document.Delete(control.CustomCssEditor.Document.CurrentSnapshot.Span);
+        control._clearingEditors = false;
 
         if (e.NewValue is not DeployUnitModuleConfig config)
         {
@@ -60,8 +64,8 @@ public partial class DeployUnitModuleSubConfig : UserControl
     }
 
     /// <summary>
-    /// Writes the whole document text back to the bound config after every change, so the config
-    /// always mirrors the editor.
+    /// Writes the whole document text back to the bound config after every change except the
+    /// clearing done when a config is bound, so the config always mirrors the editor.
     /// </summary>
     private void DocumentContentChanged(object sender, TextContentChangedEventArgs e)
     {
@@ -69,7 +73,7 @@ public partial class DeployUnitModuleSubConfig : UserControl
             return;
 
         // Edits made while no config is bound are not stored anywhere.
-        if (DeployUnitModuleConfig == null) return;
+        if (DeployUnitModuleConfig == null || _clearingEditors) return;
 
         // Dispatch is by the editor's x:Name, so these labels must match the names in the XAML; a
         // renamed editor matches no case and its edits are dropped.
