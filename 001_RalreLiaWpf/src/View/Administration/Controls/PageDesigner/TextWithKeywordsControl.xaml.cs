@@ -54,6 +54,11 @@ public partial class TextWithKeywordsControl : UserControl
 				// a new container.
 				var parent = VisualTreeHelper.GetParent(comboBox) as Panel;
 				parent?.Children.Remove(comboBox);
+				if (comboBox.Parent is InlineUIContainer oldContainer)
+				{
+					oldContainer.Child = null;
+					oldContainer.SiblingInlines?.Remove(oldContainer);
+				}
 
 				var inlineUIContainer = new InlineUIContainer(comboBox);
 				// Passing true snaps to the nearest insertion position instead of requiring the
