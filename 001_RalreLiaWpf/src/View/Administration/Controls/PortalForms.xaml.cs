@@ -82,6 +82,8 @@ public partial class PortalForms : UserControl
       if (surveyAdministrationView.DragDropDisplayFields?.SourceCollection is IList<SurveyFieldTemplateViewModel> list)
         list.Clear();
 
+      surveyAdministrationView.DisplayFields = null!;
+
       surveyAdministrationView.DragDropDisplayFields?.Refresh();
       return;
     }
@@ -405,15 +407,6 @@ public partial class PortalForms : UserControl
           return;
 
         // Move In: Insert
-        var itm =
-          itemsList[index] as SurveyFieldTemplateViewModel;
-        var next =
-          itemsList.OfType<SurveyFieldTemplateViewModel>()
-            .ElementAtOrDefault(index + 1);
-
-        itm.Wrap = data.Field.OnNewLine;
-        data.Wrap = next?.Field?.OnNewLine ?? false;
-
         // Only the layout already holds the dragged instance. Removing it first prevents it
         // appearing twice.
         if (itemsControl == DisplayFieldItems)
@@ -422,6 +415,17 @@ public partial class PortalForms : UserControl
         }
 
         ((IList)itemsList).Insert(index, data);
+
+        var itm =
+          itemsList.OfType<SurveyFieldTemplateViewModel>()
+            .ElementAtOrDefault(index - 1);
+        var next =
+          itemsList.OfType<SurveyFieldTemplateViewModel>()
+            .ElementAtOrDefault(index + 1);
+
+        if (itm is not null)
+          itm.Wrap = data.Field.OnNewLine;
+        data.Wrap = next?.Field?.OnNewLine ?? false;
         isNew = true;
       }
     }
@@ -567,6 +571,8 @@ public partial class PortalForms : UserControl
   {
     // Selects on press, before the drag manager handles the button, so starting a drag still
     // selects the item.
+    DragDropManager.SetAllowCapturedDrag(DisplayFieldItems, true);
+
     if (sender is ListViewItem { IsSelected: false } listItem)
       listItem.IsSelected = true;
   }
