@@ -27,6 +27,7 @@ public partial class TestTypeAdmin : UserControl
         
         // Clearing all eight editors before the type check means a null or non-config value leaves
         // them empty instead of still showing the previous test type's text.
+        uc._clearingEditors = true;
         uc.RequestEmailEditor.Document.Delete(uc.RequestEmailEditor.Document.CurrentSnapshot.Span);
         uc.ReminderEmailEditor.Document.Delete(uc.ReminderEmailEditor.Document.CurrentSnapshot.Span);
         uc.CompleteEmailEditor.Document.Delete(uc.CompleteEmailEditor.Document.CurrentSnapshot.Span);
@@ -36,6 +37,7 @@ public partial class TestTypeAdmin : UserControl
         uc.OnSubmitScriptEditor.Document.Delete(uc.OnSubmitScriptEditor.Document.CurrentSnapshot.Span);
         uc.CustomJsEditor.Document.Delete(uc.CustomJsEditor.Document.CurrentSnapshot.Span);
         uc.CustomCssEditor.Document.Delete(uc.CustomCssEditor.Document.CurrentSnapshot.Span);
+        uc._clearingEditors = false;
         
         if(e.NewValue is not TestTypeConfig tt)
             return;
@@ -60,6 +62,8 @@ public partial class TestTypeAdmin : UserControl
     public static readonly DependencyProperty TestTypeConfigProperty =
         DependencyProperty.Register(nameof(TestTypeConfig), typeof(TestTypeConfig), typeof(TestTypeAdmin), new PropertyMetadata(null, TestTypeChangedCallback));
 
+    private bool _clearingEditors;
+
     /// <summary>
     /// The config is updated on every edit with the editor's full text after the change. Nothing is
     /// written while no config is bound.
@@ -69,7 +73,7 @@ public partial class TestTypeAdmin : UserControl
         if (sender is not RadSyntaxEditor editor)
             return;
         
-        if (TestTypeConfig is null)
+        if (TestTypeConfig is null || _clearingEditors)
             return;
 
         // The editor is matched by its XAML x:Name. There is no default case, so an editor renamed
