@@ -207,8 +207,8 @@ public class DetailsViewBase : UserControl, IDisposable
         //Sorting the tabs based on the tag property
         tabControl.Items.SortDescriptions.Add(new SortDescription("Tag", ListSortDirection.Ascending));
 
-        //Selecting the first tab in the collection
-        tabControl.SelectedItem = tabControl.Items[0];
+        //Selecting the first visible tab in the collection
+        tabControl.SelectedItem = tabControl.Items.OfType<RadTabItem>().FirstOrDefault(t => t.Visibility == Visibility.Visible) ?? tabControl.Items[0];
     }
 
     public void Dispose()
