@@ -30,10 +30,9 @@ public partial class GridViewRibbonReports : RadRibbonGroup
 
         if (updatedDmr is not null)
         {
-            // The match needs both the same ReportId and the same ReportName, so an update that
-            // renames a report finds no old entry and the renamed copy is added beside the old
-            // one.
-            var oldDmr = dataminingReports.FirstOrDefault(r => r.ReportDescription.ReportId == updatedDmr.ReportDescription.ReportId && r.ReportDescription.ReportName.Equals(updatedDmr.ReportDescription.ReportName));
+            // The match needs only the same ReportId, so an update that renames a report replaces
+            // the old entry.
+            var oldDmr = dataminingReports.FirstOrDefault(r => r.ReportDescription.ReportId == updatedDmr.ReportDescription.ReportId);
 
             if (oldDmr is not null)
                 dataminingReports.Remove(oldDmr);
