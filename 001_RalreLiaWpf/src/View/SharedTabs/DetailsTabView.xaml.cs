@@ -244,10 +244,6 @@ public partial class DetailsTabView : UserControl
 			// A field marked OnNewLine always starts at offset 0 of a fresh column with the full
 			// 12 units available.
 			if (field.OnNewLine) {
-                currentColumn++;
-                DetailsGrid.RowDefinitions.Add(new RowDefinition{
-                    Height = new GridLength(1, GridUnitType.Auto)
-                });
 				currentColumn++;
                 
 				currentRow = 0;
@@ -282,11 +278,13 @@ public partial class DetailsTabView : UserControl
 			currentRow += field.Width;
 		}
 
-		// The setter is added to the shared style on every build, and it binds visibility to the
+		// The setter is added to the shared style once, and it binds visibility to the
 		// IsVisible indexer keyed by this module id.
 		Style? menuStyle = TryFindResource("AddBlueprintMenuStyle") as Style;
 		
-		menuStyle?.Setters.Add(new Setter(VisibilityProperty,
+		if (menuStyle is { IsSealed: false }
+		    && !menuStyle.Setters.OfType<Setter>().Any(s => s.Property == VisibilityProperty))
+			menuStyle.Setters.Add(new Setter(VisibilityProperty,
 			new Binding($"IsVisible[{_moduleId}]") {
 				Converter = new BoolToVisibilityConverter()
 			}));
