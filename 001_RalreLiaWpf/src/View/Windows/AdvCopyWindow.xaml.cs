@@ -254,7 +254,7 @@ public partial class AdvCopyWindow : ProjectWindowBase
 
         // The comma style leaves a trailing ", ". For example, "A, B, " is trimmed to "A, B," and
         // then to "A, B".
-        collectionValue = stringBuilder.ToString().Trim();
+        collectionValue = stringBuilder.ToString().TrimEnd('\r', '\n', ' ');
         if (copyStyle == CopyStyle.CommaDelimit)
             collectionValue = collectionValue.Trim(',');
 
@@ -305,7 +305,7 @@ public partial class AdvCopyWindow : ProjectWindowBase
             }
         }
 
-        string outputValue = stringBuilder.ToString().Trim();
+        string outputValue = stringBuilder.ToString().TrimEnd('\r', '\n', ' ');
         if (copyStyle == CopyStyle.CommaDelimit)
             outputValue = outputValue.Trim(',');
 
@@ -353,7 +353,7 @@ public partial class AdvCopyWindow : ProjectWindowBase
             }
         }
 
-        string outputValue = stringBuilder.ToString().Trim();
+        string outputValue = stringBuilder.ToString().TrimEnd('\r', '\n', ' ');
         if (copyStyle == CopyStyle.CommaDelimit)
             outputValue = outputValue.Trim(',');
 
