@@ -77,12 +77,13 @@ namespace RalreLia.Wpf.View.Windows
             var modStr = CustomFormTools.GetStringOption("Module", options);
             var isMulti = CustomFormTools.GetBoolOption("Multiple", options);
             var parsedModuleType = ModuleTypeHelper.GetModuleType(modStr);
-            // The close is requested when the module is not one of the core set, but execution
-            // continues, so the setup below still runs with that module value.
+            // The close is requested when the module is not one of the core set, and the setup
+            // below is skipped for that module value.
             if (!ModuleTypeHelper.IsCoreEightModule(parsedModuleType))
             {
                 DialogResult = false;
                 Close();
+                return;
             }
             // we want a simple window based on 70% of main window size
             Height = Application.Current.MainWindow.ActualHeight * 0.7;
