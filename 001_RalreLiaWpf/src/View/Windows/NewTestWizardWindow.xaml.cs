@@ -291,7 +291,7 @@ public partial class NewTestWizardWindow : ProjectWindowBase
     private void GetSelectedContacts()
     {
         // A new test keeps every selected contact in ContactIds. An existing sign-off has a single
-        // contact and writes it to ContactId instead; with single selection, the last selected
+        // contact and also writes it to ContactId; with single selection, the last selected
         // item wins.
         _newTestScaffold.TestSignOffObj.ContactIds = new List<int>();
         foreach (var item in SelectedContacts.SelectedItems)
@@ -304,6 +304,7 @@ public partial class NewTestWizardWindow : ProjectWindowBase
                 }
                 else
                 {
+                    _newTestScaffold.TestSignOffObj.ContactIds.Add(contact.ContactId);
                     _newTestScaffold.TestSignOffObj.ContactId = contact.ContactId;
                 }
             }
