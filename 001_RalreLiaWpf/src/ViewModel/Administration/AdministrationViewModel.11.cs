@@ -353,7 +353,12 @@ namespace RalreLia.Wpf.ViewModel.Administration
         /// <summary>
         /// Creates a new Test Type.
         /// </summary>
-        private async void NewTestType()
+        private void NewTestType()
+        {
+            TaskUtilities.FireAndForgetAsync(NewTestTypeTask(), IsBusy, "Creating Test Type", false);
+        }
+
+        private async Task NewTestTypeTask()
         {
             // Names are compared ignoring case, so "UAT" and "uat" count as the same test type.
             var tmpConfigs = (await _api.Project.Surveys.GetListTestTypeConfigAsync(InFocusTab.ModuleId)).Select(x => x.SurveyName).ToHashSet(StringComparer.OrdinalIgnoreCase);
@@ -373,7 +378,7 @@ namespace RalreLia.Wpf.ViewModel.Administration
             }
 
 
-            TaskUtilities.FireAndForgetAsync(NewTestTypeConfigTask(testTypeName), IsBusy, "Creating Test Type", false);
+            await NewTestTypeConfigTask(testTypeName);
         }
 
         /// <summary>
