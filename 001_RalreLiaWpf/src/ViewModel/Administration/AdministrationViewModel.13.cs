@@ -60,10 +60,10 @@ public partial class AdministrationViewModel
                 script.HasUpdates = false;
             }
 
-            // Unlike the tree filter below, this reads InFocusTab.ModuleId directly, so it needs a
-            // tab in focus even when moduleId fell back to 0. Scripts whose category contains
+            // Like the tree filter below, this uses moduleId, so a missing tab in focus lists
+            // module 0 scripts. Scripts whose category contains
             // "[Global]" (any case) are listed for every module.
-            foreach (var regScript in regScripts.Where(x => x.ModuleId == InFocusTab.ModuleId || x.Category.Contains("[Global]", StringComparison.OrdinalIgnoreCase)))
+            foreach (var regScript in regScripts.Where(x => x.ModuleId == moduleId || x.Category.Contains("[Global]", StringComparison.OrdinalIgnoreCase)))
             {
                 RegistryModuleScripts.Add(regScript);
             }
