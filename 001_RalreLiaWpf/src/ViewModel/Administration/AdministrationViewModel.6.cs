@@ -545,7 +545,15 @@ namespace RalreLia.Wpf.ViewModel.Administration
             return;
         }
 
-        await _api.Extensions.NewExtensionAsync(ExtItem.Key, inputResult, 0);
+        try
+        {
+            await _api.Extensions.NewExtensionAsync(ExtItem.Key, inputResult, 0);
+        }
+        catch (Exception ex)
+        {
+            this.AlertUI(ex.Message, MsMessageStatus.Error);
+            return;
+        }
 
         // The reload runs with the reload flag set, so a "Reloaded..." toast follows the create.
         // The same applies after rename and delete.
