@@ -499,14 +499,20 @@ namespace RalreLia.Wpf.ViewModel.Administration
         /// </summary>
         private async Task GetRolesAndAccountsAsync()
         {
-            // These calls run one after another, and IsBusy is cleared only on success. If any
-            // call throws, the busy flag stays set.
+            // These calls run one after another, and IsBusy is cleared whether they succeed or
+            // throw.
             IsBusy.IsBusy = true;
-            await GetRoleGroupsAsync();
-            await GetBlueprintRulesAsync();
-            await GetBlueprintTreeAsync();
-            await GetAccountsAsync();
-            IsBusy.IsBusy = false;
+            try
+            {
+                await GetRoleGroupsAsync();
+                await GetBlueprintRulesAsync();
+                await GetBlueprintTreeAsync();
+                await GetAccountsAsync();
+            }
+            finally
+            {
+                IsBusy.IsBusy = false;
+            }
         }
         #endregion
 
