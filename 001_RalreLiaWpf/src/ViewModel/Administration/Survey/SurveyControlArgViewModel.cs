@@ -136,7 +136,7 @@ public class SurveyControlArgViewModel<T> : SurveyControlArgViewModel
 
         foreach (var item in items)
         {
-            var parts = item.Split(':', StringSplitOptions.RemoveEmptyEntries);
+            var parts = item.Split(':', 2, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length < 2)
             {
                 continue;
