@@ -130,8 +130,8 @@ public class SurveyControlArgsViewModel : ObservableObject
 
             if (arg == null)
             {
-                // An unknown arg name stops parsing, so the entries after it are not read either.
-                return;
+                // An unknown arg name is skipped, and the entries after it are still read.
+                continue;
             }
 
             // Only the first entry for each arg is kept, compared by the ArgName of the possible
