@@ -150,7 +150,7 @@ public partial class DetailsViewModelBase<TDetails> : CommonViewModelBase, IDeta
             // A result for an older record is dropped without touching the tab or the busy flag.
             return;
         }
-        LinkTabs[_inFocusLinksTab].Links = result.Item1;
+        LinkTabs[tabNumber].Links = result.Item1;
         // Busy is cleared only once the links for the current record have been applied.
         IsBusy["Links"].IsBusy = false;
     }
