@@ -59,7 +59,12 @@ public partial class DetailsViewModelBase<TDetails>
 
     public RelayCommand ReloadDefectsCommand { get; private set; }
 
-    public async void ReloadDefects()
+    public void ReloadDefects()
+    {
+        TaskUtilities.FireAndForgetAsync(ReloadDefectsTask(), IsBusy["Defects"]);
+    }
+
+    private async Task ReloadDefectsTask()
     {
         IsBusy["Defects"].IsBusy = true;
         Defects = await Api.ServiceLocator.Base(Module).Defects.GetDefectsAsync(InstanceId);
