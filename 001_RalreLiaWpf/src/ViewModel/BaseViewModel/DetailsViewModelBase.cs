@@ -458,14 +458,24 @@ public partial class DetailsViewModelBase<TDetails> : CommonViewModelBase, IDeta
     public RelayCommand GetContactsCommand { get; private set; }
 
     /// <summary>
-    /// async void so it can back a RelayCommand. An exception from the call leaves the Contacts
-    /// busy flag set and is not observed by the caller.
+    /// async void so it can back a RelayCommand. A failed call is reported to the user and the
+    /// Contacts busy flag is cleared either way.
     /// </summary>
     public async void GetContacts()
     {
         IsBusy["Contacts"].IsBusy = true;
-        Contacts = await Api.ServiceLocator.Base(Module).Contacts.GetContactsAsync(InstanceId);
-        IsBusy["Contacts"].IsBusy = false;
+        try
+        {
+            Contacts = await Api.ServiceLocator.Base(Module).Contacts.GetContactsAsync(InstanceId);
+        }
+        catch (Exception e)
+        {
+            this.AlertUI(e.Message, MsMessageStatus.Error);
+        }
+        finally
+        {
+            IsBusy["Contacts"].IsBusy = false;
+        }
     }
 
     #endregion
@@ -477,9 +487,20 @@ public partial class DetailsViewModelBase<TDetails> : CommonViewModelBase, IDeta
     public async void ReloadContacts()
     {
         IsBusy["Contacts"].IsBusy = true;
-        Contacts = await Api.ServiceLocator.Base(Module).Contacts.GetContactsAsync(InstanceId);
-        IsBusy["Contacts"].IsBusy = false;
-        this.AlertUI(new MsMessage("Reloaded...", MsMessageStatus.Info) { AddToSideBar = false });
+        try
+        {
+            Contacts = await Api.ServiceLocator.Base(Module).Contacts.GetContactsAsync(InstanceId);
+            IsBusy["Contacts"].IsBusy = false;
+            this.AlertUI(new MsMessage("Reloaded...", MsMessageStatus.Info) { AddToSideBar = false });
+        }
+        catch (Exception e)
+        {
+            this.AlertUI(e.Message, MsMessageStatus.Error);
+        }
+        finally
+        {
+            IsBusy["Contacts"].IsBusy = false;
+        }
     }
 
     /// <summary>
