@@ -633,6 +633,7 @@ public class GridObservableObject<TGridView, TDetailsViewModel> : CommonViewMode
     public void Dispose()
     {
         DisposeSegments();
+        _gridStatusUpdateTimer?.Stop();
     }
 
     // register commands
