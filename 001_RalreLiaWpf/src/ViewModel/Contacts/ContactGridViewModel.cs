@@ -192,9 +192,17 @@ namespace RalreLia.Wpf.ViewModel.Contacts
 				return;
 			}
 			NewContact newContact = _newContactWindow.GetItemItemDto(new NewContact());
-			// If creation throws, this async void handler raises on the UI thread and the busy
-			// flag is left set.
-			await Api.Contacts.Crud.CreateAsync(newContact);
+			// If creation throws, the error is shown and the busy flag is cleared.
+			try
+			{
+				await Api.Contacts.Crud.CreateAsync(newContact);
+			}
+			catch(System.Exception ex)
+			{
+				IsBusy.IsBusy = false;
+				WeakReferenceMessenger.Default.Send(new Shared.Project.MsMessage(ex.Message, Shared.Enum.MsMessageStatus.Error));
+				return;
+			}
 			// The reload path takes over the busy state from here.
 			IsBusy.IsBusy = true;
 			GetAllContacts();
