@@ -64,6 +64,7 @@ public class PaletteMappingEditorViewModel : ObservableObject
     {
         Name = Name,
         ColorMappings = Mappings
+            .Where(m => m.Key != null)
             .GroupBy(m => m.Key)
             .ToDictionary(m => m.Key, mapping =>
             {
