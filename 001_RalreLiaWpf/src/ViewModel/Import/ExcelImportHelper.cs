@@ -54,7 +54,7 @@ public class ExcelImportHelper
         {
             var xlsxFormatProvider = new XlsxFormatProvider();
 
-            using (Stream input = new FileStream(filepath, FileMode.Open))
+            using (Stream input = new FileStream(filepath, FileMode.Open, FileAccess.Read))
             {
                 var workbook = xlsxFormatProvider.Import(input, TimeSpan.FromMinutes(10));
                 workSheets = new ObservableCollection<Worksheet>(workbook.Worksheets);
@@ -84,7 +84,7 @@ public class ExcelImportHelper
         if (filepath.EndsWith("csv", StringComparison.OrdinalIgnoreCase))
         {
             var csvFormatProvider = new CsvFormatProvider();
-            using (Stream input = new FileStream(filepath, FileMode.Open))
+            using (Stream input = new FileStream(filepath, FileMode.Open, FileAccess.Read))
             {
                 var         workbook = csvFormatProvider.Import(input, TimeSpan.FromMinutes(10));
                 workSheets = new ObservableCollection<Worksheet>(workbook.Worksheets);
@@ -94,7 +94,7 @@ public class ExcelImportHelper
         else
         {
             var xlsxFormatProvider = new XlsxFormatProvider();
-            using (Stream input = new FileStream(filepath, FileMode.Open))
+            using (Stream input = new FileStream(filepath, FileMode.Open, FileAccess.Read))
             {
                 var workbook = xlsxFormatProvider.Import(input, TimeSpan.FromMinutes(10));
                 workSheets = new ObservableCollection<Worksheet>(workbook.Worksheets);
