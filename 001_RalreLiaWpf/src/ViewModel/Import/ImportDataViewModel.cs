@@ -1522,8 +1522,9 @@ namespace RalreLia.Wpf.ViewModel.Import
                 using (Stream input = new FileStream(FilePath, FileMode.Open))
                 {
                     var workbook = formatProvider.Import(input, TimeSpan.FromMinutes(10));
+                    var previousSheetName = ActiveWorksheet?.Name;
                     WorkSheets = new ObservableCollection<Worksheet>(workbook.Worksheets.ToList());
-                    ActiveWorksheet = workbook.ActiveWorksheet;
+                    ActiveWorksheet = workbook.Worksheets.FirstOrDefault(x => x.Name == previousSheetName) ?? workbook.ActiveWorksheet;
                 }
             }
 
