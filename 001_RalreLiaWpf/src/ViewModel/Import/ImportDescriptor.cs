@@ -320,6 +320,7 @@ namespace RalreLia.Wpf.ViewModel.Import
             {
                 RowIndicatorStatus = 2;
             }
+            OnPropertyChanged(nameof(RowIndicatorStatus));
         }
 
         public event PropertyChangedEventHandler PropertyChanged;
