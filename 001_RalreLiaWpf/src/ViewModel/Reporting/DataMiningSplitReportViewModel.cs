@@ -207,11 +207,14 @@ namespace RalreLia.Wpf.ViewModel.Reporting
 
             // Each module id is added at most once by the loop above, so Distinct only guards the
             // request count; one request runs per module, in order.
+            var found = new List<DataMiningReport>();
             foreach (int ddrId in hsId.Distinct().ToList())
             {
                 var list = await Api.Reporting.ListDataminingReportsAsync(ddrId);
-                DetailReports.AddRange(list);
+                found.AddRange(list);
             }
+            DetailReports.Clear();
+            DetailReports.AddRange(found);
             // Setting false then true forces a change notification so the dropdown reopens even if
             // it was already open.
             DetailReportDropdownIsOpen = false;
