@@ -237,14 +237,16 @@ namespace RalreLia.Wpf.ViewModel.Reporting.Support
             ExcludeDowSaturday = tier.ExcludeDayOfWeek.Contains(DayOfWeek.Saturday);
             ExcludeDowSunday = tier.ExcludeDayOfWeek.Contains(DayOfWeek.Sunday);
 
-            // These loops append and never clear. Loading a tier into a panel that already has
-            // dates or ranges merges them. Duplicates from the tier are not filtered, unlike
+            // The lists are cleared first, so loading a tier replaces any dates or ranges already
+            // in the panel. Duplicates from the tier are not filtered, unlike
             // AddExcludeDate.
+            ExcludeDates.Clear();
             foreach (var date in tier.ExcludeDates)
             {
                 ExcludeDates.Add(date);
             }
 
+            ExcludeDateRanges.Clear();
             foreach (var range in tier.ExcludeDateRanges)
             {
                 ExcludeDateRanges.Add(range);
