@@ -293,7 +293,16 @@ namespace RalreLia.Wpf.ViewModel.Tasks
             }
 
             //if wants to save, then do the save and return true
-            UpdateInstanceTask(false).Wait(1000);
+            try
+            {
+                Task.Run(() => _api.Tasks.Crud.UpdateAsync(InstanceDetails)).GetAwaiter().GetResult();
+                WeakReferenceMessenger.Default.Send(new BroadcastItemSaveMsg(ModuleType.Tasks, InstanceDetails.Id));
+            }
+            catch (Exception ex)
+            {
+                WeakReferenceMessenger.Default.Send(new MsMessage(ex.Message, MsMessageStatus.Error));
+                return false;
+            }
             return true;
         }
 
@@ -461,9 +470,17 @@ namespace RalreLia.Wpf.ViewModel.Tasks
 
             // The dto is filled from the dialog before the create call, and the new record is then
             // loaded into this view.
-            NewTask dto = _newItemWindow.GetItemItemDto(new NewTask());
-            TaskDetails created = await _api.Tasks.Crud.CreateAsync(dto);
-            GetInstance(created.Id);
+            try
+            {
+                NewTask dto = _newItemWindow.GetItemItemDto(new NewTask());
+                TaskDetails created = await _api.Tasks.Crud.CreateAsync(dto);
+                GetInstance(created.Id);
+            }
+            catch (Exception ex)
+            {
+                IsBusy["Details"].IsBusy = false;
+                WeakReferenceMessenger.Default.Send(new MsMessage(ex.Message, MsMessageStatus.Error));
+            }
         }
 
         public RelayCommand<string> LockInstanceCommand { get; set; }
