@@ -62,7 +62,7 @@ namespace RalreLia.Api
         /// </summary>
         public LoginResult Login(string ralreLiaUrl, int projectId, string username, string password)
         {
-            return LoginAsync(ralreLiaUrl, projectId, username, password).Result;
+            return Task.Run(() => LoginAsync(ralreLiaUrl, projectId, username, password)).Result;
         }
         /// <summary>
         /// Signs in by username and password. On success it rebinds the client to the project id
@@ -222,7 +222,7 @@ namespace RalreLia.Api
                 if (!verifyTokenResponse.IsSuccessful && verifyTokenResponse.StatusCode == HttpStatusCode.Unauthorized)
                 {
                     this.LogMessage($"Error: {verifyTokenResponse.StatusCode}. Id: {time}. a");
-                    Thread.Sleep(new Random().Next(5000, 10000));
+                    await Task.Delay(new Random().Next(5000, 10000));
 
                     // The authenticator is set again before each retry, with the same token.
                     ApiClient.SetAuthenticator(new JwtAuthenticator(token));
@@ -232,7 +232,7 @@ namespace RalreLia.Api
                 if (!verifyTokenResponse.IsSuccessful && verifyTokenResponse.StatusCode == HttpStatusCode.Unauthorized)
                 {
                     this.LogMessage($"Error: {verifyTokenResponse.StatusCode}. Id: {time}. b");
-                    Thread.Sleep(new Random().Next(10000, 15000));
+                    await Task.Delay(new Random().Next(10000, 15000));
 
                     ApiClient.SetAuthenticator(new JwtAuthenticator(token));
                     verifyTokenResponse = await client.ExecuteAsync(request);
@@ -490,7 +490,11 @@ namespace RalreLia.Api
         /// </summary>
         public void StartLogging(string logfile, bool logException = true, bool logRequest = false, bool logRequestContent = false, bool logFunctionCall = false)
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(logfile) ?? throw new InvalidEnumArgumentException("Log file name can not be null"));
+            var logDirectory = Path.GetDirectoryName(logfile) ?? throw new InvalidEnumArgumentException("Log file name can not be null");
+            if (logDirectory.Length > 0)
+            {
+                Directory.CreateDirectory(logDirectory);
+            }
 
             ApiClient.Setup(logfile, logException, logRequest, logRequestContent, logFunctionCall);
         }
