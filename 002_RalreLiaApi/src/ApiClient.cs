@@ -49,7 +49,7 @@ public class ApiClient
             proxy.IsBypassed(new Uri(baseUrl, UriKind.RelativeOrAbsolute));
             client.ConfigureWebRequest(wr =>
             {
-                wr.Proxy = proxy;
+                wr.Proxy = null;
             });
         }
 
@@ -130,6 +130,18 @@ public class ApiClient
         Client.Authenticator = authenticator;
     }
 
+    private static MsMessage ParseMsMessage(string content)
+    {
+        try
+        {
+            return JsonConvert.DeserializeObject<MsMessage>(content);
+        }
+        catch (JsonException)
+        {
+            return null;
+        }
+    }
+
     internal async Task<IRestResponse<T>> ExecuteTaskAsync<T>(RestRequest request, MethodBase method, bool notFoundOk = false)
     {
         request.Timeout = _timeout;
@@ -159,7 +171,7 @@ public class ApiClient
 
         if (response.StatusCode == HttpStatusCode.BadRequest && !string.IsNullOrWhiteSpace(response.Content))
         {
-            MsMessage ms = JsonConvert.DeserializeObject<MsMessage>(response.Content);
+            MsMessage ms = ParseMsMessage(response.Content);
             if (ms != null && !string.IsNullOrWhiteSpace(ms.Header))
             {
                 _api.RaiseBadRequestReceived(new BadRequestMsMessageArgs(ms));
@@ -218,7 +230,7 @@ public class ApiClient
 
         if (response.StatusCode == HttpStatusCode.BadRequest && !string.IsNullOrWhiteSpace(response.Content))
         {
-            MsMessage ms = JsonConvert.DeserializeObject<MsMessage>(response.Content);
+            MsMessage ms = ParseMsMessage(response.Content);
             if (ms != null && !string.IsNullOrWhiteSpace(ms.Header))
             {
                 _api.RaiseBadRequestReceived(new BadRequestMsMessageArgs(ms));
@@ -277,7 +289,7 @@ public class ApiClient
 
         if (response.StatusCode == HttpStatusCode.BadRequest && !string.IsNullOrWhiteSpace(response.Content))
         {
-            MsMessage ms = JsonConvert.DeserializeObject<MsMessage>(response.Content);
+            MsMessage ms = ParseMsMessage(response.Content);
             if (ms != null && !string.IsNullOrWhiteSpace(ms.Header))
             {
                 _api.RaiseBadRequestReceived(new BadRequestMsMessageArgs(ms));
