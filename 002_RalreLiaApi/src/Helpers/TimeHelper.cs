@@ -32,9 +32,10 @@ namespace RalreLia.Api.Helpers
             try
             {
                 ClientTimeAtLogin = DateTime.Now;
-                // An unparseable server time leaves DateTime.MinValue, which gives a very large
-                // negative offset rather than zero.
-                DateTime.TryParse(serverTime, out var sd);
+                // An unparseable server time falls back to the client time, which gives a zero
+                // offset.
+                if (!DateTime.TryParse(serverTime, out var sd))
+                    sd = ClientTimeAtLogin;
                 ServerTimeAtLogin = sd;
             }
             catch

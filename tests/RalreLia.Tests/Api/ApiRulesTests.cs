@@ -139,13 +139,13 @@ namespace RalreLia.Tests.Api
 
         [Theory]
         [InlineData("2020-01-01 10:00:00", "2020-01-01 10:00:00")]
-        [InlineData("not a date", "0001-01-01 00:00:00")]
+        [InlineData("not a date", null)]
         public void ServerTime_RunsOnFromTheTimeGivenAtLogin(string serverTime, string expected)
         {
             var time = new TimeHelper();
             time.InitServerAndClientTime(serverTime);
 
-            var start = DateTime.Parse(expected);
+            var start = expected == null ? DateTime.Now : DateTime.Parse(expected);
             Assert.InRange(time.GetServerTimeNow(), start, start.AddSeconds(10));
         }
 
