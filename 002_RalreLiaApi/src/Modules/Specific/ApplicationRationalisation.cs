@@ -162,9 +162,12 @@ namespace RalreLia.Api.Modules.Specific
                 var downloadResponse = downloadResponseAsync.Data;
                 var up = new RestRequest("/AppConfidenceEngine/1/SyncUpV2", Method.POST);
                 up.AddJsonBody(downloadResponse);
-                // The upload status is not checked, so a failed upload still goes on to the
-                // download step.
-                await msCloudServer.ExecuteAsync<DownloadStatus>(up);
+                // A failed upload stops the sync before the download step.
+                var upResponse = await msCloudServer.ExecuteAsync<DownloadStatus>(up);
+                if (!upResponse.IsSuccessful)
+                {
+                    return new MsMessage("Sync with RalreLia ACE Server Failed", upResponse.ErrorMessage ?? upResponse.StatusDescription, MsMessageStatus.Error);
+                }
 
                 // Download the server's packet and pass it back to the local instance
                 var down = new RestRequest("/AppConfidenceEngine/1/SyncDown", Method.POST);
@@ -172,11 +175,18 @@ namespace RalreLia.Api.Modules.Specific
                 // step must run first.
                 down.AddHeader("customerId", downloadResponse.CustomerId);
                 var downResponseNew = await msCloudServer.ExecuteAsync<DownloadPacket>(down);
+                if (!downResponseNew.IsSuccessful || downResponseNew.Data == null)
+                {
+                    return new MsMessage("Sync with RalreLia ACE Server Failed", downResponseNew.ErrorMessage ?? downResponseNew.StatusDescription, MsMessageStatus.Error);
+                }
                 request = new RestRequest(_apiModuleName + "/AppConfidenceEngine/CloudSyncDown", Method.POST);
                 request.AddJsonBody(downResponseNew.Data); 
-                // The result of pushing the cloud packet into the local instance is not inspected;
-                // success is reported whenever nothing throws.
-                await ApiClient.ExecuteTaskAsync(request, MethodBase.GetCurrentMethod());
+                // A failed push of the cloud packet into the local instance is reported as an error.
+                var pushResponse = await ApiClient.ExecuteTaskAsync(request, MethodBase.GetCurrentMethod());
+                if (!pushResponse.IsSuccessful)
+                {
+                    return new MsMessage("Sync with RalreLia ACE Server Failed", pushResponse.ErrorMessage ?? pushResponse.StatusDescription, MsMessageStatus.Error);
+                }
 
                 return new MsMessage("Sync with RalreLia ACE Server complete", MsMessageStatus.Success);
             }
