@@ -37,7 +37,7 @@ namespace RalreLia.Api.Projects
         /// </summary>
         public List<MsMessage> CheckMessages(bool includeDelivered, DateTime sinceDateTime)
         {
-            return CheckMessagesAsync(includeDelivered, sinceDateTime).Result;
+            return Task.Run(() => CheckMessagesAsync(includeDelivered, sinceDateTime)).Result;
         }
         public async Task<List<MsMessage>> CheckMessagesAsync(bool includeDelivered, DateTime sinceDateTime)
         {
