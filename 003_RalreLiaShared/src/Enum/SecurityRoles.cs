@@ -769,7 +769,7 @@ namespace RalreLia.Shared.Enum
                 case ModuleType.Tasks:
                     return TaskRoles.SendEmails;
                 case ModuleType.RalreLia:
-                    return TaskRoles.SendEmails;
+                    return ProjectRoles.SendEmails;
                 case ModuleType.Contacts:
                     // Contacts has no SendEmails constant, so the sentinel is returned.
                     return NoRoleExists;
