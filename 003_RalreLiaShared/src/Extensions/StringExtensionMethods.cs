@@ -290,8 +290,8 @@ public static class StringExtensionMethods
     /// <returns></returns>
     public static bool ToBoolean(this string value, bool defaultValue = false)
     {
-        // Null or empty gives false even when defaultValue is true.
-        if (string.IsNullOrEmpty(value)) return false;
+        // Null or empty gives defaultValue.
+        if (string.IsNullOrEmpty(value)) return defaultValue;
 
         switch (value.Trim().ToLower())
         {

@@ -159,7 +159,7 @@ namespace RalreLia.Tests.Shared
         [InlineData(" Yes ", false, true)]
         [InlineData("OFF", true, false)]
         [InlineData("maybe", true, true)]
-        [InlineData("", true, false)]
+        [InlineData("", true, true)]
         public void ToBoolean_ReadsYesNoWords_UnknownGivesTheDefault(string value, bool defaultValue, bool expected)
         {
             Assert.Equal(expected, value.ToBoolean(defaultValue));
