@@ -169,6 +169,7 @@ namespace RalreLia.Shared.Modules.Applications
         {
             IsSuccess = true;
             IsNewCreated = true;
+            AppId = app.AppId;
             LegacyId = app.LegacyId;
             CustomerId = app.CustomerId;
             InTuneId = app.InTuneId;
