@@ -319,12 +319,25 @@ namespace RalreLia.Shared.Modules.DeploymentUnits
 
                                 bool goodToGo = true;
 
-                                // Only the two ends of the new range are tested against each
+                                // The two ends of the new range are tested against each
                                 // accepted range. A message is appended for each range that
                                 // conflicts.
                                 foreach (DateRange dateRange in dateRangedRules[slot.StartTime])
                                 {
                                     if (dateRange.Includes(slot.ValidFromOverride.Value) || dateRange.Includes(slot.ValidToOverride.Value))
+                                    {
+                                        goodToGo = false;
+                                        slot.IsValid = false;
+                                        slot.ValidationMessage += "Rule 3. For a given 'Start Time' the 'Valid To/From' rules can not over lap at that same time";
+                                    }
+                                }
+
+                                // A new range that encloses an accepted one has neither end inside it,
+                                // so also test whether it contains the start of an earlier accepted range.
+                                if (goodToGo)
+                                {
+                                    DateRange newRange = new DateRange(slot.ValidFromOverride.Value, slot.ValidToOverride.Value);
+                                    if (GlobalSlotConfig.TakeWhile(s => !ReferenceEquals(s, slot)).Any(s => !s.DeleteThis && s.IsValid && s.StartTime == slot.StartTime && s.ValidFromOverride != null && s.ValidToOverride != null && newRange.Includes(s.ValidFromOverride.Value)))
                                     {
                                         goodToGo = false;
                                         slot.IsValid = false;
