@@ -116,6 +116,12 @@ namespace RalreLia.Shared.Project.Common
 
             var fi = new FileInfo(FilePath);
             FileName = fi.Name;
+            if (!fi.Exists)
+            {
+                IsWarning = true;
+                WarningMessage = "Error: File does not exist";
+                return false;
+            }
             FileSize = fi.Length;
             
             // Checks run in order: locked, empty, then too large. The first one that fails sets
