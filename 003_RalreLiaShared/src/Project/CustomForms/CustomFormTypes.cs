@@ -352,7 +352,7 @@ namespace RalreLia.Shared.Project.CustomForms
                             }
                         case ModuleType.RalreLia:
                             {
-                                customFormType = ExtensionConnectorSettings;
+                                customFormType = ExtensionServicingSettings;
                                 return true;
                             }
                         default:
