@@ -57,8 +57,8 @@ namespace RalreLia.Shared.Project.EmailBuilder.EmailElementStyles;
 
         public override string GetStyle()
         {
-            // The enum member name is written as it stands, without lower-casing.
-            return $"align-content: {Alignment};";
+            // The alignment is written as its lower-case CSS keyword.
+            return $"text-align: {GetAlignAsName()};";
         }
     }
 
