@@ -6,6 +6,7 @@ using FontStyle = RalreLia.Shared.Project.EmailBuilder.EmailElementStyles.FontSt
 namespace RalreLia.Shared.Project.EmailBuilder.EmailWidgetStyles
     {
         [JsonDerivedType(typeof(ButtonStyle), "ButtonStyle")]
+        [JsonDerivedType(typeof(DividerStyle), "DividerStyle")]
         [JsonDerivedType(typeof(ImageStyle), "ImageStyle")]
         [JsonDerivedType(typeof(ParagraphStyle), "ParagraphStyle")]
         [JsonDerivedType(typeof(SpacerStyle), "SpacerStyle")]
