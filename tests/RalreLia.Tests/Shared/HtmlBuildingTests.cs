@@ -100,6 +100,7 @@ namespace RalreLia.Tests.Shared
             var html = button.ToHtml(EmailTable(button));
 
             Assert.Contains(shape, html);
+            Assert.Equal(radius > 0, html.Contains(" arcsize=\""));
             Assert.Contains(stroke, html);
             Assert.Contains("href=\"https://www.ralrelia.com\"", html);
             Assert.Contains("Go &amp; see", html);

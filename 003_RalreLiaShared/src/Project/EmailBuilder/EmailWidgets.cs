@@ -76,7 +76,7 @@ namespace RalreLia.Shared.Project.EmailBuilder.EmailWidgets
                 if (string.IsNullOrWhiteSpace(ActionUrl)) ActionUrl = "https://www.ralrelia.com";
                 var actionUrlAttr = WebUtility.HtmlEncode(ActionUrl);
                 var buttonTextHtml = WebUtility.HtmlEncode(ButtonText);
-                var arcsizeParam = actualArcSize > 0 ? $@"""{actualArcSize}%""" : "";
+                var arcsizeParam = actualArcSize > 0 ? $@"arcsize=""{actualArcSize}%""" : "";
                 var prefixType = actualArcSize > 0 ? "roundrect" : "rect";
                 var fontColor = Style.FontStyle.FontColor.GetSafeColorHex();
                 if (string.IsNullOrWhiteSpace(fontColor)) fontColor = table.Style.DefaultFontColor.GetSafeColorHex();
