@@ -160,6 +160,8 @@ namespace RalreLia.Tests.Shared
         [Theory]
         [InlineData(FontFamilies.Default, "", "font-family:Arial, 'Helvetica Neue', Helvetica, sans-serif;")]
         [InlineData(FontFamilies.Default, "Roboto", "font-family:'Roboto';")]
+        [InlineData(FontFamilies.Default, "'Open Sans', Arial;", "font-family:'Open Sans', Arial;")]
+        [InlineData(FontFamilies.Default, "font-family:Roboto", "font-family:Roboto;")]
         [InlineData(FontFamilies.Georgia, "Roboto", "font-family:Georgia, Times, 'Times New Roman', serif;")]
         public void EmailFontFamily_LocalFontBeatsCustomFontBeatsTableFont(FontFamilies local, string custom, string expected)
         {

@@ -47,8 +47,9 @@ namespace RalreLia.Shared.Project.EmailBuilder.Enums
             else
             {
                 fontFamily = customFont.Replace(";", string.Empty).Trim();
-                if (!customFont.EndsWith(";")) fontFamily = $"'{customFont}';";
-                if (!customFont.StartsWith("font-family")) fontFamily = "font-family:" + fontFamily;
+                if (!customFont.TrimEnd().EndsWith(";") && !fontFamily.StartsWith("font-family")) fontFamily = $"'{fontFamily}'";
+                if (!fontFamily.StartsWith("font-family")) fontFamily = "font-family:" + fontFamily;
+                fontFamily += ";";
             }
 
             if (localFont != FontFamilies.Default && FontList.TryGetValue(localFont, out var localFontVal))
