@@ -259,6 +259,7 @@ namespace RalreLia.Tests.Shared
         [InlineData("alert", null, "<div class=\"alert alert-warning \" role=\"alert\">\r\nX\r\n</div>")]
         [InlineData("Callout", "T", "<div class=\"ms-callout ms-callout-warning \">\r\n<h5>T</h5>\r\n<p>X</p>\r\n</div>")]
         [InlineData("Badge", "T", "")]
+        [InlineData(null, "T", "")]
         public void PortalAlertOrCallout_ChoosesMarkupByDisplayAs(string displayAs, string title, string inner)
         {
             var alert = new PortalPageUIAlertOrCallOut { DisplayAs = displayAs, Title = title, Text = "X", Emphasis = " Warning " };

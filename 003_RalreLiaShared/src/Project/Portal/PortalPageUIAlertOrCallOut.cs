@@ -24,9 +24,9 @@ namespace RalreLia.Shared.Project.Portal
 
 
 
-            string dtype = DisplayAs.ToLowerInvariant().Trim();
+            string dtype = (DisplayAs ?? "").ToLowerInvariant().Trim();
             // Keeps a trailing space, so the built class ends in "alert-warning " for example.
-            string ustyle = Emphasis.ToLowerInvariant().Trim() + " ";
+            string ustyle = (Emphasis ?? "").ToLowerInvariant().Trim() + " ";
 
             var html = "";
 
