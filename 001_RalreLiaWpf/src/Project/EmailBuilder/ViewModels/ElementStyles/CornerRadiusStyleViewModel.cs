@@ -108,8 +108,9 @@ public class CornerRadiusStyleViewModel: StyleViewModel<CornerRadiusStyle>
         : this(name)
     {
         // WPF's CornerRadius constructor order is topLeft, topRight, bottomRight, bottomLeft.
-        // Value is not updated here and stays "0" until a corner is set.
+        // Value is rebuilt here from the loaded corners.
         Radius = new CornerRadius(radius.TopLeft, radius.TopRight, radius.BottomRight, radius.BottomLeft);
+        UpdateMainValue();
     }
 
     /// <summary>
