@@ -94,16 +94,16 @@ namespace RalreLia.Wpf.Assets.Controls
                     break;
                 case UserInputTypes.Integer:
                     this.NumberPicker.Visibility = Visibility.Visible;
-                    // Decimal input reads its bounds through the integer getter too, so both
-                    // number kinds take whole-number limits, defaulting to the full Int32 range.
+                    // Both number kinds default to the full Int32 range; Decimal input reads its
+                    // bounds as text, so fractional limits are kept.
                     this.NumberPicker.Maximum = CustomFormTools.GetIntOption("MaxValue", options) ?? Int32.MaxValue;
                     this.NumberPicker.Minimum = CustomFormTools.GetIntOption("MinValue", options) ?? Int32.MinValue;
                     this.NumberPicker.IsInteger = true;
                     break;
                 case UserInputTypes.Decimal:
                     this.NumberPicker.Visibility = Visibility.Visible;
-                    this.NumberPicker.Maximum = CustomFormTools.GetIntOption("MaxValue", options) ?? Int32.MaxValue;
-                    this.NumberPicker.Minimum = CustomFormTools.GetIntOption("MinValue", options) ?? Int32.MinValue;
+                    this.NumberPicker.Maximum = double.TryParse(CustomFormTools.GetStringOption("MaxValue", options), out double decMax) ? decMax : Int32.MaxValue;
+                    this.NumberPicker.Minimum = double.TryParse(CustomFormTools.GetStringOption("MinValue", options), out double decMin) ? decMin : Int32.MinValue;
                     this.NumberPicker.IsInteger = false;
                     break;
                 case UserInputTypes.DateTime:
