@@ -51,6 +51,7 @@ public partial class PortalForms : UserControl
 
     // All six editors are cleared before the null check, so a null config leaves them empty rather
     // than showing the previous survey's text.
+    surveyAdministrationView._clearingEditors = true;
     surveyAdministrationView.RequestEmailEditor.Document
       .Delete(surveyAdministrationView.RequestEmailEditor.Document
         .CurrentSnapshot
@@ -74,6 +75,7 @@ public partial class PortalForms : UserControl
     surveyAdministrationView.CustomCssEditor.Document
       .Delete(surveyAdministrationView.CustomCssEditor.Document.CurrentSnapshot
         .Span);
+    surveyAdministrationView._clearingEditors = false;
 
     if (e.NewValue is not SurveySharedConfig surveyConfig)
     {
@@ -132,6 +134,8 @@ public partial class PortalForms : UserControl
       CollectionViewSource.GetDefaultView(fieldViewModels);
   }
 
+  private bool _clearingEditors;
+
   public SurveySharedConfig SurveySharedConfig
   {
     get => (SurveySharedConfig)GetValue(SurveyConfigProperty);
@@ -141,12 +145,12 @@ public partial class PortalForms : UserControl
   /// <summary>
   /// One handler serves all six editors and picks the target property by x:Name. Renaming an editor
   /// in the XAML without renaming its case stops that text reaching the config. Edits made while no
-  /// config is set are dropped.
+  /// config is set, and the clearing done when a config is set, are dropped.
   /// </summary>
   private void DocumentContentChanged(object sender, TextContentChangedEventArgs e)
   {
     if (sender is not RadSyntaxEditor { Name: { } name } ||
-        SurveySharedConfig is null) return;
+        SurveySharedConfig is null || _clearingEditors) return;
 
     switch (name)
     {
