@@ -377,6 +377,7 @@ namespace RalreLia.Wpf.ViewModel.Import
 
                 currentDescriptors = ExcelImportHelper.ReloadExcelFile(FilePath, currentDescriptors, out var workSheets, out var worksheet);
 
+                worksheet = workSheets.FirstOrDefault(x => x.Name == ActiveWorksheet?.Name) ?? worksheet;
                 WorkSheets = workSheets;
                 ActiveWorksheet = worksheet;
 
