@@ -420,6 +420,7 @@ public class ImportLinksViewModel : ObservableObject, IDisposable
                 currentDescriptors,
                 out var workSheets,
                 out var activeWorksheet);
+            activeWorksheet = workSheets.FirstOrDefault(x => x.Name == ActiveWorksheet?.Name) ?? activeWorksheet;
             WorkSheets = workSheets;
             ActiveWorksheet = activeWorksheet;
 
