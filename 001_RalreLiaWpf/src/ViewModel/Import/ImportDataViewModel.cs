@@ -1408,7 +1408,7 @@ namespace RalreLia.Wpf.ViewModel.Import
             {
                 var formatProvider = new CsvFormatProvider();
 
-                using (Stream input = new FileStream(FilePath, FileMode.Open))
+                using (Stream input = new FileStream(FilePath, FileMode.Open, FileAccess.Read))
                 {
                     // Parsing is allowed up to ten minutes before the import provider gives up.
                     // The same limit is used on every load path.
@@ -1454,7 +1454,7 @@ namespace RalreLia.Wpf.ViewModel.Import
                 {
                     var formatProvider = new XlsxFormatProvider();
 
-                    using (Stream input = new FileStream(FilePath, FileMode.Open))
+                    using (Stream input = new FileStream(FilePath, FileMode.Open, FileAccess.Read))
                     {
                         var workbook = formatProvider.Import(input, TimeSpan.FromMinutes(10));
                         WorkSheets = new ObservableCollection<Worksheet>(workbook.Worksheets.ToList());
@@ -1507,7 +1507,7 @@ namespace RalreLia.Wpf.ViewModel.Import
             {
                 var formatProvider = new CsvFormatProvider();
 
-                using (Stream input = new FileStream(FilePath, FileMode.Open))
+                using (Stream input = new FileStream(FilePath, FileMode.Open, FileAccess.Read))
                 {
                     var workbook = formatProvider.Import(input, TimeSpan.FromMinutes(10));
                     WorkSheets = new ObservableCollection<Worksheet>(workbook.Worksheets.ToList());
@@ -1519,7 +1519,7 @@ namespace RalreLia.Wpf.ViewModel.Import
             {
                 var formatProvider = new XlsxFormatProvider();
 
-                using (Stream input = new FileStream(FilePath, FileMode.Open))
+                using (Stream input = new FileStream(FilePath, FileMode.Open, FileAccess.Read))
                 {
                     var workbook = formatProvider.Import(input, TimeSpan.FromMinutes(10));
                     var previousSheetName = ActiveWorksheet?.Name;
