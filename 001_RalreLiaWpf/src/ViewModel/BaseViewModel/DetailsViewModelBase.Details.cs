@@ -164,7 +164,18 @@ public partial class DetailsViewModelBase<TDetails>
             return false;
 
         if (shouldContinue.Value)
-            UpdateInstanceTask(false).Wait(1000);
+        {
+            try
+            {
+                Task.Run(() => UpdateInstanceBase(InstanceDetails)).GetAwaiter().GetResult();
+                WeakReferenceMessenger.Default.Send(new BroadcastItemSaveMsg(Module, InstanceId));
+            }
+            catch (Exception ex)
+            {
+                this.AlertUI(ex.Message, MsMessageStatus.Error);
+                return false;
+            }
+        }
 
         return true;
     }
