@@ -128,6 +128,7 @@ namespace RalreLia.Wpf.ViewModel.BaseViewModel
 
 			// Set before the await so the links area shows busy while the request runs.
 			IsBusy["Links"].IsBusy = true;
+			var tabNumber = _inFocusLinksTab;
 
 			var tmpResult = await Api.ServiceLocator.Links(Module).GetLinksAsync(InstanceId,
 					LinkTabs[_inFocusLinksTab].IncludeAppLinks,
@@ -149,7 +150,7 @@ namespace RalreLia.Wpf.ViewModel.BaseViewModel
 
 			// Assigned only after the instance check above, so links from a record the user has
 			// already left never reach the grid.
-			LinkTabs[_inFocusLinksTab].Links = tmpResult.Item1;
+			LinkTabs[tabNumber].Links = tmpResult.Item1;
 			IsBusy["Links"].IsBusy = false;
 
 			// Callers that reload as part of a larger action pass true, so the user sees only that
