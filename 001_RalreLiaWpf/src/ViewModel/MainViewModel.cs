@@ -481,7 +481,15 @@ namespace RalreLia.Wpf.ViewModel
             {
                 newAppFromView.LinkedModuleId = taskView.ModuleId;
                 newAppFromView.LinkedInstanceIds = taskView.InstanceIds;
-                await Api.Tasks.Crud.CreateAsync(newAppFromView);
+                try
+                {
+                    await Api.Tasks.Crud.CreateAsync(newAppFromView);
+                }
+                catch (Exception ex)
+                {
+                    WeakReferenceMessenger.Default.Send(new MsMessage(ex.Message, MsMessageStatus.Error));
+                    return;
+                }
                 WeakReferenceMessenger.Default.Send(new MsMessage("New Task Created", MsMessageStatus.Success));
             }
             else
