@@ -1,192 +1,289 @@
-using System;
-using System.Linq;
+using RalreLia.Shared.Project.Reporting;
+using RalreLia.Shared.Project.Reporting.Support;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Runtime.CompilerServices;
 
-namespace RalreLia.Wpf.ViewModel.Reporting.Support;
-
-public class BlueprintColumnsPanel : DataMiningUIConfig.ITierPanel
-{
-    public Guid PanelId { get; set; }
-    public DataMiningUIConfig.DataminingTierPanelType TierType { get; set; }
-    public bool IsTopTier { get; set; }
-    public int                     ModuleId { get; set; }
-    public string Header { get; set; }
-
-    /// <summary>
-    /// Gives each panel a new PanelId; it starts as a lower tier.
-    /// </summary>
-    public BlueprintColumnsPanel()
-    {
-        this.PanelId = Guid.NewGuid();
-        this.IsTopTier = false;
-        this.Header = "Blueprint Columns";
-        this.TierType = DataMiningUIConfig.DataminingTierPanelType.BlueprintColumns;
-    }
-}
-
-public class DataminingWpfHelper
+namespace RalreLia.Wpf.ViewModel.Reporting.Support
 {
     /// <summary>
-    /// Builds a readiness panel for a module from project settings, marking each process ready or
-    /// out of scope from its status.
+    /// Screen state for the data-mining view. Every settable property except ModuleId and the three
+    /// tier collections raises PropertyChanged, so bindings follow replacements of whole lists as
+    /// well as flag changes.
     /// </summary>
-    public static ReadinessTierPanel GetReadinessTier( int moduleId, RalreLia.Shared.Settings.ProjectSettings projectConfig)
+    public class DataMiningUIConfig: INotifyPropertyChanged 
     {
-        ReadinessTierPanel tier = new ReadinessTierPanel( moduleId );
-        // When the module has no core settings, the tier gets no link tags or processes; only
-        // module 52 gets a header and module name.
-        if ( !projectConfig.Core.ContainsKey( moduleId ))
+        private string _moduleName;
+        private bool _isBackstageOpen;
+        private bool _displayInternalColumnNames;
+        private bool _showHiddenFields;
+        private bool _showHistoryFields;
+        /// <summary>
+        /// Only setting that starts on; all other flags default to false.
+        /// </summary>
+        private bool _deduplicateRows = true;
+        private List<DataMiningReport> _myReports;
+        private List<DataMiningReport> _publicReports;
+        private bool _showLinkOptionsTab;
+        private bool _linkOptionLinkId;
+        private bool _linkOptionAppStatus;
+        private bool _linkOptionPendingApps;
+        private bool _linkOptionStatusInfo;
+        private bool _linkOptionDeviceAffinity;
+        private bool _linkOptionAppPreRationalisation;
+        private bool _linkOptionLastUsedInfo;
+        private bool _linkOptionLastModifiedInfo;
+        private bool _linkOptionArchivedInfo;
+        private bool _linkOptionIncludeTags;
+        private bool _showLinkOptionUseLinkCache;
+        private bool _linkOptionUseLinkCache;
+        private ObservableCollection<LayoutColumn> _columnLayout;
+        private ObservableCollection<string> _removeColumns;
+        private ObservableCollection<BlueprintColumnUI> _blueprintColumns;
+        private ObservableCollection<KeyValuePair<int, string>> _blueprintColumnModuleTypes;
+
+        /// <summary>
+        /// Plain auto-property: changing it after binding does not notify the UI.
+        /// </summary>
+        public int ModuleId { get; set; }
+        public string ModuleName
         {
-            if ( moduleId == 52 ) 
-            {
-                tier.Header = "Dependencies Readiness Tier"; 
-                tier.ModuleName = "Dependency";
+            get { return _moduleName; }
+            set { _moduleName = value; OnPropertyChanged(); }
+        }
+        public bool IsBackstageOpen
+        {
+            get { return _isBackstageOpen; }
+            set { _isBackstageOpen = value; OnPropertyChanged(); }
+        }
+        public bool DisplayInternalColumnNames
+        {
+            get { return _displayInternalColumnNames; }
+            set { _displayInternalColumnNames = value; OnPropertyChanged(); }
+        }
+        public bool ShowHiddenFields
+        {
+            get { return _showHiddenFields; }
+            set 
+            { 
+                _showHiddenFields = value; 
+                OnPropertyChanged(); 
+                // Runs after the change is raised and reads both flags, so either setter pushes
+                // the current hidden and history state together. It runs on every assignment, even
+                // when the value is unchanged.
+                SyncShowHiddenAndHistoryFieldsToUI();
             }
         }
-        else
+
+        public bool ShowHistoryFields
         {
-            var core = projectConfig.Core[moduleId];
-            tier.Header = core.ModuleSettings.SingularName + " Readiness Tier";
-            tier.ModuleName = core.ModuleSettings.SingularName;
-
-            // Both lists get separate copies of each visible tag, so checking a tag for inclusion
-            // leaves its exclusion entry unchecked.
-            tier.IncludeLinkTags = new();
-            tier.ExcludeLinkTags = new();
-            foreach ( var l in projectConfig.Project.CombinedLinkTagsVisible )
-            {
-                tier.IncludeLinkTags.Add( new ( l ) );
-                tier.ExcludeLinkTags.Add( new ( l ) );
+            get { return _showHistoryFields; }
+            set 
+            { 
+                _showHistoryFields = value; 
+                OnPropertyChanged(); 
+                // Same sync as ShowHiddenFields; panels added to PanelTiers later get the current
+                // flags only when one of these two setters runs again.
+                SyncShowHiddenAndHistoryFieldsToUI();
             }
+        }
 
-            // Runs against a freshly constructed panel, so the id lists are whatever the
-            // ReadinessTierPanel constructor gives them; any match sets the tag checked.
-            foreach ( int i in tier.IncludeLinkTagIds )
-            {
-                foreach ( var lt in tier.IncludeLinkTags )
-                {
-                    if ( lt.MenuFilterId == i )
-                    {
-                        lt.IsChecked = true;
-                    }
-                }
+        public bool DeduplicateRows
+        {
+            get => _deduplicateRows;
+            set { _deduplicateRows = value; OnPropertyChanged(); }
+        }
+
+        public List<DataMiningReport> MyReports
+        {
+            get { return _myReports; }
+            set { _myReports = value; OnPropertyChanged(); }
+        }
+        public List<DataMiningReport> PublicReports
+        {
+            get { return _publicReports; }
+            set { _publicReports = value; OnPropertyChanged(); }
+        }
+        public bool ShowLinkOptionsTab
+        {
+            get { return _showLinkOptionsTab; }
+            set { _showLinkOptionsTab = value; OnPropertyChanged(); }
+        }
+
+        public bool LinkOptionLinkId
+        {
+            get { return _linkOptionLinkId; }
+            set { _linkOptionLinkId = value; OnPropertyChanged(); }
+        }
+        public bool LinkOptionAppStatus
+        {
+            get { return _linkOptionAppStatus; }
+            set { _linkOptionAppStatus = value; OnPropertyChanged(); }
+        }
+        
+        public bool LinkOptionPendingApps
+        {
+            get { return _linkOptionPendingApps; }
+            set { _linkOptionPendingApps = value; OnPropertyChanged(); }
+        }
+
+        public bool LinkOptionStatusInfo
+        {
+            get { return _linkOptionStatusInfo; }
+            set { _linkOptionStatusInfo = value; OnPropertyChanged(); }
+        }
+        public bool LinkOptionDeviceAffinity
+        {
+            get { return _linkOptionDeviceAffinity; }
+            set { _linkOptionDeviceAffinity = value; OnPropertyChanged(); }
+        }
+
+        public bool LinkOptionAppPreRationalisation
+        {
+            get { return _linkOptionAppPreRationalisation; }
+            set { _linkOptionAppPreRationalisation = value; OnPropertyChanged(); }
+        }
+        public bool LinkOptionLastUsedInfo
+        {
+            get { return _linkOptionLastUsedInfo; }
+            set { _linkOptionLastUsedInfo = value; OnPropertyChanged(); }
+        }
+        public bool LinkOptionLastModifiedInfo
+        {
+            get { return _linkOptionLastModifiedInfo; }
+            set { _linkOptionLastModifiedInfo = value; OnPropertyChanged(); }
+        }
+        public bool LinkOptionArchivedInfo
+        {
+            get { return _linkOptionArchivedInfo; }
+            set { _linkOptionArchivedInfo = value; OnPropertyChanged(); }
+        }
+        public bool LinkOptionIncludeTags
+        {
+            get { return _linkOptionIncludeTags; }
+            set { _linkOptionIncludeTags = value; OnPropertyChanged(); }
+        }
+        public bool ShowLinkOptionUseLinkCache
+        {
+            get { return _showLinkOptionUseLinkCache; }
+            set { _showLinkOptionUseLinkCache = value; OnPropertyChanged(); }
+        }
+        public bool LinkOptionUseLinkCache
+        {
+            get { return _linkOptionUseLinkCache; }
+            set { _linkOptionUseLinkCache = value; OnPropertyChanged(); }
+        }
+        public ObservableCollection<LayoutColumn> ColumnLayout
+        {
+            get { return _columnLayout; }
+            set { _columnLayout = value; OnPropertyChanged(); }
+        }
+
+        public ObservableCollection<string> RemoveColumns
+        {
+            get { return _removeColumns; }
+            set { _removeColumns = value; OnPropertyChanged(); }
+        }
+        public ObservableCollection<BlueprintColumnUI> BlueprintColumns
+        {
+            get { return _blueprintColumns; }
+            set { _blueprintColumns = value; OnPropertyChanged(); }
+        }
+        public ObservableCollection<KeyValuePair<int, string>> BlueprintColumnModuleTypes
+        {
+            get { return _blueprintColumnModuleTypes; }
+            set { 
+                _blueprintColumnModuleTypes = value; OnPropertyChanged();
             }
+        }
+
+        /// <summary>
+        /// These three are filled in place. Replacing the instance does not notify bindings.
+        /// </summary>
+        public ObservableCollection<ITierPanel> PanelTiers { get; set; }
+        public ObservableCollection<ReportTierMenuItem> ReadinessTierRibbonMenuItems { get; set; }
+        public ObservableCollection<ReportTierMenuItem> ReportingTierRibbonMenuItems { get; set; }
+        public DataMiningUIConfig()
+        {
+            PanelTiers = new ObservableCollection<ITierPanel>();
+            ReadinessTierRibbonMenuItems = new ObservableCollection<ReportTierMenuItem>();
+            ReportingTierRibbonMenuItems = new ObservableCollection<ReportTierMenuItem>();
+            RemoveColumns = new ObservableCollection<string>();
+            ColumnLayout = new ObservableCollection<LayoutColumn>();
+            BlueprintColumns = new ObservableCollection<BlueprintColumnUI>();
+            // The property is typed as ObservableCollection, so this Telerik collection is used
+            // through that type. The integer keys are the values consumers read, and the order of
+            // the Add calls is the order shown in lists.
+            BlueprintColumnModuleTypes = new Telerik.Windows.Diagrams.Core.BaseCollection<KeyValuePair<int, string>>();
+            BlueprintColumnModuleTypes.Add(new KeyValuePair<int, string>(1, "Applications"));
+            BlueprintColumnModuleTypes.Add(new KeyValuePair<int, string>(2, "User Migrations"));
+            BlueprintColumnModuleTypes.Add(new KeyValuePair<int, string>(3, "Devices"));
             
-            foreach ( int i in tier.ExcludeLinkTagIds )
+        }
+        /// <summary>
+        /// Pushes the hidden and history flags into every ReportTierPanel. Panels of any other
+        /// ITierPanel type are skipped.
+        /// </summary>
+        internal void SyncShowHiddenAndHistoryFieldsToUI()
+        {
+            foreach(ITierPanel tp in PanelTiers)
             {
-                foreach ( var lt in tier.ExcludeLinkTags )
+                if(tp is ReportTierPanel rtp)
                 {
-                    if ( lt.MenuFilterId == i )
+                    foreach(ReportTierFields rtf in rtp.FieldsList)
                     {
-                        lt.IsChecked = true;
+                        // Standard fields take both flags.
+                        rtf.ShowAll(this.ShowHiddenFields, this.ShowHistoryFields);
+                    }
+                    foreach(ReportTierCustomTab rtct in rtp.CustomTabsList)
+                    {
+                        foreach(ReportTierCustomSection rtcs in rtct.CustomSections)
+                        {
+                            foreach(ReportTierCustomField rtcf in rtcs.CustomFields)
+                            {
+                                // Custom fields take only the history flag; ShowHiddenFields has
+                                // no effect on them.
+                                rtcf.ShowHistory(this.ShowHistoryFields);
+                            }
+                        }
                     }
                 }
             }
-
-            foreach ( var p in core.VisibleProcessList )
-            {
-                ReadinessTierProcess rtp = new ( p.ProcessId, p.ProcessName );
-                // Status 4 maps to ready (1) and status 5 to out of scope (-1); any other status
-                // leaves the constructor's default.
-                if ( p.StatusId == 4 ) rtp.ReadyOutOfScope = 1;
-                if ( p.StatusId == 5 ) rtp.ReadyOutOfScope = -1;
-
-                foreach ( var sp in p.SubProcesses )
-                {
-                    ReadinessTierProcess sprtp = new ( sp.SubProcessId, sp.SubProcessName );
-                    if ( sp.StatusId == 4 ) sprtp.ReadyOutOfScope = 1;
-                    if ( sp.StatusId == 5 ) sprtp.ReadyOutOfScope = -1;
-
-                    rtp.SubProcesses.Add( sprtp );
-                }
-
-                tier.Processes.Add( rtp );
-            }
         }
-        return tier;
-    }
-
-    /// <summary>
-    /// Turns the panel's choices back into a stored tier; only checked tags and marked processes
-    /// are kept.
-    /// </summary>
-    public static RalreLia.Shared.Project.Reporting.Support.ReadinessTier ReadinessPanelToReadinessTier( ReadinessTierPanel uiTier )
-    {
-        RalreLia.Shared.Project.Reporting.Support.ReadinessTier tier = new();
-        tier.ModuleId = uiTier.ModuleId;
-        tier.IncludeArchivedOrDeleted = uiTier.IncludeArchivedOrDeleted;
-        tier.IncludePendingApplications = uiTier.IncludePendingApplications;
-        tier.ExcludeCoreApplications = uiTier.ExcludeCoreApplications;
-        tier.IncludeDependencies = uiTier.IncludeDependencies;
-        tier.CrossModuleDependencies = uiTier.CrossModuleDependencies;
-        tier.UseStatusForReadiness = uiTier.UseStatusForReadiness;
-
-        tier.IncludeLinkTagIds = new();
-        // Null or empty tag lists give an empty id list, never null, so readers can enumerate it
-        // directly.
-        if ( uiTier.IncludeLinkTags != null && uiTier.IncludeLinkTags.Any() )
+        /// <summary>
+        /// Members take the implicit values 0 to 4. Inserting or reordering members shifts the
+        /// numbers of the ones after them, so new kinds belong at the end.
+        /// </summary>
+        public enum DataminingTierPanelType
         {
-            foreach ( var l in uiTier.IncludeLinkTags.Where(x => x.IsChecked ))
-            {
-                tier.IncludeLinkTagIds.Add( l.MenuFilterId );
-            }
+            ReportingTier, 
+            ReadinessTier,
+            ExpressionColumns,
+            BlueprintColumns,
+            TimeInProcess
         }
-
-        tier.ExcludeLinkTagIds = new();
-        if ( uiTier.ExcludeLinkTags != null && uiTier.ExcludeLinkTags.Any() )
+        /// <summary>
+        /// Minimal contract for a tier panel. Anything beyond these members, such as the field
+        /// lists used in the sync, needs the concrete ReportTierPanel.
+        /// </summary>
+        public interface ITierPanel
         {
-            foreach ( var l in uiTier.ExcludeLinkTags.Where(x => x.IsChecked ))
-            {
-                tier.ExcludeLinkTagIds.Add( l.MenuFilterId );
-            }
-        }
+            bool IsTopTier { get; set; }
+            string Header { get; set; }
+            int ModuleId { get; set; }
+            System.Guid PanelId { get; set; }
+            DataminingTierPanelType TierType { get; set; }
+           }
 
-        // Per-process choices are dropped when readiness comes from status, so the stored tier has
-        // empty process and sub-process id lists.
-        if ( !uiTier.UseStatusForReadiness )
-        {
-            foreach ( var p in uiTier.Processes )
-            {
-                // A value of 1 or -1 lands in exactly one list; any other value is stored in
-                // neither.
-                if ( p.ReadyOutOfScope == 1 ) tier.ReadyProcessIds.Add( p.Id );
-                if ( p.ReadyOutOfScope == -1 ) tier.OutOfScopeProcessIds.Add( p.Id );
+        public event PropertyChangedEventHandler PropertyChanged;
 
-                foreach ( var sp in p.SubProcesses )
-                {
-                    if ( sp.ReadyOutOfScope == 1 ) tier.ReadySubProcessIds.Add( sp.Id );
-                    if ( sp.ReadyOutOfScope == -1 ) tier.OutOfScopeSubProcessIds.Add( sp.Id );
-                }
-            }
-        }
+        /// <summary>
+        /// CallerMemberName fills in the name of the calling property, so setters call this with no
+        /// argument.
+        /// </summary>
+        protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null) =>
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 
-        // Item-level choices are copied whatever UseStatusForReadiness says, unlike the process
-        // choices above.
-        foreach ( var r in uiTier.ReadyItemIds )
-        {
-            tier.ReadyItemIds.Add( r );
-        }
-
-        foreach ( var r in uiTier.OutOfScopeItemIds )
-        {
-            tier.OutOfScopeItemIds.Add( r );
-        }
-        return tier;
-    }
-}
-
-public class ExpressionColumnsPanel : DataMiningUIConfig.ITierPanel
-{
-    public Guid PanelId { get; set; }
-    public DataMiningUIConfig.DataminingTierPanelType TierType { get; set; }
-    public bool IsTopTier { get; set; }
-    public int                     ModuleId { get; set; }
-    public string Header { get; set; }
-
-    public ExpressionColumnsPanel()
-    {
-        this.PanelId = Guid.NewGuid();
-        this.IsTopTier = false;
-        this.Header = "Custom Column Expressions";
-        this.TierType = DataMiningUIConfig.DataminingTierPanelType.ExpressionColumns;
     }
 }
