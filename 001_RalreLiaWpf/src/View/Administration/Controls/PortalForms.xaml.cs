@@ -232,8 +232,8 @@ public partial class PortalForms : UserControl
 
   private void GridView_RowEditEnded(object sender, GridViewRowEditEndedEventArgs e)
   {
-    if (e.NewData is IHasUpdates foo)
-      foo.HasUpdates = true;
+    if (e.NewData is IHasUpdates editedItem)
+      editedItem.HasUpdates = true;
   }
 
   public ObservableCollection<SurveyFieldTemplateViewModel> FieldTemplates { get; }
