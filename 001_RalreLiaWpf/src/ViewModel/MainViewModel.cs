@@ -343,11 +343,11 @@ namespace RalreLia.Wpf.ViewModel
         {
             // Each extra window is shifted by 25 pixels, so three instances open at offsets 0, 25
             // and 50.
-            var offseterloc = 0;
+            var windowOffset = 0;
             foreach (var instance in msg.InstanceIds)
             {
-                OpenGlobalDetailsWindow(msg.ModuleId, instance, offseterloc, msg.CallBackId);
-                offseterloc += 25;
+                OpenGlobalDetailsWindow(msg.ModuleId, instance, windowOffset, msg.CallBackId);
+                windowOffset += 25;
             }
         }
 
