@@ -2129,10 +2129,10 @@ public class GridObservableObject<TGridView, TDetailsViewModel> : CommonViewMode
         {
             foreach (MenuItem item in tree)
             {
-                string fnd = GetMenuItemsCollectionPath(path + "\\" + item.Text, item.Items, targetId);
-                if (fnd != "")
+                string foundPath = GetMenuItemsCollectionPath(path + "\\" + item.Text, item.Items, targetId);
+                if (foundPath != "")
                 {
-                    return fnd;
+                    return foundPath;
                 }
 
                 if (item.MenuFilterStr == targetId)
@@ -2158,10 +2158,10 @@ public class GridObservableObject<TGridView, TDetailsViewModel> : CommonViewMode
         {
             foreach (MenuItem item in tree)
             {
-                string fnd = GetMenuItemsCollectionPath(path + "\\" + item.Text, item.Items, targetId, "");
-                if (fnd != "")
+                string foundPath = GetMenuItemsCollectionPath(path + "\\" + item.Text, item.Items, targetId, "");
+                if (foundPath != "")
                 {
-                    return fnd;
+                    return foundPath;
                 }
 
                 if (item.MenuFilterId == targetId)
@@ -2181,10 +2181,10 @@ public class GridObservableObject<TGridView, TDetailsViewModel> : CommonViewMode
                     return (path + "\\" + item.Text).TrimStart('\\');
                 }
 
-                string fnd = GetMenuItemsCollectionPath(path + "\\" + item.Text, item.Items, targetId, targetType);
-                if (fnd != "")
+                string foundPath = GetMenuItemsCollectionPath(path + "\\" + item.Text, item.Items, targetId, targetType);
+                if (foundPath != "")
                 {
-                    return fnd;
+                    return foundPath;
                 }
             }
 
