@@ -40,9 +40,9 @@ namespace RalreLia.Wpf.Project.CustomForms
 			_settingTableRows.Clear();
 			// Both line-ending styles are accepted and blank lines are dropped, so "a|b\r\n\r\nc"
 			// gives two rows, numbered 1 and 2.
-			var tmp = (field.FieldValue ?? field.DefaultValue ?? "").Split(new[] { "\n", "\r", "\r\n" }, StringSplitOptions.RemoveEmptyEntries).ToList();
+			var lines = (field.FieldValue ?? field.DefaultValue ?? "").Split(new[] { "\n", "\r", "\r\n" }, StringSplitOptions.RemoveEmptyEntries).ToList();
 			int rowIndex = 0;
-			foreach (var i in tmp)
+			foreach (var i in lines)
 			{
 				rowIndex++;
 				var row = new SettingTableRow(rowIndex);
