@@ -25,13 +25,13 @@ namespace RalreLia.Shared.Assets
         {
             // Each character that is invalid in Windows file names becomes "_", e.g. "a:b?.txt"
             // gives "a_b_.txt".
-            string out1 = Regex.Replace(input, @"[\\/:*?""<>|]", "_");
-            out1 = out1.Trim('.', ' ');
+            string safeName = Regex.Replace(input, @"[\\/:*?""<>|]", "_");
+            safeName = safeName.Trim('.', ' ');
             // Names left empty after trimming dots and spaces, such as "..", fall back to
             // "Untitled".
-            if (String.IsNullOrWhiteSpace(out1))
-                out1 = "Untitled";
-            return out1;
+            if (String.IsNullOrWhiteSpace(safeName))
+                safeName = "Untitled";
+            return safeName;
         }
     }
 }
