@@ -104,8 +104,8 @@ public partial class HtmlSetting : UserControl
 
     public string GetContent()
     {
-        var out1 = Editor.Document.CurrentSnapshot.GetText();
-        return out1;
+        var text = Editor.Document.CurrentSnapshot.GetText();
+        return text;
     }
 
     /// <summary>
