@@ -448,7 +448,7 @@ public partial class AdministrationViewModel : ObservableObject, IAlertUI
             }
             else
             {
-                update = TryUnSeFolderFlag(fldr, flag);
+                update = TryUnsetFolderFlag(fldr, flag);
             }
 
             // Folders whose flag already matches the request are not sent.
@@ -480,7 +480,7 @@ public partial class AdministrationViewModel : ObservableObject, IAlertUI
         return retVal;
     }
 
-    private bool TryUnSeFolderFlag(BlueprintTreeItem item,
+    private bool TryUnsetFolderFlag(BlueprintTreeItem item,
         BlueprintFolderFlags flag)
     {
         bool retVal = false;

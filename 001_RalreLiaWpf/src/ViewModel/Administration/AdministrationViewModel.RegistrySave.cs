@@ -366,9 +366,9 @@ public partial class AdministrationViewModel : ObservableObject, IAlertUI {
                 }
             }
 
-            // Clearing is handled by TryUnSeFolderFlag, and the folder is added to the updates
+            // Clearing is handled by TryUnsetFolderFlag, and the folder is added to the updates
             // only when that call reports true.
-            if (!isSet && TryUnSeFolderFlag(fldr, flag)) updates.Add(fldr);
+            if (!isSet && TryUnsetFolderFlag(fldr, flag)) updates.Add(fldr);
         }
 
         // Updates are sent one folder at a time and in order; each call is awaited before the next
