@@ -149,7 +149,7 @@ public class FormBuilderHelper
         bool isReadOnly = (cfg.MsIsReadOnly || cfg.IsReadOnly);
         string controlType = cfg.MsControlType.ToLower();
 
-        //issue 3140 - if this is a readonly field - then change controltype to text.
+        // A read-only date-time field is shown as a plain text line.
         if (controlType == "datetime" && isReadOnly)
         {
             controlType = "textline";
