@@ -52,9 +52,7 @@ public class Blueprints
     {
         var addToBlueprintDto = new BlueprintHelperDto { InstanceIds = instanceIds, BlueprintId = blueprintId };
 
-        var response = await AddToBlueprintAsync(addToBlueprintDto, false);
-
-        return response;
+        return await AddToBlueprintAsync(addToBlueprintDto, false);
     }
 
 
@@ -75,9 +73,7 @@ public class Blueprints
         // to it.
         var addToBlueprintDto = new BlueprintHelperDto { InstanceIds = instanceIds, BlueprintPath = blueprintPath, ExclusivePath = exclusivePath};
 
-        var response = await AddToBlueprintAsync(addToBlueprintDto, createIfNotFound);
-
-        return response;
+        return await AddToBlueprintAsync(addToBlueprintDto, createIfNotFound);
     }
 
     
@@ -118,9 +114,7 @@ public class Blueprints
     {
         var removeFromBlueprintDto = new BlueprintHelperDto { InstanceIds = instanceIds, BlueprintId = blueprintId };
 
-        var response = await RemoveFromBlueprintAsync(removeFromBlueprintDto);
-
-        return response;
+        return await RemoveFromBlueprintAsync(removeFromBlueprintDto);
     }
 
 
@@ -135,9 +129,7 @@ public class Blueprints
     {
         var removeFromBlueprintDto = new BlueprintHelperDto { InstanceIds = instanceIds, BlueprintPath = blueprintPath };
 
-        var response = await RemoveFromBlueprintAsync(removeFromBlueprintDto);
-
-        return response;
+        return await RemoveFromBlueprintAsync(removeFromBlueprintDto);
     }
 
 
@@ -152,9 +144,7 @@ public class Blueprints
     {
         var removeFromBlueprintDto = new BlueprintHelperDto { InstanceIds = instanceIds, FolderId = folderId };
 
-        var response = await RemoveFromBlueprintAsync(removeFromBlueprintDto);
-
-        return response;
+        return await RemoveFromBlueprintAsync(removeFromBlueprintDto);
     }
 
     
@@ -167,9 +157,7 @@ public class Blueprints
     {
         var removeFromBlueprintDto = new BlueprintHelperDto { InstanceIds = instanceIds, FolderPath = folderPath };
 
-        var response = await RemoveFromBlueprintAsync(removeFromBlueprintDto);
-
-        return response;
+        return await RemoveFromBlueprintAsync(removeFromBlueprintDto);
     }
 
 
