@@ -166,8 +166,7 @@ namespace RalreLia.Api.Projects
         {
             // Sends a one-item list and takes element [0]. A null or empty reply throws instead of
             // returning null.
-            var response = (await CreateBlueprintsAsync(new List<NewBlueprintPath> { blueprint }))[0];
-            return response;
+            return (await CreateBlueprintsAsync(new List<NewBlueprintPath> { blueprint }))[0];
         }
 
 
