@@ -127,15 +127,13 @@ namespace RalreLia.Api.Projects
             };
             // Waits synchronously on the single-account create, which itself goes through the list
             // endpoint.
-            var response = CreateAsync(user, sendWelcomeEmail).Result;
-            return response;
+            return CreateAsync(user, sendWelcomeEmail).Result;
         }
         public async Task<NewOrEditUserAccount> CreateAsync(NewOrEditUserAccount userAccount, bool sendWelcomeEmail)
         {
             // Wraps the single account in a one-item list and takes element [0]. A null or empty
             // reply makes this throw instead of returning null.
-            NewOrEditUserAccount response = (await CreateAsync(new List<NewOrEditUserAccount> { userAccount }, sendWelcomeEmail))[0];
-            return response;
+            return (await CreateAsync(new List<NewOrEditUserAccount> { userAccount }, sendWelcomeEmail))[0];
         }
 
 
