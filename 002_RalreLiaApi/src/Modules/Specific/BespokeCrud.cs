@@ -91,8 +91,7 @@ namespace RalreLia.Api.Modules.Specific
 
             // The body is the already-serialised JSON text, handed to AddJsonBody as a string.
             request.AddJsonBody(jItems);
-            var updated = (await ApiClient.ExecuteTaskAsync(request, MethodBase.GetCurrentMethod())).StatusCode == HttpStatusCode.OK;
-            return updated;
+            return (await ApiClient.ExecuteTaskAsync(request, MethodBase.GetCurrentMethod())).StatusCode == HttpStatusCode.OK;
         }
     }
 }
