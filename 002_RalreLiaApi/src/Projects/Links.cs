@@ -43,9 +43,7 @@ namespace RalreLia.Api.Projects
 
             // Deserialized without checking the status, so an error response gives null or a
             // partly filled log.
-            var finalData = JsonConvert.DeserializeObject<LinkImportLog>(response.Content);
-
-            return finalData;
+            return JsonConvert.DeserializeObject<LinkImportLog>(response.Content);
         }
 
         public MsMessage AddLinkTags(UpdateLinkTagsDto tags)
@@ -111,9 +109,7 @@ namespace RalreLia.Api.Projects
 
             var response = await this.ApiClient.ExecuteTaskAsync(request, MethodBase.GetCurrentMethod(), false);
 
-            var links = JsonConvert.DeserializeObject<List<FullModuleLink>>(response.Content);
-
-            return links;
+            return JsonConvert.DeserializeObject<List<FullModuleLink>>(response.Content);
         }
 
         public List<FastModuleLink> SearchLiteLinks(LinkSearcher searcher)
@@ -128,9 +124,7 @@ namespace RalreLia.Api.Projects
 
             var response = await this.ApiClient.ExecuteTaskAsync(request, MethodBase.GetCurrentMethod(), false);
 
-            var links = JsonConvert.DeserializeObject<List<FastModuleLink>>(response.Content);
-
-            return links;
+            return JsonConvert.DeserializeObject<List<FastModuleLink>>(response.Content);
         }
 
         public List<int> SearchLinksIdsOnly(LinkSearcher searcher)
@@ -145,9 +139,7 @@ namespace RalreLia.Api.Projects
 
             var response = await this.ApiClient.ExecuteTaskAsync(request, MethodBase.GetCurrentMethod(), false);
 
-            var ids = JsonConvert.DeserializeObject<List<int>>(response.Content);
-
-            return ids;
+            return JsonConvert.DeserializeObject<List<int>>(response.Content);
         }
 
         public LinkImportLog ImportFromFile(string filePath, ImportLinksContract importDataContract, bool previewImport)
@@ -177,10 +169,7 @@ namespace RalreLia.Api.Projects
             request.AlwaysMultipartFormData = true;
             var response = await this.ApiClient.ExecuteTaskAsync(request, MethodBase.GetCurrentMethod(), false);
 
-            var importLinksLog = JsonConvert.DeserializeObject<LinkImportLog>(response.Content);
-
-
-            return importLinksLog;
+            return JsonConvert.DeserializeObject<LinkImportLog>(response.Content);
         }
 
         #region Depreciated Import Methods
