@@ -143,8 +143,7 @@ namespace RalreLia.Shared.Project.Portal
                 };
 
 
-                var nPage =  JsonConvert.DeserializeObject<PortalPageDesign>(page, settings);                
-                return nPage;                
+                return JsonConvert.DeserializeObject<PortalPageDesign>(page, settings);                
             }
             catch (Exception)
             {
