@@ -79,8 +79,7 @@ namespace RalreLia.Shared.Project.Portal
                 // With no report to bind, a visible warning is rendered in place of the chart
                 // script.
                 string chtml= "<div class=\"alert alert-warning\" role=\"alert\">Chart: No Report Id / Name has been set</div>";
-                chtml = AddBaseWrapper(chtml);
-                return chtml;
+                return AddBaseWrapper(chtml);
             }
 
            
@@ -159,10 +158,7 @@ namespace RalreLia.Shared.Project.Portal
             );
 
 
-            html = AddBaseWrapper(html);
-
-
-            return html;
+            return AddBaseWrapper(html);
         }
     }
 }
