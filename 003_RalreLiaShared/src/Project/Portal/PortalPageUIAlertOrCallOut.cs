@@ -62,8 +62,7 @@ namespace RalreLia.Shared.Project.Portal
 
 
 
-            html = AddBaseWrapper(html);
-            return html;
+            return AddBaseWrapper(html);
         }
     }
 }

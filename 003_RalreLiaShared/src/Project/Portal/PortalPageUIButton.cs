@@ -153,8 +153,7 @@ namespace RalreLia.Shared.Project.Portal
 
             html = html.Replace("%BTN_HREF%", url);
 
-            html = AddBaseWrapper(html);
-            return html;
+            return AddBaseWrapper(html);
         }
 
 

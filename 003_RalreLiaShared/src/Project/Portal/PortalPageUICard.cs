@@ -56,8 +56,7 @@ namespace RalreLia.Shared.Project.Portal
             html += "</div>\r\n";
 
 
-            html = AddBaseWrapper(html);
-            return html;
+            return AddBaseWrapper(html);
         }
 
 

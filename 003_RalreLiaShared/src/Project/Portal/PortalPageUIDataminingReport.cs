@@ -95,8 +95,7 @@ namespace RalreLia.Shared.Project.Portal
 
             html = html.Replace("%DMR_Title%", titleHtml);
 
-            html = AddBaseWrapper(html);
-            return html;
+            return AddBaseWrapper(html);
         }
 
 

@@ -10,8 +10,7 @@ namespace RalreLia.Shared.Project.Portal
         {
 
             string html = "<hr>";
-            html = AddBaseWrapper(html);
-            return html;
+            return AddBaseWrapper(html);
         }
 
 

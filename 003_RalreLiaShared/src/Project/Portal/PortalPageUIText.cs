@@ -84,9 +84,7 @@ namespace RalreLia.Shared.Project.Portal
 
             html += "\r\n</p>";
 
-            html = AddBaseWrapper(html);
-
-            return html;
+            return AddBaseWrapper(html);
         }
     }
 }
