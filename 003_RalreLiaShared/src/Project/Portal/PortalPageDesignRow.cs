@@ -154,9 +154,7 @@ namespace RalreLia.Shared.Project.Portal
 
 
             html += "</div>";
-            html = PortalPageDesignTools.WrapIfTest(html, RenderIfTest);
-
-            return html;
+            return PortalPageDesignTools.WrapIfTest(html, RenderIfTest);
         }
     }
 

@@ -116,8 +116,7 @@ namespace RalreLia.Shared.Project.Portal
             
             // The show-if test wraps outside the div, so when the test is false the whole element,
             // wrapper included, is left out.
-            html = PortalPageDesignTools.WrapIfTest(html, RenderIfTest);
-            return html;
+            return PortalPageDesignTools.WrapIfTest(html, RenderIfTest);
         }
     }
 }
