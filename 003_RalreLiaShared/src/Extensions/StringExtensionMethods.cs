@@ -102,9 +102,7 @@ public static class StringExtensionMethods
         if (string.IsNullOrWhiteSpace(str))
             str = "";
 
-        str = str.Trim();
-
-        return str;
+        return str.Trim();
     }
 
     public static IEnumerable<string> SplitAndTrim(this string value, params char[] separators)
