@@ -160,8 +160,7 @@ namespace RalreLia.Shared.Project.Import
             var report = reportBuilder.ToString();
             // Trim removes the trailing blank lines left by the fixed section, or by an empty
             // error list.
-            report = report.Trim();
-            return report;
+            return report.Trim();
         }
 
         /// <summary>
