@@ -18,8 +18,7 @@ namespace RalreLia.Api.Helpers
                 // Example: server 10:05 and client 10:00 at login give +5 minutes, so client 11:00
                 // maps to server 11:05.
                 var diff = ServerTimeAtLogin - ClientTimeAtLogin;
-                serverTimeNow = serverTimeNow.Add(diff);
-                return serverTimeNow;
+                return serverTimeNow.Add(diff);
             }
             catch
             {
