@@ -87,8 +87,7 @@ public class SurveyControlArgsViewModel : ObservableObject
             }
         }
 
-        serialized = serialized.TrimSafe();
-        return serialized;
+        return serialized.TrimSafe();
     }
     /// <summary>
     /// Deserializes the string into the Args list.
