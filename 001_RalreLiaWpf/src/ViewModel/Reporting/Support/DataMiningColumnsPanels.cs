@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using RalreLia.Shared.Enum;
 
 namespace RalreLia.Wpf.ViewModel.Reporting.Support;
 
@@ -36,7 +37,7 @@ public class DataminingWpfHelper
         // module 52 gets a header and module name.
         if ( !projectConfig.Core.ContainsKey( moduleId ))
         {
-            if ( moduleId == 52 ) 
+            if ( moduleId == (int)ModuleType.Dependencies ) 
             {
                 tier.Header = "Dependencies Readiness Tier"; 
                 tier.ModuleName = "Dependency";
@@ -87,14 +88,14 @@ public class DataminingWpfHelper
                 ReadinessTierProcess rtp = new ( p.ProcessId, p.ProcessName );
                 // Status 4 maps to ready (1) and status 5 to out of scope (-1); any other status
                 // leaves the constructor's default.
-                if ( p.StatusId == 4 ) rtp.ReadyOutOfScope = 1;
-                if ( p.StatusId == 5 ) rtp.ReadyOutOfScope = -1;
+                if ( p.StatusId == (int)ProcessStatus.Ready ) rtp.ReadyOutOfScope = 1;
+                if ( p.StatusId == (int)ProcessStatus.OutOfScope ) rtp.ReadyOutOfScope = -1;
 
                 foreach ( var sp in p.SubProcesses )
                 {
                     ReadinessTierProcess sprtp = new ( sp.SubProcessId, sp.SubProcessName );
-                    if ( sp.StatusId == 4 ) sprtp.ReadyOutOfScope = 1;
-                    if ( sp.StatusId == 5 ) sprtp.ReadyOutOfScope = -1;
+                    if ( sp.StatusId == (int)ProcessStatus.Ready ) sprtp.ReadyOutOfScope = 1;
+                    if ( sp.StatusId == (int)ProcessStatus.OutOfScope ) sprtp.ReadyOutOfScope = -1;
 
                     rtp.SubProcesses.Add( sprtp );
                 }
