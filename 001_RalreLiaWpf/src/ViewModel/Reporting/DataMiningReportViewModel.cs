@@ -1136,12 +1136,12 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
         UIConfig.PanelTiers.Add(GetReportingTier(moduleId, false));
         UIConfig.SyncShowHiddenAndHistoryFieldsToUI();
 
-        if (moduleId == 15) //Surveys handled separately
+        if (moduleId == (int)ModuleType.Surveys) //Surveys handled separately
         {
             return;
         }
 
-        if (moduleId == 57) //Email handled separately
+        if (moduleId == (int)ModuleType.EmailReport) //Email handled separately
         {
             return;
         }
@@ -2356,12 +2356,12 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
 
                 // Process status ids map to the default readiness state: 4 to 1 (ready) and 5 to
                 // -1 (out of scope). Any other status stays 0.
-                if (process.StatusId == 4)
+                if (process.StatusId == (int)ProcessStatus.Ready)
                 {
                     processVm.ReadyOutOfScope = 1;
                 }
 
-                if (process.StatusId == 5)
+                if (process.StatusId == (int)ProcessStatus.OutOfScope)
                 {
                     processVm.ReadyOutOfScope = -1;
                 }
@@ -2369,12 +2369,12 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
                 foreach (var sub in process.SubProcesses)
                 {
                     var subVm = new ReadinessTierProcess(sub.SubProcessId, sub.SubProcessName);
-                    if (sub.StatusId == 4)
+                    if (sub.StatusId == (int)ProcessStatus.Ready)
                     {
                         subVm.ReadyOutOfScope = 1;
                     }
 
-                    if (sub.StatusId == 5)
+                    if (sub.StatusId == (int)ProcessStatus.OutOfScope)
                     {
                         subVm.ReadyOutOfScope = -1;
                     }
