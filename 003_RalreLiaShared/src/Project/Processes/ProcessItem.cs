@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Runtime.CompilerServices;
+using RalreLia.Shared.Enum;
 using RalreLia.Shared.Interfaces;
 
 namespace RalreLia.Shared.Project.Processes;
@@ -111,7 +112,7 @@ public class ProcessItem : IHasUpdates, INotifyPropertyChanged
     {
         SubProcesses = [];
         IsVisible = true;
-        StatusId = 2;
+        StatusId = (int)ProcessStatus.InProgress;
         ProcessName = "[Process]";
         DisplayOrder = 2;
     }
