@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Runtime.CompilerServices;
+using RalreLia.Shared.Enum;
 using RalreLia.Shared.Interfaces;
 
 namespace RalreLia.Shared.Project.Processes
@@ -18,7 +19,7 @@ namespace RalreLia.Shared.Project.Processes
         public SubProcessItem()
         {
             IsVisible = true;
-            StatusId = 2;
+            StatusId = (int)ProcessStatus.InProgress;
             SubProcessName = "[SubProcess]";
             DisplayOrder = 2;
         }
