@@ -509,7 +509,7 @@ namespace RalreLia.Shared.Enum
             {
                 return true;
             }
-            if (moduleId == 8)
+            if (moduleId == (int)ModuleType.Defects)
             {
                 return true;
             }
@@ -530,7 +530,7 @@ namespace RalreLia.Shared.Enum
             {
                 return true;
             }
-            if (moduleId == 14)
+            if (moduleId == (int)ModuleType.Tasks)
             {
                 return true;
             }
@@ -551,7 +551,7 @@ namespace RalreLia.Shared.Enum
             {
                 return true;
             }
-            if (moduleId == 12)
+            if (moduleId == (int)ModuleType.Contacts)
             {
                 return true;
             }
