@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using RalreLia.Shared.Enum;
 using RalreLia.Wpf.ViewModel.Reporting;
 using RalreLia.Wpf.ViewModel.Reporting.Support;
 
@@ -57,8 +58,8 @@ namespace RalreLia.Wpf.View.Reporting.Support
             // collapses both.
             if (DataContext is ReadinessTierPanel dataContext)
             {
-                IncludePendingApplications.Visibility = dataContext.ModuleId == 1 ? Visibility.Visible : Visibility.Collapsed;
-                ExcludeCoreApplications.Visibility = dataContext.ModuleId == 1 ? Visibility.Visible : Visibility.Collapsed;
+                IncludePendingApplications.Visibility = dataContext.ModuleId == (int)ModuleType.Applications ? Visibility.Visible : Visibility.Collapsed;
+                ExcludeCoreApplications.Visibility = dataContext.ModuleId == (int)ModuleType.Applications ? Visibility.Visible : Visibility.Collapsed;
             }
         }
     }
