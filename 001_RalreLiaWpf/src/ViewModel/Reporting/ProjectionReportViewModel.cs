@@ -85,7 +85,7 @@ namespace RalreLia.Wpf.ViewModel.Reporting
                 // also resets both selected detail reports to the defaults.
                 Extensions.TaskUtilities.FireAndForgetSafeAsync(GetGridDetailReportsListTask(ParentModuleId, ChildModuleId));
                 // The pending-applications option is shown only when the child module id is 1.
-                ShowIncludePendingApplicationsOption = ChildModuleId == 1;
+                ShowIncludePendingApplicationsOption = ChildModuleId == (int)ModuleType.Applications;
             }
         }
 
