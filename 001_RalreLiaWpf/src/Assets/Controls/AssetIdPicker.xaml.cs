@@ -216,7 +216,7 @@ public partial class AssetIdPicker : INotifyPropertyChanged
                     // form but only module 2 for the rest. Both comparisons ignore case and
                     // surrounding spaces.
                     if (CalledFrom.TrimSafe().ToLower() == "dmr" && rpt.IsNewItemSurvey) continue;
-                    if (CalledFrom.TrimSafe().ToLower() == "pagebuilder" && !rpt.IsNewItemSurvey && rpt.ModuleId != 2) continue;
+                    if (CalledFrom.TrimSafe().ToLower() == "pagebuilder" && !rpt.IsNewItemSurvey && rpt.ModuleId != (int)ModuleType.UserMigrations) continue;
 
                     // The key has the form "Module\Name". An id that the ModuleType enum does not
                     // define prints as its number.
