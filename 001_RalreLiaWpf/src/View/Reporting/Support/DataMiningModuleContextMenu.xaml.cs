@@ -1193,16 +1193,16 @@ public partial class DataMiningModuleContextMenu : RadMenuItem, IDisposable
         else
         {
             LinksMenuItem.Visibility = Visibility.Visible;
-            AddLinksToAppsBtn.Visibility = projectConfig.Core[1].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-            AddLinksToUsersBtn.Visibility = projectConfig.Core[2].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-            AddLinksToDevicesBtn.Visibility = projectConfig.Core[3].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-            AddLinksToMailBtn.Visibility = projectConfig.Core[4].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-            AddLinksToBespokeBtn.Visibility = projectConfig.Core[5].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-            RemoveLinksToAppsBtn.Visibility = projectConfig.Core[1].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-            RemoveLinksToUsersBtn.Visibility = projectConfig.Core[2].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-            RemoveLinksToDevicesBtn.Visibility = projectConfig.Core[3].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-            RemoveLinksToMailBtn.Visibility = projectConfig.Core[4].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-            RemoveLinksToBespokeBtn.Visibility = projectConfig.Core[5].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+            AddLinksToAppsBtn.Visibility = projectConfig.Core[(int)ModuleType.Applications].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+            AddLinksToUsersBtn.Visibility = projectConfig.Core[(int)ModuleType.UserMigrations].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+            AddLinksToDevicesBtn.Visibility = projectConfig.Core[(int)ModuleType.Devices].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+            AddLinksToMailBtn.Visibility = projectConfig.Core[(int)ModuleType.Mailboxes].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+            AddLinksToBespokeBtn.Visibility = projectConfig.Core[(int)ModuleType.BespokeModule].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+            RemoveLinksToAppsBtn.Visibility = projectConfig.Core[(int)ModuleType.Applications].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+            RemoveLinksToUsersBtn.Visibility = projectConfig.Core[(int)ModuleType.UserMigrations].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+            RemoveLinksToDevicesBtn.Visibility = projectConfig.Core[(int)ModuleType.Devices].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+            RemoveLinksToMailBtn.Visibility = projectConfig.Core[(int)ModuleType.Mailboxes].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+            RemoveLinksToBespokeBtn.Visibility = projectConfig.Core[(int)ModuleType.BespokeModule].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
 
             // Don't link to self
             switch (ModuleType)
