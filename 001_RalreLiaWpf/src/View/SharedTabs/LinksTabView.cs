@@ -313,16 +313,16 @@ public partial class LinksTabView : UserControl
         // Core is indexed by position. Indices 1 to 5 are assumed to be Application, User
         // Migration, Device, Mailbox and Bespoke, in that order. Changing that ordering would show
         // or hide the wrong buttons.
-        ApplicationLinkBtn.Visibility = m.ProjectConfig.Core[1].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-        ApplicationLinkBtnSml.Visibility = m.ProjectConfig.Core[1].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-        UserMigrationLinkBtn.Visibility = m.ProjectConfig.Core[2].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-        UserMigrationLinkBtnSml.Visibility = m.ProjectConfig.Core[2].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-        DeviceLinkBtn.Visibility = m.ProjectConfig.Core[3].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-        DeviceLinkBtnSml.Visibility = m.ProjectConfig.Core[3].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-        MailboxLinkBtn.Visibility = m.ProjectConfig.Core[4].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-        MailboxLinkBtnSml.Visibility = m.ProjectConfig.Core[4].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-        BespokeLinkBtn.Visibility = m.ProjectConfig.Core[5].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
-        BespokeLinkBtnSml.Visibility = m.ProjectConfig.Core[5].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+        ApplicationLinkBtn.Visibility = m.ProjectConfig.Core[(int)ModuleType.Applications].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+        ApplicationLinkBtnSml.Visibility = m.ProjectConfig.Core[(int)ModuleType.Applications].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+        UserMigrationLinkBtn.Visibility = m.ProjectConfig.Core[(int)ModuleType.UserMigrations].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+        UserMigrationLinkBtnSml.Visibility = m.ProjectConfig.Core[(int)ModuleType.UserMigrations].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+        DeviceLinkBtn.Visibility = m.ProjectConfig.Core[(int)ModuleType.Devices].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+        DeviceLinkBtnSml.Visibility = m.ProjectConfig.Core[(int)ModuleType.Devices].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+        MailboxLinkBtn.Visibility = m.ProjectConfig.Core[(int)ModuleType.Mailboxes].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+        MailboxLinkBtnSml.Visibility = m.ProjectConfig.Core[(int)ModuleType.Mailboxes].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+        BespokeLinkBtn.Visibility = m.ProjectConfig.Core[(int)ModuleType.BespokeModule].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
+        BespokeLinkBtnSml.Visibility = m.ProjectConfig.Core[(int)ModuleType.BespokeModule].ModuleSettings.IsVisible ? Visibility.Visible : Visibility.Collapsed;
 
         // A tab never offers links to its own module, so that module's toggles are collapsed even
         // when its settings make it visible.
