@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using CommunityToolkit.Mvvm.DependencyInjection;
 using RalreLia.Api;
+using RalreLia.Shared.Enum;
 using RalreLia.Shared.Extensions;
 using RalreLia.Wpf.Assets.Controls;
 using RalreLia.Wpf.Extensions;
@@ -93,7 +94,7 @@ public partial class SupersedeToAppIdWindow : ProjectWindowBase
    private async Task<bool> CheckAppTask()
    {
       var projectConfig = Ioc.Default.GetService<MainViewModel>().ProjectConfig;
-      var appIdLabel = projectConfig.Core[1].IdLabel;
+      var appIdLabel = projectConfig.Core[(int)ModuleType.Applications].IdLabel;
 
       if (int.TryParse(AppIdPicker.Value.ToString(), out int appId))
       {
