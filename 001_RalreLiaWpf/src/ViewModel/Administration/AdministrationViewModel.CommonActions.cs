@@ -364,15 +364,15 @@ namespace RalreLia.Wpf.ViewModel.Administration
             // throws.
             RegistryScriptModules = new()
             {
-                {0, "RalreLia"},
-                {1, ProjectConfig.Core[1].ModuleSettings.PluralName },
-                {2, ProjectConfig.Core[2].ModuleSettings.PluralName },
-                {3, ProjectConfig.Core[3].ModuleSettings.PluralName },
-                {4, ProjectConfig.Core[4].ModuleSettings.PluralName },
-                {5, ProjectConfig.Core[5].ModuleSettings.PluralName },
-                {6, ProjectConfig.Core[6].ModuleSettings.PluralName },
-                {8, ProjectConfig.Core[8].ModuleSettings.PluralName },
-                {14, ProjectConfig.Core[14].ModuleSettings.PluralName },
+                {(int)ModuleType.RalreLia, "RalreLia"},
+                {(int)ModuleType.Applications, ProjectConfig.Core[(int)ModuleType.Applications].ModuleSettings.PluralName },
+                {(int)ModuleType.UserMigrations, ProjectConfig.Core[(int)ModuleType.UserMigrations].ModuleSettings.PluralName },
+                {(int)ModuleType.Devices, ProjectConfig.Core[(int)ModuleType.Devices].ModuleSettings.PluralName },
+                {(int)ModuleType.Mailboxes, ProjectConfig.Core[(int)ModuleType.Mailboxes].ModuleSettings.PluralName },
+                {(int)ModuleType.BespokeModule, ProjectConfig.Core[(int)ModuleType.BespokeModule].ModuleSettings.PluralName },
+                {(int)ModuleType.DeploymentUnits, ProjectConfig.Core[(int)ModuleType.DeploymentUnits].ModuleSettings.PluralName },
+                {(int)ModuleType.Defects, ProjectConfig.Core[(int)ModuleType.Defects].ModuleSettings.PluralName },
+                {(int)ModuleType.Tasks, ProjectConfig.Core[(int)ModuleType.Tasks].ModuleSettings.PluralName },
             };
         }
 
