@@ -97,7 +97,7 @@ public class ImportLinksViewModel : ObservableObject, IDisposable
         // and bespoke items, in that order. ToDictionary throws on a duplicate internal name. Each
         // indexer below throws KeyNotFoundException if the project configuration lacks that field.
         // All of this runs outside the try block, so such an error reaches the caller of Init.
-        var appDetailSettings = projConfig.Core[1]
+        var appDetailSettings = projConfig.Core[(int)ModuleType.Applications]
             .DetailFields.ToDictionary(x => x.MsInternalName, x => x);
 
         // The ordinal suffix in each label is shown to the user as that field's rank. Several
@@ -118,7 +118,7 @@ public class ImportLinksViewModel : ObservableObject, IDisposable
                 $"{appDetailSettings["LegacyId"].DisplayName} (4th)")
         ];
 
-        var userDetailSettings = projConfig.Core[2]
+        var userDetailSettings = projConfig.Core[(int)ModuleType.UserMigrations]
             .DetailFields.ToDictionary(x => x.MsInternalName, x => x);
 
         UserImportMappings =
@@ -143,7 +143,7 @@ public class ImportLinksViewModel : ObservableObject, IDisposable
                 $"{userDetailSettings["Email"].DisplayName} (7th)")
         ];
 
-        var deviceDetailSettings = projConfig.Core[3]
+        var deviceDetailSettings = projConfig.Core[(int)ModuleType.Devices]
             .DetailFields.ToDictionary(x => x.MsInternalName, x => x);
 
         DeviceImportMappings =
@@ -162,7 +162,7 @@ public class ImportLinksViewModel : ObservableObject, IDisposable
                 $"{deviceDetailSettings["LegacyId"].DisplayName} (5th)")
         ];
 
-        var mailDetailSettings = projConfig.Core[4]
+        var mailDetailSettings = projConfig.Core[(int)ModuleType.Mailboxes]
             .DetailFields.ToDictionary(x => x.MsInternalName, x => x);
 
         MailImportMappings =
@@ -181,7 +181,7 @@ public class ImportLinksViewModel : ObservableObject, IDisposable
                 $"{mailDetailSettings["LegacyId"].DisplayName} (4th)")
         ];
 
-        var bespokeDetailSettings = projConfig.Core[5]
+        var bespokeDetailSettings = projConfig.Core[(int)ModuleType.BespokeModule]
             .DetailFields.ToDictionary(x => x.MsInternalName, x => x);
 
         BespokeImportMappings =
