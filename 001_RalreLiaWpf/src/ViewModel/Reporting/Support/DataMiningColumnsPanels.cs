@@ -93,11 +93,11 @@ public class DataminingWpfHelper
 
                 foreach ( var sp in p.SubProcesses )
                 {
-                    ReadinessTierProcess sprtp = new ( sp.SubProcessId, sp.SubProcessName );
-                    if ( sp.StatusId == (int)ProcessStatus.Ready ) sprtp.ReadyOutOfScope = 1;
-                    if ( sp.StatusId == (int)ProcessStatus.OutOfScope ) sprtp.ReadyOutOfScope = -1;
+                    ReadinessTierProcess subProcessTier = new ( sp.SubProcessId, sp.SubProcessName );
+                    if ( sp.StatusId == (int)ProcessStatus.Ready ) subProcessTier.ReadyOutOfScope = 1;
+                    if ( sp.StatusId == (int)ProcessStatus.OutOfScope ) subProcessTier.ReadyOutOfScope = -1;
 
-                    rtp.SubProcesses.Add( sprtp );
+                    rtp.SubProcesses.Add( subProcessTier );
                 }
 
                 tier.Processes.Add( rtp );
