@@ -93,7 +93,7 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
         set => SetProperty(ref _reportDescription, value, nameof(ReportDescription));
     }
 
-    public bool TmpRequireSecureWebFilter { get; set; }
+    public bool RequireSecureWebFilter { get; set; }
 
     public ReportDataSourceManager DataSourceManager
     {
@@ -311,7 +311,7 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
         }
 
         ReportDescription = new DataminingReportDescription();
-        TmpRequireSecureWebFilter = false;
+        RequireSecureWebFilter = false;
 
         DataSourceManager = new ReportDataSourceManager(ModuleType, _selectedGridIds);
         LoadDataminingReportIntoUI(new DataMiningReport((int)ModuleType)
@@ -570,7 +570,7 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
             _saveDataMiningReportWindow = new SaveDataMiningReportWindowView();
         }
 
-        _saveDataMiningReportWindow.Init(dmr.ReportDescription, canManageDmrReports, TmpRequireSecureWebFilter,
+        _saveDataMiningReportWindow.Init(dmr.ReportDescription, canManageDmrReports, RequireSecureWebFilter,
             ModuleSettings, ProjectConfig.Project.PortalWrappers);
 
         if (_saveDataMiningReportWindow.ShowDialog() != true)
@@ -2670,7 +2670,7 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
         SetupReport();
 
         ReportDescription = dmr.ReportDescription;
-        TmpRequireSecureWebFilter = dmr.RequireSecureWebFilter;
+        RequireSecureWebFilter = dmr.RequireSecureWebFilter;
 
         // This is the top-tier module's own dictionary from ProjectConfig, not a copy. Custom
         // forms merged into it below stay there after this load returns. Any other code that reads
