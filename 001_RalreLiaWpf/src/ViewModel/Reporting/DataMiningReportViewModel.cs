@@ -2163,9 +2163,7 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
 
             // The reflected tiers return here, before the options and custom tabs that only
             // configured modules have.
-            tier = PreTickDefaultFields(tier);
-
-            return tier;
+            return PreTickDefaultFields(tier);
         }
         else
         {
