@@ -93,7 +93,7 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
         set => SetProperty(ref _reportDescription, value, nameof(ReportDescription));
     }
 
-    public bool TmpRequireSecureWebFilter { get; set; }
+    public bool RequireSecureWebFilter { get; set; }
 
     public ReportDataSourceManager DataSourceManager
     {
@@ -311,7 +311,7 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
         }
 
         ReportDescription = new DataminingReportDescription();
-        TmpRequireSecureWebFilter = false;
+        RequireSecureWebFilter = false;
 
         DataSourceManager = new ReportDataSourceManager(ModuleType, _selectedGridIds);
         LoadDataminingReportIntoUI(new DataMiningReport((int)ModuleType)
@@ -570,7 +570,7 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
             _saveDataMiningReportWindow = new SaveDataMiningReportWindowView();
         }
 
-        _saveDataMiningReportWindow.Init(dmr.ReportDescription, canManageDmrReports, TmpRequireSecureWebFilter,
+        _saveDataMiningReportWindow.Init(dmr.ReportDescription, canManageDmrReports, RequireSecureWebFilter,
             ModuleSettings, ProjectConfig.Project.PortalWrappers);
 
         if (_saveDataMiningReportWindow.ShowDialog() != true)
@@ -1136,12 +1136,12 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
         UIConfig.PanelTiers.Add(GetReportingTier(moduleId, false));
         UIConfig.SyncShowHiddenAndHistoryFieldsToUI();
 
-        if (moduleId == 15) //Surveys handled separately
+        if (moduleId == (int)ModuleType.Surveys) //Surveys handled separately
         {
             return;
         }
 
-        if (moduleId == 57) //Email handled separately
+        if (moduleId == (int)ModuleType.EmailReport) //Email handled separately
         {
             return;
         }
@@ -2163,9 +2163,7 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
 
             // The reflected tiers return here, before the options and custom tabs that only
             // configured modules have.
-            tier = PreTickDefaultFields(tier);
-
-            return tier;
+            return PreTickDefaultFields(tier);
         }
         else
         {
@@ -2356,12 +2354,12 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
 
                 // Process status ids map to the default readiness state: 4 to 1 (ready) and 5 to
                 // -1 (out of scope). Any other status stays 0.
-                if (process.StatusId == 4)
+                if (process.StatusId == (int)ProcessStatus.Ready)
                 {
                     processVm.ReadyOutOfScope = 1;
                 }
 
-                if (process.StatusId == 5)
+                if (process.StatusId == (int)ProcessStatus.OutOfScope)
                 {
                     processVm.ReadyOutOfScope = -1;
                 }
@@ -2369,12 +2367,12 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
                 foreach (var sub in process.SubProcesses)
                 {
                     var subVm = new ReadinessTierProcess(sub.SubProcessId, sub.SubProcessName);
-                    if (sub.StatusId == 4)
+                    if (sub.StatusId == (int)ProcessStatus.Ready)
                     {
                         subVm.ReadyOutOfScope = 1;
                     }
 
-                    if (sub.StatusId == 5)
+                    if (sub.StatusId == (int)ProcessStatus.OutOfScope)
                     {
                         subVm.ReadyOutOfScope = -1;
                     }
@@ -2670,7 +2668,7 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
         SetupReport();
 
         ReportDescription = dmr.ReportDescription;
-        TmpRequireSecureWebFilter = dmr.RequireSecureWebFilter;
+        RequireSecureWebFilter = dmr.RequireSecureWebFilter;
 
         // This is the top-tier module's own dictionary from ProjectConfig, not a copy. Custom
         // forms merged into it below stay there after this load returns. Any other code that reads
