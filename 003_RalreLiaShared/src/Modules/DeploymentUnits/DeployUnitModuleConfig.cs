@@ -320,24 +320,13 @@ namespace RalreLia.Shared.Modules.DeploymentUnits
                                 bool goodToGo = true;
 
                                 // The two ends of the new range are tested against each
-                                // accepted range. A message is appended for each range that
-                                // conflicts.
+                                // accepted range, and so is a new range that encloses an accepted
+                                // one, which has neither end inside it. A message is appended for
+                                // each range that conflicts.
+                                DateRange newRange = new DateRange(slot.ValidFromOverride.Value, slot.ValidToOverride.Value);
                                 foreach (DateRange dateRange in dateRangedRules[slot.StartTime])
                                 {
-                                    if (dateRange.Includes(slot.ValidFromOverride.Value) || dateRange.Includes(slot.ValidToOverride.Value))
-                                    {
-                                        goodToGo = false;
-                                        slot.IsValid = false;
-                                        slot.ValidationMessage += "Rule 3. For a given 'Start Time' the 'Valid To/From' rules can not over lap at that same time";
-                                    }
-                                }
-
-                                // A new range that encloses an accepted one has neither end inside it,
-                                // so also test whether it contains the start of an earlier accepted range.
-                                if (goodToGo)
-                                {
-                                    DateRange newRange = new DateRange(slot.ValidFromOverride.Value, slot.ValidToOverride.Value);
-                                    if (GlobalSlotConfig.TakeWhile(s => !ReferenceEquals(s, slot)).Any(s => !s.DeleteThis && s.IsValid && s.StartTime == slot.StartTime && s.ValidFromOverride != null && s.ValidToOverride != null && newRange.Includes(s.ValidFromOverride.Value)))
+                                    if (dateRange.Includes(slot.ValidFromOverride.Value) || dateRange.Includes(slot.ValidToOverride.Value) || newRange.Includes(dateRange))
                                     {
                                         goodToGo = false;
                                         slot.IsValid = false;
@@ -349,7 +338,7 @@ namespace RalreLia.Shared.Modules.DeploymentUnits
                                 // only against accepted ones.
                                 if (goodToGo)
                                 {
-                                    dateRangedRules[slot.StartTime].Add(new DateRange(slot.ValidFromOverride.Value, slot.ValidToOverride.Value));
+                                    dateRangedRules[slot.StartTime].Add(newRange);
                                 }
                             }
                         }
