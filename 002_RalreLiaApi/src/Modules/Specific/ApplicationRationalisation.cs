@@ -162,11 +162,14 @@ namespace RalreLia.Api.Modules.Specific
                 var downloadResponse = downloadResponseAsync.Data;
                 var up = new RestRequest("/AppConfidenceEngine/1/SyncUpV2", Method.POST);
                 up.AddJsonBody(downloadResponse);
+                // A failed step stops the sync, with the step's error as the message's detail.
+                MsMessage Failed(IRestResponse failed) => new MsMessage("Sync with RalreLia ACE Server Failed", failed.ErrorMessage ?? failed.StatusDescription, MsMessageStatus.Error);
+
                 // A failed upload stops the sync before the download step.
                 var upResponse = await msCloudServer.ExecuteAsync<DownloadStatus>(up);
                 if (!upResponse.IsSuccessful)
                 {
-                    return new MsMessage("Sync with RalreLia ACE Server Failed", upResponse.ErrorMessage ?? upResponse.StatusDescription, MsMessageStatus.Error);
+                    return Failed(upResponse);
                 }
 
                 // Download the server's packet and pass it back to the local instance
@@ -177,7 +180,7 @@ namespace RalreLia.Api.Modules.Specific
                 var downResponseNew = await msCloudServer.ExecuteAsync<DownloadPacket>(down);
                 if (!downResponseNew.IsSuccessful || downResponseNew.Data == null)
                 {
-                    return new MsMessage("Sync with RalreLia ACE Server Failed", downResponseNew.ErrorMessage ?? downResponseNew.StatusDescription, MsMessageStatus.Error);
+                    return Failed(downResponseNew);
                 }
                 request = new RestRequest(_apiModuleName + "/AppConfidenceEngine/CloudSyncDown", Method.POST);
                 request.AddJsonBody(downResponseNew.Data); 
@@ -185,7 +188,7 @@ namespace RalreLia.Api.Modules.Specific
                 var pushResponse = await ApiClient.ExecuteTaskAsync(request, MethodBase.GetCurrentMethod());
                 if (!pushResponse.IsSuccessful)
                 {
-                    return new MsMessage("Sync with RalreLia ACE Server Failed", pushResponse.ErrorMessage ?? pushResponse.StatusDescription, MsMessageStatus.Error);
+                    return Failed(pushResponse);
                 }
 
                 return new MsMessage("Sync with RalreLia ACE Server complete", MsMessageStatus.Success);
