@@ -73,8 +73,8 @@ public class ColorStyleViewModel : StyleViewModel<ColorStyle>
 
     public ColorStyleViewModel(System.Drawing.Color color, bool isBackground): this(isBackground)
     {
-        // The components are written as "#RRGGBB" so that named colours keep their value.
-        ColorHex = $"#{color.R:X2}{color.G:X2}{color.B:X2}";
+        // The model writes the components as "#RRGGBB", so named colours keep their value.
+        ColorHex = new ColorStyle(color, isBackground).GetSafeColorHex();
     }
 
     /// <summary>
