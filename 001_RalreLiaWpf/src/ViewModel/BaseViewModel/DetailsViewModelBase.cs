@@ -490,7 +490,6 @@ public partial class DetailsViewModelBase<TDetails> : CommonViewModelBase, IDeta
         try
         {
             Contacts = await Api.ServiceLocator.Base(Module).Contacts.GetContactsAsync(InstanceId);
-            IsBusy["Contacts"].IsBusy = false;
             this.AlertUI(new MsMessage("Reloaded...", MsMessageStatus.Info) { AddToSideBar = false });
         }
         catch (Exception e)
