@@ -141,22 +141,22 @@ namespace RalreLia.Wpf.Assets.Controls
                 config.Window ??= new();
                 config.Logging ??= new();
                 config.MiscPrefs ??= new();
-
-                // The policy overrides the saved logging switches on every read. Saves start from
-                // this read, so the policy values are also written back to the file.
-                if (ClientPolicy.HasClientPolicy)
-                {
-                    config.Logging.LogException = ClientPolicy.LogException;
-                    config.Logging.LogFunctionCall = ClientPolicy.LogFunctionCall;
-                    config.Logging.LogRequest = ClientPolicy.LogRequest;
-                    config.Logging.LogRequestContent = ClientPolicy.LogRequestContent;
-                }
             }
             catch (Exception)
             { }
 
             // Callers rely on ReadPrefs never returning null.
             config ??= new(); ;
+
+            // The policy overrides the saved logging switches on every read, defaults included.
+            // Saves start from this read, so the policy values are also written back to the file.
+            if (ClientPolicy.HasClientPolicy)
+            {
+                config.Logging.LogException = ClientPolicy.LogException;
+                config.Logging.LogFunctionCall = ClientPolicy.LogFunctionCall;
+                config.Logging.LogRequest = ClientPolicy.LogRequest;
+                config.Logging.LogRequestContent = ClientPolicy.LogRequestContent;
+            }
             return config;
         }
 
