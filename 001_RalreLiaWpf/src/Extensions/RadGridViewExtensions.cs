@@ -131,6 +131,10 @@ public static class RadGridViewExtensions
             }
         }
 
+        // A column bound to a nested path or to no direct item property got no DataColumn above,
+        // so it is left out of the rows too.
+        columns.RemoveAll(column => !exportDataTable.Columns.Contains(column.Key));
+
         foreach (var item in dataItems)
         {
             var newRow = exportDataTable.NewRow();
