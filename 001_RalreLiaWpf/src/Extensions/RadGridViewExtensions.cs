@@ -173,9 +173,10 @@ public static class RadGridViewExtensions
             UniqueName = valueBinding,
             DataMemberBinding = new Binding(valueBinding),
         };
-        // The binding path and the bounds are pasted straight into the XAML text, so a column name
-        // containing quotes or braces breaks the parse. The left 50-wide cell holds the number
-        // with a percent sign, and the 150-wide cell holds the bar.
+        // The binding path goes into the XAML text quoted for the markup extension and escaped for
+        // XML, so a column name with spaces, quotes or braces still parses. The left 50-wide cell
+        // holds the number with a percent sign, and the 150-wide cell holds the bar.
+        var path = System.Security.SecurityElement.Escape("'" + valueBinding.Replace("\\", "\\\\").Replace("'", "\\'") + "'");
         string template = @"<DataTemplate>
 	                <Grid>
 		                <Grid.ColumnDefinitions>
@@ -183,11 +184,11 @@ public static class RadGridViewExtensions
 			                <ColumnDefinition Width=""150"" />
 		                </Grid.ColumnDefinitions>
 		                <TextBlock HorizontalAlignment=""Right"" Margin=""0,0,10,0"" VerticalAlignment=""Center"" >
-                            <Run Text=""{Binding " + valueBinding + @"}""/>
+                            <Run Text=""{Binding " + path + @"}""/>
                             <Run Text=""%"" />
                         </TextBlock>
 		                <telerik:RadDataBar Grid.Column=""1""
-			                Value =""{Binding " + valueBinding + @"}""
+			                Value =""{Binding " + path + @"}""
 			                Maximum="" " + max.ToString() + @""" 
                             Minimum="" " + min.ToString() + @""" 
 			                BarHeightPercent=""0.5"" 
