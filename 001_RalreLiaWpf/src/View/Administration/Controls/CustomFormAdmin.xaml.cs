@@ -402,9 +402,9 @@ namespace RalreLia.Wpf.View.Administration.Controls
             selectedTab.MoveParentForm = true;
             selectedTab.CustomFormId = selectedCustomForm.Id;
 
-            // This calls SaveChanges directly, so every pending edit on the form is saved together
-            // with the move.
-            TaskUtilities.FireAndForgetSafeAsync(SaveChanges());
+            // This saves the whole form, so every pending edit on the form is saved together with
+            // the move, after the same tab name checks as Save.
+            TaskUtilities.FireAndForgetSafeAsync(SaveCommand(new CustomFormAdminCmds.Save((ModuleType)Module, _customFormId)));
         }
 
         /// <summary>
