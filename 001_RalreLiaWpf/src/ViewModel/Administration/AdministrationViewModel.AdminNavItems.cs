@@ -99,9 +99,7 @@ namespace RalreLia.Wpf.ViewModel.Administration
 
                 if (_api.User.IsInRole("Device-Configuration") && ProjectConfig.Core[(int)ModuleType.Devices].ModuleSettings.IsVisible)
                 {
-                    // The fifth argument here is 1, the same as Applications, while the other
-                    // modules use values that match their order.
-                    modulesAdmin = new AdminNavItem(ProjectConfig.Core[(int)ModuleType.Devices].ModuleSettings.PluralName, CategoryMainModule, 3, "Devices", 1, Assets.Helper.FontIcons.GetIcon(ProjectConfig.Core[(int)ModuleType.Devices].ModuleSettings.FontIcon), "");
+                    modulesAdmin = new AdminNavItem(ProjectConfig.Core[(int)ModuleType.Devices].ModuleSettings.PluralName, CategoryMainModule, 3, "Devices", 3, Assets.Helper.FontIcons.GetIcon(ProjectConfig.Core[(int)ModuleType.Devices].ModuleSettings.FontIcon), "");
                     modulesAdmin = BuildSdtAdminMenu(modulesAdmin, (int) ModuleType.Devices, ProjectConfig.Core[(int)ModuleType.Devices].ModuleSettings.PluralName);
                     if (modulesAdmin.Children.Any()) 
                     {
