@@ -209,6 +209,7 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
             ModuleSettings = ProjectConfig.Core[(int)ModuleType];
         }
 
+        DataSourceManager = new ReportDataSourceManager(ModuleType, _selectedGridIds);
         LoadReport(reportId, true);
     }
 
