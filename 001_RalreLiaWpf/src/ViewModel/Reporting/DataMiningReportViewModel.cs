@@ -888,7 +888,9 @@ public class DataMiningReportViewModel : ObservableObject, IDisposable
         try
         {
             var dmr = GetDataminingReportFromUI();
-            dmr = UpdateSchemaForExport(dmr);
+            // The report shares its description and colour rules with the open report, so the
+            // export strips a copy and the open report keeps its id and endpoints.
+            dmr = UpdateSchemaForExport(JsonConvert.DeserializeObject<DataMiningReport>(JsonConvert.SerializeObject(dmr)));
             var json = JsonConvert.SerializeObject(dmr, Formatting.Indented);
 
             var dialog = new SaveFileDialog { Filter = "Datamining Report(*.msdmr)|*.msdmr|All(*.*)|*" };
