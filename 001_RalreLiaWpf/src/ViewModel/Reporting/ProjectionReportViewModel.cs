@@ -326,9 +326,8 @@ namespace RalreLia.Wpf.ViewModel.Reporting
                 ChildDetailReport.ReadinessTiers.Add(childPanel);
             }
 
-            // Each parent module adds its own count column to the child top tier. The list is
-            // added to on every run and is never cleared here, so repeated runs against the same
-            // report object append the option again.
+            // Each parent module adds its own count column to the child top tier. The list is kept
+            // on the report object, so repeated runs drop the repeats below.
             if (ParentModuleId == (int)ModuleType.Applications)
                 ChildDetailReport.TopTier.OptionsList.Add("Count_Of_Applications");
             if (ParentModuleId == (int)ModuleType.UserMigrations)
@@ -339,6 +338,7 @@ namespace RalreLia.Wpf.ViewModel.Reporting
                 ChildDetailReport.TopTier.OptionsList.Add("Count_Of_Mailboxes");
             if (ParentModuleId == (int)ModuleType.BespokeModule)
                 ChildDetailReport.TopTier.OptionsList.Add("Count_Of_BespokeModule");
+            ChildDetailReport.TopTier.OptionsList = ChildDetailReport.TopTier.OptionsList.Distinct().ToList();
 
             ChildDetailReportResult = await Api.Reporting.RunDataminingReportAsync(ChildDetailReport, "PrefixedName");
             OnChildDetailReportComplete?.Invoke(this, ChildDetailReportResult);
