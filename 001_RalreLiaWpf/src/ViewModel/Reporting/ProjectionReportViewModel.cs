@@ -475,7 +475,8 @@ namespace RalreLia.Wpf.ViewModel.Reporting
         /// <summary>
         /// The modes are as follows. Mode 0 covers all ids up to and including the selected week.
         /// Mode 1 covers only the ids added in the selected week. Mode 2 covers every id in the
-        /// projection. Modes 0 and 1 need a selected week, and any other mode returns null.
+        /// projection. Modes 0 and 1 need a selected week, mode 2 a projection that has run, and
+        /// any other mode returns null.
         /// </summary>
         private ReportDataSource GetReportDataSource(bool isParent, int mode)
         {
@@ -493,6 +494,8 @@ namespace RalreLia.Wpf.ViewModel.Reporting
                     ids = isParent ? DataPoint.ParentIdsThisStep : Report.GetChildPointIds(DataPoint.Index);
                     break;
                 case 2:
+                    if (Report == null)
+                        return null;
                     ids = isParent ? Report.AllParentIds : Report.AllChildIds;
                     break;
                 default: return null;
