@@ -155,12 +155,10 @@ public static class BlueprintFlagsHelper
                | BlueprintFlags.MailUserLinksBiasMail;
     }
 
-    /// <summary>
-    /// AppDeviceLinksLoose is left out here, though it is a loose option in GetAnyLinkFlags.
-    /// </summary>
     public static BlueprintFlags GetLooseLinkFlags()
     {
         return BlueprintFlags.UserAppLinksLoose
+               | BlueprintFlags.AppDeviceLinksLoose
                | BlueprintFlags.DeviceUserLinksLoose
                | BlueprintFlags.MailUserLinksLoose;
     }
