@@ -224,7 +224,7 @@ namespace RalreLia.Tests.Api
         {
             var api = await _server.LoginAsync();
             var name = Unique("Project ");
-            // "Copy this Project's configuration" ticks its processes but not its surveys.
+            // "Copy this Project's configuration" ticks its processes and its surveys.
             var process = await api.Project.Processes.CreateAsync("Applications", Unique("Packaging"), 1);
             var survey = await api.Project.Surveys.CreateNewSurveyAsync(Unique("Readiness"), 1);
 
@@ -235,7 +235,7 @@ namespace RalreLia.Tests.Api
             var copied = await other.Project.GetProjectConfigAsync();
             Assert.Equal(name, copied.Project.ProjectName);
             Assert.Contains(copied.Core[1].RawProcessList, x => (x.ProcessId, x.ProcessName) == (process.ProcessId, process.ProcessName));
-            Assert.DoesNotContain(copied.Core[1].SurveyList, x => x.SurveyName == survey.SurveyName);
+            Assert.Contains(copied.Core[1].SurveyList, x => x.SurveyName == survey.SurveyName);
 
             // Upkeep and self-update: plain answers, each in the server's log; nothing is run.
             Assert.Equal(MsMessageStatus.Warning, (await other.Project.Admin.RunHouseKeepingJobAsync("Purge_Old_Logs")).Status);

@@ -12,8 +12,8 @@ namespace RalreLia.Shared.Project.Configuration
         public bool Roles { get; set; }
 
         /// <summary>
-        /// Only Internal turns options on. Surveys is never set here, and Custom and NoConfig leave
-        /// every option false.
+        /// Only Internal turns options on, all of them. Custom and NoConfig leave every option
+        /// false.
         /// </summary>
         public NewProjectOptions(ConfigType useConfig)
         {
@@ -24,7 +24,7 @@ namespace RalreLia.Shared.Project.Configuration
                 Processes = true;
                 MenuItems = true;
                 CustomForms = true;
-                CustomForms = true;
+                Surveys = true;
                 Roles = true;
             }
 
