@@ -234,9 +234,10 @@ namespace RalreLia.Tests.Shared
         }
 
         [Fact]
-        public void PortalButton_UnknownTypeRendersNothing()
+        public void PortalButton_UnknownTypeRendersNothing_AndNoEmphasisGivesNoEmphasisClass()
         {
             Assert.Equal("", new PortalPageUIButton { ButtonType = "Other", Emphasis = "Primary" }.ToHtml());
+            Assert.Contains("class=\"btn  \"", new PortalPageUIButton { ButtonType = "Url", Target = "https://x/", Text = "Go" }.ToHtml());
         }
 
         [Theory]

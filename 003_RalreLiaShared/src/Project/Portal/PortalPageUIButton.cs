@@ -40,9 +40,11 @@ namespace RalreLia.Shared.Project.Portal
             }
 
             string url = string.Empty;
+            // Emphasis is optional: a button without one gets no emphasis class.
+            string emphasis = string.IsNullOrEmpty(Emphasis) ? "" : PortalPageDesignTools.GetEmphasis(Emphasis, "btn");
 
-            var html = AsBlockButton ? "<div class=\"d-grid\"><a href=\"%BTN_HREF%\" class=\"btn " + PortalPageDesignTools.GetEmphasis(Emphasis,"btn")  +" \" type=\"button\" target=\"" + ButtonLinkTarget + "\">" + Text + "</a></div>"
-                : "<div class=\"d-flex justify-content-center\"><a href=\"%BTN_HREF%\" class=\"btn " + PortalPageDesignTools.GetEmphasis(Emphasis, "btn")  +" \" type=\"button\" target=\"" + ButtonLinkTarget + "\">" + Text + "</a></div>";
+            var html = AsBlockButton ? "<div class=\"d-grid\"><a href=\"%BTN_HREF%\" class=\"btn " + emphasis  +" \" type=\"button\" target=\"" + ButtonLinkTarget + "\">" + Text + "</a></div>"
+                : "<div class=\"d-flex justify-content-center\"><a href=\"%BTN_HREF%\" class=\"btn " + emphasis  +" \" type=\"button\" target=\"" + ButtonLinkTarget + "\">" + Text + "</a></div>";
 
             switch (lowerCaseButtonType)
             {
