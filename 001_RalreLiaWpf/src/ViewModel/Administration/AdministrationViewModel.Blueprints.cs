@@ -316,8 +316,8 @@ public partial class AdministrationViewModel : ObservableObject, IAlertUI
     public RelayCommand<BlueprintTreeItem> RemoveBlueprintOrFolderCommand { get; private set; }
     
     /// <summary>
-    /// async void with manual busy handling: if an API call throws, IsBusy stays true and the
-    /// exception goes to the dispatcher.
+    /// async void with manual busy handling: a failed API call or reload is shown as an error and
+    /// IsBusy is cleared either way.
     /// </summary>
     private async void RemoveBlueprintOrFolder(BlueprintTreeItem item)
     {
@@ -328,17 +328,27 @@ public partial class AdministrationViewModel : ObservableObject, IAlertUI
             return;
         }
         IsBusy.IsBusy = true;
-        if (item.IsBlueprint)
+        try
         {
-            await _api.Project.Blueprints.RemoveBlueprintAsync(item.ItemId);
+            if (item.IsBlueprint)
+            {
+                await _api.Project.Blueprints.RemoveBlueprintAsync(item.ItemId);
+            }
+            else
+            {
+                await _api.Project.Blueprints.RemoveFolderAsync(item.ItemId);
+            }
+
+            await GetBlueprintTreeAsync();
         }
-        else
+        catch (Exception ex)
         {
-            await _api.Project.Blueprints.RemoveFolderAsync(item.ItemId);
+            this.AlertUI(ex.Message, MsMessageStatus.Error);
         }
-        
-        await GetBlueprintTreeAsync();
-        IsBusy.IsBusy = false;
+        finally
+        {
+            IsBusy.IsBusy = false;
+        }
     }
 
     public RelayCommand<IEnumerable> RemoveBlueprintsCommand { get; private set; }
@@ -360,16 +370,26 @@ public partial class AdministrationViewModel : ObservableObject, IAlertUI
             return;
         }
         IsBusy.IsBusy = true;
-        foreach (var item in lstBp)
+        try
         {
-            if (item.IsBlueprint)        
+            foreach (var item in lstBp)
             {
-                await _api.Project.Blueprints.RemoveBlueprintAsync(item.ItemId);
+                if (item.IsBlueprint)        
+                {
+                    await _api.Project.Blueprints.RemoveBlueprintAsync(item.ItemId);
+                }
             }
+
+            await GetBlueprintTreeAsync();
         }
-        
-        await GetBlueprintTreeAsync();
-        IsBusy.IsBusy = false;
+        catch (Exception ex)
+        {
+            this.AlertUI(ex.Message, MsMessageStatus.Error);
+        }
+        finally
+        {
+            IsBusy.IsBusy = false;
+        }
     }
     
     public RelayCommand<BlueprintTreeItem> CutBlueprintOrFolderCommand { get; private set; }
@@ -400,9 +420,9 @@ public partial class AdministrationViewModel : ObservableObject, IAlertUI
     public RelayCommand<BlueprintTreeItem> PasteBlueprintOrFolderCommand { get; private set; }
 
     /// <summary>
-    /// Reads the item back from clipboard text. Any deserialization or API failure lands in the
-    /// catch below, and it reports a clipboard error even when the move itself failed; IsBusy can
-    /// then stay true.
+    /// Reads the item back from clipboard text. A move the server refuses is reported as not
+    /// moved; any deserialization or API failure lands in the catch below. IsBusy is cleared
+    /// either way.
     /// </summary>
     private async void PasteBlueprintOrFolder(BlueprintTreeItem item)
     {
@@ -413,10 +433,11 @@ public partial class AdministrationViewModel : ObservableObject, IAlertUI
             return;
         }
 
+        BlueprintTreeItem sourceItem = null;
         try
         {
             // Get the clipboard deserialize it
-            var sourceItem = JsonConvert.DeserializeObject<BlueprintTreeItem>(Clipboard.GetText());
+            sourceItem = JsonConvert.DeserializeObject<BlueprintTreeItem>(Clipboard.GetText());
             // A folder cannot be moved into itself. Nothing here checks whether it is being moved
             // into one of its own descendants.
             if (!sourceItem.IsBlueprint && sourceItem.ItemId == item.ItemId)
@@ -438,21 +459,26 @@ public partial class AdministrationViewModel : ObservableObject, IAlertUI
                 return;
             }
             IsBusy.IsBusy = true;
+            bool moved;
             if (sourceItem.IsBlueprint)
             {
-                await _api.Project.Blueprints.MoveBlueprintAsync(sourceItem.ItemId, item.ItemId);
+                moved = await _api.Project.Blueprints.MoveBlueprintAsync(sourceItem.ItemId, item.ItemId);
             }
             else
             {
-                await _api.Project.Blueprints.MoveFolderAsync(sourceItem.ItemId, item.ItemId);
+                moved = await _api.Project.Blueprints.MoveFolderAsync(sourceItem.ItemId, item.ItemId);
             }
-            this.AlertUI($"{(sourceItem.IsBlueprint ? "Blueprint" : "Folder")} '{sourceItem.ItemName}' moved to '{item.ItemName}'");
+            this.AlertUI($"{(sourceItem.IsBlueprint ? "Blueprint" : "Folder")} '{sourceItem.ItemName}' {(moved ? "moved" : "could not be moved")} to '{item.ItemName}'", moved ? MsMessageStatus.Info : MsMessageStatus.Error);
             await GetBlueprintTreeAsync();
-            IsBusy.IsBusy = false;
         }
-        catch (Exception)
+        catch (Exception ex)
         {
-            this.AlertUI("Failed to retrieve item from clipboard", MsMessageStatus.Error);
+            // Once the clipboard item has been read, a failure is the move's or the reload's.
+            this.AlertUI(sourceItem == null ? "Failed to retrieve item from clipboard" : ex.Message, MsMessageStatus.Error);
+        }
+        finally
+        {
+            IsBusy.IsBusy = false;
         }
     }
     
