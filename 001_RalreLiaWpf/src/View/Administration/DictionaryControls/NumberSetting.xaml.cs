@@ -22,15 +22,15 @@ public partial class NumberSetting : UserControl
     }
 
     /// <summary>
-    /// Stored as a nullable int even when AsDouble is on, so a decimal typed into the picker cannot
-    /// be held here without conversion.
+    /// Stored as a nullable double, the picker's own type, so a decimal typed in while AsDouble is
+    /// on is kept; a whole number still binds to an int setting.
     /// </summary>
     public static readonly DependencyProperty SettingValueProperty =
-        DependencyProperty.Register(nameof(SettingValue), typeof(int?), typeof(NumberSetting), new PropertyMetadata(null));
+        DependencyProperty.Register(nameof(SettingValue), typeof(double?), typeof(NumberSetting), new PropertyMetadata(null));
 
-    public int? SettingValue
+    public double? SettingValue
     {
-        get => (int?)GetValue(SettingValueProperty);
+        get => (double?)GetValue(SettingValueProperty);
         set => SetValue(SettingValueProperty, value);
     }
 
