@@ -32,7 +32,7 @@ public partial class DataMiningSplitReportWindow : ProjectWindowBase
     Closed += DataMiningReportWindow_Closed;
   }
 
-  public DataMiningSplitReportWindow(Shared.Enum.ModuleType module, List<int> ids)
+  public DataMiningSplitReportWindow(Shared.Enum.ModuleType module, List<int> ids, DataMiningReport report = null)
   {
     InitializeComponent();
     Closed += DataMiningReportWindow_Closed;
@@ -46,7 +46,7 @@ public partial class DataMiningSplitReportWindow : ProjectWindowBase
     // Handlers are attached and DataContext set before Init, so a report completing during Init
     // still reaches the grids.
     DataContext = _dataContext;
-    _dataContext.Init(module, ids);
+    _dataContext.Init(module, ids, report);
   }
 
   #endregion

@@ -601,7 +601,7 @@ public class GridObservableObject<TGridView, TDetailsViewModel> : CommonViewMode
 
     private void LaunchSpecificSplitReport(DataMiningReport report)
     {
-        new DataMiningSplitReportWindow(Module, GetSelectedIds()).Show();
+        new DataMiningSplitReportWindow(Module, GetSelectedIds(), report).Show();
     }
 
     public RelayCommand LaunchBlueprintReportCommand { get; set; }

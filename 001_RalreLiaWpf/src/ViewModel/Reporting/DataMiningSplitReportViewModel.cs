@@ -143,13 +143,13 @@ namespace RalreLia.Wpf.ViewModel.Reporting
 
         /// <summary>
         /// Must run before any report is chosen: the SummaryReport setter reads DataSourceManager,
-        /// which is only created here.
+        /// which is only created here. A given report is selected once the list has loaded.
         /// </summary>
-        public void Init(ModuleType module, List<int> ids)
+        public void Init(ModuleType module, List<int> ids, DataMiningReport report = null)
         {
             ModuleType = module;
             DataSourceManager = new ReportDataSourceManager(module, ids);
-            TaskUtilities.FireAndForgetAsync(GetSummaryReportsListTask(), IsBusy);  // don't await so that is non blocking but that the user can select the next report faster
+            TaskUtilities.FireAndForgetAsync(GetSummaryReportsListTask(report?.ReportDescription.ReportId), IsBusy);  // don't await so that is non blocking but that the user can select the next report faster
         }
 
         #region Tasks
@@ -157,7 +157,7 @@ namespace RalreLia.Wpf.ViewModel.Reporting
         /// Clears the selection before emptying the lists, so the view never holds a selected
         /// report that is no longer in SummaryReports.
         /// </summary>
-        private async Task GetSummaryReportsListTask()
+        private async Task GetSummaryReportsListTask(int? reportId)
         {
             SummaryReport = null;
             SummaryReports.Clear();
@@ -166,9 +166,9 @@ namespace RalreLia.Wpf.ViewModel.Reporting
             SummaryReports.AddRange(list);
             if (SummaryReports.Count > 0)
             {
-                // Selects the first report by default, which in turn starts loading its detail
-                // reports through the setter.
-                SummaryReport = SummaryReports[0];
+                // Selects the chosen report, else the first one, which in turn starts loading its
+                // detail reports through the setter.
+                SummaryReport = SummaryReports.FirstOrDefault(x => x.ReportDescription.ReportId == reportId) ?? SummaryReports[0];
 
             }
         }
