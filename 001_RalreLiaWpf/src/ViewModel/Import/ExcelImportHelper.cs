@@ -137,9 +137,9 @@ public class ExcelImportHelper
 
         var startRow = skipFirstRow ? 1 : 0;
 
-        // The loop starts at column 0, not at the used range's first column. Empty cells give a
-        // null name or sample.
-        for (var columnIndex = 0; columnIndex < worksheet.UsedCellRange.ColumnCount; columnIndex++)
+        // The loop runs from column 0 to the used range's last column, so data that starts to the
+        // right of the first column is covered. Empty cells give a null name or sample.
+        for (var columnIndex = 0; columnIndex <= worksheet.UsedCellRange.ToIndex.ColumnIndex; columnIndex++)
         {
             importDescriptors.Add(new ImportDescriptor
             {

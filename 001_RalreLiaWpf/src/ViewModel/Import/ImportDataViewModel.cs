@@ -1418,7 +1418,7 @@ namespace RalreLia.Wpf.ViewModel.Import
                     // header and the first sample row are always checked.
                     for (int r = 0; r < Math.Max(workbook.ActiveWorksheet.UsedCellRange.RowCount, 2); r++)
                     {
-                        for (int c = 0; c < workbook.ActiveWorksheet.UsedCellRange.ColumnCount; c++)
+                        for (int c = 0; c <= workbook.ActiveWorksheet.UsedCellRange.ToIndex.ColumnIndex; c++)
                         {
                             // A CSV import can give a date cell a numeric value with a dd/mm/yyyy
                             // format. The format is cleared and the value is rewritten as text, so
@@ -1578,10 +1578,11 @@ namespace RalreLia.Wpf.ViewModel.Import
             var excelSampleDataRow1 = 1 + excelHeaderRow;
             var excelSampleDataRow2 = 2 + excelHeaderRow;
 
-            // One descriptor is built per used column, and ColumnIndex is set to its position.
+            // One descriptor is built per column up to the last used one, and ColumnIndex is set to
+            // its position.
             // LoadImportDataContract and ReloadExcelFile both rely on ColumnIndex equalling the
             // descriptor's index in ImportDescriptors.
-            for (int c = 0; c < ActiveWorksheet.UsedCellRange.ColumnCount; c++)
+            for (int c = 0; c <= ActiveWorksheet.UsedCellRange.ToIndex.ColumnIndex; c++)
             {
                 ImportDescriptors.Add(new ImportDescriptor()
                 {

@@ -85,5 +85,18 @@ namespace Telerik.Windows.Documents.Spreadsheet.Model
         public int RowCount => _toRowIndex - _fromRowIndex + 1;
 
         public int ColumnCount => _toColumnIndex - _fromColumnIndex + 1;
+
+        public CellIndex ToIndex => new CellIndex(_toColumnIndex);
+    }
+
+    /// <summary>A cell's place in the sheet; only the column is read.</summary>
+    public class CellIndex
+    {
+        public CellIndex(int columnIndex)
+        {
+            ColumnIndex = columnIndex;
+        }
+
+        public int ColumnIndex { get; }
     }
 }
