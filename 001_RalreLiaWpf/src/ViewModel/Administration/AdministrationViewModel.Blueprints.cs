@@ -316,8 +316,8 @@ public partial class AdministrationViewModel : ObservableObject, IAlertUI
     public RelayCommand<BlueprintTreeItem> RemoveBlueprintOrFolderCommand { get; private set; }
     
     /// <summary>
-    /// async void with manual busy handling: a failed API call or reload is shown as an error and
-    /// IsBusy is cleared either way.
+    /// async void: FireAndAwaitAsync shows a failed API call or reload as an error and clears
+    /// IsBusy either way.
     /// </summary>
     private async void RemoveBlueprintOrFolder(BlueprintTreeItem item)
     {
@@ -327,8 +327,9 @@ public partial class AdministrationViewModel : ObservableObject, IAlertUI
         {
             return;
         }
-        IsBusy.IsBusy = true;
-        try
+        await TaskUtilities.FireAndAwaitAsync(Remove(), IsBusy);
+
+        async Task Remove()
         {
             if (item.IsBlueprint)
             {
@@ -340,14 +341,6 @@ public partial class AdministrationViewModel : ObservableObject, IAlertUI
             }
 
             await GetBlueprintTreeAsync();
-        }
-        catch (Exception ex)
-        {
-            this.AlertUI(ex.Message, MsMessageStatus.Error);
-        }
-        finally
-        {
-            IsBusy.IsBusy = false;
         }
     }
 
@@ -369,8 +362,9 @@ public partial class AdministrationViewModel : ObservableObject, IAlertUI
         {
             return;
         }
-        IsBusy.IsBusy = true;
-        try
+        await TaskUtilities.FireAndAwaitAsync(Remove(), IsBusy);
+
+        async Task Remove()
         {
             foreach (var item in lstBp)
             {
@@ -381,14 +375,6 @@ public partial class AdministrationViewModel : ObservableObject, IAlertUI
             }
 
             await GetBlueprintTreeAsync();
-        }
-        catch (Exception ex)
-        {
-            this.AlertUI(ex.Message, MsMessageStatus.Error);
-        }
-        finally
-        {
-            IsBusy.IsBusy = false;
         }
     }
     
