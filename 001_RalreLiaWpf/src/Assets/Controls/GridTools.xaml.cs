@@ -310,7 +310,9 @@ public partial class GridTools
     private void AsyncExportCompleted(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
     {
         _streamExport.AsyncExportCompleted -= AsyncExportCompleted;
-        WeakReferenceMessenger.Default.Send(new MsMessage("... Export Completed", MsMessageStatus.Info, 0));
+        WeakReferenceMessenger.Default.Send(e.Error == null
+            ? new MsMessage("... Export Completed", MsMessageStatus.Info, 0)
+            : new MsMessage("Export Failed", e.Error.Message, MsMessageStatus.Error));
     }
     
     private void PivotAsTable(object sender, EventArgs e)
