@@ -81,7 +81,7 @@ namespace RalreLia.Wpf.View.Administration.Controls
 
             // The messenger holds weak references. Messages are broadcast, so each handler filters
             // on Module, and Save and Preview also filter on the loaded form id.
-            WeakReferenceMessenger.Default.Register<CustomFormAdmin, CustomFormAdminCmds.Save>(this, async (r, m) => { await r.SaveCommand(m); });
+            WeakReferenceMessenger.Default.Register<CustomFormAdmin, CustomFormAdminCmds.Save>(this, (r, m) => { TaskUtilities.FireAndForgetSafeAsync(r.SaveCommand(m)); });
             WeakReferenceMessenger.Default.Register<CustomFormAdmin, CustomFormAdminCmds.Reload>(this, (r, m) => { r.LoadCommand(m); });
             WeakReferenceMessenger.Default.Register<CustomFormAdmin, CustomFormAdminCmds.Preview>(this, (r, m) => { r.PreviewCommand(m); });
         }
@@ -154,10 +154,16 @@ namespace RalreLia.Wpf.View.Administration.Controls
                 return;
             }
 
-            await Api.UpdateCustomFormAsync(tabs);
-            // After a save the form is rebuilt from the server, so every Ext object is replaced.
-            await LoadCustomForm(_customFormId);
-            BusyIndicator.IsBusy = false;
+            try
+            {
+                await Api.UpdateCustomFormAsync(tabs);
+                // After a save the form is rebuilt from the server, so every Ext object is replaced.
+                await LoadCustomForm(_customFormId);
+            }
+            finally
+            {
+                BusyIndicator.IsBusy = false;
+            }
         }
 
         public void ReloadCommand()
